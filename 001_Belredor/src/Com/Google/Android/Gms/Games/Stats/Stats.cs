@@ -1,0 +1,9 @@
+using java = global::j2cs;
+namespace Com.Google.Android.Gms.Games.Stats {
+public interface Stats {
+/// <summary>
+/// Stats are delivered later through the returned PendingResult, not as a direct value.
+/// </summary>
+Com.Google.Android.Gms.Common.Api.PendingResult<Stats_LoadPlayerStatsResultObject> loadPlayerStats(Com.Google.Android.Gms.Common.Api.GoogleApiClient arg_GoogleApiClient_1, bool arg_bool_2);
+}
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Evolution material stack; count is not clamped to max here.
+/// </summary>
+public class EvolutionItem
+{
+	public int id;
+
+	public int count;
+
+	public int max;
+}

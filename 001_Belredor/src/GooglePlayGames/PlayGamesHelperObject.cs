@@ -1,0 +1,16 @@
+using GooglePlayGames.Android;
+using UnityEngine;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.Multiplayer;
+using GooglePlayGames.Native.PInvoke;
+using GooglePlayGames.OurUtils;
+
+
+namespace GooglePlayGames
+{
+    /// <summary>
+    /// Progress for id is a double, and the result comes back later as a bool through callback.
+    /// </summary>
+    internal delegate void ReportProgress(string id, double progress,
+        System.Action<bool> callback);
+}

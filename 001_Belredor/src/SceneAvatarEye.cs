@@ -1,0 +1,580 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Belredor;
+using Belredor.Avatar;
+using Belredor.Data;
+using UnityEngine;
+
+public class SceneAvatarEye : MonoBehaviour
+{
+	public enum EyeCategory
+	{
+		None,
+		Eyebrow,
+		Eye
+	}
+
+	private const float SELECT_FRAME_POS_DELTA_Y_PARTS = -7f;
+
+	private const float SELECT_FRAME_POS_DELTA_X_PARTS = 4f;
+
+	private const float SELECT_FRAME_POS_DELTA_Y_COLOR = 5f;
+
+	private const float SELECT_FRAME_POS_DELTA_X_COLOR = -4f;
+
+	private const float SELECT_COLOR_FRAME_WIDTH_DEF = 108f;
+
+	private const float SELECT_COLOR_FRAME_WIDTH_ORI = 160f;
+
+	private const string ICON_BG_NORMAL = "bg_item";
+
+	private const string ICON_BG_COLLABO = "Icon_Collaboration_Bg";
+
+	[SerializeField]
+	private GameObject categoryBtns;
+
+	[SerializeField]
+	private GameObject arrowBtnRight;
+
+	[SerializeField]
+	private GameObject arrowBtnLeft;
+
+	[SerializeField]
+	[Header("パーツ選択")]
+	private GameObject partsSelectView;
+
+	[SerializeField]
+	private GameObject partsSelectFrame;
+
+	[SerializeField]
+	private List<GameObject> partsParentList;
+
+	[SerializeField]
+	private List<GameObject> partsSelectFrameList;
+
+	[SerializeField]
+	private List<UITexture> partsThumbnailTexture;
+
+	[SerializeField]
+	[Header("カラー選択")]
+	private GameObject colorPalletView;
+
+	[SerializeField]
+	private GameObject colorSelectFrame;
+
+	[SerializeField]
+	private GameObject originColorGray;
+
+	[SerializeField]
+	private List<GameObject> colorSelectObjList;
+
+	private EyeCategory category;
+
+	private SceneAvatar sceneAvatar;
+
+	private int page;
+
+	private int maxPage;
+
+	private List<AvatarEquipmentInfo.PartsInfo> eyeBrowList;
+
+	private List<AvatarEquipmentInfo.PartsInfo> eyeList;
+
+	private List<GameObject> partsSelectableObjList = new List<GameObject>();
+
+	private List<AvatarEquipmentInfo.PartsInfo> pageList = new List<AvatarEquipmentInfo.PartsInfo>();
+
+	[HideInInspector]
+	public string equipedEyebrowFile;
+
+	[HideInInspector]
+	public string equipedEyeFile;
+
+	public void Boot(SceneAvatar _scene)
+	{
+		sceneAvatar = _scene;
+	}
+
+	public void ShowReset()
+	{
+		category = EyeCategory.None;
+		categoryBtns.SetActive(true);
+		partsSelectView.SetActive(false);
+		colorPalletView.SetActive(false);
+	}
+
+	public void ShowSelectObject()
+	{
+		if (category != EyeCategory.None)
+		{
+			if (sceneAvatar.selectType == SceneAvatar.SelectType.Parts)
+			{
+				partsSelectView.SetActive(true);
+				colorPalletView.SetActive(false);
+			}
+			else if (sceneAvatar.selectType == SceneAvatar.SelectType.Color)
+			{
+				partsSelectView.SetActive(false);
+				colorPalletView.SetActive(true);
+				arrowBtnLeft.SetActive(false);
+				arrowBtnRight.SetActive(false);
+				if (category == EyeCategory.Eyebrow)
+				{
+					SetColorFrameSelect(sceneAvatar.eyeBrowColorNum);
+				}
+				else if (category == EyeCategory.Eye)
+				{
+					SetColorFrameSelect(sceneAvatar.eyeColorNum);
+				}
+			}
+		}
+		// Every show starts again at page 0. The left arrow starts hidden, and the right arrow is
+		// shown only when more than one page exists.
+		page = 0;
+		if (sceneAvatar.selectType == SceneAvatar.SelectType.Parts && maxPage > 0)
+		{
+			arrowBtnRight.SetActive(true);
+			arrowBtnLeft.SetActive(false);
+		}
+		PageRefresh();
+	}
+
+	private void PageRefresh()
+	{
+		// No category has been picked yet, so there is nothing to page through.
+		if (category == EyeCategory.None)
+		{
+			return;
+		}
+		if (pageList != null && pageList.Count > 0)
+		{
+			pageList.Clear();
+		}
+		// Any entries in partsSelectableObjList are destroyed on each refresh, so they never
+		// outlive the page they were made for.
+		if (partsSelectableObjList != null && partsSelectableObjList.Count > 0)
+		{
+			foreach (GameObject partsSelectableObj in partsSelectableObjList)
+			{
+				UnityEngine.Object.Destroy(partsSelectableObj);
+			}
+			partsSelectableObjList.Clear();
+		}
+		// Each page covers one slot per frame. With 12 frames, page 1 covers items 12 to 23. The
+		// loop stops early at the end of the list, so the last page can be partly filled.
+		int num = page * partsSelectFrameList.Count;
+		int num2 = num + partsSelectFrameList.Count;
+		for (int i = num; i < num2; i++)
+		{
+			if (category == EyeCategory.Eyebrow)
+			{
+				if (i >= eyeBrowList.Count)
+				{
+					break;
+				}
+				pageList.Add(eyeBrowList[i]);
+			}
+			else
+			{
+				if (category != EyeCategory.Eye)
+				{
+					continue;
+				}
+				if (i >= eyeList.Count)
+				{
+					break;
+				}
+				pageList.Add(eyeList[i]);
+			}
+		}
+		if (pageList != null && pageList.Count > 0)
+		{
+			// The frame is hidden first and shown again only if the equipped part is on this page.
+			// That way it never points at a slot from an earlier page.
+			partsSelectFrame.SetActive(value: false);
+			AvatarEquipmentInfo.PartsInfo categoryParts = sceneAvatar.GetPlayerData().avatarInfo.GetCategoryParts(sceneAvatar.partsCategory);
+			for (int j = 0; j < partsThumbnailTexture.Count; j++)
+			{
+				UISprite component = partsSelectFrameList[j].GetComponent<UISprite>();
+				UIButton component2 = partsSelectFrameList[j].GetComponent<UIButton>();
+				if (j < pageList.Count)
+				{
+					partsThumbnailTexture[j].gameObject.SetActive(value: true);
+					OmIconTextureAttach component3 = partsThumbnailTexture[j].GetComponent<OmIconTextureAttach>();
+					if (component3 != null)
+					{
+						// The old texture is cleared before loading, so the previous page's image
+						// is not left on this slot.
+						partsThumbnailTexture[j].mainTexture = null;
+						component3.Load(pageList[j].GetIconInfo());
+						// A part locked to the other sex is drawn grey and its button is disabled.
+						// A part with no sex set stays selectable for everyone.
+						if (pageList[j].GetGender() == PlayerData.PlayerSex.None || pageList[j].GetGender() == OmGlobalValues.GetInstance().GetMyselfPlayerData().Sex)
+						{
+							partsThumbnailTexture[j].color = Color.white;
+							if (component2 != null)
+							{
+								component2.isEnabled = true;
+							}
+						}
+						else
+						{
+							partsThumbnailTexture[j].color = Color.gray;
+							if (component2 != null)
+							{
+								component2.isEnabled = false;
+							}
+						}
+					}
+					if (component != null)
+					{
+						component.spriteName = string.Empty;
+					}
+					// The equipped part also decides whether the original-colour swatch is shown
+					// (collaboration part) or greyed out.
+					if (categoryParts.GetManageId().Equals(pageList[j].GetManageId()))
+					{
+						partsSelectFrame.SetActive(value: true);
+						Vector3 localPosition = Vector3.zero;
+						// These offsets match the SELECT_FRAME_POS_DELTA_*_PARTS constants and
+						// must stay in step with OnPartsSelectButton.
+						localPosition.x = partsParentList[j].transform.localPosition.x + 4f;
+						localPosition.y = partsParentList[j].transform.localPosition.y + -7f;
+						partsSelectFrame.transform.localPosition = localPosition;
+						if (pageList[j].IsCollaborate())
+						{
+							originColorGray.SetActive(value: false);
+							colorSelectObjList[colorSelectObjList.Count - 1].SetActive(value: true);
+						}
+						else
+						{
+							originColorGray.SetActive(value: true);
+							colorSelectObjList[colorSelectObjList.Count - 1].SetActive(value: false);
+						}
+					}
+				}
+				else
+				{
+					// Unused slots get the plain background and an enabled button. The click
+					// handler still ignores them because their thumbnail is hidden.
+					partsThumbnailTexture[j].gameObject.SetActive(value: false);
+					if (component != null)
+					{
+						component.spriteName = "bg_item";
+					}
+					if (component2 != null)
+					{
+						component2.isEnabled = true;
+					}
+				}
+			}
+			return;
+		}
+		foreach (UITexture item in partsThumbnailTexture)
+		{
+			item.gameObject.SetActive(value: false);
+		}
+		foreach (GameObject item2 in partsSelectFrameList)
+		{
+			UISprite component4 = item2.GetComponent<UISprite>();
+			if (component4 != null)
+			{
+				component4.spriteName = "bg_item";
+			}
+		}
+	}
+
+	public void SetColorFrameSelect(int colorNum)
+	{
+		// colorNum is 1-based, so 1 maps to element 0. A value of 0 would index -1 and throw.
+		GameObject gameObject = colorSelectObjList[colorNum - 1];
+		if (gameObject != null)
+		{
+			Vector3 localPosition = Vector3.zero;
+			localPosition.x = gameObject.transform.localPosition.x + -4f;
+			// Colour 11 uses a wider frame (160 instead of 108) and sits 1 unit further right than
+			// the other swatches.
+			if (colorNum == 11)
+			{
+				localPosition.x += 1f;
+			}
+			localPosition.y = gameObject.transform.localPosition.y + 5f;
+			colorSelectFrame.transform.localPosition = localPosition;
+			UISprite component = colorSelectFrame.gameObject.GetComponent<UISprite>();
+			if (component != null)
+			{
+				if (colorNum == 11)
+				{
+					component.width = 160;
+				}
+				else
+				{
+					component.width = 108;
+				}
+			}
+		}
+	}
+
+	private void SortEyeBrowList()
+	{
+		switch (sceneAvatar.sortFilter)
+		{
+		case SceneAvatar.Filter.Male:
+			// The Male and Female filters also keep parts with no sex set. The Collaborate filter
+			// keeps only collaboration parts.
+			eyeBrowList = sceneAvatar.GetPartsInfoList(AvatarEquipmentInfo.Category.EyeBrow).FindAll((AvatarEquipmentInfo.PartsInfo x) => x.GetGender() == PlayerData.PlayerSex.None || x.GetGender() == PlayerData.PlayerSex.Man);
+			break;
+		case SceneAvatar.Filter.Female:
+			eyeBrowList = sceneAvatar.GetPartsInfoList(AvatarEquipmentInfo.Category.EyeBrow).FindAll((AvatarEquipmentInfo.PartsInfo x) => x.GetGender() == PlayerData.PlayerSex.None || x.GetGender() == PlayerData.PlayerSex.Woman);
+			break;
+		case SceneAvatar.Filter.Collaborate:
+			eyeBrowList = sceneAvatar.GetPartsInfoList(AvatarEquipmentInfo.Category.EyeBrow).FindAll((AvatarEquipmentInfo.PartsInfo x) => x.IsCollaborate());
+			break;
+		default:
+			eyeBrowList = sceneAvatar.GetPartsInfoList(AvatarEquipmentInfo.Category.EyeBrow);
+			break;
+		}
+		if (sceneAvatar.sortBase == SceneAvatar.SortBase.CreateDay)
+		{
+			// DateTime.Parse uses the current culture and throws if a creation date cannot be
+			// parsed.
+			eyeBrowList = eyeBrowList.OrderBy((AvatarEquipmentInfo.PartsInfo x) => DateTime.Parse(x.GetCreateDay())).ToList();
+		}
+		else
+		{
+			// Without a date sort, items are ordered by parts id.
+			eyeBrowList = eyeBrowList.OrderBy((AvatarEquipmentInfo.PartsInfo x) => x.GetPartsId()).ToList();
+		}
+	}
+
+	private void SortEyeList()
+	{
+		switch (sceneAvatar.sortFilter)
+		{
+		case SceneAvatar.Filter.Male:
+			eyeList = sceneAvatar.GetPartsInfoList(AvatarEquipmentInfo.Category.Eye).FindAll((AvatarEquipmentInfo.PartsInfo x) => x.GetGender() == PlayerData.PlayerSex.None || x.GetGender() == PlayerData.PlayerSex.Man);
+			break;
+		case SceneAvatar.Filter.Female:
+			eyeList = sceneAvatar.GetPartsInfoList(AvatarEquipmentInfo.Category.Eye).FindAll((AvatarEquipmentInfo.PartsInfo x) => x.GetGender() == PlayerData.PlayerSex.None || x.GetGender() == PlayerData.PlayerSex.Woman);
+			break;
+		case SceneAvatar.Filter.Collaborate:
+			eyeList = sceneAvatar.GetPartsInfoList(AvatarEquipmentInfo.Category.Eye).FindAll((AvatarEquipmentInfo.PartsInfo x) => x.IsCollaborate());
+			break;
+		default:
+			eyeList = sceneAvatar.GetPartsInfoList(AvatarEquipmentInfo.Category.Eye);
+			break;
+		}
+		if (sceneAvatar.sortBase == SceneAvatar.SortBase.CreateDay)
+		{
+			eyeList = eyeList.OrderBy((AvatarEquipmentInfo.PartsInfo x) => DateTime.Parse(x.GetCreateDay())).ToList();
+		}
+		else
+		{
+			eyeList = eyeList.OrderBy((AvatarEquipmentInfo.PartsInfo x) => x.GetPartsId()).ToList();
+		}
+	}
+
+	public void UpdateEyeList()
+	{
+		if (sceneAvatar.partsCategory == AvatarEquipmentInfo.Category.EyeBrow)
+		{
+			OnCategoryEyebrowButton();
+		}
+		else if (sceneAvatar.partsCategory == AvatarEquipmentInfo.Category.Eye)
+		{
+			OnCategoryEyeButton();
+		}
+	}
+
+	public void OnCategoryEyebrowButton()
+	{
+		category = EyeCategory.Eyebrow;
+		sceneAvatar.partsCategory = AvatarEquipmentInfo.Category.EyeBrow;
+		categoryBtns.SetActive(value: false);
+		if (eyeBrowList != null && eyeBrowList.Count > 0)
+		{
+			eyeBrowList.Clear();
+		}
+		SortEyeBrowList();
+		// maxPage is the last zero-based page index, not a page count. With 12 frames, 24 items
+		// give 24/12 = 2, and the exact multiple drops it to 1, so pages 0 and 1. 25 items give 2
+		// with no drop, so pages 0 to 2. An empty list ends at -1, which keeps the right arrow
+		// hidden.
+		maxPage = eyeBrowList.Count / partsSelectFrameList.Count;
+		if (eyeBrowList.Count % partsSelectFrameList.Count == 0)
+		{
+			maxPage--;
+		}
+		// If the palette is already open, the colour frame is moved to this category's stored
+		// colour before the view refreshes.
+		if (colorPalletView.activeSelf)
+		{
+			SetColorFrameSelect(sceneAvatar.eyeBrowColorNum);
+		}
+		ShowSelectObject();
+	}
+
+	public void OnCategoryEyeButton()
+	{
+		category = EyeCategory.Eye;
+		sceneAvatar.partsCategory = AvatarEquipmentInfo.Category.Eye;
+		categoryBtns.SetActive(value: false);
+		if (eyeList != null && eyeList.Count > 0)
+		{
+			eyeList.Clear();
+		}
+		SortEyeList();
+		maxPage = eyeList.Count / partsSelectFrameList.Count;
+		if (eyeList.Count % partsSelectFrameList.Count == 0)
+		{
+			maxPage--;
+		}
+		if (colorPalletView.activeSelf)
+		{
+			SetColorFrameSelect(sceneAvatar.eyeColorNum);
+		}
+		ShowSelectObject();
+	}
+
+	public void OnPartsSelectButton(GameObject obj)
+	{
+		// Input is ignored until the previous avatar change reports done.
+		if (!sceneAvatar.AvatarChangeIsDone())
+		{
+			return;
+		}
+		if (obj != null && partsSelectFrame != null)
+		{
+			// Buttons are named "IconBg" plus a 1-based slot number, so "IconBg3" maps to slot
+			// index 2. int.Parse throws if the rest of the name is not a number.
+			string text = obj.name.Replace("IconBg", string.Empty);
+			int num = int.Parse(text);
+			UITexture componentInChildren = partsParentList[num - 1].GetComponentInChildren<UITexture>();
+			// Slots past the end of the page have their thumbnail hidden, so clicks on them are
+			// ignored.
+			if (!(componentInChildren != null) || !componentInChildren.gameObject.activeSelf)
+			{
+				return;
+			}
+			if (!partsSelectFrame.activeSelf)
+			{
+				partsSelectFrame.SetActive(value: true);
+			}
+			Vector3 localPosition = Vector3.zero;
+			localPosition.x = partsParentList[num - 1].transform.localPosition.x + 4f;
+			localPosition.y = partsParentList[num - 1].transform.localPosition.y + -7f;
+			partsSelectFrame.transform.localPosition = localPosition;
+			AvatarEquipmentInfo.PartsInfo partsInfo = pageList[num - 1];
+			// Colour rule for a newly picked part. Collaboration parts always get colour 11. Other
+			// parts keep the current colour unless it is 0 or 11, and then fall back to 1.
+			int colorNum = 1;
+			if (category == EyeCategory.Eyebrow && sceneAvatar.eyeBrowColorNum != 0)
+			{
+				if (partsInfo.IsCollaborate())
+				{
+					colorNum = 11;
+				}
+				else if (sceneAvatar.eyeBrowColorNum != 11)
+				{
+					colorNum = sceneAvatar.eyeBrowColorNum;
+				}
+			}
+			else if (category == EyeCategory.Eye && sceneAvatar.eyeColorNum != 0)
+			{
+				if (partsInfo.IsCollaborate())
+				{
+					colorNum = 11;
+				}
+				else if (sceneAvatar.eyeColorNum != 11)
+				{
+					colorNum = sceneAvatar.eyeColorNum;
+				}
+			}
+			if (partsInfo.IsCollaborate())
+			{
+				originColorGray.SetActive(value: false);
+				colorSelectObjList[colorSelectObjList.Count - 1].SetActive(value: true);
+			}
+			else
+			{
+				originColorGray.SetActive(value: true);
+				colorSelectObjList[colorSelectObjList.Count - 1].SetActive(value: false);
+			}
+			sceneAvatar.ChangeAvatarParts(partsInfo, colorNum);
+		}
+	}
+
+	public void OnColorSelectButton(GameObject obj)
+	{
+		if (!sceneAvatar.AvatarChangeIsDone())
+		{
+			return;
+		}
+		if (obj != null && colorSelectFrame != null)
+		{
+			Vector3 localPosition = Vector3.zero;
+			UISprite component = colorSelectFrame.gameObject.GetComponent<UISprite>();
+			string text = obj.name.Replace("Color", string.Empty);
+			int colorNum = 1;
+			// The "Original" button stands for colour 11 and gets the wide frame with the extra
+			// 1-unit shift. The colour change happens only when the frame sprite exists.
+			if (text.Equals("Original"))
+			{
+				if (component != null)
+				{
+					component.width = 160;
+					sceneAvatar.ChangeAvatarColor(11);
+					localPosition.x = obj.transform.localPosition.x + -4f + 1f;
+				}
+			}
+			else if (int.TryParse(text, out colorNum))
+			{
+				if (component != null)
+				{
+					component.width = 108;
+				}
+				sceneAvatar.ChangeAvatarColor(colorNum);
+				localPosition.x = obj.transform.localPosition.x + -4f;
+			}
+			localPosition.y = obj.transform.localPosition.y + 5f;
+			colorSelectFrame.transform.localPosition = localPosition;
+		}
+	}
+
+	public void OnRightArrowButton()
+	{
+		// The page check keeps paging inside 0..maxPage. Each arrow is toggled after the refresh
+		// to match the new page.
+		if (page < maxPage)
+		{
+			page++;
+			PageRefresh();
+			if (page >= maxPage)
+			{
+				arrowBtnRight.SetActive(value: false);
+			}
+			if (page > 0)
+			{
+				arrowBtnLeft.SetActive(value: true);
+			}
+		}
+	}
+
+	public void OnLeftArrowButton()
+	{
+		if (page > 0)
+		{
+			page--;
+			PageRefresh();
+			if (page < maxPage)
+			{
+				arrowBtnRight.SetActive(value: true);
+			}
+			if (page <= 0)
+			{
+				arrowBtnLeft.SetActive(value: false);
+			}
+		}
+	}
+}
