@@ -24,7 +24,7 @@ public class AvatarSelectedDebugMenu : MonoBehaviour
 	private GameObject partsColorObj = null;
 
 
-	private AvatarEquipmentInfo.Category selectedCategory = AvatarEquipmentInfo.Category.NONE;	// 選択しているカテゴリ
+	private AvatarEquipmentInfo.Category selectedCategory = AvatarEquipmentInfo.Category.None;	// 選択しているカテゴリ
 	private AesBaseFileLoader listLoader = null;	// ダウンロードファイルロード用
 
 	public Action<AvatarEquipmentInfo.Category, string, int, PlayerData.PlayerSex> onSelectedParts = null;	// 選択したパーツ通知用
@@ -81,7 +81,7 @@ public class AvatarSelectedDebugMenu : MonoBehaviour
 				{
 					string fileName = Path.GetFileNameWithoutExtension(item);
 					AvatarEquipmentInfo.Category category = AvatarEquipmentInfo.GetCategoryByFilePath(item);
-					if(category != AvatarEquipmentInfo.Category.NONE)
+					if(category != AvatarEquipmentInfo.Category.None)
 					{
 						List<string> partsList;
 						if( avatarPartsTabele.ContainsKey(category) )
@@ -232,7 +232,7 @@ public class AvatarSelectedDebugMenu : MonoBehaviour
 			}
 		}
 
-		if(selectedCategory == AvatarEquipmentInfo.Category.NONE)
+		if(selectedCategory == AvatarEquipmentInfo.Category.None)
 		{
 			return;
 		}

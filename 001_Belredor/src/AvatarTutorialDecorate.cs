@@ -277,7 +277,7 @@ public class AvatarTutorialDecorate : MonoBehaviour {
 			break;
 		}
 		
-		if (scene.sortBase == SceneAvatarTutorial.SortBase.GetAt)
+		if (scene.sortBase == SceneAvatarTutorial.Sort.Date)
  		{
 			decorateList = decorateList.OrderBy(x => DateTime.Parse(x.GetCreateDay())).ToList();
  		}

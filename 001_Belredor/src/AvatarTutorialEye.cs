@@ -204,7 +204,7 @@ public class AvatarTutorialEye : MonoBehaviour
 
 						// Parts of the other gender stay visible but greyed and unclickable;
 						// Social parts count as wearable by both.
-						if ((this.pageList[i].GetGender() == AvatarEquipmentInfo.Gender.Social) || (this.pageList[i].GetGender() == this.scene.GetPlayerGender()))
+						if ((this.pageList[i].GetGender() == PlayerData.PlayerSex.None) || (this.pageList[i].GetGender() == this.scene.GetPlayerGender()))
 						{
 							this.partsThumbnailTexture[i].color = Color.white;
 
@@ -318,12 +318,12 @@ public class AvatarTutorialEye : MonoBehaviour
 			case SceneAvatarTutorial.Filter.Male:
 				// The Male and Female filters keep Social parts along with the matching gender;
 				// Collaborate ignores gender.
-				this.eyeBrowList = this.scene.GetPartsInfoList(AvatarEquipmentInfo.Category.EyeBrow).FindAll(x => x.GetGender() == AvatarEquipmentInfo.Gender.Social ||
+				this.eyeBrowList = this.scene.GetPartsInfoList(AvatarEquipmentInfo.Category.EyeBrow).FindAll(x => x.GetGender() == PlayerData.PlayerSex.None ||
 																													x.GetGender() == PlayerData.PlayerSex.Man);
 
 				break;
 			case SceneAvatarTutorial.Filter.Female:
-				this.eyeBrowList = this.scene.GetPartsInfoList(AvatarEquipmentInfo.Category.EyeBrow).FindAll(x => x.GetGender() == AvatarEquipmentInfo.Gender.Social ||
+				this.eyeBrowList = this.scene.GetPartsInfoList(AvatarEquipmentInfo.Category.EyeBrow).FindAll(x => x.GetGender() == PlayerData.PlayerSex.None ||
 																													x.GetGender() == PlayerData.PlayerSex.Woman);
 
 				break;
@@ -338,7 +338,7 @@ public class AvatarTutorialEye : MonoBehaviour
 		}
 
 		// ソート順
-		if (this.scene.sortBase == SceneAvatarTutorial.Base.Day)
+		if (this.scene.sortBase == SceneAvatarTutorial.Sort.Date)
 		{
 			// Day sorting parses GetCreateDay with DateTime.Parse, so a string it cannot read
 			// throws and the list is left unsorted.
@@ -359,13 +359,13 @@ public class AvatarTutorialEye : MonoBehaviour
 		switch (this.scene.sortFilter)
 		{
 			case SceneAvatarTutorial.Filter.Male:
-				this.eyeList = this.scene.GetPartsInfoList(AvatarEquipmentInfo.Category.Eye).FindAll(x => x.GetGender() == AvatarEquipmentInfo.Gender.Social ||
+				this.eyeList = this.scene.GetPartsInfoList(AvatarEquipmentInfo.Category.Eye).FindAll(x => x.GetGender() == PlayerData.PlayerSex.None ||
 																											x.GetGender() == PlayerData.PlayerSex.Man);
 
 
 				break;
 			case SceneAvatarTutorial.Filter.Female:
-				this.eyeList = this.scene.GetPartsInfoList(AvatarEquipmentInfo.Category.Eye).FindAll(x => x.GetGender() == AvatarEquipmentInfo.Gender.Social ||
+				this.eyeList = this.scene.GetPartsInfoList(AvatarEquipmentInfo.Category.Eye).FindAll(x => x.GetGender() == PlayerData.PlayerSex.None ||
 																											x.GetGender() == PlayerData.PlayerSex.Woman);
 
 				break;
@@ -378,7 +378,7 @@ public class AvatarTutorialEye : MonoBehaviour
 		}
 
 		// ソート順
-		if (this.scene.sortBase == SceneAvatarTutorial.Base.Day)
+		if (this.scene.sortBase == SceneAvatarTutorial.Sort.Date)
 		{
 			this.eyeList = this.eyeList.OrderBy(x => DateTime.Parse(x.GetCreateDay())).ToList();
 		}

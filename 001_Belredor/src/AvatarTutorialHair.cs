@@ -460,7 +460,7 @@ public class AvatarTutorialHair : MonoBehaviour
 		}
 		
 		if (this.hairFrontList.Count > 0) {
-			if (scene.sortBase == SceneAvatarTutorial.Sort.DeliveryDate) {
+			if (scene.sortBase == SceneAvatarTutorial.Sort.Date) {
 				// DateTime.Parse throws if a create day string cannot be parsed. OrderBy is
 				// stable, so equal dates keep their filtered order.
 				this.hairFrontList = this.hairFrontList.OrderBy (x => System.DateTime.Parse (x.GetCreateDay ())).ToList ();
@@ -488,7 +488,7 @@ public class AvatarTutorialHair : MonoBehaviour
 		}
 		
 		if (this.hairStyleList.Count > 0) {
-			if (scene.sortBase == SceneAvatarTutorial.Sort.DeliveryDate) {
+			if (scene.sortBase == SceneAvatarTutorial.Sort.Date) {
 				this.hairStyleList = this.hairStyleList.OrderBy (x => System.DateTime.Parse (x.GetCreateDay ())).ToList ();
 			} else {
 				this.hairStyleList = this.hairStyleList.OrderBy (x => x.GetPartsId ()).ToList ();

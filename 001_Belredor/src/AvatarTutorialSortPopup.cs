@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Serialization;
-using UnityEngine.UI;
 
 /*! Sceneアバター設定のデコレートタブのソートポップアップDialogクラス.
 */

@@ -90,7 +90,7 @@ public class ChangeGenerationTutorialUserSetting : MonoBehaviour {
 		selectedGender = gender;
 		genderManSelected.SetActive(selectedGender == Belredor.Data.PlayerData.PlayerSex.Man);
 		genderWomanSelected.SetActive(selectedGender == Belredor.Data.PlayerData.PlayerSex.Woman);
-		if(selectedGender == Belredor.Data.PlayerData.PlayerSex.Unknown) {
+		if(selectedGender == Belredor.Data.PlayerData.PlayerSex.None) {
 			decideGenderButton.isEnabled = false;
 		}
 		else {

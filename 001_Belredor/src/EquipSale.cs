@@ -282,9 +282,9 @@ public class EquipSale : MonoBehaviour
         }
 
         // Hides every variant so only the chosen one stays visible.
-        foreach (GameObject obj in popupList)
+        foreach (GameObject popup in popupList)
         {
-            obj.SetActive(false);
+            popup.SetActive(false);
         }
 
         if (confirmType == EquipSaleConfirm.ConfirmType.RarityConfirm)

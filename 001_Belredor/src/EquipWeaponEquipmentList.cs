@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Om.Rpc;
-using Om.Rpc.Call;
-using Om.Rpc.Response;
 using Belredor.Data;
 
 /// <summary>

@@ -245,7 +245,7 @@ public class GashaDrawAnimation : MonoBehaviour
 				}
 			}
 		}
-		GameManager.PlayFade(GameManager.Fade.BlackIn, 0.3f);
+		GameManager.PlayFade(GameManager.Fade.BlackIn, 0.3f, null);
 		// The tap sequence starts only after the fade-in finishes, so taps cannot land during the
 		// fade.
 		while (GameManager.IsPlayingFade())
@@ -269,7 +269,7 @@ public class GashaDrawAnimation : MonoBehaviour
 
 	private IEnumerator Co_OnEndTriggerAnimation()
 	{
-		GameManager.PlayFade(GameManager.Fade.WhiteOut, 0.3f);
+		GameManager.PlayFade(GameManager.Fade.WhiteOut, 0.3f, null);
 		while (GameManager.IsPlayingFade())
 		{
 			yield return null;
@@ -337,7 +337,7 @@ public class GashaDrawAnimation : MonoBehaviour
 				}
 			}
 		}
-		GameManager.PlayFade(GameManager.Fade.WhiteIn, 0.3f);
+		GameManager.PlayFade(GameManager.Fade.WhiteIn, 0.3f, null);
 		while (GameManager.IsPlayingFade())
 		{
 			yield return null;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Spine.Unity;
 using Belredor;
 using Belredor.Gui;
-using Om.Anim;
 using Belredor.UnitySpine;
 using Torteza;
 using Torteza.Resource;

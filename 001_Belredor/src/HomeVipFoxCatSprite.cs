@@ -33,7 +33,7 @@ public class HomeVipFoxCatSprite : MonoBehaviour
 			var skeletonDataAsset	= Torteza.Resource.ResourceManager.LoadLocalSkeletonDataAsseet(SKELTON_BASE_PATH);
 
 			sprite = SpineProductionSprite.Create(skeletonDataAsset, transform);
-			sprite.PlayAnimation(ANIMATION_IDLE, loop:true);
+			sprite.PlayAnimation(ANIMATION_IDLE, _isLoop:true);
 			sprite.SetVisible(true);
 			// Set here but not read in the code shown.
 			isSkeletonDone		= true;
@@ -53,7 +53,7 @@ public class HomeVipFoxCatSprite : MonoBehaviour
 			// Range with int arguments excludes the maximum, so index 0, assumed to be idle, is
 			// never picked; with a single animation it always returns 1, which is out of range.
 			int	index			= UnityEngine.Random.Range(1, sprite.animationNameList.Count);
-			sprite.PlayAnimationAt(index, loop:false);
+			sprite.PlayAnimationAt(index, _loop:false);
 			isPlayingRandomAnim	= true;
 		}
 	}
@@ -65,7 +65,7 @@ public class HomeVipFoxCatSprite : MonoBehaviour
 			// taps again.
 			if (!sprite.IsPlayingAnimation() && isPlayingRandomAnim)
 			{
-				sprite.PlayAnimation(ANIMATION_IDLE, loop:true);
+				sprite.PlayAnimation(ANIMATION_IDLE, _isLoop:true);
 				isPlayingRandomAnim = false;
 			}
 		}

@@ -156,7 +156,7 @@ public class LobbyNotice : MonoBehaviour {
 		} 
 		
 		
-		if (ConnectApi.State == Torteza.Net.ApiConnect.STATE_TYPE.RESPONSE_OK){
+		if (ConnectApi.State == Torteza.Net.ApiConnect.STATE_SUCCESS){
 			List<Event>AddFutureEvent = new List<Event>();
 			string jsonStr = ConnectApi.ResponseJson;
 			IDictionary json = (IDictionary)MiniJSON.Json.Deserialize(jsonStr);

@@ -48,6 +48,13 @@ public class LoginBonusMain : MonoBehaviour
         ComeBack,
         Multi
     }
+
+    // シート上の報酬の isHighlite の値 (1 は追加ボーナスの報酬)
+    public enum SheetType
+    {
+        Normal,
+        Append
+    }
     private LoginBonusType nowType;
     private AppendType nowAppendType;
     private List<LoginBonusReward> appendRewards = new List<LoginBonusReward>();

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using I2.Loc;
 using Torteza;
 using Torteza.Net;
 using Web;

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
-using I2.Loc;
 using Torteza;
 using Torteza.Net;
 using Web;

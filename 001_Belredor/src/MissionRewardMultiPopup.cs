@@ -1,5 +1,4 @@
 using UnityEngine;
-using I2.Loc;
 using Torteza;
 using Torteza.Net;
 using Web;

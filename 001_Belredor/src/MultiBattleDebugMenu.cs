@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Belredor.Data;
-using Om.Quest;
 using Torteza.Resource;
 
 /// <summary>

@@ -6,7 +6,6 @@ using Belredor;
 using Belredor.Data;
 using Belredor.Avatar;
 using Belredor.UnitySpine;
-using SpineEquipmentUtil;
 
 
 /// <summary>

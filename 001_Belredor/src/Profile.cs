@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using MiniJSON;
 using Torteza;
-using Torteza.Scene;
 
 /// <summary>
 /// Profile screen controller: loads a user's details, fills the three popups, and sends name,

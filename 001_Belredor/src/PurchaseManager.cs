@@ -71,7 +71,7 @@ public class PurchaseManager : MonoBehaviour
 			{
 				// The callback runs only in the DONE state. A finished API in any other state is
 				// dropped without a callback, but it is still removed.
-				if(api.State == global::Web.ApiUrl.STATE.DONE)
+				if(api.State == Torteza.Net.ApiConnect.STATE_SUCCESS)
 				{
 					if(callbackApiDone.ContainsKey(api))
 					{

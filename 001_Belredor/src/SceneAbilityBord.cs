@@ -374,7 +374,7 @@ public class SceneAbilityBord : NativeBaseScene
 		
 		m_SkeletonAnimation.gameObject.SetActive(true);
 		m_SkeletonAnimationMask.SetActive(true);
-		m_SkeletonAnimation.Sprite.PlayAnimationAt(shenki.SPIRIT_ANIMATION.LVUP);
+		m_SkeletonAnimation.Sprite.PlayAnimationAt(m_SkeletonAnimation.animationNumber, false);
 		// Waits for the whole level-up animation; the mask is still up and is removed when the
 		// result popup closes.
 		while(m_SkeletonAnimation.Sprite.IsPlayingAnimation())

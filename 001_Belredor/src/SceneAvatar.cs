@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -547,7 +546,7 @@ public class SceneAvatar : NativeBaseScene {
     IEnumerator LoadAvatarPartsInfo() {
 		// Waits for logon and also for any running request, because connect is reused and Init
 		// would overwrite it while it is still in use.
-		while (!Web.Account.Controller.IsLogon() || isConnecting) {
+		while (!Account.Controller.IsLogon() || isConnecting) {
 			yield return null;
 		}
 
@@ -1366,10 +1365,10 @@ public class SceneAvatar : NativeBaseScene {
 			switch (_filter) {
 			case Filter.Male :
 				// The Male and Female filters also keep parts with no gender setting.
-				filterList = sortList.FindAll(x => (x.GetGender() == PlayerData.PlayerSex.NoSetting || x.GetGender() == PlayerData.PlayerSex.Man));
+				filterList = sortList.FindAll(x => (x.GetGender() == PlayerData.PlayerSex.None || x.GetGender() == PlayerData.PlayerSex.Man));
 				break;
 			case Filter.Female :
-				filterList = sortList.FindAll(x => (x.GetGender() == PlayerData.PlayerSex.NoSetting || x.GetGender() == PlayerData.PlayerSex.Woman));
+				filterList = sortList.FindAll(x => (x.GetGender() == PlayerData.PlayerSex.None || x.GetGender() == PlayerData.PlayerSex.Woman));
 				break;
 			case Filter.Collaborate :
 				filterList = sortList.FindAll(x => x.IsCollaborate());

@@ -271,7 +271,7 @@ public class SceneAvatarDecorate : MonoBehaviour
 		}
 
 		// ソート
-		if (this.sceneAvatar.sortBase == SceneAvatar.SortBase.SortByDate)
+		if (this.sceneAvatar.sortBase == SceneAvatar.Sort.Date)
 		{
 			// Every create day must be parseable by DateTime.Parse, or the sort throws. OrderBy is
 			// stable, so items with the same date keep their list order.

@@ -335,7 +335,7 @@ public class SceneAvatarEye : MonoBehaviour
 			eyeBrowList = sceneAvatar.GetPartsInfoList(AvatarEquipmentInfo.Category.EyeBrow);
 			break;
 		}
-		if (sceneAvatar.sortBase == SceneAvatar.SortBase.CreateDay)
+		if (sceneAvatar.sortBase == SceneAvatar.Sort.Date)
 		{
 			// DateTime.Parse uses the current culture and throws if a creation date cannot be
 			// parsed.
@@ -365,7 +365,7 @@ public class SceneAvatarEye : MonoBehaviour
 			eyeList = sceneAvatar.GetPartsInfoList(AvatarEquipmentInfo.Category.Eye);
 			break;
 		}
-		if (sceneAvatar.sortBase == SceneAvatar.SortBase.CreateDay)
+		if (sceneAvatar.sortBase == SceneAvatar.Sort.Date)
 		{
 			eyeList = eyeList.OrderBy((AvatarEquipmentInfo.PartsInfo x) => DateTime.Parse(x.GetCreateDay())).ToList();
 		}

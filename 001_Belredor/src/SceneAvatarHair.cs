@@ -279,7 +279,7 @@ public class SceneAvatarHair : MonoBehaviour
             break;
         }
 
-        if ( sceneAvatar.sortBase == SceneAvatar.SortBase.CreateDate ) {
+        if ( sceneAvatar.sortBase == SceneAvatar.Sort.Date ) {
                         // GetCreateDay must return a string DateTime.Parse accepts under the
                         // current culture, or the sort throws. OrderBy is stable, so equal dates
                         // keep list order.
@@ -307,7 +307,7 @@ public class SceneAvatarHair : MonoBehaviour
             break;
         }
 
-        if ( sceneAvatar.sortBase == SceneAvatar.SortBase.CreateDate ) {
+        if ( sceneAvatar.sortBase == SceneAvatar.Sort.Date ) {
             hairStyleList = hairStyleList.OrderBy( x => DateTime.Parse( x.GetCreateDay() ) ).ToList();
         } else {
             hairStyleList = hairStyleList.OrderBy( x => x.GetPartsId() ).ToList();

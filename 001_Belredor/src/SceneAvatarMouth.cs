@@ -269,7 +269,7 @@ public class SceneAvatarMouth : MonoBehaviour
 				break;
 		}
 
-		if (sceneAvatar.sortBase == SceneAvatar.SortBase.GetAt)
+		if (sceneAvatar.sortBase == SceneAvatar.Sort.Date)
 		{
 			// Each create day must be a string DateTime.Parse accepts, or the sort throws.
 			mouthList = mouthList.OrderBy(x => DateTime.Parse(x.GetCreateDay())).ToList();

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using AvatarCategory = Belredor.Avatar.AvatarEquipmentInfo.Category;
 /// <summary>
 /// アバターシーン用 お気に入り保存/上書きポップアップ

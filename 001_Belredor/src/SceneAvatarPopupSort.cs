@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using System;
 /// <summary>
 /// アバター一覧場面用 ソート/フィルタリングポップアップ

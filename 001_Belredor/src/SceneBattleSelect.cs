@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using MiniJSON;
 using Torteza.Net;
 using Torteza;
-using Torteza.Bootstrap;
 using Torteza.SocketIO;
 using Web;
 using Belredor.Socket;
 using Account;
-using Om.Const;
 
 /// <summary>
 /// 難易度選択シーン.
@@ -140,7 +138,7 @@ public class SceneBattleSelect : NativeBaseScene{
 
 		GameManager.EndFade();
 		// Any running fade is ended first, so this black-in starts from a known state.
-		GameManager.PlayFade( GameManager.Fade.BlackIn, 0.2f );
+		GameManager.PlayFade( GameManager.Fade.BlackIn, 0.2f, null );
         StartCoroutine(ShowBannerObject());
 
         if( userCodeLabel != null )

@@ -151,7 +151,7 @@ public class SceneChangeGeneration : NativeBaseScene
 		yield return StartCoroutine(LoadNewGenerationInfo());
 
 		GameManager.EndFade();
-		GameManager.PlayFade(GameManager.Fade.BlackIn, 0.2f);
+		GameManager.PlayFade(GameManager.Fade.BlackIn, 0.2f, null);
 
 		//再開時のAPIリクエスト
 		if (continueApiFunc != null)

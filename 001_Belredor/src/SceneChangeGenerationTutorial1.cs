@@ -134,7 +134,7 @@ public class SceneChangeGenerationTutorial1 : NativeBaseScene
 			GameManager.EndFade();
 			GameManager.PlayFade(GameManager.Fade.WhiteOut, 0.15f, () =>
 				{
-					GameManager.ChangeScene(GameManager.Scene.AvatarTutorial, GameManager.Fade.None, 0.5f, 0.0f,isQuitOnLoad: true);
+					GameManager.ChangeScene(GameManager.Scene.AvatarTutorial, GameManager.Fade.None, 0.5f, 0.0f,_isUsedSceneLoading: true);
 				}
 			);
 		}
@@ -276,7 +276,7 @@ public class SceneChangeGenerationTutorial1 : NativeBaseScene
 		}
 		connect = new ApiConnect();
 		connect.Init(ApiUrl.API_ID.TUTORIAL_GEN_LOAD, true);
-		connect.Start(isPost: true, isAutoRetry: true);
+		connect.Start(true, true);
 		isConnecting = true;
 
 		while (!connect.IsDone)
@@ -321,7 +321,7 @@ public class SceneChangeGenerationTutorial1 : NativeBaseScene
 		connect.Init(ApiUrl.API_ID.TUTORIAL_GEN_GENDER, true);
 
 		connect.AddPostParam("gender", gender);
-		connect.Start(isPost: true, isAutoRetry: true);
+		connect.Start(true, true);
 		isConnecting = true;
 		// Every path that opens the indicator reaches CloseIndicator, because the wait loop only
 		// ends when the request is done.
@@ -360,7 +360,7 @@ public class SceneChangeGenerationTutorial1 : NativeBaseScene
 		connect.Init(ApiUrl.API_ID.TUTORIAL_GEN_NAME, true);
 		connect.AddPostParam("name", name);
 
-		connect.Start(isPost: true, isAutoRetry: true);
+		connect.Start(true, true);
 		isConnecting = true;
 		GameManager.OpenIndicator();
 

@@ -153,7 +153,7 @@ public class SceneChangeGenerationTutorial2 : NativeBaseScene
     {
         GameManager.EndFade();
         GameManager.PlayFade(GameManager.Fade.BlackOut, 0.2f, () => {
-            GameManager.ChangeScene(GameManager.Scene.LobbyTutorial, GameManager.Fade.None, 0.5f, 0.0f, isQuitOnLoad: true);
+            GameManager.ChangeScene(GameManager.Scene.LobbyTutorial, GameManager.Fade.None, 0.5f, 0.0f, _isUsedSceneLoading: true);
         });
     }
 
@@ -162,7 +162,7 @@ public class SceneChangeGenerationTutorial2 : NativeBaseScene
     {
         GameManager.EndFade();
         GameManager.PlayFade(GameManager.Fade.BlackOut, 0.2f, () => {
-            GameManager.ChangeScene(GameManager.Scene.LobbyTutorial, GameManager.Fade.None, 0.5f, 0.0f, isQuitOnLoad: true);
+            GameManager.ChangeScene(GameManager.Scene.LobbyTutorial, GameManager.Fade.None, 0.5f, 0.0f, _isUsedSceneLoading: true);
         });
     }
 
@@ -181,7 +181,7 @@ public class SceneChangeGenerationTutorial2 : NativeBaseScene
         ApiConnect connect = new ApiConnect();
         connect = new ApiConnect();
         connect.Init(ApiUrl.API_ID.TUTOTIAL_GEN_CHANGE_GENERATION, true);
-        connect.Start(isPost: true, isAutoRetry: true);
+        connect.Start(true, true);
 
         while (!connect.IsDone)
         {

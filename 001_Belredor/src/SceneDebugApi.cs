@@ -6,7 +6,6 @@ using Belredor;
 using Torteza;
 using Torteza.Net;
 using Web;
-using Net;
 
 /// <summary>
 /// APIのテスト用シーン
@@ -132,7 +131,7 @@ public class SceneDebugApi : NativeBaseScene
 	{
 		GameManager.ChangeScene(GameManager.Scene.DebugMenu,
 								GameManager.Fade.None,
-								isQuitOnLoad: true);
+								_isUsedSceneLoading: true);
 	}
 
 

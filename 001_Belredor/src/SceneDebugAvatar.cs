@@ -112,7 +112,7 @@ public class SceneDebugAvatar : NativeBaseScene
 	{
 		GameManager.ChangeScene(GameManager.Scene.DebugMenu,
 								GameManager.Fade.None,
-								isQuitOnLoad: true);
+								_isUsedSceneLoading: true);
 	}
 
 

@@ -14,7 +14,7 @@ public class SceneDebugChangeOfGeneration : NativeBaseScene
 		// Any left click or tap goes straight back to the debug menu.
 		if (Input.GetMouseButtonDown(0))
 		{
-			GameManager.ChangeScene(GameManager.Scene.DebugMenu, GameManager.Fade.None, 0.5f, 0.0f, isQuitOnLoad: true);
+			GameManager.ChangeScene(GameManager.Scene.DebugMenu, GameManager.Fade.None, 0.5f, 0.0f, _isUsedSceneLoading: true);
 		}
 	}
 }

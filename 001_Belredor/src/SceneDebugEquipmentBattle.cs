@@ -5,7 +5,6 @@ using Torteza;
 using Torteza.Resource;
 using Web;
 
-using Om.Account;
 using Belredor.Gui;
 using Belredor.Data;
 

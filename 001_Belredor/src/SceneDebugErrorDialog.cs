@@ -6,7 +6,6 @@ using Torteza.Net;
 using Torteza.Resource;
 using Web;
 
-using Om.Account;
 using Belredor.Gui;
 using Belredor.Data;
 using System.Linq;

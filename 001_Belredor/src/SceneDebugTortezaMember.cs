@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Torteza;
 using Torteza.Net;
-using Purchase;
 
 /// <summary>
 /// tortezaメンバーデバッグシーン

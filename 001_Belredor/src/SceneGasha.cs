@@ -899,7 +899,7 @@ public class SceneGasha : NativeBaseScene
                     Header.GetInstance().SetDisplay(true);
                     Footer.GetInstance().SetDisplay(true);
                     ShowGashaResult(playedGashaMode);
-                    GameManager.PlayFade(GameManager.Fade.BlackIn, 0.3f);
+                    GameManager.PlayFade(GameManager.Fade.BlackIn, 0.3f, null);
                 }
             });
         yield break;
@@ -952,7 +952,7 @@ public class SceneGasha : NativeBaseScene
 
         ShowGashaResult(playedGashaMode);
         // ブラックイン
-        GameManager.PlayFade(GameManager.Fade.BlackIn, 0.3f);
+        GameManager.PlayFade(GameManager.Fade.BlackIn, 0.3f, null);
     }
 
 
@@ -1203,7 +1203,7 @@ public class SceneGasha : NativeBaseScene
         }
 
         // ステータス取得
-        if (connect.State == Torteza.Net.ApiConnect.ApiState.SUCCESS)
+        if (connect.State == Torteza.Net.ApiConnect.STATE_SUCCESS)
         {
             string jsonStr = connect.ResponseJson;
 
@@ -1347,7 +1347,7 @@ public class SceneGasha : NativeBaseScene
         }
 
         // ステータス取得
-        if (connect.State == Torteza.Net.ApiConnect.ApiState.SUCCESS)
+        if (connect.State == Torteza.Net.ApiConnect.STATE_SUCCESS)
         {
             // The previous result is dropped only on success; on failure gashaResult keeps the
             // earlier draw's data, which ShowGashaResult would then show again.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using Torteza;
-using Torteza.Web;
+using Web;
 using Torteza.Net;
 
 /// <summary>
@@ -238,7 +238,7 @@ public class SceneItemList : NativeBaseScene {
 
 	public IEnumerator LoadItemList(){
 		// Waits until logged on and no other request from this scene is running.
-		while(!(Torteza.Account.Controller.IsLogon() && isConnecting == false)){
+		while(!(Account.Controller.IsLogon() && isConnecting == false)){
 			yield return null;
 		}
 
@@ -258,7 +258,7 @@ public class SceneItemList : NativeBaseScene {
 		}
 
 		// On failure the lists stay as they were and the indicator is still closed below.
-		if (connect.State == (int)ApiConnect.ConnectState.SUCCESS){
+		if (connect.State == ApiConnect.STATE_SUCCESS){
 			string jsonStr = connect.ResponseJson;
 			System.Collections.IDictionary data = MiniJSON.Json.Deserialize(jsonStr) as System.Collections.IDictionary;
 

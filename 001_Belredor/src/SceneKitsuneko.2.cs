@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using Torteza.Http;
 using Torteza.Resource;
-using BestHTTP;
 using MiniJSON;
 
 /// <summary>

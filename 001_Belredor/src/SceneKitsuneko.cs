@@ -110,7 +110,7 @@ public class SceneKitsuneko : NativeBaseScene
 
         if (isTutorial)
         {
-            TutorialPanelController.getInstance().setTutorialPanel(TutorialPanelController.TutorialPanelSelect.KITSUNEKO, parentCamera.transform);
+            TutorialPanelController.getInstance().setTutorialPanel(TutorialPanelController.PANEL_ID_KITSUNEKO, parentCamera.transform);
             isTutorial = false;
         }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Hosts the login flow as pages under one scene; exactly one entry of PageList is active at a

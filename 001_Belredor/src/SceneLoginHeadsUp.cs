@@ -32,7 +32,7 @@ public class SceneLoginHeadsUp : MonoBehaviour {
     void Start()
     {
         GameManager.EndFade();
-        GameManager.PlayFade(GameManager.Fade.WhiteIn, HeadsUpFadeInTime);
+        GameManager.PlayFade(GameManager.Fade.WhiteIn, HeadsUpFadeInTime, null);
     }
 
     // Update is called once per frame

@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 using Torteza;
 using Torteza.Net;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Maintenance screen: it asks the server for maintenance status, sends the player to the title
@@ -164,7 +163,7 @@ public class SceneMaintenance : NativeBaseScene
 
         // シーンの開始設定とフェード
         GameManager.EndFade();
-        GameManager.PlayFade(GameManager.Fade.BlackIn, 0.2f);
+        GameManager.PlayFade(GameManager.Fade.BlackIn, 0.2f, null);
         InitializeScene(false);
 
         // Called after InitializeScene, so the scene setup is done before the request is sent.

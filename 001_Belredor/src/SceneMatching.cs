@@ -199,7 +199,7 @@ public class SceneMatching : NativeBaseScene
             if (HomeSocketManager.IsConnected() == false)
             {
                 // 通信エラー(サーバー)
-                OmErrorDialogManager.Open(3000);
+                OmErrorDialogManager.Open(3000, null);
                 return;
             }
 

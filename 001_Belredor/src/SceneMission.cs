@@ -147,7 +147,7 @@ public class SceneMission : NativeBaseScene {
 					//チュートリアルフラグによるチュートリアルメッセージの表示制御
 					if( Mission.isTutorial > 0 )
 					{
-						TutorialPanelController.getInstance ().setTutorialPanel (TutorialChap.MISSION, ParentCamera.transform);
+						TutorialPanelController.getInstance ().setTutorialPanel (TutorialPanelController.PANEL_ID_ACHIEVEMENT, ParentCamera.transform);
 					}
 
 					//キャンペーンフラグ抜き出し

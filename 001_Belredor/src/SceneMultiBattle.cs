@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using Torteza;
 using Torteza.Net;
 using MiniJSON;
@@ -12,7 +11,6 @@ using Belredor.Battle;
 using Belredor.Data;
 using Web;
 using Account;
-using Om.Net;
 using Belredor.Socket;
 
 public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
@@ -88,7 +86,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 	{
 		base.StartScene();
 
-		multiUserCode = GetParamString(PARAM_MULTI_USER_CODE);
+		multiUserCode = GetParamString(PARAM_MULTI_USER_CODE, string.Empty);
 		state = State.StartLoading;
 		
 		this.playingData = null;
@@ -130,7 +128,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 		DeleteContinueData();
 
 		Dictionary<string, object> paramDict = new Dictionary<string, object>();
-		paramDict.Add("questType", (System.Int32)QuestData.PlayingQuest.Type.Multi);
+		paramDict.Add("questType", (System.Int32)BattleResultData.QUEST_TYPE_MUITI);
 		// A negative index means no member was found, and then no sync target is passed to the
 		// result scene.
 		int memberIndex = this.playingData.GetMyselfData().GetMemberIndexInMostSynchronized();
@@ -215,7 +213,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 				// Battle server.
 				string url = SocketIOSettings.GetBattleUrl();
 
-				BattleSocketManager.GetInstance().CurrentBattleType(BattleType.TYPE_MULTI);
+				BattleSocketManager.GetInstance().CurrentBattleType(BATTLE_TYPE_MULTI);
 				// Socket connect.
 				BattleSocketManager.socketBattle.SocketConnect(url);
 				
@@ -437,7 +435,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 	{
 		if (this.connectApi.IsDone)
 		{
-			if (this.connectApi.State == ApiConnect.REQUEST_DONE)
+			if (this.connectApi.State == ApiConnect.STATE_SUCCESS)
 			{
 				return true;
 			}
@@ -469,7 +467,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 	{
 		if (this.connectApi.IsDone)
 		{
-			if (this.connectApi.State == ApiConnect.REQUEST_DONE)
+			if (this.connectApi.State == ApiConnect.STATE_SUCCESS)
 			{
 				return true;
 			}
@@ -498,7 +496,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 	{
 		if (this.connectApi.IsDone)
 		{
-			if (this.connectApi.State == ApiConnect.REQUEST_DONE)
+			if (this.connectApi.State == ApiConnect.STATE_SUCCESS)
 			{
 				IDictionary json = Json.Deserialize(this.connectApi.ResponseJson) as IDictionary;
 				if (json != null && json.Contains("battle"))
@@ -593,7 +591,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 		}
 		if (this.connectApi.IsDone)
 		{
-			if (this.connectApi.State == ApiConnect.REQUEST_DONE)
+			if (this.connectApi.State == ApiConnect.STATE_SUCCESS)
 			{
 				IDictionary json = Json.Deserialize(this.connectApi.ResponseJson) as IDictionary;
 				if (json != null && json.Contains("user"))
@@ -927,7 +925,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 		Belredor.Socket.BattleSocketManager.socketBattle.delObserver(this);
 		int errorCode = JsonAccessor.TryGetValueJ(jsonData, "error_code", 0);
 		// Adds play_mode to the caller's dictionary in place before the error dialog is shown.
-		jsonData.Add("play_mode", (System.Int32)QuestData.PlayingQuest.Mode.Multi);
+		jsonData.Add("play_mode", (System.Int32)BattlePlayingData.Mode.Multi);
 		OmErrorDialogManager.Open(errorCode, jsonData);
 		GameManager.CloseIndicator();
 	}

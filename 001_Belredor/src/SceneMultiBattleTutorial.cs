@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using MiniJSON;
 using Belredor.Socket;
-using Riband;
 using Belredor.Battle;
 using Torteza;
 using Belredor;
-using UnityEngine.UI;
 using System;
 using Belredor.Data;
 using Belredor.Gui;
@@ -109,7 +107,7 @@ public class SceneMultiBattleTutorial : BattleBaseScene,
             {
                 BattleSocketManager.socketBattle.SocketClose();
                 BattleSocketManager.socketBattle.clearObserver();
-                OmErrorDialogManager.Open(3000);
+                OmErrorDialogManager.Open(3000, null);
             }
         }
     }
@@ -120,7 +118,7 @@ public class SceneMultiBattleTutorial : BattleBaseScene,
     private void ToClearResuleScene()
     {
         Dictionary<string, object> param = new Dictionary<string, object>();
-        param["questType"] = PurchaseBaseData.QuestType.MULTI_BATTLE;
+        param["questType"] = BattleResultData.QUEST_TYPE_MUITI;
         GameManager.PushSceneParams(param);
 
         // The scene params pushed just before are read by the result scene; state moves to
@@ -148,7 +146,7 @@ public class SceneMultiBattleTutorial : BattleBaseScene,
                 // "connectedBattle" message moves the state to StartLoading.
                 if (!BattleSocketManager.socketBattle.IsConnected())
                 {
-                    string url = SocketIO.SocketIOSettings.GetBattleUrl();
+                    string url = Torteza.SocketIO.SocketIOSettings.GetBattleUrl();
                     BattleSocketManager.GetInstance().CurrentBattleType(0);
                     BattleSocketManager.socketBattle.SocketConnect(url);
                 }

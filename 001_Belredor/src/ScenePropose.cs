@@ -202,7 +202,7 @@ public class ScenePropose : NativeBaseScene
 		{
 			// Polled every frame; until a successful, parseable response arrives the data stays
 			// null and the scene keeps waiting.
-			if (this.myselfInfoApi.IsDone && this.myselfInfoApi.State == (int)Torteza.Net.ApiConnect.APIState.RESPONSE_SUCCEEDED) 
+			if (this.myselfInfoApi.IsDone && this.myselfInfoApi.State == Torteza.Net.ApiConnect.STATE_SUCCESS) 
 			{
 				IDictionary content = Json.Deserialize(this.myselfInfoApi.ResponseJson) as IDictionary;
 				if (content != null) 
@@ -218,7 +218,7 @@ public class ScenePropose : NativeBaseScene
 		{
 			// The null check on targetData keeps the sprite from being created twice on later
 			// polls.
-			if (this.targetInfoApi.IsDone && this.targetInfoApi.State == (int)Torteza.Net.ApiConnect.APIState.RESPONSE_SUCCEEDED) 
+			if (this.targetInfoApi.IsDone && this.targetInfoApi.State == Torteza.Net.ApiConnect.STATE_SUCCESS) 
 			{
 				IDictionary content = Json.Deserialize(this.targetInfoApi.ResponseJson) as IDictionary;
 				if (content != null) 

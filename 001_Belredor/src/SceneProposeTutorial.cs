@@ -188,7 +188,7 @@ public class SceneProposeTutorial : NativeBaseScene
 		// プレイヤー情報を作る
 		if (this.myselfData == null && this.myselfInfoApi != null)
 		{
-			if (this.myselfInfoApi.IsDone && this.myselfInfoApi.State == (int)Torteza.Net.ApiConnect.APIState.RESPONSE_SUCCEEDED) 
+			if (this.myselfInfoApi.IsDone && this.myselfInfoApi.State == Torteza.Net.ApiConnect.STATE_SUCCESS) 
 			{
 				IDictionary content = Json.Deserialize(this.myselfInfoApi.ResponseJson) as IDictionary;
 				if (content != null) 
@@ -204,7 +204,7 @@ public class SceneProposeTutorial : NativeBaseScene
 		// NPC情報を作る
 		if (this.targetData == null && this.targetInfoApi != null)
 		{
-			if (this.targetInfoApi.IsDone && this.targetInfoApi.State == (int)Torteza.Net.ApiConnect.APIState.RESPONSE_SUCCEEDED) 
+			if (this.targetInfoApi.IsDone && this.targetInfoApi.State == Torteza.Net.ApiConnect.STATE_SUCCESS) 
 			{
 				IDictionary content = Json.Deserialize(this.targetInfoApi.ResponseJson) as IDictionary;
 				if (content != null) 

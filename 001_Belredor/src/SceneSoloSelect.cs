@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Torteza;
 using Torteza.Net;
+using Web;
 
 /// <summary>
 /// ソロバトルステージ選択画面
@@ -220,7 +221,7 @@ public class SceneSoloSelect : NativeBaseScene
 					// チュートリアルならナビパネル表示制御
 					if(isTutorial > 0)
 					{
-						TutorialPanelController.getInstance().setTutorialPanel(TUTORIAL_NAVI.SOLO_SELECT,
+						TutorialPanelController.getInstance().setTutorialPanel(TutorialPanelController.PANEL_ID_SOLO_BATTLE,
 						                                                       ParentCamera.transform,
 						                                                       null,
 						                                                       null,

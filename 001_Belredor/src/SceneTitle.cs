@@ -100,7 +100,7 @@ public class SceneTitle : NativeBaseScene
             {
                 // A finished request that did not reach STATE_DONE falls through to the break with
                 // no popup shown.
-                if ( ConnectApiConfrim.State == Torteza.Net.ApiConnect.STATE_DONE )
+                if ( ConnectApiConfrim.State == Torteza.Net.ApiConnect.STATE_SUCCESS )
                 {
                     string  jsonStr = ConnectApiConfrim.ResponseJson;
                     IDictionary json = MiniJSON.Json.Deserialize(jsonStr) as IDictionary;
@@ -259,7 +259,7 @@ public class SceneTitle : NativeBaseScene
             }
             else
             {
-                if ( ConnectApiFinish.State == Torteza.Net.ApiConnect.STATE_DONE )
+                if ( ConnectApiFinish.State == Torteza.Net.ApiConnect.STATE_SUCCESS )
                 {
                     string  jsonStr = ConnectApiFinish.ResponseJson;
                     IDictionary json = MiniJSON.Json.Deserialize(jsonStr) as IDictionary;
@@ -322,7 +322,7 @@ public class SceneTitle : NativeBaseScene
         // After the URL list finishes, successful or not, the game-start request always follows.
         if ( isPlayingGetUrl && urlGetApi != null && urlGetApi.IsDone )
         {
-            if ( urlGetApi.State == Torteza.Net.ApiConnect.STATE_DONE )
+            if ( urlGetApi.State == Torteza.Net.ApiConnect.STATE_SUCCESS )
             {
                 IDictionary json = MiniJSON.Json.Deserialize( urlGetApi.ResponseJson ) as IDictionary;
                 if ( json != null )

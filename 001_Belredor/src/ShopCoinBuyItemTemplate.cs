@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI ;
 
 /// <summary>
 /// One coin pack row; remembers its index and product ID so the buy button can tell ShopCoinBuyTop

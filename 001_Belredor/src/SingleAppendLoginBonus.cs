@@ -50,7 +50,7 @@ public class SingleAppendLoginBonus : MonoBehaviour
 
             // Accessory icons also need the management id, the player's own gender, avatar
             // category and rarity to pick the right image.
-            if (bonus.type == (int)OmGlobalValues.ParamType.Accessary)
+            if (bonus.type == (int)OmGlobalValues.ParamType.Equipment)
             {
                 // レア度、性別、カテゴリ追加
                 iconInfo.Add("mng_id", bonus.manageId);

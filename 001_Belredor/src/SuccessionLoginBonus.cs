@@ -120,8 +120,8 @@ public class SuccessionLoginBonus : MonoBehaviour
                 iconInfo.Add("item_id", loginSheetInfo.currentSheet[i].id);
                 // Accessory and Performance icons need management id, gender, avatar category and
                 // rarity to resolve the image.
-                if (loginSheetInfo.currentSheet[i].type == (int)OmGlobalValues.ParamType.Accessary
-                    || loginSheetInfo.currentSheet[i].type == (int)OmGlobalValues.ParamType.Performance)
+                if (loginSheetInfo.currentSheet[i].type == (int)OmGlobalValues.ParamType.Equipment
+                    || loginSheetInfo.currentSheet[i].type == (int)OmGlobalValues.ParamType.AvatarBody)
                 {
                     // レア度、性別、カテゴリ追加
                     iconInfo.Add("mng_id", loginSheetInfo.currentSheet[i].manageId);
@@ -155,8 +155,8 @@ public class SuccessionLoginBonus : MonoBehaviour
                 IDictionary iconInfo = new Dictionary<string, object>();
                 iconInfo.Add("item_type", appendReward.type);
                 iconInfo.Add("item_id", appendReward.id);
-                if (appendReward.type == (int)OmGlobalValues.ParamType.Accessary
-                    || appendReward.type == (int)OmGlobalValues.ParamType.Performance)
+                if (appendReward.type == (int)OmGlobalValues.ParamType.Equipment
+                    || appendReward.type == (int)OmGlobalValues.ParamType.AvatarBody)
                 {
                     // レア度、性別、カテゴリ追加
                     iconInfo.Add("mng_id", appendReward.manageId);
@@ -251,8 +251,8 @@ public class SuccessionLoginBonus : MonoBehaviour
                 IDictionary iconInfo = new Dictionary<string, object>();
                 iconInfo.Add("item_type", nextSheet[i].type);
                 iconInfo.Add("item_id", nextSheet[i].id);
-                if (nextSheet[i].type == (int)OmGlobalValues.ParamType.Accessary
-                    || nextSheet[i].type == (int)OmGlobalValues.ParamType.Performance)
+                if (nextSheet[i].type == (int)OmGlobalValues.ParamType.Equipment
+                    || nextSheet[i].type == (int)OmGlobalValues.ParamType.AvatarBody)
                 {
                     // レア度、性別、カテゴリ追加
                     iconInfo.Add("mng_id", nextSheet[i].manageId);
@@ -281,8 +281,8 @@ public class SuccessionLoginBonus : MonoBehaviour
                 IDictionary iconInfo = new Dictionary<string, object>();
                 iconInfo.Add("item_type", appendReward.type);
                 iconInfo.Add("item_id", appendReward.id);
-                if (appendReward.type == (int)OmGlobalValues.ParamType.Accessary
-                    || appendReward.type == (int)OmGlobalValues.ParamType.Performance)
+                if (appendReward.type == (int)OmGlobalValues.ParamType.Equipment
+                    || appendReward.type == (int)OmGlobalValues.ParamType.AvatarBody)
                 {
                     // レア度、性別、カテゴリ追加
                     iconInfo.Add("mng_id", appendReward.manageId);

@@ -108,7 +108,7 @@ public class TotalLoginBonus : MonoBehaviour
             }
 
             // カウント
-            if (loginSheetInfo.currentSheet[i].type == (int)OmGlobalValues.ParamType.LoginBonusRandomResult)
+            if (loginSheetInfo.currentSheet[i].type == OmIconImageManager.TYPE_RANDOM_ITEM)
             {
                 // ?
                 loginBonusCountLabel[(i - adjust)].text = string.Format(Torteza.Localize.GetWord("login_bonus_item_count"), "????");
@@ -126,8 +126,8 @@ public class TotalLoginBonus : MonoBehaviour
                 IDictionary iconInfo = new Dictionary<string, object>();
                 iconInfo.Add("item_type", loginSheetInfo.currentSheet[i].type);
                 iconInfo.Add("item_id", loginSheetInfo.currentSheet[i].id);
-                if (loginSheetInfo.currentSheet[i].type == (int)OmGlobalValues.ParamType.Accessary
-                    || loginSheetInfo.currentSheet[i].type == (int)OmGlobalValues.ParamType.Performance)
+                if (loginSheetInfo.currentSheet[i].type == (int)OmGlobalValues.ParamType.Equipment
+                    || loginSheetInfo.currentSheet[i].type == (int)OmGlobalValues.ParamType.AvatarBody)
                 {
                     // レア度、性別、カテゴリ追加
                     iconInfo.Add("mng_id", loginSheetInfo.currentSheet[i].manageId);
@@ -157,7 +157,7 @@ public class TotalLoginBonus : MonoBehaviour
         loginBonusGetInfoLabel.gameObject.SetActive(false);
 
         // アイテム名
-        if (loginSheetInfo.currentSheet[dayCount].type != (int)OmGlobalValues.ParamType.LoginBonusRandomResult)
+        if (loginSheetInfo.currentSheet[dayCount].type != OmIconImageManager.TYPE_RANDOM_ITEM)
         {
             string itemName = OmGlobalValues.GetInstance().GetParamNameById((OmGlobalValues.ParamType)loginBonus.type, loginBonus.id.ToString());
             if (string.IsNullOrEmpty(itemName))
@@ -187,7 +187,7 @@ public class TotalLoginBonus : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
 
         // ラスト ランダムボーナス対応
-        if (loginSheetInfo.currentSheet[dayCount].type == (int)OmGlobalValues.ParamType.LoginBonusRandomResult)
+        if (loginSheetInfo.currentSheet[dayCount].type == OmIconImageManager.TYPE_RANDOM_ITEM)
         {
             // The random reveal is awaited so the stamp lands after the real item is shown.
             yield return StartCoroutine(RandomLoginBonusAnimation(dayCount));
@@ -233,8 +233,8 @@ public class TotalLoginBonus : MonoBehaviour
             IDictionary iconInfo = new Dictionary<string, object>();
             iconInfo.Add("item_type", loginBonus.type);
             iconInfo.Add("item_id", loginBonus.id);
-            if (loginBonus.type == (int)OmGlobalValues.ParamType.Accessary
-                || loginBonus.type == (int)OmGlobalValues.ParamType.Performance)
+            if (loginBonus.type == (int)OmGlobalValues.ParamType.Equipment
+                || loginBonus.type == (int)OmGlobalValues.ParamType.AvatarBody)
             {
                 // レア度、性別、カテゴリ追加
                 iconInfo.Add("mng_id", loginBonus.manageId);
@@ -287,7 +287,7 @@ public class TotalLoginBonus : MonoBehaviour
                 continue;
             }
 
-            if (nextSheet[i].type == (int)OmGlobalValues.ParamType.LoginBonusRandomResult)
+            if (nextSheet[i].type == OmIconImageManager.TYPE_RANDOM_ITEM)
             {
                 // ???に設定する
                 loginBonusCountLabel[(i - adjust)].text = string.Format(Torteza.Localize.GetWord("login_bonus_item_count"), "????");
@@ -305,8 +305,8 @@ public class TotalLoginBonus : MonoBehaviour
                 IDictionary iconInfo = new Dictionary<string, object>();
                 iconInfo.Add("item_type", nextSheet[i].type);
                 iconInfo.Add("item_id", nextSheet[i].id);
-                if (nextSheet[i].type == (int)OmGlobalValues.ParamType.Accessary
-                    || nextSheet[i].type == (int)OmGlobalValues.ParamType.Performance)
+                if (nextSheet[i].type == (int)OmGlobalValues.ParamType.Equipment
+                    || nextSheet[i].type == (int)OmGlobalValues.ParamType.AvatarBody)
                 {
                     // レア度、性別、カテゴリ追加
                     iconInfo.Add("mng_id", nextSheet[i].manageId);

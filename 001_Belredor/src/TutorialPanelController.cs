@@ -1,12 +1,11 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Om.Network;
 using Torteza;
 using Torteza.Net;
 using Torteza.Resource;
 using Web;
-using Web.ApiUrl;
+using static Web.ApiUrl;
 
 /// チュートリアル用のパネル処理
 public class TutorialPanelController {

@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// Thin C# wrapper over one Java WebViewPlugin instance; every native call is made under the shared

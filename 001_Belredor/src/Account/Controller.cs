@@ -419,7 +419,7 @@ namespace Account {
 			ConnectApiAccount.Process();
 
 			if (ConnectApiAccount.IsDone) {
-				if (ConnectApiAccount.State == ApiConnect.VALUE_SUCCESS) {
+				if (ConnectApiAccount.State == ApiConnect.STATE_SUCCESS) {
 					// 成功処理.
 					string jsonStr = ConnectApiAccount.ResponseJson;
 					IDictionary jsonDict = Json.Deserialize(jsonStr) as IDictionary;

@@ -188,7 +188,7 @@ namespace Belredor
 						// the live texture; the live texture changes only in the attach step.
 						Material material = GetMaterialByImageName( regionName );
 						byte[] rawData = GetTextureBytesByImageName( regionName );
-						OverrideTextureRGBA16( material, rawData, partsTex, partsRect );
+						UnitySpine.SpineBaseSprite.WriteTextureRGBA16( material, rawData, partsTex, partsRect );
 						avatarPartsIndex++;
 					}
 					else

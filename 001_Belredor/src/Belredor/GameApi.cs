@@ -57,7 +57,7 @@ namespace Belredor
 					string resStr = string.Empty;
 					// Only OperationEnd counts as success; any other finished state reports false
 					// with an empty string.
-					if (this.api.State == ApiConnect.StateType.OperationEnd)
+					if (this.api.State == ApiConnect.STATE_SUCCESS)
 					{
 						resStr = this.api.ResponseJson;
 						isSuccess = true;

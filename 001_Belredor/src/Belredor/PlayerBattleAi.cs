@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using MiniJSON;
 using Belredor.UnitySpine;
-using Belredor.ScriptUtility;
 using Torteza.SocketIO;
 using Belredor.Socket;
 
@@ -154,9 +153,7 @@ namespace Belredor
                         myselfSprite.TargetEnemy = enemySprite;
                         if( myselfSprite.TargetEnemy.CanReceivedAttack() == true ) {
                             addAttackCount = 4;
-                            // Note the argument order here, (4, 0), is the reverse of the server
-                            // path's (damage, 0).
-                            myselfSprite.PlayNormalAttack( addAttackCount, 0, false, 0.0f );
+                            myselfSprite.PlayNormalAttack( 0, addAttackCount, false, 0.0f );
                             executeTime = 0.5f;
                             state = State.NormalAttack;
                         } else {

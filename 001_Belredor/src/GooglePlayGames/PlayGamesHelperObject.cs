@@ -1,9 +1,7 @@
-using GooglePlayGames.Android;
 using UnityEngine;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Multiplayer;
 using GooglePlayGames.Native.PInvoke;
-using GooglePlayGames.OurUtils;
 
 
 namespace GooglePlayGames

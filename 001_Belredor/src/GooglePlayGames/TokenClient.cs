@@ -1,8 +1,5 @@
-using GooglePlayGames.OurUtils;
-using AOT;
 using System;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.Nearby;
 using GooglePlayGames.BasicApi.Multiplayer;
 using GooglePlayGames.Native.PInvoke;
 using UnityEngine;

@@ -136,7 +136,7 @@ namespace Gui
             string sceneName = GetValueString(KEYWORD.NATIVE_SCENE);
             if (!string.IsNullOrEmpty(sceneName)) {
                 GameManager.Scene s = GameManager.GetSceneByName(sceneName);
-                if (s != GameManager.Scene.NONE) {
+                if (s != GameManager.Scene.None) {
                     GameManager.PushSceneParams(CmdKeywordParams);
                     GameManager.ChangeScene(s);            
                 }

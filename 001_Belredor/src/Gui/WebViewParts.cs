@@ -157,7 +157,7 @@ namespace Gui
 			loadTimeOut = DateTime.Now.AddSeconds(TIME_OUT_SECONDS);
 
 			// HWAが有効＆OSが4.4以下の場合にWebViewでオーバーレイが起らないように一端WebViewを非表示に
-			if (NativeSystemInfo.GetInstance().CompareDeviceVersion("5.0") >= 0 &&
+			if (NativeSystemInfo.GetInstance().CompareDeviceVersion("5.0") < 0 &&
 				NativeSystemInfo.GetInstance().IsEnabledHardwareAcceleration())
 			{
 				Visibility = false;

@@ -11,13 +11,13 @@ namespace Torteza
 	{
 		private static Dictionary<int, string> fileDictionary = new Dictionary<int, string>
 		{
-			{(int) Define.GAME_TYPE.JP, "Japanese"},
-			{(int) Define.GAME_TYPE.US, "English"}
+			{NativeSystemInfo.SERVER_TARGET_JAPAN, "Japanese"},
+			{NativeSystemInfo.SERVER_TARGET_AMERICA, "English"}
 		};
 
 		private static bool isInitialized = false;
 		private static IDictionary wordDictionary = null;
-		private static int serverTarget = (int) Define.GAME_TYPE.JP;
+		private static int serverTarget = NativeSystemInfo.SERVER_TARGET_JAPAN;
 
 		private static AesBaseFileLoader cacheFileLoader = null;
 

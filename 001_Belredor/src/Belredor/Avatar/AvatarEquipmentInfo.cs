@@ -790,9 +790,9 @@ namespace Belredor.Avatar
 
 				PartsInfo partsInfo = new PartsInfo();
 
-				// The result of ParseJson is ignored, so an entry without a valid type is stored
-				// under Category.None. Later entries with the same category replace earlier ones.
-				partsInfo.ParseJson( info, playerSex );
+				// An entry without a valid type is skipped. Later entries with the same category
+				// replace earlier ones.
+				if ( partsInfo.ParseJson( info, playerSex ) == false ) { continue; }
 
 				Category category = partsInfo.GetCategory();
 
@@ -863,9 +863,9 @@ namespace Belredor.Avatar
 
 		public void AddCategoryPartsFace( PartsInfo _info, int colorNumber, Category category=0, string manageId="" )
 		{
-			// A part with id 0 is treated as absent, and a new part is built from the category and
-			// manageId arguments instead. The given part is stored as is, not cloned.
-			if ( _info != null && _info.GetPartsId() != 0 )
+			// Without a part, a new part is built from the category and manageId arguments instead.
+			// The given part is stored as is, not cloned.
+			if ( _info != null )
 			{
 				_info.SetColorNumber( colorNumber );
 				partsInfoTable.Add( _info.GetCategory(), _info );	

@@ -528,7 +528,7 @@ public class BattleBurstProductionController : MonoBehaviour
 			{
 				continue;
 			}
-			tgtEnemy.PlayDamageSmallMotionOnly(2);
+			tgtEnemy.PlayDamageSmallMotionOnly(2, 1f);
 		}
 		
 		currentProdSprite = burstSprite;
@@ -687,7 +687,7 @@ public class BattleBurstProductionController : MonoBehaviour
 	{
 		ClearAnimation();
 		
-		GameManager.PlayFade(GameManager.Fade.WhiteIn);
+		GameManager.PlayFade(GameManager.Fade.WhiteIn, 0.5f, null);
 		
 	}
 	

@@ -5,16 +5,11 @@ using UnityEngine;
 using Spine.Unity;
 using Torteza;
 using Torteza.Net;
-using Torteza.Socket;
 using Torteza.Resource;
 using Torteza.SocketIO;
-using Torteza.Scene;
-using Torteza.Window;
 using Belredor.Data;
-using Om.Quest;
 using Belredor.UnitySpine;
 using Belredor.Socket;
-using Om.Ui;
 using Account;
 
 namespace Belredor.Battle
@@ -812,7 +807,7 @@ namespace Belredor.Battle
 
         public void PlayWave()
         {
-            GameManager.PlayFade(GameManager.Fade.BlackIn, FADE_SECONDS);
+            GameManager.PlayFade(GameManager.Fade.BlackIn, FADE_SECONDS, null);
             foreach (var pair in playerSpineTable)
             {
                 var playerSprite = pair.Value;
@@ -1249,7 +1244,7 @@ namespace Belredor.Battle
         {
             if (refPlayingData != null)
             {
-                refPlayingData.AddComboCount();
+                refPlayingData.AddComboCount(1);
             
                 _UpdatePlayingUI();
                 
@@ -2056,7 +2051,7 @@ namespace Belredor.Battle
                 else
                 {
                     spriteEnemy.gameObject.SetActive(true);
-                    spriteEnemy.PlayDamageSmallMotion();
+                    spriteEnemy.PlayDamageSmallMotion(0);
                 }
             }
         }
@@ -3492,7 +3487,7 @@ namespace Belredor.Battle
                 }
             }
             
-            GameManager.PlayFade(GameManager.Fade.BlackOut, 1f);
+            GameManager.PlayFade(GameManager.Fade.BlackOut, 1f, null);
             state = State.WaitFadeOut;
         }
 
@@ -3515,7 +3510,7 @@ namespace Belredor.Battle
         {
             if (IsDoneClearApi())
             {
-                GameManager.PlayFade(GameManager.Fade.WhiteOut, 0.5f);
+                GameManager.PlayFade(GameManager.Fade.WhiteOut, 0.5f, null);
                 state = State.WaitFadeOut;
             }
         }
@@ -3535,7 +3530,7 @@ namespace Belredor.Battle
         /// </summary>
         private void UpdateWaitGameOver()
         {
-            GameManager.PlayFade(GameManager.Fade.BlackOut, 0.5f);
+            GameManager.PlayFade(GameManager.Fade.BlackOut, 0.5f, null);
             state = State.WaitFadeOut;
         }
 

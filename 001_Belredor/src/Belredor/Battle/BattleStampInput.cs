@@ -3,7 +3,6 @@ using System.Collections;
 using Belredor.Data;
 using System.Collections.Generic;
 using Belredor.Gui;
-using Om.Quest;
 using Belredor.UnitySpine;
 
 namespace Belredor.Battle

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Belredor.Data;
-using Om.Quest;
 
 namespace Belredor.Battle
 {

@@ -4,18 +4,12 @@ using System.Collections;
 using MiniJSON;
 using Belredor.Data;
 using Belredor.UnitySpine;
-using SupportLib;
 
 using Torteza.Net;
-using Web.ApiUrl;
+using static Web.ApiUrl;
 using Torteza;
 
-using Net;
-using DefineNet;
-using Save;
 using Web;
-using Web.WebSprite;
-using Resource;
 using Belredor;
 
 

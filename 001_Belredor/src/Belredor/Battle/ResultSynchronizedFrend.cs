@@ -5,18 +5,12 @@ using System;
 using MiniJSON;
 using Belredor.Data;
 using Belredor.UnitySpine;
-using SupportLib;
 
 using Torteza.Net;
-using Web.ApiUrl;
+using static Web.ApiUrl;
 using Torteza;
 
-using Net;
-using DefineNet;
-using Save;
 using Web;
-using Web.WebSprite;
-using Resource;
 using Belredor;
 
 

@@ -2,18 +2,11 @@ using UnityEngine;
 using MiniJSON;
 using Belredor.Data;
 using Belredor.UnitySpine;
-using SupportLib;
 
 using Torteza.Net;
-using Web.ApiUrl;
 using Torteza;
 
-using Net;
-using DefineNet;
-using Save;
 using Web;
-using Web.WebSprite;
-using Resource;
 using Belredor;
 
 

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Belredor.Data;
 using Torteza;
-using Torteza.Sequence;
 using Torteza.Net;
 
 namespace Belredor.Battle

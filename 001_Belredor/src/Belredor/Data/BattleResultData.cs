@@ -1,12 +1,11 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 
 using MiniJSON;
 
 using Belredor.Avatar;
-using Om.Web;
+using Web;
 using Torteza.Net;
 using Torteza;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Torteza.Net;
 using Torteza;
 using MiniJSON;
-using Om.Web;
 using Belredor.Data;
 
 namespace Belredor.Data

@@ -670,7 +670,7 @@ namespace Belredor.Data
             OmGlobalValues glob = OmGlobalValues.GetInstance();
             // The name comes from the global parameter table keyed by enemy id, not from the
             // payload. For this reason ModelId must be set first.
-            Name = glob.GetParamNameById(OmGlobalValues.ParamType.ENEMY, ModelId.ToString());
+            Name = glob.GetParamNameById(OmGlobalValues.ParamType.Enemy, ModelId.ToString());
 
             // スプライト名称
             string prefix = string.Empty;
@@ -1046,7 +1046,7 @@ namespace Belredor.Data
         private OmProjectSettings.Attribute GetRandomAttribute()
         {
             int attrId = (int)OmProjectSettings.Attribute.None;
-            int upMax = (int)OmProjectSettings.Attribute.Shin;
+            int upMax = (int)OmProjectSettings.Attribute.Max;
 
             // Unity's integer Range excludes its upper bound. The result runs from None up to the
             // value just before Shin, so Shin is never returned.

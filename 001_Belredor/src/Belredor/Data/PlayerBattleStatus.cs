@@ -1,5 +1,4 @@
 using Torteza;
-using Torteza.Lobby;
 using System.Collections.Generic;
 using System.Collections;
 using AvoEx;
@@ -54,8 +53,8 @@ namespace Belredor.Data
         public PlayerBattleStatus()
         {
             // The setters run before Reset, so every encrypted field holds a value before its
-            // first read. HP starts at 0 of 15.
-            CurrentHp = 0;
+            // first read. HP starts full, 15 of 15.
+            CurrentHp = 15;
             MaxHp = 15;
 
             // Reset does not touch HP, MaxHp or the duration table.

@@ -927,8 +927,7 @@ namespace Belredor.Data
     /// <returns><c>死亡状態である</c>戦闘状態中の現在HPが0以下の状態.</returns>
     public bool IsDead()
     {
-      // A player whose current HP was never set counts as dead whenever the reset leaves it at
-      // zero or below.
+      // A player counts as dead at zero HP or below.
       return (this.battleStatus.CurrentHp <= 0);
     }
 
@@ -1340,18 +1339,16 @@ namespace Belredor.Data
     /// <param name="_memberMax">メンバー最大数.</param>
     public void SetMemberInfo(int _memberPos, int _memberMax)
     {
-      // The member index is stored before the synchronization keys are prepared. Only slots below
-      // this index get an initial entry here; other slots stay absent until
-      // SetMemberSynchronizedAt writes them.
+      // The member index is stored before the synchronization keys are prepared.
       this.battleStatus.MemberIndex = _memberPos;
 
       // キーの初期化.
-      for (int i = 0; i < _memberPos; ++i) {
+      for (int i = 0; i < _memberMax; ++i) {
         // 同じ番号じゃないなら.
         if (i != _memberPos &&
           this.memberSynchronizedList.ContainsKey(i) == false
         ) {
-          // Every earlier member slot starts with an encrypted zero, and existing keys are kept.
+          // Every other member slot starts with an encrypted zero, and existing keys are kept.
           // Calling this again therefore does not wipe synchronization that has already built up.
           this.memberSynchronizedList.Add(i, AesEncryptor.Encrypt(0));
         }

@@ -22,6 +22,14 @@ namespace Belredor.Data {
             Bottoms = 3,    ///< 4.下着（パンツ）
         }
 
+		// 装備状態 (EquipmentDetail.equippedType の値).
+		public enum EquipmentStatus {
+			None = 0,		// 未装備.
+			SetEquip = 1,	// セット装備にのみ登録.
+			Main = 2,		// メイン装備.
+			Sub = 3,		// サブ装備.
+		}
+
         /// <summary>
         /// 武器動作遷移テーブル.
         /// </summary>

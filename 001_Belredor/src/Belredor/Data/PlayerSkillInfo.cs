@@ -617,11 +617,7 @@ namespace Belredor.Data
             private AesBaseFileLoader burstLoader;
             
             private bool isStandingDone = false;
-            /// <summary>
-            /// The burst flag starts as done. IsDone therefore turns true as soon as the standing
-            /// image callback has fired, even before the burst callback runs.
-            /// </summary>
-            private bool isBurstDone = true;
+            private bool isBurstDone = false;
             private bool isError = false;
             
             /// <summary> インスタンスを構築する。 </summary>

@@ -329,7 +329,7 @@ namespace Belredor.Debug
 				var item = motionItem.GetComponent<OmDebugSpineMotionItem>();
 				if (item != null)
 				{
-					item.SetSpineMotionName(m.name);
+					item.SetSpineMotionName(m.Name);
 					// Any item click plays that motion on every spawned object, hidden ones
 					// included.
 					item.callback = OnPlayMotion;

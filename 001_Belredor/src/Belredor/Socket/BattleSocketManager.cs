@@ -6,10 +6,8 @@ using Torteza.SocketIO;
 using MiniJSON;
 using Torteza;
 using Belredor;
-using Om.Network;
 
 using Belredor.Data;
-using Def;
 
 namespace Belredor.Socket
 {

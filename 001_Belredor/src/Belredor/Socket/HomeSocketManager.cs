@@ -6,11 +6,9 @@ using Torteza.SocketIO;
 using MiniJSON;
 using Torteza;
 using Belredor;
-using Om.Network;
 using Belredor.Gui;
 
 using Belredor.Data;
-using Def;
 
 namespace Belredor.Socket
 {

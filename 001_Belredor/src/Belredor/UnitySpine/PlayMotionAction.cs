@@ -67,7 +67,7 @@ namespace Belredor.UnitySpine {
 					// カスタムプリフィックスがあるなら名前を書き換える
 					playMotionName = GetFixMotionName( playMotionName, actionInfo[SpineAnimationPreset.INFO_KEY_CUSTOM_PREFIX].ToString() );
 				}
-				sprite.PlayAnimation( playMotionName );
+				sprite.PlayAnimation( playMotionName, this.isLoop );
 			}
 		}
 		
@@ -182,7 +182,7 @@ namespace Belredor.UnitySpine {
 					// The position is local, so the target must be in the sprite parent's space.
 					iTween.MoveTo( sprite.gameObject, iTween.Hash( "x", pos.x, "y", pos.y, "z", pos.z, "islocal", true, "time", seconds ));
 				}
-				sprite.PlayAnimation( playMotionName );
+				sprite.PlayAnimation( playMotionName, false );
 			} else {
 				EndAction();
 			}
@@ -393,7 +393,7 @@ namespace Belredor.UnitySpine {
 			// Only the first normal input inside the window counts; later inputs and other input
 			// types are ignored.
 			if (isInput == false && actionTime >= comboStTime && actionTime <= comboEndTime ) {
-				if ( input.type == PlayerInput.Type.Normal ) {
+				if ( input.type == PlayerInput.NORMAL ) {
 					// 通常攻撃入力
 					isInput = true;
 				}
@@ -659,23 +659,23 @@ namespace Belredor.UnitySpine {
 				int rangeType = skillData.RangeType;
 				// 遠距離だけど、連続起動発動数のスキルは自分の位置で再生する
 				if (skillData.IsGenerationSkill() == true && playEffectIndex == 0) {
-					rangeType = Belredor.Data.PlayerSkillInfo.RANGE_TYPE_MYSELF;
+					rangeType = Belredor.Data.PlayerSkillInfo.RANGE_MYSELF;
 				}
 				switch( rangeType ) {
 				// 自分の位置
-				case Belredor.Data.PlayerSkillInfo.RANGE_TYPE_MYSELF:
+				case Belredor.Data.PlayerSkillInfo.RANGE_MYSELF:
 					attackEffectSprite.transform.position = myselfSprite.GetHitEffectWorldPosition( true );
-					attackEffectSprite.PlayAnimationAt( effectAnimNum );
+					attackEffectSprite.PlayAnimationAt( effectAnimNum, false );
 					break;
 	
 				// 単体敵
-				case Belredor.Data.PlayerSkillInfo.RANGE_TYPE_SINGLETARGET:
+				case Belredor.Data.PlayerSkillInfo.RANGE_POP_ENEMY_SINGLE:
 					Dictionary<int, SpineEnemySprite> enemyDic = GetTargetEnemySprites(actionInfo);
 					if ( enemyDic != null ) {
 						foreach( KeyValuePair<int, SpineEnemySprite> pair in enemyDic ) {
 							SpineEnemySprite targetSprite = pair.Value;
 							attackEffectSprite.transform.localPosition = targetSprite.GetHitEffectLocalPosition( false );
-							attackEffectSprite.PlayAnimationAt( effectAnimNum );
+							attackEffectSprite.PlayAnimationAt( effectAnimNum, false );
 	                        			// Only the first target is used for a single-target
 	                        			// effect.
 	                        			break;
@@ -683,14 +683,14 @@ namespace Belredor.UnitySpine {
 					}
 					break;
 				// グループ表示常置
-				case Belredor.Data.PlayerSkillInfo.RANGE_TYPE_GROUP_FIXED:
+				case Belredor.Data.PlayerSkillInfo.RANGE_PARTY:
 					attackEffectSprite.transform.localPosition = skillData.GetTargetGroupPosition();
-					attackEffectSprite.PlayAnimationAt( effectAnimNum );
+					attackEffectSprite.PlayAnimationAt( effectAnimNum, false );
 					break;
 				// グループ再生
-				case Belredor.Data.PlayerSkillInfo.RANGE_TYPE_TARGETGROUP:
+				case Belredor.Data.PlayerSkillInfo.RANGE_POP_ENEMY_GROUP:
 					attackEffectSprite.transform.localPosition = skillData.GetTargetGroupPosition();
-					attackEffectSprite.PlayAnimationAt( effectAnimNum );
+					attackEffectSprite.PlayAnimationAt( effectAnimNum, false );
 					break;
 				}
 			}
@@ -707,14 +707,14 @@ namespace Belredor.UnitySpine {
 				
 				switch( skillData.RangeType ) {
 				// 自分の位置
-				case Belredor.Data.PlayerSkillInfo.RANGE_TYPE_MYSELF:
+				case Belredor.Data.PlayerSkillInfo.RANGE_MYSELF:
 					boostEffectSprite.SetTargetPosition( myselfSprite.transform.localPosition );
 					// レイヤ再設定
 					boostEffectSprite.SetGameObjectLayer( myselfSprite.gameObject.layer );
 					boostEffectSprite.Play();
 					break;
 				// 単体敵
-				case Belredor.Data.PlayerSkillInfo.RANGE_TYPE_SINGLETARGET:
+				case Belredor.Data.PlayerSkillInfo.RANGE_POP_ENEMY_SINGLE:
 					Dictionary<int, SpineEnemySprite> enemyDic = GetTargetEnemySprites(actionInfo);
 					if ( enemyDic != null ) {
 						foreach( KeyValuePair<int, SpineEnemySprite> pair in enemyDic ) {
@@ -725,12 +725,12 @@ namespace Belredor.UnitySpine {
 					}
 					break;
 				// グループ表示常置
-				case Belredor.Data.PlayerSkillInfo.RANGE_TYPE_GROUP_FIXED:
+				case Belredor.Data.PlayerSkillInfo.RANGE_PARTY:
 					boostEffectSprite.SetTargetPosition( skillData.GetTargetGroupPosition() );
 					boostEffectSprite.Play();
 					break;
 				// グループ再生
-				case Belredor.Data.PlayerSkillInfo.RANGE_TYPE_TARGETGROUP:
+				case Belredor.Data.PlayerSkillInfo.RANGE_POP_ENEMY_GROUP:
 					boostEffectSprite.SetTargetPosition( skillData.GetTargetGroupPosition() );
 					boostEffectSprite.Play();
 					break;

@@ -96,7 +96,7 @@ namespace  Belredor.UnitySpine {
 			// Passes the input to the current action and counts it only for normal attacks.
 			SpineBaseAction action = GetCurrentAction();
 			if (action != null) {
-				PlayerInput input = new PlayerInput( PlayerInput.Type.Normal );
+				PlayerInput input = new PlayerInput( PlayerInput.NORMAL );
 				action.OnActionInput(input);
 				if ( action.type == SpineBaseAction.Type.NormalAttack ) {
 					// 通常攻撃タイプならコンボカウントアップ

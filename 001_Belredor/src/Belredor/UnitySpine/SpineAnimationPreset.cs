@@ -4,9 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Belredor.HJLogger;
 using Belredor.Battle;
-using Belredor.TimeUtilities;
 
 namespace Belredor.UnitySpine
 {
@@ -102,14 +100,14 @@ public class SpineAnimationPreset
 		actionList.Add( new MoveToTargetAction("easeOutQuint", Sound.SE_ID.ID_NONE) );
 		actionList.Add( new PlayAttackAction("th_atk_lv1") );
 		actionList.Add( new PlayAttackAction("th_atk_lv2") );
-		actionList.Add( new PlayAttackAction("th_atk_lv3", true) ); //最後は自動でボタン処理を再生しない
+		actionList.Add( new PlayAttackAction("th_atk_lv3", true, false) ); //最後は自動でボタン処理を再生しない
 		actionList.Add( new PlayIdleAction() );
 		actionList.Add( new MoveToDefaultAction() );
 		actionTable.Add( ATTACK_NORMAL, actionList );
 		
 		actionList = new List<SpineBaseAction>();
-		actionList.Add( new PlayAttackAction("th_atk_lv1", 0.0f, 0.30F) );
-		actionList.Add( new PlayAttackAction("th_atk_lv2", 0.0f, 0.30F) );
+		actionList.Add( new PlayAttackAction("th_atk_lv1", 0.0f, 0.30F, false) );
+		actionList.Add( new PlayAttackAction("th_atk_lv2", 0.0f, 0.30F, false) );
 		actionList.Add( new PlayAttackAction("th_atk_lv3", 0.0f, 0.30F, true) ); //最後は自動でボタン処理を再生しない
 		actionTable.Add( ATTACK_NORMAL_COMBO, actionList );
 

@@ -345,7 +345,7 @@ namespace Belredor.UnitySpine {
 			easeType="linear";
 		}
 
-		public MoveToTargetAction (String _easeType, Sound.SE_ID _seId = Sound.SE_ID.NONE) {
+		public MoveToTargetAction (String _easeType, Sound.SE_ID _seId = Sound.SE_ID.ID_NONE) {
 			type = Type.Move;
 			easeType = _easeType;
 			seId = _seId;

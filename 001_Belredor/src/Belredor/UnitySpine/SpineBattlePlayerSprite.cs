@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Belredor.Battle;
-using Belredor.Battle.Presentation;
 using Belredor.Data;
 
 namespace Belredor.UnitySpine
@@ -212,7 +211,7 @@ namespace Belredor.UnitySpine
                             "Prefabs/Scene/BattleScene/SpineBattlePlayerAttachUI");
             GameObject obj = UnityEngine.Object.Instantiate(prefab) as GameObject;
             obj.transform.parent = parentTf;
-            obj.SetLayer(parentTf.gameObject.layer);
+            GameObjectUtility.SetLayer(obj, parentTf.gameObject.layer);
             attachUi = obj.GetComponent<SpineBattlePlayerAttachUI>();
             if (attachUi != null)
             {

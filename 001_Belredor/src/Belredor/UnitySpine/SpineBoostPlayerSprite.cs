@@ -4429,8 +4429,8 @@ namespace Belredor.UnitySpine
             //属性攻撃：火下降 全体1
             { (int)Skill.TargetFireAtkDownAll1, new List<EffectInfo>{
                 new EffectInfo() {
-                    // This entry's debuff layer has Size small, so it resolves to
-                    // debaffu_small_02. The other layers are reihu_default_up_02 on
+                    // This entry's debuff layer has Size large, so it resolves to
+                    // debaffu_large_02. The other layers are reihu_default_up_02 on
                     // reinforcement_attack_fire and reihu_single_02 with skin 0. Layer 0 registers
                     // the event.
                     SkeletonName = EffectInfo.SKELETON_ATTACK_FIRE_SINGLE,
@@ -4449,7 +4449,7 @@ namespace Belredor.UnitySpine
                 new EffectInfo() {
                     SkeletonName = EffectInfo.SKELETON_BUFF_DEBUFF,
                     AnimName = EffectInfo.ANIMATION_DEBAFF_FORMAT,
-                    Size = EffectInfo.SIZE_SINGLE,
+                    Size = EffectInfo.SIZE_ALL,
                     Value = EffectInfo.VALUE_M,
                     WaitEndAnimation = false,
                     IsUseTargetPosition = true

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Belredor.Battle;
 using Belredor.Data;
-using Belredor.Mutil;
 using UnityEngine;
 
 namespace Belredor.UnitySpine
@@ -365,13 +364,13 @@ namespace Belredor.UnitySpine
 			float fixEffectPosY = localPos.y;
 			switch (enemyData.ModelScaleType)
 			{
-				case ScaleType.S:
+				case EnemyData.SCALE_TYPE_SMALL:
 					halfLength = 20;
 					break;
-				case ScaleType.M:
+				case EnemyData.SCALE_TYPE_LARGE:
 					halfLength = 50;
 					break;
-				case ScaleType.L:
+				case EnemyData.SCALE_TYPE_SPECIAL:
 					halfLength = 80;
 					break;
 			}
@@ -402,18 +401,18 @@ namespace Belredor.UnitySpine
 			float nearDeltaY = 0;
 			switch (enemyData.ModelScaleType)
 			{
-				case ScaleType.S:
+				case EnemyData.SCALE_TYPE_SMALL:
 					nearDist = -140;
 					// S and M step back a fixed distance and follow only 10% of the vertical gap;
 					// for example, a gap of 60 moves the sprite 6. L moves all the way to the
 					// player's position.
 					nearDeltaY = (playerLocalPos.y - defaultLocalPos.y) * 0.1f;
 					break;
-				case ScaleType.M:
+				case EnemyData.SCALE_TYPE_LARGE:
 					nearDist = -200;
 					nearDeltaY = (playerLocalPos.y - defaultLocalPos.y) * 0.1f;
 					break;
-				case ScaleType.L:
+				case EnemyData.SCALE_TYPE_SPECIAL:
 					// An L sprite moves by the full offset to the player, while S and M use a
 					// fixed retreat distance.
 					nearDist = playerLocalPos.x - defaultLocalPos.x;
@@ -436,15 +435,15 @@ namespace Belredor.UnitySpine
 			float farDeltaY = 0;
 			switch (enemyData.ModelScaleType)
 			{
-				case ScaleType.S:
+				case EnemyData.SCALE_TYPE_SMALL:
 					farDist = -300;
 					farDeltaY = (playerLocalPos.y - defaultLocalPos.y) * 0.1f;
 					break;
-				case ScaleType.M:
+				case EnemyData.SCALE_TYPE_LARGE:
 					farDist = -350;
 					farDeltaY = (playerLocalPos.y - defaultLocalPos.y) * 0.1f;
 					break;
-				case ScaleType.L:
+				case EnemyData.SCALE_TYPE_SPECIAL:
 					farDist = playerLocalPos.x - defaultLocalPos.x;
 					farDeltaY = playerLocalPos.y - defaultLocalPos.y;
 					break;
@@ -817,7 +816,7 @@ namespace Belredor.UnitySpine
 			if (attachUi != null)
 			{
 				// ユニット外部でUIを追跡させる
-				if (enemyData.ModelScaleType == ScaleType.L)
+				if (enemyData.ModelScaleType == EnemyData.SCALE_TYPE_SPECIAL)
 				{
 					// Lサイズの場合はエフェクトの座標の手前を指定する
 					attachUi.transform.position = transform.position;
@@ -844,7 +843,7 @@ namespace Belredor.UnitySpine
 		public void AttachBattleUI(Transform parentTf)
 		{
 			UnityEngine.Object ui;
-			if (enemyData.ModelScaleType == ScaleType.L)
+			if (enemyData.ModelScaleType == EnemyData.SCALE_TYPE_SPECIAL)
 			{
 				// ボス用
 				ui = Torteza.Resource.ResourceManager.LoadLocalPrefab("Prefabs/Scene/BattleScene/SpineBossAttachUI");
@@ -894,7 +893,7 @@ namespace Belredor.UnitySpine
 			if (shadowAttach == null)
 			{
 				// 影を付けないスケールタイプ
-				if (enemyData.ModelScaleType == ScaleType.None)
+				if (enemyData.ModelScaleType == EnemyData.SCALE_TYPE_NONE)
 				{
 					return;
 				}
@@ -902,7 +901,7 @@ namespace Belredor.UnitySpine
 				UnityEngine.Object shadow;
 				// M uses the large shadow and every other type except None uses the small one;
 				// None gets no shadow.
-				if (enemyData.ModelScaleType == ScaleType.M)
+				if (enemyData.ModelScaleType == EnemyData.SCALE_TYPE_LARGE)
 				{
 					shadow = Torteza.Resource.ResourceManager.LoadLocalPrefab("Prefabs/Scene/Common/SpineEnemyShadowL");
 				}
@@ -1057,9 +1056,7 @@ namespace Belredor.UnitySpine
 		{
 			if (targetPlayers.Count > 0)
 			{
-				// This takes the entry keyed 0, meaning position number 0, not the first entry; it
-				// throws if no target has that key.
-				SpinePlayerSprite target = targetPlayers[0];
+				SpinePlayerSprite target = new List<SpinePlayerSprite>(targetPlayers.Values)[0];
 
 				// 前のアクションが終了している場合のみ再生する
 				if (controller == null || controller.IsEndAction())
@@ -1199,9 +1196,7 @@ namespace Belredor.UnitySpine
 		/// <param name="delay">HIT演出が開始するまでの遅延値.</param>
 		public override void PlayHitEffectToTarget(Belredor.Battle.BattleManager.HitType hitType, float delay = 0)
 		{
-			// Any existing hit effect sprite blocks new ones, so the loop below runs only when the
-			// list is empty and has no effect.
-			if (hitEffectSpriteList.Count > 0)
+			if (hitEffectSpriteList.Exists(s => s.IsPlayingAnimation()))
 			{
 				// エフェクト再生中の場合、新規の演出を入れない
 				return;

@@ -6,7 +6,6 @@ namespace Belredor.UnitySpine
 	using Belredor.Data;
 	using Torteza;
 	using Torteza.Resource;
-	using Om.Network.Session.Manager;
 	using Belredor.Avatar;
 	using Spine;
 	using Spine.Unity;
@@ -68,7 +67,7 @@ namespace Belredor.UnitySpine
 
 		protected bool isInitializedState = false;
 
-		public PlayerData.PlayerSex initSex = PlayerData.PlayerSex.Null;
+		public PlayerData.PlayerSex initSex = PlayerData.PlayerSex.None;
 		public bool useAuto = false;
 		protected bool isEditVisibleParts;
 		public bool isCloneTexture = false;
@@ -218,7 +217,7 @@ namespace Belredor.UnitySpine
 			state = State.Initialize;
 			this.Initialize();
 
-			if (initSex != PlayerData.PlayerSex.Null)
+			if (initSex != PlayerData.PlayerSex.None)
 			{
 				playerData.Sex = initSex;
 			}

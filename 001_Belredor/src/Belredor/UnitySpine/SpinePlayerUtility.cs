@@ -1,5 +1,4 @@
 using UnityEngine;
-using Belredor.Integrate;
 using Belredor.Data;
 
 namespace Belredor.UnitySpine

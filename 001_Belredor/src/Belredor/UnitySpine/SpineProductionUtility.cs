@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Belredor.Integrate;
 using Belredor.Data;
 
 namespace Belredor.UnitySpine

@@ -1,4 +1,3 @@
-using GooglePlayGames.BasicApi.Nearby;
 using UnityEngine;
 
 namespace GooglePlayGames.BasicApi

@@ -702,7 +702,7 @@ namespace Torteza.Resource
 					var sourcePath = path;
 					// An existing file is deleted first so that Extract does not fail on a file
 					// that is already there.
-					if (File.Exists(path))
+					if (System.IO.File.Exists(path))
 					{
 						File.Delete(path);
 					}
@@ -714,11 +714,11 @@ namespace Torteza.Resource
 					if (!relativePath.Equals(fileName))
 					{
 						var renameToPath = ResourceManager.GetCachePath() + fileName;
-						if(File.Exists(renameToPath))
+						if(System.IO.File.Exists(renameToPath))
 						{
 							File.Delete(renameToPath);
 						}
-						File.Move(path, renameToPath);
+						System.IO.File.Move(path, renameToPath);
 						sourcePath = renameToPath;
 					}
 

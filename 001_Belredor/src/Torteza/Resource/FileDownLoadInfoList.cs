@@ -124,14 +124,7 @@ namespace Torteza.Resource
 
 			// ファイルリスト更新のリクエスト、リクエスト中のフラグを立てておく
 			string reqURL = AppConfig.ResourceFileURL  + "/" + AppConfig.GetPlatformFolderName()  + "/download_files.json";
-			// The start loader is added before and after the request, so it can be queued twice
-			// and RequestCache can run twice for it.
 			listData = Torteza.Net.Http.Request(reqURL, null, null, OnListSuccess, null, OnListError, true);
-
-			if (_startLoader != null)
-			{
-				cacheLoaderList.Add(_startLoader);
-			}
 
 			isDownloadingFileList = true;
 		}

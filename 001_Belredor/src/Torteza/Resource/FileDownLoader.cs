@@ -419,7 +419,7 @@ namespace Torteza.Resource
 			zipFileIndex = -1;
 			// Deleting the archive copy is best effort; a failure is ignored.
 			try{
-				if (File.Exists(zipFilePath))
+				if (System.IO.File.Exists(zipFilePath))
 					File.Delete(zipFilePath);
 			}catch(Exception){
 			}
@@ -464,7 +464,7 @@ namespace Torteza.Resource
 						throw new IOException("Invalid zip entry path: " + entry.FileName);
 					}
 					// Removing the old file first lets extraction replace it.
-					if (File.Exists(saveFilePath))
+					if (System.IO.File.Exists(saveFilePath))
 					{
 						File.Delete(saveFilePath);
 					}
@@ -492,16 +492,16 @@ namespace Torteza.Resource
 						{
 							throw new IOException("Invalid zip entry path: " + entry.FileName);
 						}
-						if (File.Exists(renameFilePath))
+						if (System.IO.File.Exists(renameFilePath))
 						{
 							File.Delete(renameFilePath);
 						}
-						File.Move(saveFilePath, renameFilePath);
+						System.IO.File.Move(saveFilePath, renameFilePath);
 						fileExtractPath = renameFilePath;
 					}
 						
 
-					byte[] bytes = File.ReadAllBytes(fileExtractPath);
+					byte[] bytes = System.IO.File.ReadAllBytes(fileExtractPath);
 
 					// png/jpg は中身が壊れていなければ('invalid') サイズチェック出来る
 					if (saveFilePath.EndsWith(".png") || saveFilePath.EndsWith(".jpg"))

@@ -94,12 +94,12 @@ namespace Torteza.Resource
 			//json保存
 			string path = GetFilePath();
 			// The old file is deleted before writing, so a failed write leaves no table on disk.
-			if (File.Exists(path))
+			if (System.IO.File.Exists(path))
 				File.Delete(path);
 
 			try
 			{
-				FileStream fs = File.Create(path);
+				FileStream fs = System.IO.File.Create(path);
 				StreamWriter sw = new StreamWriter( fs );
 				sw.Write( jsonString );
 				sw.Close();
@@ -120,9 +120,9 @@ namespace Torteza.Resource
 			table = new Dictionary<string, Vector2>();
 
 			string saveFilePath = GetFilePath();
-			if (File.Exists(saveFilePath))
+			if (System.IO.File.Exists(saveFilePath))
 			{
-				string jsonString = File.ReadAllText(saveFilePath, System.Text.Encoding.UTF8);
+				string jsonString = System.IO.File.ReadAllText(saveFilePath, System.Text.Encoding.UTF8);
 				object json = MiniJSON.Json.Deserialize(jsonString);
 				var jsonDictionary = json as System.Collections.IDictionary;
 

@@ -144,7 +144,7 @@ namespace Belredor.Scene.Download
 			// Width is clipRangeZ times the ratio. For example, z 600 and ratio 0.25 give width
 			// 150, and the centre is shifted by (600 - 150) / 2 = 225 so the bar fills from one
 			// side.
-			GaugeBarPanel.baseClipRegion = new Vector4(clipRangeY - (clipRangeZ - clipRangeZ * barRatio) / 2, clipRangeY,  clipRangeZ * barRatio, clipRangeW);
+			GaugeBarPanel.baseClipRegion = new Vector4(clipRangeX - (clipRangeZ - clipRangeZ * barRatio) / 2, clipRangeY,  clipRangeZ * barRatio, clipRangeW);
 		}
 
 		/// <summary>

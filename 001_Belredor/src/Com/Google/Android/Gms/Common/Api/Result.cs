@@ -1,4 +1,3 @@
-using java = global::j2cs;
 namespace Com.Google.Android.Gms.Common.Api {
 /// <summary>
 /// Every call result exposes a Status, and ResultCallback restricts its type parameter to this

@@ -1,4 +1,3 @@
-using java = global::j2cs;
 namespace Com.Google.Android.Gms.Common.Api {
 /// <summary>
 /// R must implement Result, so onResult can always call getStatus on its argument.

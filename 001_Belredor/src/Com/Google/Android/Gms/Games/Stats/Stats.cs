@@ -1,4 +1,3 @@
-using java = global::j2cs;
 namespace Com.Google.Android.Gms.Games.Stats {
 public interface Stats {
 /// <summary>

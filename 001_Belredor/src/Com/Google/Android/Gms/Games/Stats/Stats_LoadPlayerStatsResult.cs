@@ -1,4 +1,3 @@
-using java = global::j2cs;
 namespace Com.Google.Android.Gms.Games.Stats {
 /// <summary>
 /// Extends Result, so callers can check getStatus before reading getPlayerStats.
