@@ -119,7 +119,7 @@ public class GameManager : MonoBehaviour
 
     StartConnecttingNextScene,
   }
-  public Step currentStep = Step.None;
+  public Step currentStep = Step.Start;
 
 
   private Scene beforeScene = Scene.None;
@@ -911,15 +911,13 @@ public class GameManager : MonoBehaviour
               currentSceneClass = sceneClass;
               currentSceneClass.SetBootScane(false);
               currentSceneClass.SetParams(sceneParams);
-              currentSceneClass.SetSceneName(currentSceneName);
+              currentSceneClass.SetSceneName(loadingSceneName);
               sceneParams.Clear();
 
               currentSceneClass.enabled = true;
               currentSceneClass.StartScene();
             }
 
-            // currentSceneName is updated after SetSceneName, so the new scene is handed the
-            // previous scene's name.
             currentSceneName = loadingSceneName;
             loadingSceneName = string.Empty;
 

@@ -124,9 +124,7 @@ namespace Account {
 			// Clearing the session first makes _StartLogin go past its IsLogon check, so this
 			// always forces a fresh login unless one is already running.
 			SessionID = null; // デバッグ用
-			// The newAccount argument is not passed on here, so the request is chosen only by
-			// whether a stored token exists.
-			_StartLogin();
+			_StartLogin(newAccount);
 		}
 
 		/// <summary>
@@ -205,7 +203,7 @@ namespace Account {
 				if (System.IO.File.Exists(filepath)) {
 					Storage store = new Storage (512);
 					int i;
-					store.init();
+					store.init(filepath);
 					// Each attempt after a failed load waits 800 ms and builds a fresh Storage, so
 					// three failures block the calling thread for about 2.4 seconds.
 					for(i = 0; i < RETRYCOUNT; ++i)

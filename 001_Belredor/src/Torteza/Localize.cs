@@ -32,7 +32,7 @@ namespace Torteza
 
 			if (ResourceManager.ExitsCache(cacheFileName, false))
 			{
-				cacheFileLoader = ResourceManager.LoadCacheAsync(localFileName);
+				cacheFileLoader = ResourceManager.LoadCacheAsync(cacheFileName);
 
 				Main.RegistProceses(_UpdateCacheJson);
 			}
