@@ -403,7 +403,8 @@ namespace Torteza.Resource
         public static GameObject LoadLocalPrefab(string path)
         {
             GameObject obj = Resources.Load(path) as GameObject;
-            SetupAtlasImage(obj);
+            if (obj != null)
+                SetupAtlasImage(obj);
             return obj;
         }
 
