@@ -36,6 +36,7 @@ public class AbilityObject : MonoBehaviour {
     private GameObject m_UseShikidama;
     [SerializeField]
     private UILabel m_NotShikidama;
+    private string notShikidamaFormat;
     [SerializeField]
     private UISprite m_AbilityIcon;
     [SerializeField]
@@ -101,9 +102,9 @@ public class AbilityObject : MonoBehaviour {
         {
             m_UseShikidama.SetActive(false);
             m_NotShikidama.gameObject.SetActive(true);
-            // The template is changed in place, so after the first call "{num}" is gone and later
-            // calls keep the first number.
-            m_NotShikidama.text = m_NotShikidama.text.Replace("{num}", Mathf.Abs(remainPoint).ToString());
+            // The label's first text is kept as the template, so every call fills in "{num}" anew.
+            if (notShikidamaFormat == null) notShikidamaFormat = m_NotShikidama.text;
+            m_NotShikidama.text = notShikidamaFormat.Replace("{num}", Mathf.Abs(remainPoint).ToString());
         }
         else
         {

@@ -38,8 +38,8 @@ public class AdvertiseCall
 	/// <returns>The ads.</returns>
 	public IEnumerator StartAds()
 	{
-		// Ends at once, so starting this coroutine does nothing; IsFirstBoot stays false from the
-		// constructor.
+		// Starts the Adjust SDK; IsFirstBoot stays false from the constructor.
+		OmAdjust.SetAdjust();
 		yield break;
 	}
 

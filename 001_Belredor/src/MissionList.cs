@@ -112,11 +112,11 @@ public class MissionList : MonoBehaviour
     {
         if (Mission.iconCampaignFlag == true)
         {
-            IconEvent.SetActive(true);
+            IconUp.SetActive(true);
         }
         else
         {
-            IconEvent.SetActive(false);
+            IconUp.SetActive(false);
         }
 
         if (Mission.iconEventFlag == true)

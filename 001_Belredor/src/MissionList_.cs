@@ -145,14 +145,14 @@ public class MissionList_ : MonoBehaviour
     }
 
 	/// <summary>
-	/// Restarts the mission fetch: a new connection plus cleared flags. Both flags stay false, so
-	/// this alone never starts a request.
+	/// Restarts the mission fetch: a new connection plus set flags, so the next poll sends the
+	/// request again.
 	/// </summary>
 	public void MissionListAccess()
 	{
 		ConnectApiMission = new ApiConnect();
-		loginMissionFlag = false;
-		apiMissionAccessFlag = false;
+		loginMissionFlag = true;
+		apiMissionAccessFlag = true;
 	}
 
 

@@ -13,8 +13,8 @@ public class PopupAppearanceSetInfomation : MonoBehaviour {
     #region プライベート変数
     private SceneEquipment sceneEquipment;
     /// <summary>
-    /// These lists are never cleared, so a second Boot on the same instance would add to the detail
-    /// lists.
+    /// The set lists are re-read and the detail lists cleared on every Boot, so the popup can be
+    /// booted again on each open.
     /// </summary>
     private List<EquipmentSetData> equipSet1 = new List<EquipmentSetData>();
     private List<EquipmentSetData> equipSet2 = new List<EquipmentSetData>();
@@ -75,6 +75,7 @@ public class PopupAppearanceSetInfomation : MonoBehaviour {
         callbackClosePopup      = _callbackClose;
         callbackOverwrite       = _callbackOverwrite;
         callbackCallEquipSet    = _callbackCall;
+        equipSet1Details.Clear(); equipSet2Details.Clear();
 
         // 外観セット情報をいったん取得.
         equipSet1 = sceneEquipment.equipSetData.FindAll(x => x.setId == 5);

@@ -52,8 +52,8 @@ public class PopupMainSetInfomation : MonoBehaviour
     private System.Action<int> callbackOverwrite;
     private System.Action<int, List<EquipmentDetail>, List<EquipmentDetail>> callbackCallEquipSet;
     /// <summary>
-    /// Both the loadout and detail lists start empty and are only appended to, so each instance
-    /// expects a single Boot call.
+    /// The loadout lists are re-read and the detail lists cleared on every Boot, so the popup can
+    /// be booted again on each open.
     /// </summary>
     private List<EquipmentSetData> equipSet1 = new List<EquipmentSetData>();
     private List<EquipmentSetData> equipSet2 = new List<EquipmentSetData>();
@@ -78,6 +78,8 @@ public class PopupMainSetInfomation : MonoBehaviour
         callbackClosePopup = _callbackClose;
         callbackOverwrite = _callbackOverwrite;
         callbackCallEquipSet = _callbackCall;
+        equipSet1Details.Clear(); equipSet1MainDetails.Clear();
+        equipSet2Details.Clear(); equipSet2MainDetails.Clear();
 
         // get equipment set
         equipSet1 = sceneEquipment.equipSetData.FindAll(x => x.setId == 2);

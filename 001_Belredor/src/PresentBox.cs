@@ -189,7 +189,7 @@ public class PresentBox : MonoBehaviour
     static bool UiDarkFlag = true;
 
     /// <summary>
-    /// Only the first callback is kept; later calls are ignored until OnDestroy clears it.
+    /// Only the first callback is kept; later calls are ignored until it is used or OnDestroy clears it.
     /// </summary>
     public static void SetPresentBoxCloseCallback(System.Action _PresentBoxCloseCallback)
     {
@@ -376,7 +376,7 @@ public class PresentBox : MonoBehaviour
                         }
                         if (Receiveds.Contains("max_stamina"))
                         {
-                            beforeStaminaMax = Header.GetInstance().GetStamina();
+                            beforeStaminaMax = Header.GetInstance().GetStaminaMax();
                             Header.GetInstance().SetStaminaMax(Torteza.JsonAccessor.TryGetValueJ(Receiveds, "max_stamina", 0));
                         }
                         if (Receiveds.Contains("total_coin"))
@@ -713,6 +713,7 @@ public class PresentBox : MonoBehaviour
                                 {
                                     staminaRecovery.speed = Torteza.JsonAccessor.TryGetValueJ(StaminaRecover, "speed", 0);
                                 }
+                                staminaRecovery.startRealtimeSinceStartup = Time.realtimeSinceStartup;
                                 StaminaRecovery.Add(staminaRecovery);
 
                             }
@@ -895,11 +896,11 @@ public class PresentBox : MonoBehaviour
     // 閉じるボタン
     public void OnPresentBoxClose()
     {
-        // The close callback fires here and again in myDestroy when the dialog finishes closing.
+        // The close callback fires here and is cleared, so myDestroy does not fire it again.
         if(PresentBoxCloseCallback != null)
         {
             PresentBoxCloseCallback();
-            PresentReceiveCallback = null;
+            PresentBoxCloseCallback = null;
         }
         PresentReceiveCallback = null;
 
@@ -924,7 +925,7 @@ public class PresentBox : MonoBehaviour
         if (PresentBoxCloseCallback != null)
         {
             PresentBoxCloseCallback();
-            PresentReceiveCallback = null;
+            PresentBoxCloseCallback = null;
         }
         PresentReceiveCallback = null;
 

@@ -235,10 +235,6 @@ public class SceneAvatarDecorate : MonoBehaviour
 		// Any change of filter or sort returns to the first page.
 		this.page = 0;
 		this.maxPage = this.decorateList.Count / this.decoPartsList.Count;
-		if (this.decorateList.Count % this.decoPartsList.Count == 7)
-		{
-			this.maxPage--;
-		}
 
 		if (this.maxPage > 0)
 		{

@@ -89,8 +89,8 @@ public class SceneMatching : NativeBaseScene
             // タイムオーバーなら自動退出モードに移行させる
             if (remainingSeconds <= 0)
             {
-                // Clamped to 0, so the branch stops and Back no longer opens the exit dialog.
                 remainingSeconds = 0;
+                OpenExitAutoDialog();
             }
         }
         else if (autoExitSeconds > 0)

@@ -849,7 +849,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 			{
 				// 途中参加で武器と敵がすでにいる状態にしてゲーム開始
 				this.battleManager.InvisibleWaveEnemy();
-				this.isDirectStart = false;
+				this.isDirectStart = true;
 				// Advances one wave and goes back through SetupWave, so the wave the server is
 				// already on gets set up before Ready is emitted again.
 				this.playingData.ToNextWave();

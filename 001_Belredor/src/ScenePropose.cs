@@ -209,6 +209,7 @@ public class ScenePropose : NativeBaseScene
 				{
 					this.myselfData = new PlayerData();
 					this.myselfData.Parse(content);
+					OmGlobalValues.GetInstance().SetMyselfPlayerData(this.myselfData);
 				}
 			}
 		}
@@ -245,8 +246,8 @@ public class ScenePropose : NativeBaseScene
 	// 初期化。
 	private void Initialize ()
 	{
-		// The sprite is built from the global player data; myselfData from the API only gates the
-		// move out of WaitApi.
+		// The sprite is built from the global player data, which IsDoneApi has replaced with the
+		// fetched myselfData.
 		this.myselfSprite = SpinePlayerSprite.Create(OmGlobalValues.GetInstance().GetMyselfPlayerData(), this.transform);  
 		Vector3 pos = this.myselfSprite.gameObject.transform.localPosition;
 		this.myselfSprite.transform.localPosition = MYSELF_ROOM_POS;

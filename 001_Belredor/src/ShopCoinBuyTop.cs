@@ -547,8 +547,7 @@ public class ShopCoinBuyTop : MonoBehaviour {
             Sound.GetInstance().PlaySE(Sound.SE_ID.ID_02, -1f);
             break;
         case ShopCoinBuyPopup.Popup.UPPER_LIMIT:
-            // From the limit popup the back key goes to age input, not to the item list.
-            BuyPopup.ChangePopup(ShopCoinBuyPopup.Popup.AGE_INPUT);
+            BuyPopup.ChangePopup(ShopCoinBuyPopup.Popup.END);
             Sound.GetInstance().PlaySE(Sound.SE_ID.ID_02, -1f);
             break;
         case ShopCoinBuyPopup.Popup.EXCHANGE_LAW:

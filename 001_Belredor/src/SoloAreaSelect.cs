@@ -77,12 +77,11 @@ public class SoloAreaSelect : MonoBehaviour {
 		}
 		// Starts the search for the next stageType 2 area just after the cleared run.
 		clearStep = areaStep [listNumber] + clearCount;
-		// The loop index is already an absolute area index, yet areaStep is added again. On page 0
-		// both agree, since areaStep is 0.
-		for (int i = clearStep; i < AreaButton.Length; i++) {
-			if (i + areaStep [listNumber] < SoloSelect.AreaList [listNumber].Count) {
-				if (SoloSelect.AreaList [listNumber] [i + areaStep [listNumber]].stageType == 2) {
-					clearStep = i + areaStep [listNumber];
+		// The search stays on the current page and uses absolute area indexes.
+		for (int i = clearStep; i < areaStep [listNumber] + AreaButton.Length; i++) {
+			if (i < SoloSelect.AreaList [listNumber].Count) {
+				if (SoloSelect.AreaList [listNumber] [i].stageType == 2) {
+					clearStep = i;
 					break;
 				}
 			}
@@ -96,9 +95,9 @@ public class SoloAreaSelect : MonoBehaviour {
 				first = OmGlobalValues.GetInstance ().GetParamNameById( (OmGlobalValues.ParamType)SoloSelect.AreaList [listNumber][clearStep].FirstRewards [0].type, SoloSelect.AreaList [listNumber][clearStep].FirstRewards [0].id.ToString());
 			}
 		}
-		// The count shown is clearStep - clearCount + 1. For example, clearStep 4 and clearCount 3
-		// give 2.
-		WordCaution.text = "※" + (clearStep - clearCount + 1).ToString () + "エリア踏破すると" + first + "獲得！";
+		// The count shown is clearStep - areaStep - clearCount + 1. For example, on page 0,
+		// clearStep 4 and clearCount 3 give 2.
+		WordCaution.text = "※" + (clearStep - areaStep [listNumber] - clearCount + 1).ToString () + "エリア踏破すると" + first + "獲得！";
 
 		if (SoloSelect.AreaList.Count > 0) {
 			// Only the first new area on the page gets the NEW marker, even when several are new.
@@ -180,11 +179,10 @@ public class SoloAreaSelect : MonoBehaviour {
 			// ページテキスト
 			string left = (areaStep[listNumber] + 1).ToString();
 			string right = (areaStep[listNumber] + 10).ToString();
-			// On a short final page, the right side of the label is the number of areas on that
-			// page, not the last area number.
+			// On a short final page, the right side of the label is the last area number.
 			if( areaStep[listNumber] + 10 > SoloSelect.AreaList[listNumber].Count )
 			{
-				right = (SoloSelect.AreaList[listNumber].Count - areaStep[listNumber] ).ToString();
+				right = SoloSelect.AreaList[listNumber].Count.ToString();
 			}
 			left = left.PadLeft(2, '0');
 			right = right.PadLeft(2, '0');
