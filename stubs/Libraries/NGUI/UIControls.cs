@@ -96,12 +96,6 @@ public class UIButtonScale : MonoBehaviour
 		TweenScale.Begin(tweenTarget.gameObject, duration, isPressed ? Times(pressed) : mScale);
 	}
 
-	public void OnHover(bool isOver)
-	{
-		if (!enabled) return;
-		Init();
-		TweenScale.Begin(tweenTarget.gameObject, duration, isOver ? Times(hover) : mScale);
-	}
 }
 
 public class UIToggle : MonoBehaviour

@@ -126,10 +126,8 @@ public class UITable : MonoBehaviour
 
 public class UIScrollView : MonoBehaviour
 {
-	public delegate void OnDragNotification();
 	public UIScrollBar horizontalScrollBar, verticalScrollBar;
 	public UICenterOnChild centerOnChild;
-	public OnDragNotification onDragFinished;
 	Vector3 mStart;
 	bool mInit;
 

@@ -15,7 +15,6 @@ public abstract class UITweener : MonoBehaviour
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 	float mFactor, mDir = 1f, mStartTime = -1f;
 
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
 
 	protected void Start() { Sample(mFactor); }
 
@@ -53,13 +52,6 @@ public abstract class UITweener : MonoBehaviour
 
 	public void PlayForward() { Play(true); }
 	public void PlayReverse() { Play(false); }
-
-	public void ResetToBeginning()
-	{
-		mStartTime = -1f;
-		mFactor = mDir < 0f ? 1f : 0f;
-		Sample(mFactor);
-	}
 
 	// Adds (or reuses) the tween on go, restarted from its beginning.
 	public static T Begin<T>(GameObject go, float duration) where T : UITweener

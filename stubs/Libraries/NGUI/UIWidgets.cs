@@ -1,6 +1,5 @@
 // Stand-in for NGUI's widgets and panels (state only, nothing is drawn).
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
@@ -28,42 +27,15 @@ public class UIWidget : UIRect
 public class UILabel : UIWidget
 {
 	public enum Effect { None, Shadow, Outline, Outline8 }
-	public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
 
 	string mText = "";
 	int mFontSize = 16;
-	Overflow mOverflow = Overflow.ShrinkContent;
 	public Effect effectStyle = Effect.None;
 	public Color effectColor = Color.black;
 	public Vector2 effectDistance = Vector2.one;
 
-	public string text { get { return mText; } set { mText = value ?? ""; Fit(); } }
-	public int fontSize { get { return mFontSize; } set { mFontSize = Mathf.Max(value, 1); Fit(); } }
-	public Overflow overflowMethod { get { return mOverflow; } set { mOverflow = value; Fit(); } }
-	public override int width { get { return mWidth; } set { mWidth = Mathf.Max(value, 2); Fit(); } }
-
-	static readonly Regex Markup = new Regex(@"\[(?:[0-9a-fA-F]{6}|[0-9a-fA-F]{8}|-|/?[bisu]|/?sub|/?sup)\]");
-
-	// Without a font, a wide (CJK) character is fontSize wide and others half of that;
-	// the resize modes size the widget to the text as NGUI does.
-	void Fit()
-	{
-		if (mOverflow != Overflow.ResizeFreely && mOverflow != Overflow.ResizeHeight) return;
-		string[] lines = Markup.Replace(mText, "").Replace("\r", "").Split('\n');
-		int maxW = 0, count = 0;
-		foreach (string line in lines) {
-			int w = 0, rows = 1;
-			foreach (char c in line) {
-				int cw = c >= 0x1100 ? mFontSize : (mFontSize + 1) / 2;
-				if (mOverflow == Overflow.ResizeHeight && w > 0 && w + cw > mWidth) { rows++; w = 0; }
-				w += cw;
-			}
-			maxW = Mathf.Max(maxW, w);
-			count += rows;
-		}
-		if (mOverflow == Overflow.ResizeFreely) mWidth = Mathf.Max(maxW, 2);
-		mHeight = Mathf.Max(count * mFontSize, 2);
-	}
+	public string text { get { return mText; } set { mText = value ?? ""; } }
+	public int fontSize { get { return mFontSize; } set { mFontSize = Mathf.Max(value, 1); } }
 }
 
 public class UISprite : UIWidget
@@ -92,7 +64,6 @@ public class UIAtlas : MonoBehaviour
 	public Material spriteMaterial;
 	public List<UISpriteData> spriteList = new List<UISpriteData>();
 
-	public UISpriteData GetSprite(string name) { return spriteList.Find(s => s.name == name); }
 
 	// Tells the sprites using this atlas to redraw; nothing is drawn here.
 	public void MarkAsChanged() { }

@@ -84,10 +84,6 @@ namespace Spine {
 		readonly Dictionary<KeyValuePair<int, string>, Attachment> attachments = new Dictionary<KeyValuePair<int, string>, Attachment>();
 		public Skin(string name) { Name = name; }
 
-		public void AddAttachment(int slotIndex, string name, Attachment attachment) {
-			attachments[new KeyValuePair<int, string>(slotIndex, name)] = attachment;
-		}
-
 		public Attachment GetAttachment(int slotIndex, string name) {
 			Attachment a;
 			return attachments.TryGetValue(new KeyValuePair<int, string>(slotIndex, name), out a) ? a : null;

@@ -7,7 +7,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public TouchPhase phase { get; set; }
 	}
@@ -20,13 +19,9 @@ namespace UnityEngine
 		static readonly Touch[] none = new Touch[0];
 		public static int touchCount => none.Length;
 		public static Touch[] touches => (Touch[])none.Clone();
-		public static Touch GetTouch(int index) => index >= 0 && index < none.Length ? none[index] : throw new ArgumentException("Index out of bounds.");
 		public static Vector3 mousePosition => Vector3.zero;
 		public static bool GetMouseButton(int button) => false;
 		public static bool GetMouseButtonDown(int button) => false;
-		public static bool GetMouseButtonUp(int button) => false;
-		public static bool GetKey(KeyCode key) => false;
 		public static bool GetKeyDown(KeyCode key) => false;
-		public static bool GetKeyUp(KeyCode key) => false;
 	}
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public static Color grey => gray;
 		public static Color yellow => new Color(1, 0.92156863f, 0.015686275f, 1);
 		public static Color red => new Color(1, 0, 0, 1);
-		public static Color green => new Color(0, 1, 0, 1);
 		public static Color blue => new Color(0, 0, 1, 1);
 		public static Color clear => new Color(0, 0, 0, 0);
 		public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return x + (y - x) * t; }
