@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 
 namespace GameServer {
-	public static class Api {
+	public static partial class Api {
 		public static async Task Handle(HttpContext ctx, State state) {
 			string path = ctx.Request.Path.Value.TrimStart('/');
 			JsonObject post, get, answer;
@@ -56,17 +56,17 @@ namespace GameServer {
 			return JsonNode.Parse(json) as JsonObject ?? throw new FormatException("params are not a JSON object");
 		}
 
-		static string Str(JsonObject o, string key) {
+		internal static string Str(JsonObject o, string key) {
 			return o.TryGetPropertyValue(key, out JsonNode n) && n != null ? n.ToString() : null;
 		}
 
-		static JsonObject Ok(params (string, JsonNode)[] fields) {
+		internal static JsonObject Ok(params (string, JsonNode)[] fields) {
 			var o = new JsonObject { ["result"] = "1" };
 			foreach (var (k, v) in fields) o[k] = v;
 			return o;
 		}
 
-		static JsonObject Fail(int code, string msg) {
+		internal static JsonObject Fail(int code, string msg) {
 			return new JsonObject { ["result"] = "0", ["error_code"] = code, ["error_msg"] = msg };
 		}
 
@@ -112,8 +112,9 @@ namespace GameServer {
 				return Ok(("is_maintenance", m.IsMaintenance), ("maintenance_time", m.MaintenanceTime), ("info_link_id", m.InfoLinkId));
 			}
 			default:
-				// api_account/game-start and any path this stand-in does not know.
-				return Ok();
+				// The parts of the game (each in its own file), then api_account/game-start and any unknown path.
+				return Lobby(path, post, get, state) ?? Menus(path, post, get, state) ?? Shop(path, post, get, state)
+					?? Battle(path, post, get, state) ?? Tutorial(path, post, get, state) ?? Ok();
 			}
 		}
 	}

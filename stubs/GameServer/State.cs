@@ -6,6 +6,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace GameServer {
 	public class Part {
@@ -15,7 +16,7 @@ namespace GameServer {
 		public int MotionType { get; set; }
 	}
 
-	public class Player {
+	public partial class Player {
 		public string UserId { get; set; }
 		public string AuthTokenId { get; set; }
 		public string SessionId { get; set; }
@@ -48,11 +49,14 @@ namespace GameServer {
 		public int InfoLinkId { get; set; }
 	}
 
-	public class State {
+	public partial class State {
 		public static readonly JsonSerializerOptions Options = new JsonSerializerOptions {
 			PropertyNamingPolicy = JsonNamingPolicy.SnakeCaseLower, WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 		// Answers and log lines: one line, '&' and non-ASCII text kept as they are.
 		public static readonly JsonSerializerOptions Wire = new JsonSerializerOptions(Options) { WriteIndented = false };
+
+		// The server's game data (GameData.json beside the program), read by the API parts and seeded into new players.
+		public static readonly JsonObject Data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameData.json"))).AsObject();
 
 		public int NextUserId { get; set; } = 1;
 		public List<Player> Users { get; set; } = new List<Player>();
