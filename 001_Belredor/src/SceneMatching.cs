@@ -171,7 +171,7 @@ public class SceneMatching : NativeBaseScene
             else
             {
                 // 自分自身は無視する
-                if (Profile.GetUserID() == userId)
+                if (Account.Controller.LoginID == userId.ToString())
                 {
                     continue;
                 }

@@ -298,10 +298,9 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 				}
 				else
 				{
-					// Adds 0.02 per frame, but the next line clamps to a floor of 85, so the base
-					// never drops below LOADING_PERCENT_LOADING_DATA_AUTO once this branch runs.
+					// Adds 0.02 per frame, up to LOADING_PERCENT_LOADING_DATA_AUTO.
 					this.autoLoadingPercent += 0.02f ;
-					this.autoLoadingPercent = Mathf.Max(this.autoLoadingPercent, LOADING_PERCENT_LOADING_DATA_AUTO);
+					this.autoLoadingPercent = Mathf.Min(this.autoLoadingPercent, LOADING_PERCENT_LOADING_DATA_AUTO);
 
 					// Maps the manager's 0..100 progress onto the gap between the base and 99.
 					// Example: base 85, manager at 50 gives 85 + (99 - 85) / 100 * 50 = 92.

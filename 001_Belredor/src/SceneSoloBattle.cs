@@ -249,7 +249,7 @@ public class SceneSoloBattle : BattleBaseScene, IReceiveMessageObserver {
 
 				//残りローディング量に対して現在のゲージの割合計算.
 				this.autoLoadingPercent++;
-				this.autoLoadingPercent = Mathf.Max( this.autoLoadingPercent, LOADING_PERCENT_AUTO );
+				this.autoLoadingPercent = Mathf.Min( this.autoLoadingPercent, LOADING_PERCENT_AUTO );
 
 				// The bar keeps the auto part and spreads the rest by the load percent. For
 				// example, auto 20 with the manager at 50 gives 20 + 80 / 100 * 50 = 60.

@@ -1,14 +1,147 @@
 // Stand-in for the game server's API paths of quests, stages and battle APIs (jobs E).
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer {
+	public partial class Player {
+		public int? Stamina { get; set; }
+		public int? MaxStamina { get; set; }
+		public long GameMoney { get; set; }
+		public int AbilityPoint { get; set; }
+		// "type:id" -> count of the items battles gave.
+		public Dictionary<string, int> Items { get; set; }
+		// "questId-stageId" of every stage cleared.
+		public List<string> ClearedStages { get; set; }
+		// The last battle's result (result_data), and whether its rewards are in the state yet.
+		public JsonObject BattleResult { get; set; }
+		public bool BattleResultApplied { get; set; }
+	}
+
 	public static partial class Api {
+		static JsonObject BattleData => State.Data["battle"].AsObject();
+
 		// null: not a path of this part.
 		static JsonObject Battle(string path, JsonObject post, JsonObject get, State state) {
+			if (!path.StartsWith("api_quest/") && !path.StartsWith("api_battle/")) return null;
+			Player p = state.BySession(Str(post, "session_id"));
+			if (p == null) return Fail(3002, "not logged in");
+			SeedBattle(p);
 			switch (path) {
+			case "api_quest/list":
+			case "api_quest/list-multi": {
+				bool multi = path.EndsWith("multi");
+				var quests = new JsonObject();
+				foreach (var (id, q) in Quests(multi ? 2 : 1)) {
+					int cleared = p.ClearedStages.Count(s => s.StartsWith(id + "-"));
+					var o = new JsonObject { ["id"] = int.Parse(id), ["quest_type"] = q["quest_type"].GetValue<int>(), ["user_stage_id"] = cleared,
+						["enabled_play"] = p.ClearedStages.Count >= (q["open_condition_cnt"]?.GetValue<int>() ?? 0) ? 1 : 0,
+						["name"] = q["name"].ToString(), ["background_id"] = q["background_id"].GetValue<int>(),
+						["attribute"] = q["attribute"].GetValue<int>(), ["is_new"] = cleared == 0 ? 1 : 0 };
+					foreach (string k in new[] { "priority", "open_condition_cnt", "banner_name", "banner_name_top", "highlight" })
+						if (q[k] != null) o[k] = q[k].DeepClone();
+					quests[quests.Count.ToString()] = o;
+				}
+				return Ok(("is_tutorial", p.TutorialStep > 0 ? 1 : 0), ("quest", quests));
+			}
+			case "api_quest/list-stage":
+			case "api_quest/list-stage-multi": {
+				string questId = Str(post, "quest_id");
+				if (!State.Data["quests"].AsObject().ContainsKey(questId ?? "")) return Fail(404, "no quest " + questId);
+				var stages = new JsonObject();
+				bool open = true;
+				foreach (var (key, s) in Stages(questId)) {
+					bool clear = p.ClearedStages.Contains(key);
+					var o = new JsonObject { ["id"] = int.Parse(key.Split('-')[1]), ["quest_id"] = int.Parse(questId),
+						["enabled_play"] = open ? 1 : 0, ["highlight_type"] = open && !clear ? 2 : 0, ["stamina"] = s["stamina"].GetValue<int>(),
+						["is_clear"] = clear ? 1 : 0, ["is_new"] = open && !clear ? 1 : 0, ["progress"] = 0,
+						["wave_size"] = s["waves"].AsArray().Count, ["name"] = s["name"].ToString(), ["stage_type"] = s["stage_type"].GetValue<int>(),
+						["background_id"] = s["background_id"].GetValue<int>(), ["advantageous_attributes"] = Keyed(s["advantageous_attributes"]),
+						["rewards"] = Keyed(s["rewards"]), ["first_rewards"] = Keyed(s["first_rewards"]) };
+					if (s["banner_name"] != null) o["banner_name"] = s["banner_name"].ToString();
+					stages[stages.Count.ToString()] = o;
+					open = clear;
+				}
+				return Ok(("stage", stages));
+			}
+			case "api_battle/start": {
+				string key = Str(post, "quest_id") + "-" + Str(post, "quest_stage_id");
+				JsonObject s = State.Data["stages"][key]?.AsObject();
+				if (s == null) return Fail(404, "no stage " + key);
+				int cost = s["stamina"].GetValue<int>();
+				if (p.Stamina < cost) return Fail(1003, "not enough stamina");
+				p.Stamina -= cost;
+				state.Save();
+				return Ok(("stamina", p.Stamina), ("max_stamina", p.MaxStamina));
+			}
+			case "api_battle/result": {
+				// The emulator's result: the player's last battle result, as the battle room gives it.
+				JsonObject r = TakeBattleResult(p, state);
+				return r == null ? Fail(404, "no battle result") : Ok(("result_data", r));
+			}
 			default:
 				return null;
 			}
+		}
+
+		static void SeedBattle(Player p) {
+			p.Stamina ??= BattleData["stamina"].GetValue<int>();
+			p.MaxStamina ??= BattleData["max_stamina"].GetValue<int>();
+			p.Items ??= new Dictionary<string, int>();
+			p.ClearedStages ??= new List<string>();
+		}
+
+		// The quests of one quest type (1 solo, 2 multi, 3 honeymoon, 4 tutorial) in the game data's order.
+		internal static IEnumerable<(string, JsonObject)> Quests(int type) {
+			foreach (var kv in State.Data["quests"].AsObject())
+				if (kv.Value["quest_type"].GetValue<int>() == type) yield return (kv.Key, kv.Value.AsObject());
+		}
+
+		internal static IEnumerable<(string, JsonObject)> Stages(string questId) {
+			foreach (var kv in State.Data["stages"].AsObject())
+				if (kv.Key.StartsWith(questId + "-")) yield return (kv.Key, kv.Value.AsObject());
+		}
+
+		// A JSON list as the client reads it: an object keyed "0", "1", ...
+		internal static JsonObject Keyed(JsonNode list) {
+			var o = new JsonObject();
+			if (list is JsonArray a) foreach (JsonNode n in a) o[o.Count.ToString()] = n?.DeepClone();
+			return o;
+		}
+
+		// Hands the player's last battle result out, adding its money and rewards to the state the first time.
+		internal static JsonObject TakeBattleResult(Player p, State state) {
+			SeedBattle(p);
+			JsonObject r = p.BattleResult;
+			if (r == null) return null;
+			if (!p.BattleResultApplied) {
+				p.GameMoney += r["game_money"].GetValue<long>();
+				foreach (string list in new[] { "rewards", "clear_rewards" })
+					foreach (var kv in r[list].AsObject()) {
+						int type = kv.Value["item_type"].GetValue<int>(), cnt = kv.Value["item_cnt"].GetValue<int>();
+						if (type == 5) p.GameMoney += cnt;
+						else if (type == 6) p.AbilityPoint += cnt;
+						else {
+							string item = type + ":" + kv.Value["item_id"];
+							p.Items[item] = p.Items.GetValueOrDefault(item) + cnt;
+						}
+					}
+				string stage = r["quest_id"] + "-" + r["stage_id"];
+				if (!p.ClearedStages.Contains(stage)) p.ClearedStages.Add(stage);
+				p.BattleResultApplied = true;
+				state.Save();
+			}
+			return r;
+		}
+
+		// A finished battle's result for one player; first-clear rewards only while the stage is not cleared yet.
+		internal static void SetBattleResult(Player p, JsonObject result, JsonNode firstRewards) {
+			SeedBattle(p);
+			string stage = result["quest_id"] + "-" + result["stage_id"];
+			result["clear_rewards"] = p.ClearedStages.Contains(stage) ? new JsonObject() : Keyed(firstRewards);
+			p.BattleResult = result;
+			p.BattleResultApplied = false;
 		}
 	}
 }

@@ -1029,7 +1029,7 @@ namespace Belredor.Battle
                 // The request uses the current target's position, so a TargetEnemy must be set
                 // before a skill is used.
                 param.Add("targetEnemyPos", playerSprite.TargetEnemy.enemyData.PositionNumber.ToString());
-                param.Add("battleGroupId", refStageData.battleGroupId);
+                param.Add("battleGroupId", refPlayingData.BattleGroupId);
                 param.Add("waveIndex", refPlayingData.GetWaveIndex().ToString());
                 param.Add("skillIndex", type.ToString());
                 param.Add("skillId", skillData.EquipSkillId.ToString());

@@ -290,6 +290,9 @@ namespace Belredor.UnitySpine
 
                 meshRenderer = null;
             }
+
+            // A started battle AI observes the battle socket: it goes with its sprite.
+            Belredor.Socket.BattleSocketManager.socketBattle.delObserver(battleAi as Torteza.SocketIO.IReceiveMessageObserver);
         }
 
         /// <summary>
