@@ -1,6 +1,10 @@
-// Stand-in for Unity's player: loads the first scene, builds the objects the game's code looks up by name, runs the frame loop.
+// Stand-in for Unity's player: loads the first scene, builds the objects the game's code looks up by name, runs the frame loop, taps buttons and prints the screen.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -18,15 +22,27 @@ public static class Player
 		{ "AvatarTest", "SceneDebugAvatar" },
 	};
 
-	// usage: Player [scene=Main] [server address host:port] [frames=600]
+	// usage: Player [scene=Main] [server address host:port] [frames=600] [--tap Class.Method[:arg,...]]... [--tap-wait N]
 	public static int Main(string[] args)
 	{
-		Start(args.Length > 0 ? args[0] : "Main", args.Length > 1 ? args[1] : null);
-		int frames = args.Length > 2 ? int.Parse(args[2]) : 600;
+		var plain = new List<string>();
+		var taps = new List<Tap>();
+		int wait = 30;
+		for (int i = 0; i < args.Length; i++) {
+			if (args[i] == "--tap" && i + 1 < args.Length) taps.Add(new Tap(args[++i]));
+			else if (args[i] == "--tap-wait" && i + 1 < args.Length) wait = int.Parse(args[++i]);
+			else plain.Add(args[i]);
+		}
+		Start(plain.Count > 0 ? plain[0] : "Main", plain.Count > 1 ? plain[1] : null);
+		int frames = plain.Count > 2 ? int.Parse(plain[2]) : 600;
+		var tapper = new Tapper(taps, wait);
 		for (int i = 0; i < frames && !EngineHost.QuitRequested; i++) {
 			EngineHost.RunFrame(FrameStep);
+			tapper.Frame();
 			Thread.Sleep((int)(FrameStep * 1000));
 		}
+		tapper.End();
+		Console.Write(Screen());
 		return 0;
 	}
 
@@ -35,6 +51,7 @@ public static class Player
 		if (address != null) {
 			Torteza.AppConfig.SetCustomAppDomain(address);
 		}
+		Placeholder.Lists = key => Scenes.Lists.TryGetValue(key, out string[] l) ? l : null;
 		EngineHost.SceneBuilder = Build;
 		SceneManager.LoadScene(sceneName);
 	}
@@ -46,25 +63,117 @@ public static class Player
 			if (!sceneClassNames.TryGetValue(sceneName, out className)) {
 				className = "Scene" + sceneName;
 			}
-			GameObject root = new GameObject("SceneRoot");
-			Type sceneClass = typeof(NativeBaseScene).Assembly.GetType(className);
-			if (sceneClass != null) {
-				root.AddComponent(sceneClass);
+			GameObject root = Placeholder.Make("SceneRoot");
+			foreach (string c in new[] { className }.Concat(Scenes.RootComponents.TryGetValue(sceneName, out string[] more) ? more : new string[0])) {
+				Type t = typeof(NativeBaseScene).Assembly.GetType(c);
+				if (t != null) {
+					Placeholder.Add(root, t);
+				}
 			}
 			return;
 		}
-		GameObject main = new GameObject("Main");
-		main.AddComponent<Sound>();
-		main.AddComponent<Main>();
-		new GameObject("MainRoot");
-		GameObject nguiRoot = new GameObject("MainNGUIRoot");
-		nguiRoot.AddComponent<UIRoot>();
-		GameObject camera = new GameObject("MainUICamera");
-		camera.transform.parent = nguiRoot.transform;
-		camera.AddComponent<Camera>();
-		new GameObject("FadeSprite").AddComponent<UISprite>();
-		new GameObject("FlashConnectingWindow");
-		new GameObject("HitWidgetObj");
-		new GameObject("OmSystemDialog").AddComponent<OmSystemDialog>();
+		GameObject main = Placeholder.Make("Main");
+		Placeholder.Add(main, typeof(Sound));
+		Placeholder.Add(main, typeof(Main));
+		Placeholder.Make("MainRoot");
+		GameObject nguiRoot = Placeholder.Make("MainNGUIRoot");
+		Placeholder.Add(nguiRoot, typeof(UIRoot));
+		Placeholder.Add(Placeholder.Make("MainUICamera", nguiRoot.transform), typeof(Camera));
+		Placeholder.Add(Placeholder.Make("FadeSprite"), typeof(UISprite));
+		Placeholder.Make("FlashConnectingWindow");
+		Placeholder.Make("HitWidgetObj");
+		Placeholder.Add(Placeholder.Make("OmSystemDialog"), typeof(OmSystemDialog));
 	}
+
+	// The player's finger on a button: Class.Method with its arguments, converted to the parameter types.
+	public sealed class Tap
+	{
+		public readonly string Class, Method;
+		public readonly string[] Args;
+
+		public Tap(string spec)
+		{
+			int colon = spec.IndexOf(':');
+			string name = colon < 0 ? spec : spec.Substring(0, colon);
+			Args = colon < 0 ? new string[0] : spec.Substring(colon + 1).Split(',');
+			int dot = name.LastIndexOf('.');
+			Class = name.Substring(0, dot);
+			Method = name.Substring(dot + 1);
+		}
+
+		public override string ToString() => Class + "." + Method;
+
+		// Calls the method on an active, started instance of the class; false while there is none.
+		public bool TryRun()
+		{
+			MonoBehaviour target = EngineHost.Behaviours().FirstOrDefault(b => b.GetType().Name == Class && EngineHost.IsStarted(b));
+			if (target == null) {
+				return false;
+			}
+			MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+				.First(x => x.Name == Method && x.GetParameters().Length == Args.Length);
+			object[] values = m.GetParameters().Select((p, i) => Convert(Args[i], p.ParameterType)).ToArray();
+			Console.WriteLine("[Tap] " + this + "(" + string.Join(",", Args) + ")");
+			try {
+				m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, values, null);
+			} catch (Exception e) {
+				Debug.LogException(e);
+			}
+			return true;
+		}
+
+		static object Convert(string a, Type t)
+		{
+			if (t == typeof(GameObject)) return Placeholder.Make(a);
+			if (t.IsEnum) return Enum.Parse(t, a);
+			return System.Convert.ChangeType(a, t, CultureInfo.InvariantCulture);
+		}
+	}
+
+	// Runs the taps in order: each once its class is there and `wait` frames have passed since the previous one.
+	public sealed class Tapper
+	{
+		readonly Queue<Tap> taps;
+		readonly int wait;
+		int frames;
+
+		public Tapper(IEnumerable<Tap> taps, int wait)
+		{
+			this.taps = new Queue<Tap>(taps);
+			this.wait = wait;
+		}
+
+		public bool Done => taps.Count == 0;
+
+		public void Frame()
+		{
+			if (++frames >= wait && taps.Count > 0 && taps.Peek().TryRun()) {
+				taps.Dequeue();
+				frames = 0;
+			}
+		}
+
+		public void End()
+		{
+			foreach (Tap t in taps) Console.WriteLine("[Tap] never ready: " + t);
+		}
+	}
+
+	// The renderer's stand-in: every active label with text, sprite and texture with an image (path and what it shows).
+	public static string Screen()
+	{
+		var sb = new StringBuilder("[Screen]");
+		for (int i = 0; i < SceneManager.sceneCount; i++) sb.Append(' ').Append(SceneManager.GetSceneAt(i).name);
+		sb.Append('\n');
+		foreach (UIWidget w in EngineHost.Behaviours().OfType<UIWidget>()) {
+			if (!w.gameObject.activeInHierarchy) continue;
+			string what = w is UILabel l && l.text != "" ? "label \"" + l.text.Replace("\n", "\\n") + "\""
+				: w is UISprite s && !string.IsNullOrEmpty(s.spriteName) ? "sprite " + s.spriteName
+				: w is UITexture t && t.mainTexture != null && t.mainTexture.name != "" ? "texture " + t.mainTexture.name : null;
+			if (what != null) sb.Append("  ").Append(Path(w.transform)).Append(": ").Append(what).Append('\n');
+		}
+		return sb.ToString();
+	}
+
+	static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 }

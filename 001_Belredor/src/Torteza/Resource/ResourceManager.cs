@@ -403,8 +403,7 @@ namespace Torteza.Resource
         public static GameObject LoadLocalPrefab(string path)
         {
             GameObject obj = Resources.Load(path) as GameObject;
-            if (obj != null)
-                SetupAtlasImage(obj);
+            SetupAtlasImage(obj);
             return obj;
         }
 

@@ -117,12 +117,31 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string root = Root();
-			if (root == null || string.IsNullOrEmpty(path) || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
-			foreach (string ext in textExtensions) {
-				string f = Path.Combine(root, path + ext);
-				if (File.Exists(f)) return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(f));
+			if (string.IsNullOrEmpty(path)) return null;
+			if (root != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+				foreach (string ext in textExtensions) {
+					string f = Path.Combine(root, path + ext);
+					if (File.Exists(f)) return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(f));
+				}
+			// Not here (art, prefabs): a blank asset of the asked type; an untyped load is asked for by what its
+			// caller returns (LoadLocalImage: Texture2D, LoadLocalPrefab: GameObject, ...).
+			Type asked = systemTypeInstance != typeof(Object) ? systemTypeInstance : Asked();
+			string name = Path.GetFileName(path);
+			if (asked != typeof(GameObject)) return Placeholder.Blank(asked, name);
+			GameObject prefab = Placeholder.Make(name);
+			prefab.activeSelfFlag = false;	// an asset, not in any scene; its instances are active
+			prefab.asset = true;
+			prefab.ownScene = null;
+			return prefab;
+		}
+
+		static Type Asked()
+		{
+			foreach (System.Diagnostics.StackFrame f in new System.Diagnostics.StackTrace(2, false).GetFrames()) {
+				if (!(f.GetMethod() is System.Reflection.MethodInfo m) || m.DeclaringType == typeof(Resources)) continue;
+				return typeof(Object).IsAssignableFrom(m.ReturnType) && m.ReturnType != typeof(Object) ? m.ReturnType : typeof(GameObject);
 			}
-			return null;
+			return typeof(GameObject);
 		}
 
 		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };

@@ -24,6 +24,10 @@ namespace UnityEngine
 		static bool quitSent;
 		enum Phase { Fixed, AfterUpdate, EndOfFrame }
 
+		// The live behaviours, and whether one is active and has had its Start (for the start's taps and screen).
+		public static MonoBehaviour[] Behaviours() => behaviours.FindAll(b => !b.destroyed).ToArray();
+		public static bool IsStarted(MonoBehaviour mb) => mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy;
+
 		// Runs an action on the frame loop's thread at the start of the next frame (thread-safe).
 		public static void Post(Action action) { lock (posted) posted.Enqueue(action); }
 

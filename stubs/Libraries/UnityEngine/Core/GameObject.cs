@@ -9,6 +9,7 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeSelfFlag = true;
 		internal SceneData ownScene;	// meaningful for root objects only
+		internal bool placeholder, asset;	// a blank object of a scene or prefab that is not here (see Placeholder)
 		public int layer;
 		public string tag = "Untagged";
 		public Transform transform { get; }
@@ -61,20 +62,24 @@ namespace UnityEngine
 			return c;
 		}
 
-		public T GetComponent<T>() { foreach (Component c in components) if (c is T t) return t; return default; }
+		// A placeholder gives a blank component of the asked class on first ask.
+		public T GetComponent<T>()
+		{
+			foreach (Component c in components) if (c is T t) return t;
+			return placeholder && Placeholder.Add(this, typeof(T)) is T blank ? blank : default;
+		}
 		public T[] GetComponents<T>() { var l = new List<T>(); foreach (Component c in components) if (c is T t) l.Add(t); return l.ToArray(); }
 
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			if (!includeInactive && !activeInHierarchy) return default;
-			T own = GetComponent<T>();
-			if (own != null) return own;
+			foreach (Component c in components) if (c is T own) return own;
 			foreach (Transform ch in transform.children) {
 				T r = ch.gameObject.GetComponentInChildren<T>(includeInactive);
 				if (r != null) return r;
 			}
-			return default;
+			return placeholder && Placeholder.Add(this, typeof(T)) is T blank ? blank : default;
 		}
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive)

@@ -72,7 +72,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map)
 		{
-			var go = new GameObject(src.objName) { layer = src.layer, tag = src.tag, activeSelfFlag = src.activeSelfFlag };
+			var go = new GameObject(src.objName) { layer = src.layer, tag = src.tag, activeSelfFlag = src.activeSelfFlag || src.asset, placeholder = src.placeholder };
 			map[src] = go;
 			map[src.transform] = go.transform;
 			go.transform.CopyLocal(src.transform);

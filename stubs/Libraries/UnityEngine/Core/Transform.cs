@@ -68,12 +68,14 @@ namespace UnityEngine
 		public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
 
 		// Direct child by name, or a path "a/b/c" through direct children; inactive children count.
+		// Below a placeholder a missing child is a blank placeholder of that name.
 		public Transform Find(string n)
 		{
 			Transform cur = this;
 			foreach (string part in n.Split('/')) {
 				Transform next = null;
 				foreach (Transform c in cur.children) if (c.gameObject.name == part) { next = c; break; }
+				if (next == null && cur.gameObject.placeholder) next = Placeholder.Make(part, cur).transform;
 				if (next == null) return null;
 				cur = next;
 			}

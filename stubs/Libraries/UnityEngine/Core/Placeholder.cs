@@ -1,0 +1,134 @@
+// Stand-in for what Unity's deserializer gives a scene or prefab that is not here: blank placeholder objects, serialized fields filled before Awake.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class Placeholder
+	{
+		// Set by the start: "Class.field" -> the classes of the placeholders a positional list holds (null entry: none).
+		public static Func<string, string[]> Lists;
+
+		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+		// A blank object that answers lookups (GetComponent, Find) with blank placeholders.
+		public static GameObject Make(string name, Transform parent = null)
+		{
+			var go = new GameObject(name) { placeholder = true };
+			if (parent != null) go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		// Puts a component in place as a scene would: its serialized fields are filled before its Awake.
+		public static Component Add(GameObject go, Type type) => Add(go, type, new Dictionary<Type, Component>());
+
+		// chain: the components being filled above this one; a reference to one of their classes points back at it.
+		static Component Add(GameObject go, Type type, Dictionary<Type, Component> chain)
+		{
+			if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
+			if (type == typeof(Transform)) return go.transform;
+			EngineHost.BeginBatch();
+			try {
+				var c = (Component)New(type);
+				c.gameObject = go;
+				chain = new Dictionary<Type, Component>(chain) { [type] = c };
+				Fill(c, go, chain);
+				go.Attach(c);
+				return c;
+			} finally {
+				EngineHost.EndBatch();
+			}
+		}
+
+		// As the engine makes a script: with its parameterless constructor, else the one with fewest parameters, given defaults.
+		static object New(Type t)
+		{
+			ConstructorInfo[] ctors = t.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			ConstructorInfo ctor = ctors.OrderBy(x => x.GetParameters().Length).First();
+			return ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray());
+		}
+
+		static void Fill(object o, GameObject go, Dictionary<Type, Component> chain)
+		{
+			for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType) {
+				foreach (FieldInfo f in t.GetFields(Fields)) {
+					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+					if (f.Name.Contains("<")) continue;	// compiler-made backing fields are not serialized
+					bool hidden = f.IsDefined(typeof(HideInInspector));
+					object v = f.GetValue(o);
+					Type ft = f.FieldType;
+					string[] list = Lists?.Invoke(t.Name + "." + f.Name);
+					if (list != null && ElementType(ft) is Type et) {
+						f.SetValue(o, Positional(ft, et, f.Name, list, go, chain));
+					} else if (v != null) {
+						continue;
+					} else if (ft == typeof(string)) {
+						f.SetValue(o, "");
+					} else if (ft.IsArray) {
+						f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+					} else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) {
+						f.SetValue(o, Activator.CreateInstance(ft));
+					} else if (hidden) {
+						continue;	// nobody could assign it in the editor: it stays as code left it
+					} else if (typeof(Object).IsAssignableFrom(ft)) {
+						f.SetValue(o, Reference(ft, f.Name, go, chain));
+					} else if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && !chain.ContainsKey(ft)) {
+						object n = Activator.CreateInstance(ft);
+						Fill(n, go, new Dictionary<Type, Component>(chain) { [ft] = null });
+						f.SetValue(o, n);
+					}
+				}
+			}
+		}
+
+		static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+
+		static object Positional(Type ft, Type et, string field, string[] classes, GameObject go, Dictionary<Type, Component> chain)
+		{
+			IList l = ft.IsArray ? Array.CreateInstance(et, classes.Length) : (IList)Activator.CreateInstance(ft);
+			for (int i = 0; i < classes.Length; i++) {
+				GameObject child = Make(classes[i] ?? field + i, go.transform);
+				Type ct = classes[i] == null ? null : Find(classes[i]);
+				Component c = ct != null ? Add(child, ct, chain) : null;
+				object e = et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : c ?? (object)Add(child, et, chain);
+				if (ft.IsArray) l[i] = e; else l.Add(e);
+			}
+			return l;
+		}
+
+		static object Reference(Type ft, string field, GameObject go, Dictionary<Type, Component> chain)
+		{
+			if (ft == typeof(GameObject)) return Make(field, go.transform);
+			if (ft == typeof(Transform)) return Make(field, go.transform).transform;
+			if (!typeof(Component).IsAssignableFrom(ft)) return Blank(ft, "");
+			foreach (Component up in chain.Values) if (ft.IsInstanceOfType(up)) return up;
+			return chain.ContainsKey(ft) || ft.IsAbstract ? null : Add(Make(field, go.transform), ft, chain);
+		}
+
+		// A blank asset of the asked type (missing art, sound, skeleton data, text).
+		public static Object Blank(Type t, string name)
+		{
+			Object o;
+			if (t == typeof(Texture2D) || t == typeof(Texture)) o = new Texture2D(2, 2);
+			else if (t == typeof(Material)) o = new Material((Shader)null);
+			else if (t == typeof(TextAsset)) o = new TextAsset(name, new byte[0]);
+			else if (!t.IsAbstract && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) o = (Object)Activator.CreateInstance(t, true);
+			else return null;
+			o.name = name;
+			return o;
+		}
+
+		// A class of the game or of the stand-ins, by its full name.
+		public static Type Find(string name)
+		{
+			foreach (Assembly a in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Placeholder).Assembly).Assemblies) {
+				Type t = a.GetType(name);
+				if (t != null) return t;
+			}
+			return null;
+		}
+	}
+}
