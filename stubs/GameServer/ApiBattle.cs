@@ -5,13 +5,16 @@ using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer {
+	// Player numbers the header, the shop and the menus share: whichever part's file lands first keeps them, drop the rest.
 	public partial class Player {
+		public int GameMoney { get; set; }
 		public int? Stamina { get; set; }
 		public int? MaxStamina { get; set; }
-		public long GameMoney { get; set; }
-		public int AbilityPoint { get; set; }
-		// "type:id" -> count of the items battles gave.
+		// "type:id" -> count of the player's items.
 		public Dictionary<string, int> Items { get; set; }
+	}
+
+	public partial class Player {
 		// "questId-stageId" of every stage cleared.
 		public List<string> ClearedStages { get; set; }
 		// The last battle's result (result_data), and whether its rewards are in the state yet.
@@ -57,8 +60,8 @@ namespace GameServer {
 						["enabled_play"] = open ? 1 : 0, ["highlight_type"] = open && !clear ? 2 : 0, ["stamina"] = s["stamina"].GetValue<int>(),
 						["is_clear"] = clear ? 1 : 0, ["is_new"] = open && !clear ? 1 : 0, ["progress"] = 0,
 						["wave_size"] = s["waves"].AsArray().Count, ["name"] = s["name"].ToString(), ["stage_type"] = s["stage_type"].GetValue<int>(),
-						["background_id"] = s["background_id"].GetValue<int>(), ["advantageous_attributes"] = Keyed(s["advantageous_attributes"]),
-						["rewards"] = Keyed(s["rewards"]), ["first_rewards"] = Keyed(s["first_rewards"]) };
+						["background_id"] = s["background_id"].GetValue<int>(), ["advantageous_attributes"] = RewardList(s["advantageous_attributes"]),
+						["rewards"] = RewardList(s["rewards"]), ["first_rewards"] = RewardList(s["first_rewards"]) };
 					if (s["banner_name"] != null) o["banner_name"] = s["banner_name"].ToString();
 					stages[stages.Count.ToString()] = o;
 					open = clear;
@@ -104,7 +107,7 @@ namespace GameServer {
 		}
 
 		// A JSON list as the client reads it: an object keyed "0", "1", ...
-		internal static JsonObject Keyed(JsonNode list) {
+		internal static JsonObject RewardList(JsonNode list) {
 			var o = new JsonObject();
 			if (list is JsonArray a) foreach (JsonNode n in a) o[o.Count.ToString()] = n?.DeepClone();
 			return o;
@@ -116,12 +119,11 @@ namespace GameServer {
 			JsonObject r = p.BattleResult;
 			if (r == null) return null;
 			if (!p.BattleResultApplied) {
-				p.GameMoney += r["game_money"].GetValue<long>();
+				p.GameMoney += r["game_money"].GetValue<int>();
 				foreach (string list in new[] { "rewards", "clear_rewards" })
 					foreach (var kv in r[list].AsObject()) {
 						int type = kv.Value["item_type"].GetValue<int>(), cnt = kv.Value["item_cnt"].GetValue<int>();
 						if (type == 5) p.GameMoney += cnt;
-						else if (type == 6) p.AbilityPoint += cnt;
 						else {
 							string item = type + ":" + kv.Value["item_id"];
 							p.Items[item] = p.Items.GetValueOrDefault(item) + cnt;
@@ -139,7 +141,7 @@ namespace GameServer {
 		internal static void SetBattleResult(Player p, JsonObject result, JsonNode firstRewards) {
 			SeedBattle(p);
 			string stage = result["quest_id"] + "-" + result["stage_id"];
-			result["clear_rewards"] = p.ClearedStages.Contains(stage) ? new JsonObject() : Keyed(firstRewards);
+			result["clear_rewards"] = p.ClearedStages.Contains(stage) ? new JsonObject() : RewardList(firstRewards);
 			p.BattleResult = result;
 			p.BattleResultApplied = false;
 		}

@@ -655,7 +655,7 @@ namespace GameServer {
 					var result = new JsonObject { ["battle_group_id"] = id, ["quest_id"] = int.Parse(questId), ["stage_id"] = int.Parse(stageId),
 						["name"] = stage["name"].ToString(), ["game_money"] = money, ["marriage_bonus_ability_point"] = 0,
 						["kitsuneko_bonus_ability_point"] = 0, ["propose_bonus_ability_point"] = 0, ["friend_bonus_ability_point"] = 0,
-						["err_max_number_item"] = false, ["rewards"] = Api.Keyed(stage["rewards"]),
+						["err_max_number_item"] = false, ["rewards"] = Api.RewardList(stage["rewards"]),
 						["user_list"] = userList.DeepClone(), ["synchro_list"] = synchro.DeepClone() };
 					Api.SetBattleResult(p, result, stage["first_rewards"]);
 				}

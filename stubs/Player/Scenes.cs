@@ -7,6 +7,20 @@ public static class Scenes
 	// For a field of a component type the class is that component's (or a subclass of it).
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
 		{ "SceneLogin.PageList", new[] { "SceneLoginSplash", "SceneLoginHeadsUp", "SceneLoginUseRulesConsent", "SceneLoginUseRules", "SceneLoginNoConsent" } },
+		// Battles (jobs E): pages by SceneSoloSelect.Page, the six quest buttons (Fire .. Special), ten areas a page.
+		{ "SceneSoloSelect.PageList", new string[3] },
+		{ "SoloStageSelect.grayBG", new string[6] },
+		{ "SoloStageSelect.AreaPoint", new[] { "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel" } },
+		{ "SoloAreaSelect.AreaButton", new string[10] },
+		{ "SoloAreaSelect.AreaWhite", new string[10] },
+		{ "SoloAreaSelect.AreaOrange", new string[10] },
+		{ "SoloAreaSelect.AreaPurple", new string[10] },
+		{ "SoloAreaSelect.BtnAreaGray", new string[10] },
+		{ "SoloAreaSelect.AreaNumber", new[] { "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel" } },
+		{ "SoloAreaSelect.ImgClear", new string[10] },
+		{ "SoloAreaSelect.ImgNew", new string[10] },
+		{ "SoloConfirmation.Attribute", new string[5] },
+		{ "SoloConfirmation.textureAttach", new[] { "OmIconTextureAttach", "OmIconTextureAttach", "OmIconTextureAttach" } },
 	};
 
 	// Scene name -> the components its SceneRoot carries beside the scene's class.
