@@ -1090,6 +1090,7 @@ public class HeaderMenu : MonoBehaviour
 
             // Indicator表示停止
             GameManager.CloseIndicator();
+            optionApi = null;
         }
     }
 

@@ -126,11 +126,11 @@ public class LobbyNotice : MonoBehaviour {
 					PopupList [0].gameObject.SetActive (false);
 					OnDetailPopupOpen ();
 					DetailPageSetupBanner (linkStr);
-					GameManager.CloseIndicator ();
 					break;
 				}
 			}
 		}
+		GameManager.CloseIndicator ();
 	}
 
 	/// <summary>

@@ -381,7 +381,7 @@ public class PresentBox : MonoBehaviour
                         }
                         if (Receiveds.Contains("total_coin"))
                         {
-                            Header.GetInstance().SetCoin(Torteza.JsonAccessor.TryGetValueJ(Receiveds, "total_coin", 0));
+                            Header.GetInstance().SetTotalCoin(Torteza.JsonAccessor.TryGetValueJ(Receiveds, "total_coin", 0));
                         }
                         Receiveds receiveds = new Receiveds();
                         receiveds.itemID = Torteza.JsonAccessor.TryGetValueJ(Receiveds, "item_id", 0);
@@ -502,6 +502,7 @@ public class PresentBox : MonoBehaviour
 
                     if (jdata.Contains("recovery_list"))
                     {
+                        StaminaRecovery.Clear();
                         // A top-level "false" key in the reply skips the recovery list.
                         if (!jdata.Contains("false"))
                         {

@@ -435,6 +435,14 @@ public class SceneLobby : NativeBaseScene
 	/// </summary>
 	public void OnAbilityBordButton()
 	{
+		//暗転開始
+		GameManager.EndFade();
+		GameManager.PlayFade(GameManager.Fade.BlackOut, 0.15f, ChangeSceneAbilityBord);
+	}
+
+	private void ChangeSceneAbilityBord()
+	{
+		GameManager.ChangeScene(GameManager.Scene.AbirityBord, GameManager.Fade.None, 0.5f, 0.0f, true);
 	}
 
 	/// <summary>
@@ -517,6 +525,14 @@ public class SceneLobby : NativeBaseScene
 
 	public void OnChangeKitsunekoScene()
 	{
+		//暗転開始
+		GameManager.EndFade();
+		GameManager.PlayFade(GameManager.Fade.BlackOut, 0.15f, ChangeSceneKitsuneko);
+	}
+
+	private void ChangeSceneKitsuneko()
+	{
+		GameManager.ChangeScene(GameManager.Scene.Kitsuneko, GameManager.Fade.None, 0.5f, 0.0f, true);
 	}
 
 	// マッチングしますか？ダイアログを開く
@@ -796,6 +812,16 @@ public class SceneLobby : NativeBaseScene
 							{
 								reward.rarity = int.Parse(rewardInfo["rarity"].ToString());
 							}
+							// 次の累計ボーナス
+							IDictionary nextInfo = rewardInfo["next_highlight"] as IDictionary;
+							if (nextInfo != null)
+							{
+								reward.nextHighlight = new LoginBonusNextHighlight();
+								reward.nextHighlight.id = JsonAccessor.TryGetValueJ(nextInfo, "id", 0);
+								reward.nextHighlight.type = JsonAccessor.TryGetValueJ(nextInfo, "type", 0);
+								reward.nextHighlight.count = JsonAccessor.TryGetValueJ(nextInfo, "cnt", 0);
+								reward.nextHighlight.day = JsonAccessor.TryGetValueJ(nextInfo, "day", 0);
+							}
 
 							loginBonusRewardList.Add(reward);
 						}
@@ -821,6 +847,50 @@ public class SceneLobby : NativeBaseScene
 						BattleTutorialIcon.SetActive(false);
 					}
 				}
+
+				// イケイケゾーン中はBGMを変える
+				isIkeikeZone = JsonAccessor.TryGetValueJ(homeResult, "is_ikeike_zone", 0) > 0;
+
+				// ログインボーナスのシート情報
+				IDictionary sheetDic = homeResult["login_bonus_sheet_info_list"] as IDictionary;
+				if (sheetDic != null)
+				{
+					foreach (string sheetStr in sheetDic.Keys)
+					{
+						IDictionary sheetInfo = sheetDic[sheetStr] as IDictionary;
+						LoginBonusSheetInfo sheet = new LoginBonusSheetInfo();
+						sheet.name = JsonAccessor.TryGetValueJ<string>(sheetInfo, "name", null);
+						sheet.loginBonusId = JsonAccessor.TryGetValueJ(sheetInfo, "login_bonus_id", 0);
+						sheet.loginBonusType = JsonAccessor.TryGetValueJ(sheetInfo, "login_bonus_type", 0);
+						sheet.startTime = JsonAccessor.TryGetValueJ<string>(sheetInfo, "start_time", null);
+						sheet.endTime = JsonAccessor.TryGetValueJ<string>(sheetInfo, "end_time", null);
+						sheet.currentSheet = ParseLoginBonusSheet(sheetInfo["current_sheet"] as IDictionary);
+						sheet.nextSheet1 = ParseLoginBonusSheet(sheetInfo["next_sheet1"] as IDictionary);
+						sheet.nextSheet2 = ParseLoginBonusSheet(sheetInfo["next_sheet2"] as IDictionary);
+						loginBonusSheetInfoList.Add(sheet);
+					}
+				}
+
+				// ミッション達成報酬
+				IDictionary missionInfo = homeResult["mission_reward"] as IDictionary;
+				if (missionInfo != null)
+				{
+					MissionReward.flag = true;
+					MissionReward.id = JsonAccessor.TryGetValueJ(missionInfo, "id", 0);
+					MissionReward.category = JsonAccessor.TryGetValueJ(missionInfo, "category", 0);
+					MissionReward.clearCnt = JsonAccessor.TryGetValueJ(missionInfo, "clear_cnt", 0);
+					MissionReward.itemType = JsonAccessor.TryGetValueJ(missionInfo, "item_type", 0);
+					MissionReward.itemId = JsonAccessor.TryGetValueJ(missionInfo, "item_id", 0);
+					MissionReward.itemCnt = JsonAccessor.TryGetValueJ(missionInfo, "item_cnt", 0);
+					MissionReward.level = JsonAccessor.TryGetValueJ(missionInfo, "level", 0);
+					MissionReward.eventID = JsonAccessor.TryGetValueJ(missionInfo, "event_id", 0);
+					MissionReward.avatarCategory = JsonAccessor.TryGetValueJ(missionInfo, "avatar_category", 0);
+					MissionReward.rarity = JsonAccessor.TryGetValueJ(missionInfo, "rarity", 0);
+					MissionReward.normalCnt = JsonAccessor.TryGetValueJ(missionInfo, "normal_cnt", 0);
+					MissionReward.dailyCnt = JsonAccessor.TryGetValueJ(missionInfo, "daily_cnt", 0);
+					MissionReward.stampCnt = JsonAccessor.TryGetValueJ(missionInfo, "stamp_cnt", 0);
+					MissionReward.mngID = JsonAccessor.TryGetValueJ(missionInfo, "mng_id", string.Empty);
+				}
 			}
 
 		}
@@ -829,6 +899,32 @@ public class SceneLobby : NativeBaseScene
 		isConnecting = false;
 		GameManager.CloseIndicator();
 
+	}
+
+	// ログインボーナスの1シート分の報酬
+	private static List<LoginBonusSheetReward> ParseLoginBonusSheet(IDictionary sheetDic)
+	{
+		List<LoginBonusSheetReward> list = new List<LoginBonusSheetReward>();
+		if (sheetDic == null)
+		{
+			return list;
+		}
+		foreach (string key in sheetDic.Keys)
+		{
+			IDictionary info = sheetDic[key] as IDictionary;
+			LoginBonusSheetReward reward = new LoginBonusSheetReward();
+			reward.id = JsonAccessor.TryGetValueJ(info, "id", 0);
+			reward.type = JsonAccessor.TryGetValueJ(info, "type", 0);
+			reward.count = JsonAccessor.TryGetValueJ(info, "cnt", 0);
+			reward.day = JsonAccessor.TryGetValueJ(info, "day", 0);
+			reward.isHighlite = JsonAccessor.TryGetValueJ(info, "highlight", 0);
+			reward.isClear = JsonAccessor.TryGetValueJ(info, "is_clear", 0) > 0;
+			reward.equipmentType = JsonAccessor.TryGetValueJ(info, "avatar_category", 0);
+			reward.manageId = JsonAccessor.TryGetValueJ<string>(info, "mng_id", null);
+			reward.rarity = JsonAccessor.TryGetValueJ(info, "rarity", 0);
+			list.Add(reward);
+		}
+		return list;
 	}
 
 	// ホームバナーのデータ取得
