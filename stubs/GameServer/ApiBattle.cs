@@ -5,15 +5,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer {
-	// Player numbers the header, the shop and the menus share: whichever part's file lands first keeps them, drop the rest.
-	public partial class Player {
-		public int GameMoney { get; set; }
-		public int? Stamina { get; set; }
-		public int? MaxStamina { get; set; }
-		// "type:id" -> count of the player's items.
-		public Dictionary<string, int> Items { get; set; }
-	}
-
 	public partial class Player {
 		// "questId-stageId" of every stage cleared.
 		public List<string> ClearedStages { get; set; }
@@ -23,8 +14,6 @@ namespace GameServer {
 	}
 
 	public static partial class Api {
-		static JsonObject BattleData => State.Data["battle"].AsObject();
-
 		// null: not a path of this part.
 		static JsonObject Battle(string path, JsonObject post, JsonObject get, State state) {
 			if (!path.StartsWith("api_quest/") && !path.StartsWith("api_battle/")) return null;
@@ -88,10 +77,9 @@ namespace GameServer {
 			}
 		}
 
+		// Stamina, money and items are the lobby's numbers, seeded as the lobby seeds them.
 		static void SeedBattle(Player p) {
-			p.Stamina ??= BattleData["stamina"].GetValue<int>();
-			p.MaxStamina ??= BattleData["max_stamina"].GetValue<int>();
-			p.Items ??= new Dictionary<string, int>();
+			SeedLobby(p);
 			p.ClearedStages ??= new List<string>();
 		}
 
