@@ -16,13 +16,15 @@ namespace Spine.Unity {
 		SkeletonData skeletonData;
 
 		// Skeleton files are not read: the data is empty but for what every exported skeleton has,
-		// a "root" bone and a "default" skin. Animations looked up by name come back empty (duration 0).
+		// a "root" bone and a "default" skin, and one animation (empty) for callers that set up on the first one.
+		// Animations looked up by name come back empty (duration 0).
 		public SkeletonData GetSkeletonData(bool quiet) {
 			if (skeletonData == null) {
 				skeletonData = new SkeletonData { Name = name };
 				skeletonData.Bones.Add(new BoneData("root", null));
 				skeletonData.DefaultSkin = new Skin("default");
 				skeletonData.Skins.Add(skeletonData.DefaultSkin);
+				skeletonData.Animations.Add(new Animation("animation", 0));
 			}
 			return skeletonData;
 		}
