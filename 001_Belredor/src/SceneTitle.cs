@@ -102,6 +102,7 @@ public class SceneTitle : NativeBaseScene
                 // no popup shown.
                 if ( ConnectApiConfrim.State == Torteza.Net.ApiConnect.STATE_SUCCESS )
                 {
+                    Confrim = new DataTakeoverConfrim();
                     string  jsonStr = ConnectApiConfrim.ResponseJson;
                     IDictionary json = MiniJSON.Json.Deserialize(jsonStr) as IDictionary;
                     if ( json != null )
@@ -129,8 +130,6 @@ public class SceneTitle : NativeBaseScene
                             }
                         }
                     }
-                    // Confrim keeps values from any earlier check, so a stale key can still pick
-                    // the SECRET_CODE popup if this response lacks one.
                     if(  string.IsNullOrEmpty(Confrim.migrationKey) )
                     {
                         this.PopupDataTakeover.OpenPopup(TitlePopupDataTakeover.Popup.SECRET_CODE_ERROR);

@@ -26,7 +26,7 @@ public class TitlePopupCacheClear : MonoBehaviour
 		nowPopup = selectPopup;
 		if ( selectPopup != Popup.END )
 		{
-			PopupList[ (int)selectPopup ].OpenDefault( null );
+			PopupList[ (int)selectPopup ].OpenDefault( Torteza.Resource.ResourceManager.ClearAllCacheAssetFile );
 		}
 	}
 

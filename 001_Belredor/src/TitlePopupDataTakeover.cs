@@ -207,13 +207,14 @@ public class TitlePopupDataTakeover : MonoBehaviour
 
 
 	/// <summary>
-	/// nowPopup is left unchanged here; callers that close for good set it to END themselves.
+	/// Closing the open popup resets nowPopup to END; callers that go on to another popup open it after.
 	/// </summary>
 	public void ClosePopup( Popup selectPopup )
 	{
 		if ( selectPopup != Popup.END )
 		{
 			PopupList[ (int)selectPopup ].Close( null );
+			if ( nowPopup == selectPopup ) nowPopup = Popup.END;
  		}
 	}
 	

@@ -52,8 +52,8 @@ public class NativeSystemInfo : MonoBehaviour
 			}
 
 			// Takes the first three characters, for example "4.4.2" gives "4.4" and 4.4, while a
-			// string shorter than three characters is cut to its first character.
-			int nLast = _DeviceOs.Length >= 3 ? 3 : 1;
+			// shorter string such as "10" is taken whole.
+			int nLast = _DeviceOs.Length >= 3 ? 3 : _DeviceOs.Length;
 			string str = _DeviceOs.Substring(0 , nLast);
 			// A failed parse, for example "10." being unparsable is not the case but "4.x" is,
 			// gives 0 just like an empty value.
@@ -292,9 +292,9 @@ public class NativeSystemInfo : MonoBehaviour
 	/// </param>
 	public int CompareDeviceVersion( string version )
 	{
-		// System.Version throws when DeviceOs is empty or not dotted numbers, for example before
-		// GetInstance(int) has run.
-		var currentVer = new System.Version( DeviceOs );
+		// System.Version throws when DeviceOs is empty or not numbers, for example before
+		// GetInstance(int) has run; a version without a dot such as "10" is read as "10.0".
+		var currentVer = new System.Version( DeviceOs.Contains( "." ) ? DeviceOs : DeviceOs + ".0" );
 		var targetVer = new System.Version( version );
 
 		//System.Version.CompareToでバージョンの比較を行う。

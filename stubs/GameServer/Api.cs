@@ -72,6 +72,8 @@ namespace GameServer {
 
 		static JsonObject Answer(string path, JsonObject post, JsonObject get, State state) {
 			string web = "https://127.0.0.1:" + Program.Port;
+			if (state.Maintenance.Active && path != "api_account/get-domain" && path != "api_maintenance/notice")
+				return Fail(503, "under maintenance");
 			switch (path) {
 			case "api_account/get-domain":
 				return Ok(("web_api_url", web), ("img_url", web + "/img"),
@@ -109,8 +111,31 @@ namespace GameServer {
 				return Ok(("store_url", web + "/store"), ("inquiry_url", web + "/inquiry"));
 			case "api_maintenance/notice": {
 				Maintenance m = state.Maintenance;
-				return Ok(("is_maintenance", m.IsMaintenance), ("maintenance_time", m.MaintenanceTime), ("info_link_id", m.InfoLinkId));
+				return Ok(("is_maintenance", m.Active ? 1 : 0), ("maintenance_time", m.Until.ToString("yyyy/MM/dd HH:mm") + "まで"), ("info_link_id", m.InfoLinkId));
 			}
+			case "api_migration/confrim": {
+				// A key for the logged-in player to take its data to another device (kept until used).
+				Player p = state.BySession(Str(post, "session_id"));
+				if (p == null) return Fail(401, "not logged in");
+				p.MigrationKey ??= Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(4));
+				state.Save();
+				return Ok(("migration", new JsonObject { ["next_active_time_at"] = p.RegistDate.AddDays(30).ToString("yyyy/MM/dd HH:mm"),
+					["migration_key"] = p.MigrationKey, ["regist_date"] = p.RegistDate.ToString("yyyy/MM/dd"), ["user_id"] = int.Parse(p.UserId) }));
+			}
+			case "api_migration/execute": {
+				// The device asking takes over the player whose id and key it gives.
+				Player me = state.BySession(Str(post, "session_id")), p = state.ById(Str(post, "user_id"));
+				string key = Str(post, "migration_key");
+				if (p == null || string.IsNullOrEmpty(key) || !string.Equals(key, p.MigrationKey, StringComparison.OrdinalIgnoreCase))
+					return Fail(1032, "wrong user id or migration key");
+				if (me == p) return Fail(1030, "this device already has that player");
+				p.MigrationKey = null;
+				p.SessionId = State.NewToken();
+				state.Save();
+				return Ok(("migration", new JsonObject { ["auth_token_id"] = p.AuthTokenId, ["session_id"] = p.SessionId }));
+			}
+			case "api_migration/finish":
+				return state.ByToken(Str(post, "auth_token_id")) != null ? Ok() : Fail(1032, "unknown token");
 			default:
 				// The parts of the game (each in its own file), then api_account/game-start and any unknown path.
 				return Lobby(path, post, get, state) ?? Menus(path, post, get, state) ?? Shop(path, post, get, state)

@@ -17,19 +17,21 @@ namespace GameServer {
 		public static int Port;
 		static readonly object logLock = new object();
 
-		// Usage: GameServer --port PORT [--state PATH]   (port 0 = any free port)
+		// Usage: GameServer --port PORT [--state PATH] [--maintenance SECONDS]   (port 0 = any free port)
 		public static async Task<int> Main(string[] args) {
-			int port = -1;
+			int port = -1, maintenance = 0;
 			string statePath = Path.Combine(Directory.GetCurrentDirectory(), "gameserver-state.json");
 			for (int i = 0; i + 1 < args.Length; i++) {
 				if (args[i] == "--port" && int.TryParse(args[i + 1], out int p)) port = p;
 				else if (args[i] == "--state") statePath = args[i + 1];
+				else if (args[i] == "--maintenance" && int.TryParse(args[i + 1], out int m)) maintenance = m;
 			}
 			if (port < 0 || port > 65535) {
-				Console.Error.WriteLine("usage: GameServer --port PORT [--state PATH]");
+				Console.Error.WriteLine("usage: GameServer --port PORT [--state PATH] [--maintenance SECONDS]");
 				return 2;
 			}
 			State state = State.Load(statePath);
+			state.Maintenance.Until = DateTime.Now.AddSeconds(maintenance);
 
 			var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { Args = new string[0] });
 			builder.Logging.ClearProviders();

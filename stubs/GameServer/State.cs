@@ -7,6 +7,7 @@ using System.Security.Cryptography;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 
 namespace GameServer {
 	public class Part {
@@ -38,15 +39,18 @@ namespace GameServer {
 		public int KitsunekoAttribute { get; set; } = 2;
 		public bool VisibleHead { get; set; } = true;
 		public string SelfIntroduction { get; set; } = "";
+		public DateTime RegistDate { get; set; } = DateTime.Now;
+		public string MigrationKey { get; set; }
 		public Dictionary<string, Dictionary<string, int>> DexterityList { get; set; }
 		public Dictionary<string, Dictionary<string, int>> AttributeList { get; set; }
 		public Dictionary<string, Part> Avatar { get; set; }
 	}
 
+	// Maintenance lasts until the time the server was started with (--maintenance SECONDS); its notice is InfoLinkId.
 	public class Maintenance {
-		public int IsMaintenance { get; set; }
-		public string MaintenanceTime { get; set; } = "";
-		public int InfoLinkId { get; set; }
+		[JsonIgnore] public DateTime Until { get; set; }
+		[JsonIgnore] public bool Active => DateTime.Now < Until;
+		public int InfoLinkId { get; set; } = 1;
 	}
 
 	public partial class State {

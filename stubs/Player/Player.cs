@@ -22,7 +22,7 @@ public static class Player
 		{ "AvatarTest", "SceneDebugAvatar" },
 	};
 
-	// usage: Player [scene=Main] [server address host:port] [frames=600] [--tap Class.Method[:arg,...]]... [--tap-wait N]
+	// usage: Player [scene=Main] [server address host:port] [frames=600] [--tap [Path/]Class.Method[:arg,...]]... [--tap-wait N]
 	public static int Main(string[] args)
 	{
 		var plain = new List<string>();
@@ -52,6 +52,7 @@ public static class Player
 			Torteza.AppConfig.SetCustomAppDomain(address);
 		}
 		Placeholder.Lists = key => Scenes.Lists.TryGetValue(key, out string[] l) ? l : null;
+		Animator.Transitions = Scenes.Transitions;
 		EngineHost.SceneBuilder = Build;
 		SceneManager.LoadScene(sceneName);
 	}
@@ -106,7 +107,11 @@ public static class Player
 		// Calls the method on an active, started instance of the class; false while there is none.
 		public bool TryRun()
 		{
-			MonoBehaviour target = EngineHost.Behaviours().FirstOrDefault(b => b.GetType().Name == Class && EngineHost.IsStarted(b));
+			// "Path/Class" picks the instance whose object's path ends with Path (one of many dialogs, say).
+			int slash = Class.LastIndexOf('/');
+			string cls = Class.Substring(slash + 1), path = slash < 0 ? null : "/" + Class.Substring(0, slash);
+			MonoBehaviour target = EngineHost.Behaviours().FirstOrDefault(b => b.GetType().Name == cls && EngineHost.IsStarted(b)
+				&& (path == null || ("/" + Path(b.transform)).EndsWith(path)));
 			if (target == null) {
 				return false;
 			}

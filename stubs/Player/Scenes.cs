@@ -3,10 +3,22 @@ using System.Collections.Generic;
 
 public static class Scenes
 {
-	// "Class.field" -> one placeholder per position, carrying the class named (null: a plain placeholder object).
+	// "Class.field" -> one placeholder per position, carrying the class named (null: a plain placeholder object);
+	// "Name:Class" also names the placeholder; "@field" is the object of another serialized field of the same component.
 	// For a field of a component type the class is that component's (or a subclass of it).
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
 		{ "SceneLogin.PageList", new[] { "SceneLoginSplash", "SceneLoginHeadsUp", "SceneLoginUseRulesConsent", "SceneLoginUseRules", "SceneLoginNoConsent" } },
+		{ "TitlePopupDataTakeover.PopupList", new[] { "EXPLANATION:OmModalDialog", "TAKEOVER_SELECT:OmModalDialog", "SECRET_CODE_JUDGE:OmModalDialog",
+			"SECRET_CODE:OmModalDialog", "SECRET_CODE_ERROR:OmModalDialog", "CODE_INPUT:OmModalDialog", "CONFILRMATION:OmModalDialog",
+			"COMPLET:OmModalDialog", "COMPLET_ERROR:OmModalDialog", "CODE_INPUT_ERROR:OmModalDialog" } },
+		{ "TitlePopupCacheClear.PopupList", new[] { "CACHE_CLEAR:OmModalDialog" } },
+		{ "SceneMaintenance.PageList", new[] { "@Maintenance", "@Notice" } },
+	};
+
+	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.
+	public static readonly Dictionary<string, string> Transitions = new Dictionary<string, string> {
+		{ "Open", "Stop" },
+		{ "Close", "End" },
 	};
 
 	// Scene name -> the components its SceneRoot carries beside the scene's class.

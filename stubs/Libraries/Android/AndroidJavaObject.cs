@@ -56,6 +56,7 @@ namespace UnityEngine {
 			case "net.gree.unitywebview.WebViewPlugin":
 				// draws nothing; keeps what it is told (url, margins, visibility, cookies...)
 				o.state[m] = a;
+				if (m == "LoadURL") Debug.Log("[WebView] " + a[0]);
 				return m == "GetWebViewVersion" ? string.Empty : null;
 			case "com.seltaria.sousei.localpush.LocalPushPlugin":
 				if (m == "setNotification" || m == "cancelNotification") {

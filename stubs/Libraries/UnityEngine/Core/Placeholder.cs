@@ -53,6 +53,7 @@ namespace UnityEngine
 
 		static void Fill(object o, GameObject go, Dictionary<Type, Component> chain)
 		{
+			var lists = new List<(FieldInfo f, Type et, string[] classes)>();	// filled last, so that "@field" finds its object
 			for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(Fields)) {
 					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
@@ -62,7 +63,7 @@ namespace UnityEngine
 					Type ft = f.FieldType;
 					string[] list = Lists?.Invoke(t.Name + "." + f.Name);
 					if (list != null && ElementType(ft) is Type et) {
-						f.SetValue(o, Positional(ft, et, f.Name, list, go, chain));
+						lists.Add((f, et, list));
 					} else if (v != null) {
 						continue;
 					} else if (ft == typeof(string)) {
@@ -82,16 +83,27 @@ namespace UnityEngine
 					}
 				}
 			}
+			foreach ((FieldInfo f, Type et, string[] classes) in lists) f.SetValue(o, Positional(o, f.FieldType, et, f.Name, classes, go, chain));
 		}
 
 		static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
 
-		static object Positional(Type ft, Type et, string field, string[] classes, GameObject go, Dictionary<Type, Component> chain)
+		static object Positional(object o, Type ft, Type et, string field, string[] classes, GameObject go, Dictionary<Type, Component> chain)
 		{
 			IList l = ft.IsArray ? Array.CreateInstance(et, classes.Length) : (IList)Activator.CreateInstance(ft);
 			for (int i = 0; i < classes.Length; i++) {
-				GameObject child = Make(classes[i] ?? field + i, go.transform);
-				Type ct = classes[i] == null ? null : Find(classes[i]);
+				if (classes[i] != null && classes[i].StartsWith("@")) {
+					// "@field": the object another serialized field of the same component holds.
+					object v = o.GetType().GetField(classes[i].Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+					GameObject held = v as GameObject ?? (v as Component)?.gameObject;
+					object e0 = et == typeof(GameObject) ? held : et == typeof(Transform) ? held.transform : held.GetComponents<Component>().FirstOrDefault(et.IsInstanceOfType);
+					if (ft.IsArray) l[i] = e0; else l.Add(e0);
+					continue;
+				}
+				// "Name:Class" names the placeholder; "Class" alone names it after its class.
+				string[] nc = classes[i]?.Split(':');
+				GameObject child = Make(nc == null ? field + i : nc[0], go.transform);
+				Type ct = nc == null ? null : Find(nc[nc.Length - 1]);
 				Component c = ct != null ? Add(child, ct, chain) : null;
 				object e = et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : c ?? (object)Add(child, et, chain);
 				if (ft.IsArray) l[i] = e; else l.Add(e);
