@@ -23,13 +23,21 @@ namespace UnityEngine
 		byte[] data = new byte[0];
 		string err;
 		Texture2D tex;
+		AssetBundle bundle;
+		bool bundleRead;
 
 		public bool isDone => done;
 		public float progress => done ? 1f : 0f;
 		public string error => done ? err : null;
 		public byte[] bytes => done ? data : new byte[0];
 		public string text => done ? new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF') : "";
-		public AssetBundle assetBundle => null;
+		// The answer read once as a stand-in asset bundle (null when it is not one), as Unity keeps it.
+		public AssetBundle assetBundle {
+			get {
+				if (!bundleRead && done) { bundleRead = true; bundle = AssetBundle.Read(data); }
+				return bundle;
+			}
+		}
 		public override bool keepWaiting => !done;
 		public Texture2D texture {
 			get {
