@@ -43,6 +43,7 @@ namespace GameServer {
 					ctx.Response.StatusCode = 400;
 					return ctx.Response.WriteAsync("websocket transport only");
 				}
+				if (ctx.Request.Path.StartsWithSegments("/img")) return Files.Handle(ctx);
 				return Api.Handle(ctx, state);
 			});
 			await app.StartAsync();
