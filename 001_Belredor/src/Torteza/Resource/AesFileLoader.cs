@@ -336,6 +336,7 @@ namespace Torteza.Resource
 						cacheBundleRequest = null;
 						errorMsg = "AssetBundle Error: " + filePath;
 						isError = true;
+						isDone = true;
 					}
 					else
 					{
@@ -361,7 +362,14 @@ namespace Torteza.Resource
 							{
 								errorMsg = "AssetBundle Decode Break: " + filePath + "," + e.Message;
 								isError = true;
+								isDone = true;
 							}
+						}
+						else
+						{
+							errorMsg = "AssetBundle None TextAsset : " + assetName;
+							isError = true;
+							isDone = true;
 						}
 					}
 				}

@@ -311,8 +311,6 @@ namespace Torteza.Resource
 				{
 					string gotName = Path.GetFileNameWithoutExtension(this.filePath);
 					var bytesAsset = this.assetWWW.assetBundle.LoadAsset<TextAsset>(gotName);
-					// If that TextAsset is missing, neither isDone nor isError is set and no
-					// decode request starts, so the loader stays unfinished.
 					if (bytesAsset != null)
 					{
 						try
@@ -327,6 +325,11 @@ namespace Torteza.Resource
 							this.isDone = true;
 							this.isError = true;
 						}
+					}
+					else
+					{
+						this.isDone = true;
+						this.isError = true;
 					}
 					// The outer bundle is unloaded once its bytes are copied out; the decrypted
 					// copy is loaded as a separate bundle.

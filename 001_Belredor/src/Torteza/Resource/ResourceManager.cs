@@ -1053,14 +1053,14 @@ namespace Torteza.Resource
         }
 
         /// <summary>
-        /// The callback runs even when the data cannot be parsed; result then keeps the loader's
-        /// own value. The loader is disposed right after, so the callback must use its data
-        /// synchronously.
+        /// The callback runs even when the data cannot be parsed, then with result false. The
+        /// loader is disposed right after, so the callback must use its data synchronously.
         /// </summary>
         private static void OnLoadServerAssetList(bool result, AesBaseFileLoader loader)
         {
             if (serverListLoader != null)
             {
+                result = false;
                 TextAsset[] assets = serverListLoader.GetTextAssets();
                 if (assets != null && assets.Length > 0)
                 {
