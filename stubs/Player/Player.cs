@@ -35,6 +35,7 @@ public static class Player
 		if (address != null) {
 			Torteza.AppConfig.SetCustomAppDomain(address);
 		}
+		StreamingAssets.Build();
 		EngineHost.SceneBuilder = Build;
 		SceneManager.LoadScene(sceneName);
 	}
