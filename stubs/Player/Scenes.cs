@@ -7,6 +7,8 @@ public static class Scenes
 	// For a field of a component type the class is that component's (or a subclass of it).
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
 		{ "SceneLogin.PageList", new[] { "SceneLoginSplash", "SceneLoginHeadsUp", "SceneLoginUseRulesConsent", "SceneLoginUseRules", "SceneLoginNoConsent" } },
+		{ "SceneDownload.pageGameObjs", new string[] { null, null } },	// select type, download
+		{ "DownloadTipsImage.TipsImageObject", new string[] { null, null, null } },	// previous, current, next
 	};
 
 	// Scene name -> the components its SceneRoot carries beside the scene's class.
