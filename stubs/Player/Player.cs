@@ -53,6 +53,7 @@ public static class Player
 		}
 		Placeholder.Lists = key => Scenes.Lists.TryGetValue(key, out string[] l) ? l : null;
 		Animator.Transitions = Scenes.Transitions;
+		StreamingAssets.Build();
 		EngineHost.SceneBuilder = Build;
 		SceneManager.LoadScene(sceneName);
 	}

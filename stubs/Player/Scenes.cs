@@ -13,6 +13,8 @@ public static class Scenes
 			"COMPLET:OmModalDialog", "COMPLET_ERROR:OmModalDialog", "CODE_INPUT_ERROR:OmModalDialog" } },
 		{ "TitlePopupCacheClear.PopupList", new[] { "CACHE_CLEAR:OmModalDialog" } },
 		{ "SceneMaintenance.PageList", new[] { "@Maintenance", "@Notice" } },
+		{ "SceneDownload.pageGameObjs", new string[] { null, null } },	// select type, download
+		{ "DownloadTipsImage.TipsImageObject", new string[] { null, null, null } },	// previous, current, next
 	};
 
 	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.
