@@ -26,7 +26,7 @@ namespace GameServer {
 				bool multi = path.EndsWith("multi");
 				var quests = new JsonObject();
 				foreach (var (id, q) in Quests(multi ? 2 : 1)) {
-					int cleared = p.ClearedStages.Count(s => s.StartsWith(id + "-"));
+					int cleared = p.ClearedStages.Count(s => s.StartsWith(StageKey(multi, id, "")));
 					var o = new JsonObject { ["id"] = int.Parse(id), ["quest_type"] = q["quest_type"].GetValue<int>(), ["user_stage_id"] = cleared,
 						["enabled_play"] = p.ClearedStages.Count >= (q["open_condition_cnt"]?.GetValue<int>() ?? 0) ? 1 : 0,
 						["name"] = q["name"].ToString(), ["background_id"] = q["background_id"].GetValue<int>(),
@@ -39,13 +39,16 @@ namespace GameServer {
 			}
 			case "api_quest/list-stage":
 			case "api_quest/list-stage-multi": {
+				bool multi = path.EndsWith("multi");
 				string questId = Str(post, "quest_id");
-				if (!State.Data["quests"].AsObject().ContainsKey(questId ?? "")) return Fail(404, "no quest " + questId);
+				JsonNode quest = State.Data[multi ? "multi_quests" : "quests"][questId ?? ""];
+				if (quest == null) return Fail(404, "no quest " + questId);
 				var stages = new JsonObject();
 				bool open = true;
-				foreach (var (key, s) in Stages(questId)) {
-					bool clear = p.ClearedStages.Contains(key);
-					var o = new JsonObject { ["id"] = int.Parse(key.Split('-')[1]), ["quest_id"] = int.Parse(questId),
+				foreach (var (id, node) in quest["stages"].AsObject()) {
+					JsonObject s = node.AsObject();
+					bool clear = p.ClearedStages.Contains(StageKey(multi, questId, id));
+					var o = new JsonObject { ["id"] = int.Parse(id), ["quest_id"] = int.Parse(questId),
 						["enabled_play"] = open ? 1 : 0, ["highlight_type"] = open && !clear ? 2 : 0, ["stamina"] = s["stamina"].GetValue<int>(),
 						["is_clear"] = clear ? 1 : 0, ["is_new"] = open && !clear ? 1 : 0, ["progress"] = 0,
 						["wave_size"] = s["waves"].AsArray().Count, ["name"] = s["name"].ToString(), ["stage_type"] = s["stage_type"].GetValue<int>(),
@@ -58,9 +61,8 @@ namespace GameServer {
 				return Ok(("stage", stages));
 			}
 			case "api_battle/start": {
-				string key = Str(post, "quest_id") + "-" + Str(post, "quest_stage_id");
-				JsonObject s = State.Data["stages"][key]?.AsObject();
-				if (s == null) return Fail(404, "no stage " + key);
+				JsonObject s = FindStage(false, Str(post, "quest_id"), Str(post, "quest_stage_id"));
+				if (s == null) return Fail(404, "no stage " + Str(post, "quest_id") + "-" + Str(post, "quest_stage_id"));
 				int cost = s["stamina"].GetValue<int>();
 				if (p.Stamina < cost) return Fail(1003, "not enough stamina");
 				p.Stamina -= cost;
@@ -85,14 +87,16 @@ namespace GameServer {
 
 		// The quests of one quest type (1 solo, 2 multi, 3 honeymoon, 4 tutorial) in the game data's order.
 		internal static IEnumerable<(string, JsonObject)> Quests(int type) {
-			foreach (var kv in State.Data["quests"].AsObject())
+			foreach (var kv in State.Data[type == 2 ? "multi_quests" : "quests"].AsObject())
 				if (kv.Value["quest_type"].GetValue<int>() == type) yield return (kv.Key, kv.Value.AsObject());
 		}
 
-		internal static IEnumerable<(string, JsonObject)> Stages(string questId) {
-			foreach (var kv in State.Data["stages"].AsObject())
-				if (kv.Key.StartsWith(questId + "-")) yield return (kv.Key, kv.Value.AsObject());
+		internal static JsonObject FindStage(bool multi, string questId, string stageId) {
+			return State.Data[multi ? "multi_quests" : "quests"][questId ?? ""]?["stages"]?[stageId ?? ""]?.AsObject();
 		}
+
+		// How the player state names a stage: "questId-stageId", multi ones "m" + that.
+		internal static string StageKey(bool multi, string questId, string stageId) => (multi ? "m" : "") + questId + "-" + stageId;
 
 		// A JSON list as the client reads it: an object keyed "0", "1", ...
 		internal static JsonObject RewardList(JsonNode list) {
@@ -117,7 +121,7 @@ namespace GameServer {
 							p.Items[item] = p.Items.GetValueOrDefault(item) + cnt;
 						}
 					}
-				string stage = r["quest_id"] + "-" + r["stage_id"];
+				string stage = r["stage_key"].ToString();
 				if (!p.ClearedStages.Contains(stage)) p.ClearedStages.Add(stage);
 				p.BattleResultApplied = true;
 				state.Save();
@@ -128,7 +132,7 @@ namespace GameServer {
 		// A finished battle's result for one player; first-clear rewards only while the stage is not cleared yet.
 		internal static void SetBattleResult(Player p, JsonObject result, JsonNode firstRewards) {
 			SeedBattle(p);
-			string stage = result["quest_id"] + "-" + result["stage_id"];
+			string stage = result["stage_key"].ToString();
 			result["clear_rewards"] = p.ClearedStages.Contains(stage) ? new JsonObject() : RewardList(firstRewards);
 			p.BattleResult = result;
 			p.BattleResultApplied = false;

@@ -232,7 +232,7 @@ namespace GameServer {
 				id = (nextId++).ToString();
 				rooms[id] = this;
 			}
-			stage = State.Data["stages"][questId + "-" + stageId].AsObject();
+			stage = Api.FindStage(type == 3, questId, stageId);
 			waves = stage["waves"].AsArray();
 			money = stage["game_money"].GetValue<int>();
 			SetWave(0);
@@ -352,7 +352,7 @@ namespace GameServer {
 				int type = ev == "startSoloBattle" ? 1 : ev == "startHoneymoonBattle" ? 2 : 0;
 				string q = type == 1 ? SocketConn.Str(prms, "questId") : Api.Quests(type == 2 ? 3 : 4).First().Item1;
 				string s = type == 1 ? SocketConn.Str(prms, "questStageId") : "1";
-				if (!State.Data["stages"].AsObject().ContainsKey(q + "-" + s)) {
+				if (Api.FindStage(false, q, s) == null) {
 					await conn.Subscribe(SocketConn.Error(404, "no stage " + q + "-" + s));
 					return;
 				}
@@ -391,7 +391,7 @@ namespace GameServer {
 					return;
 				}
 				if (room == null) {
-					if (!State.Data["stages"].AsObject().ContainsKey(q + "-" + s)) {
+					if (Api.FindStage(true, q, s) == null) {
 						await conn.Subscribe(SocketConn.Error(404, "no stage " + q + "-" + s));
 						return;
 					}
@@ -652,7 +652,7 @@ namespace GameServer {
 				foreach (Member m in members.Where(m => m.Human && m.Conn != null)) {
 					Player p = state.ById(m.UserId);
 					if (p == null) continue;
-					var result = new JsonObject { ["battle_group_id"] = id, ["quest_id"] = int.Parse(questId), ["stage_id"] = int.Parse(stageId),
+					var result = new JsonObject { ["battle_group_id"] = id, ["stage_key"] = Api.StageKey(type == 3, questId, stageId),
 						["name"] = stage["name"].ToString(), ["game_money"] = money, ["marriage_bonus_ability_point"] = 0,
 						["kitsuneko_bonus_ability_point"] = 0, ["propose_bonus_ability_point"] = 0, ["friend_bonus_ability_point"] = 0,
 						["err_max_number_item"] = false, ["rewards"] = Api.RewardList(stage["rewards"]),

@@ -16,7 +16,8 @@ namespace Spine.Unity {
 		SkeletonData skeletonData;
 
 		// Skeleton files are not read: the data is empty but for what every exported skeleton has,
-		// a "root" bone and a "default" skin, and one animation (empty) for callers that set up on the first one.
+		// a "root" bone and a "default" skin, one slot showing a region of one atlas page (a blank material
+		// and texture), and empty animations for callers that set up on the first or play them by position.
 		// Animations looked up by name come back empty (duration 0).
 		public SkeletonData GetSkeletonData(bool quiet) {
 			if (skeletonData == null) {
@@ -24,7 +25,10 @@ namespace Spine.Unity {
 				skeletonData.Bones.Add(new BoneData("root", null));
 				skeletonData.DefaultSkin = new Skin("default");
 				skeletonData.Skins.Add(skeletonData.DefaultSkin);
-				skeletonData.Animations.Add(new Animation("animation", 0));
+				skeletonData.Slots.Add(new SlotData(0, "slot") { AttachmentName = "region" });
+				var page = new AtlasPage { name = name, rendererObject = new Material((Shader)null) { name = name, mainTexture = new Texture2D(2, 2) { name = name } } };
+				skeletonData.DefaultSkin.SetAttachment(0, "region", new RegionAttachment("region") { RendererObject = new AtlasRegion { name = "region", page = page } });
+				for (int i = 0; i < 24; i++) skeletonData.Animations.Add(new Animation("animation_" + i.ToString("D2"), 0));
 			}
 			return skeletonData;
 		}
