@@ -29,6 +29,11 @@ public static class Scenes
 		{ "SoloAreaSelect.ImgNew", new string[10] },
 		{ "SoloConfirmation.Attribute", new string[5] },
 		{ "SoloConfirmation.textureAttach", new[] { "OmIconTextureAttach", "OmIconTextureAttach", "OmIconTextureAttach" } },
+		// Multi select: pages by SceneMultiSelect.Page; attribute icons and reward icons of a stage.
+		{ "SceneMultiSelect.BackPageList", new string[3] },
+		{ "MultiSelectStageItem.Attribute", new[] { "UISprite", "UISprite", "UISprite", "UISprite", "UISprite" } },
+		{ "MultiSelectConfirmation.Attribute", new[] { "UISprite", "UISprite", "UISprite", "UISprite", "UISprite" } },
+		{ "MultiSelectConfirmation.textureAttach", new[] { "OmIconTextureAttach", "OmIconTextureAttach", "OmIconTextureAttach" } },
 	};
 
 	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.
