@@ -52,6 +52,7 @@ public static class Player
 			Torteza.AppConfig.SetCustomAppDomain(address);
 		}
 		Placeholder.Lists = key => Scenes.Lists.TryGetValue(key, out string[] l) ? l : null;
+		Placeholder.Components = key => Scenes.Components.TryGetValue(key, out string[] c) ? c : null;
 		Animator.Transitions = Scenes.Transitions;
 		StreamingAssets.Build();
 		EngineHost.SceneBuilder = Build;
@@ -105,14 +106,20 @@ public static class Player
 
 		public override string ToString() => Class + "." + Method;
 
-		// Calls the method on an active, started instance of the class; false while there is none.
-		public bool TryRun()
+		// An active, started instance of the class, or null. "Path/Class" picks the instance whose object's path
+		// ends with Path (one of many dialogs, say).
+		public MonoBehaviour Target()
 		{
-			// "Path/Class" picks the instance whose object's path ends with Path (one of many dialogs, say).
 			int slash = Class.LastIndexOf('/');
 			string cls = Class.Substring(slash + 1), path = slash < 0 ? null : "/" + Class.Substring(0, slash);
-			MonoBehaviour target = EngineHost.Behaviours().FirstOrDefault(b => b.GetType().Name == cls && EngineHost.IsStarted(b)
+			return EngineHost.Behaviours().FirstOrDefault(b => b.GetType().Name == cls && EngineHost.IsStarted(b)
 				&& (path == null || ("/" + Path(b.transform)).EndsWith(path)));
+		}
+
+		// Calls the method on the instance; false while there is none.
+		public bool TryRun()
+		{
+			MonoBehaviour target = Target();
 			if (target == null) {
 				return false;
 			}
@@ -136,7 +143,8 @@ public static class Player
 		}
 	}
 
-	// Runs the taps in order: each once its class is there and `wait` frames have passed since the previous one.
+	// Runs the taps in order: each once its class has been there for `wait` frames since the previous tap
+	// (a finger waits for the button to show).
 	public sealed class Tapper
 	{
 		readonly Queue<Tap> taps;
@@ -153,7 +161,9 @@ public static class Player
 
 		public void Frame()
 		{
-			if (++frames >= wait && taps.Count > 0 && taps.Peek().TryRun()) {
+			if (taps.Count == 0) return;
+			frames = taps.Peek().Target() == null ? 0 : frames + 1;
+			if (frames >= wait && taps.Peek().TryRun()) {
 				taps.Dequeue();
 				frames = 0;
 			}

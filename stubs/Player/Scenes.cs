@@ -4,7 +4,8 @@ using System.Collections.Generic;
 public static class Scenes
 {
 	// "Class.field" -> one placeholder per position, carrying the class named (null: a plain placeholder object);
-	// "Name:Class" also names the placeholder; "@field" is the object of another serialized field of the same component.
+	// "Name:Class" also names the placeholder; "@field" is the object of another serialized field of the same component;
+	// "!entry": the object is saved inactive.
 	// For a field of a component type the class is that component's (or a subclass of it).
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
 		{ "SceneLogin.PageList", new[] { "SceneLoginSplash", "SceneLoginHeadsUp", "SceneLoginUseRulesConsent", "SceneLoginUseRules", "SceneLoginNoConsent" } },
@@ -12,7 +13,7 @@ public static class Scenes
 			"SECRET_CODE:OmModalDialog", "SECRET_CODE_ERROR:OmModalDialog", "CODE_INPUT:OmModalDialog", "CONFILRMATION:OmModalDialog",
 			"COMPLET:OmModalDialog", "COMPLET_ERROR:OmModalDialog", "CODE_INPUT_ERROR:OmModalDialog" } },
 		{ "TitlePopupCacheClear.PopupList", new[] { "CACHE_CLEAR:OmModalDialog" } },
-		{ "SceneMaintenance.PageList", new[] { "@Maintenance", "@Notice" } },
+		{ "SceneMaintenance.PageList", new[] { "@Maintenance", "!@Notice" } },
 		{ "SceneDownload.pageGameObjs", new string[] { null, null } },	// select type, download
 		{ "DownloadTipsImage.TipsImageObject", new string[] { null, null, null } },	// previous, current, next
 	};
@@ -21,6 +22,11 @@ public static class Scenes
 	public static readonly Dictionary<string, string> Transitions = new Dictionary<string, string> {
 		{ "Open", "Stop" },
 		{ "Close", "End" },
+	};
+
+	// "Class.field" -> the other components the object of that field carries.
+	public static readonly Dictionary<string, string[]> Components = new Dictionary<string, string[]> {
+		{ "SceneTitle.ErrorNoneData", new[] { "TitlePopupErrorNoneData" } },
 	};
 
 	// Scene name -> the components its SceneRoot carries beside the scene's class.

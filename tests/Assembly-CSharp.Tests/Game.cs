@@ -15,13 +15,13 @@ public sealed class Server : IDisposable
 	readonly Process process;
 	readonly List<string> lines = new List<string>();
 
-	public Server(params string[] env)
+	// args: more of the server's options (--maintenance SECONDS).
+	public Server(params string[] args)
 	{
 		Directory.CreateDirectory(Dir);
 		string config = AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug";
 		var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-		foreach (string a in new[] { Path.Combine(Root, "stubs/GameServer/bin", config, "net10.0/GameServer.dll"), "--port", "0", "--state", Path.Combine(Dir, "state.json") }) info.ArgumentList.Add(a);
-		for (int i = 0; i + 1 < env.Length; i += 2) info.Environment[env[i]] = env[i + 1];
+		foreach (string a in new[] { Path.Combine(Root, "stubs/GameServer/bin", config, "net10.0/GameServer.dll"), "--port", "0", "--state", Path.Combine(Dir, "state.json") }.Concat(args)) info.ArgumentList.Add(a);
 		process = Process.Start(info);
 		string first = process.StandardOutput.ReadLine();
 		Address = first.Substring(first.LastIndexOf("//") + 2);
@@ -89,9 +89,9 @@ public sealed class Game : AssemblyLoadContext
 	public bool Tap(string spec, int wait = 30, int max = 1500)
 	{
 		object tap = Activator.CreateInstance(Type("Player", "Player+Tap"), spec);
-		MethodInfo run = tap.GetType().GetMethod("TryRun");
+		if (!Until(() => tap.GetType().GetMethod("Target").Invoke(tap, null) != null, max)) return false;
 		Frames(wait);
-		return Until(() => (bool)run.Invoke(tap, null), max);
+		return (bool)tap.GetType().GetMethod("TryRun").Invoke(tap, null);
 	}
 
 	public object Scene => GameType("GameManager").GetMethod("GetCurrentScene").Invoke(null, null);

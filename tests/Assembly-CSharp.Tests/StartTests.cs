@@ -1,110 +1,150 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
-using System.Threading;
 using Xunit;
 
-// The start, as the Player runs it, against the game server stand-in on a free loopback port.
-// Each run loads the game into its own load context, so its static state starts fresh like a new process.
+// The start, Login, Title and Maintenance, as the Player runs them with taps, against the game server stand-in.
 [Collection("Engine")]
 public class StartTests : IDisposable
 {
-	readonly string dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-	readonly Process server;
-	readonly List<string> requests = new List<string>();
-	readonly string address;
+	readonly Server server = new Server();
+	string Data(string device) => Path.Combine(server.Dir, device);
 
-	public StartTests()
+	public void Dispose() => server.Dispose();
+
+	static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+
+	Game Title(string device)
 	{
-		Directory.CreateDirectory(dir);
-		string root = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(root, "Assembly-CSharp.sln"))) root = Path.GetDirectoryName(root);
-		string config = AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug";
-		var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-		foreach (string a in new[] { Path.Combine(root, "stubs/GameServer/bin", config, "net10.0/GameServer.dll"), "--port", "0", "--state", Path.Combine(dir, "state.json") }) info.ArgumentList.Add(a);
-		server = Process.Start(info);
-		string first = server.StandardOutput.ReadLine();
-		address = first.Substring(first.LastIndexOf("//") + 2);
-		new Thread(() => {
-			for (string line; (line = server.StandardOutput.ReadLine()) != null;) lock (requests) requests.Add(line.Split(' ')[1]);
-		}) { IsBackground = true }.Start();
+		var game = new Game("Title", server.Address, Data(device));
+		Assert.True(game.Until(() => server.Requests().Contains("/api_account/game-start")));
+		return game;
 	}
-
-	public void Dispose()
-	{
-		server.Kill();
-		server.WaitForExit();
-	}
-
-	class Run : AssemblyLoadContext
-	{
-		public Run() : base(true) { }
-		protected override Assembly Load(AssemblyName name)
-		{
-			string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-			return name.Name != "System.Private.CoreLib" && File.Exists(path) && !name.Name.StartsWith("xunit") ? LoadFromAssemblyPath(path) : null;
-		}
-		public Type Type(string assembly, string name) => LoadFromAssemblyName(new AssemblyName(assembly)).GetType(name, true);
-	}
-
-	// Starts the game on a scene in a fresh load context and runs frames until the condition holds.
-	Run Start(string scene, Func<Run, bool> until)
-	{
-		Environment.SetEnvironmentVariable("STANDIN_DATA_DIR", dir);
-		var run = new Run();
-		run.Type("Player", "Player").GetMethod("Start").Invoke(null, new object[] { scene, address });
-		MethodInfo frame = run.Type("Libraries", "UnityEngine.EngineHost").GetMethod("RunFrame");
-		for (int i = 0; i < 1500 && !until(run); i++) {
-			frame.Invoke(null, new object[] { 1f / 60f });
-			Thread.Sleep(2);
-		}
-		return run;
-	}
-
-	string[] Requests()
-	{
-		lock (requests) return requests.ToArray();
-	}
-
-	static object SceneClass(Run run) => run.Type("Assembly-CSharp", "GameManager").GetMethod("GetCurrentScene").Invoke(null, null);
 
 	[Fact]
 	public void MainBootsToTheLoginScene()
 	{
-		Run run = Start("Main", r => SceneClass(r)?.GetType().Name == "SceneLogin");
-		object scene = SceneClass(run);
-		Assert.Equal("SceneLogin", scene?.GetType().Name);
-		Assert.Equal("Login", scene.GetType().GetMethod("GetSceneName").Invoke(scene, null));
+		var game = new Game("Main", server.Address, Data("a"));
+		Assert.True(game.Until(() => game.SceneName == "SceneLogin"));
+		Assert.Equal("Login", game.Scene.GetType().GetMethod("GetSceneName").Invoke(game.Scene, null));
+	}
+
+	[Fact]
+	public void LoginPagesLeadToTitleAndAgreedTermsGoStraightThere()
+	{
+		var game = new Game("Main", server.Address, Data("a"));
+		Assert.True(game.Tap("SceneLoginHeadsUp.TouchScreen"));
+		Assert.True(game.Tap("SceneLoginUseRulesConsent.OnButtonNG"));
+		Assert.True(game.Tap("SceneLoginNoConsent.OnBtnYes"));
+		Assert.True(game.Tap("SceneLoginUseRulesConsent.OnButtonOK"));
+		Assert.True(game.Until(() => server.Requests().Contains("/api_account/game-start")));
+		Assert.Equal("/api_account/get-domain", server.Requests()[0]);
+		Assert.Contains("/api_account/regist", server.Requests());
+
+		var again = new Game("Main", server.Address, Data("a"));
+		Assert.True(again.Until(() => again.SceneName == "SceneTitle"));
 	}
 
 	[Fact]
 	public void TitleRegistersThenStartsTheGame()
 	{
-		Start("Title", r => Requests().Contains("/api_account/game-start"));
-		Assert.Equal(new[] { "/api_account/regist", "/api_avatar/info", "/api_account/get-url", "/api_account/game-start" }, Requests());
+		Title("a");
+		Assert.Equal(new[] { "/api_account/regist", "/api_avatar/info", "/api_account/get-url", "/api_account/game-start" }, server.Requests());
 	}
 
 	[Fact]
 	public void SecondRunLogsInWithTheSavedTokenAndNewAccountRegisters()
 	{
-		Start("Title", r => Requests().Contains("/api_account/game-start"));
-		lock (requests) requests.Clear();
-		Run run = Start("Title", r => Requests().Contains("/api_account/game-start"));
-		Assert.Equal("/api_account/login", Requests()[0]);
-		Assert.DoesNotContain("/api_account/regist", Requests());
+		Title("a");
+		server.Clear();
+		Game game = Title("a");
+		Assert.Equal("/api_account/login", server.Requests()[0]);
+		Assert.DoesNotContain("/api_account/regist", server.Requests());
 
-		Type controller = run.Type("Assembly-CSharp", "Account.Controller");
-		lock (requests) requests.Clear();
-		controller.GetMethod("StartLogin").Invoke(null, new object[] { true });
-		MethodInfo frame = run.Type("Libraries", "UnityEngine.EngineHost").GetMethod("RunFrame");
-		for (int i = 0; i < 600 && Requests().Length == 0; i++) {
-			frame.Invoke(null, new object[] { 1f / 60f });
-			Thread.Sleep(2);
-		}
-		Assert.Equal("/api_account/regist", Requests().FirstOrDefault());
+		server.Clear();
+		game.GameType("Account.Controller").GetMethod("StartLogin").Invoke(null, new object[] { true });
+		Assert.True(game.Until(() => server.Requests().Length > 0, 600));
+		Assert.Equal("/api_account/regist", server.Requests()[0]);
+	}
+
+	[Fact]
+	public void TakeoverMovesThePlayerToAnotherDevice()
+	{
+		Game first = Title("a");
+		Assert.True(first.Tap("SceneTitle.AccessConfrim"));
+		object confrim = null;
+		Assert.True(first.Until(() => (string)Field(confrim = Field(first.Scene, "Confrim"), "migrationKey") != ""));
+		string user = Field(confrim, "userID").ToString(), key = (string)Field(confrim, "migrationKey");
+		Assert.Contains("label \"" + key + "\"", first.Screen());
+
+		server.Clear();
+		Game second = Title("b");
+		object takeover = Field(second.Scene, "PopupDataTakeover");
+		Assert.True(second.Tap("SceneTitle.AccessExecute:" + user + ","));
+		Assert.True(second.Until(() => Field(takeover, "nowPopup").ToString() == "CODE_INPUT_ERROR"));
+		Assert.True(second.Tap("SceneTitle.AccessExecute:" + user + "," + key));
+		Assert.True(second.Until(() => Field(takeover, "nowPopup").ToString() == "COMPLET"));
+
+		server.Clear();
+		Game moved = Title("b");
+		Assert.Equal("/api_account/login", server.Requests()[0]);
+		Assert.Equal(user, moved.GameType("Account.Controller").GetProperty("LoginID").GetValue(null));
+	}
+
+	[Fact]
+	public void CacheClearDialogEmptiesTheCache()
+	{
+		Game game = Title("a");
+		string cache = Path.Combine(Data("a"), "cache", "params");
+		Directory.CreateDirectory(cache);
+		File.WriteAllText(Path.Combine(cache, "t_old.bin"), "old");
+		Assert.True(game.Tap("TitlePopupCacheClear.OnOpenCacheClear"));
+		Assert.True(game.Tap("CACHE_CLEAR/OmModalDialog.OnSelectedYes"));
+		Assert.False(File.Exists(Path.Combine(cache, "t_old.bin")));
+	}
+
+	[Fact]
+	public void ClosingATakeoverPopupWithItsButtonFreesTheBackKey()
+	{
+		Game game = Title("a");
+		object takeover = Field(game.Scene, "PopupDataTakeover");
+		Assert.True(game.Tap("TitlePopupDataTakeover.OnOpenTakeoverSelect"));
+		Assert.True(game.Tap("TitlePopupDataTakeover.OnCloseTakeoverSelect"));
+		Assert.False((bool)takeover.GetType().GetMethod("isOpenPopup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(takeover, null));
+	}
+
+	[Fact]
+	public void AnOsVersionWithoutADotIsRead()
+	{
+		var game = new Game("Title", server.Address, Data("a"));
+		Type info = game.Type("Assembly-CSharp", "NativeSystemInfo");
+		Assert.True(game.Until(() => info.GetMethod("GetInstance", Type.EmptyTypes).Invoke(null, null) != null));
+		info.GetField("_DeviceOs", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "10");
+		Assert.Equal(10d, info.GetProperty("DeviceOsValue").GetValue(null));
+		object instance = info.GetMethod("GetInstance", Type.EmptyTypes).Invoke(null, null);
+		Assert.Equal(1, info.GetMethod("CompareDeviceVersion").Invoke(instance, new object[] { "5.0" }));
+	}
+}
+
+// Maintenance: the server is in maintenance for its first seconds.
+[Collection("Engine")]
+public class MaintenanceTests
+{
+	[Fact]
+	public void MaintenanceErrorLeadsToItsSceneAndReconnectToTitle()
+	{
+		DateTime end = DateTime.Now.AddSeconds(12);
+		using var maintenance = new Server("--maintenance", "12");
+		var game = new Game("Main", maintenance.Address, Path.Combine(maintenance.Dir, "a"));
+		Assert.True(game.Tap("SceneLoginUseRulesConsent.OnButtonOK"));
+		Assert.True(game.Tap("ErrorDialog503(Clone)/OmModalDialog.OnSelectedYes"));
+		Assert.True(game.Until(() => game.SceneName == "SceneMaintenance"));
+		Assert.True(game.Until(() => game.Screen().Contains("SceneRoot/Maintenance/Time: label")));
+		Assert.True(game.Tap("PopupMaintenance.OnDetailButton"));
+		Assert.True(game.Tap("PopupNotice.OnCloseButton"));
+		System.Threading.Thread.Sleep(end - DateTime.Now + TimeSpan.FromSeconds(1));	// maintenance ends
+		Assert.True(game.Tap("PopupMaintenance.OnReconnectButton"));
+		Assert.True(game.Until(() => game.SceneName == "SceneTitle"));
 	}
 }

@@ -11,6 +11,8 @@ namespace UnityEngine
 	{
 		// Set by the start: "Class.field" -> the classes of the placeholders a positional list holds (null entry: none).
 		public static Func<string, string[]> Lists;
+		// Set by the start: "Class.field" -> the other components the object of that field carries in the scene.
+		public static Func<string, string[]> Components;
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -75,7 +77,10 @@ namespace UnityEngine
 					} else if (hidden) {
 						continue;	// nobody could assign it in the editor: it stays as code left it
 					} else if (typeof(Object).IsAssignableFrom(ft)) {
-						f.SetValue(o, Reference(ft, f.Name, go, chain));
+						object r = Reference(ft, f.Name, go, chain);
+						f.SetValue(o, r);
+						GameObject held = r as GameObject ?? (r as Component)?.gameObject;
+						foreach (string c in Components?.Invoke(t.Name + "." + f.Name) ?? new string[0]) Add(held, Find(c), chain);
 					} else if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && !chain.ContainsKey(ft)) {
 						object n = Activator.CreateInstance(ft);
 						Fill(n, go, new Dictionary<Type, Component>(chain) { [ft] = null });
@@ -92,17 +97,22 @@ namespace UnityEngine
 		{
 			IList l = ft.IsArray ? Array.CreateInstance(et, classes.Length) : (IList)Activator.CreateInstance(ft);
 			for (int i = 0; i < classes.Length; i++) {
-				if (classes[i] != null && classes[i].StartsWith("@")) {
+				// "!entry": the object is saved inactive in the scene.
+				bool inactive = classes[i] != null && classes[i].StartsWith("!");
+				string entry = inactive ? classes[i].Substring(1) : classes[i];
+				if (entry != null && entry.StartsWith("@")) {
 					// "@field": the object another serialized field of the same component holds.
-					object v = o.GetType().GetField(classes[i].Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+					object v = o.GetType().GetField(entry.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
 					GameObject held = v as GameObject ?? (v as Component)?.gameObject;
+					if (inactive) held.activeSelfFlag = false;
 					object e0 = et == typeof(GameObject) ? held : et == typeof(Transform) ? held.transform : held.GetComponents<Component>().FirstOrDefault(et.IsInstanceOfType);
 					if (ft.IsArray) l[i] = e0; else l.Add(e0);
 					continue;
 				}
 				// "Name:Class" names the placeholder; "Class" alone names it after its class.
-				string[] nc = classes[i]?.Split(':');
+				string[] nc = entry?.Split(':');
 				GameObject child = Make(nc == null ? field + i : nc[0], go.transform);
+				if (inactive) child.activeSelfFlag = false;
 				Type ct = nc == null ? null : Find(nc[nc.Length - 1]);
 				Component c = ct != null ? Add(child, ct, chain) : null;
 				object e = et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : c ?? (object)Add(child, et, chain);
