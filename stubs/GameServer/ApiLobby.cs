@@ -21,7 +21,7 @@ namespace GameServer {
 		public int IsNew { get; set; } = 1;
 	}
 
-	public partial class Player {
+	public class LobbyState {
 		public List<Present> Presents { get; set; }
 		public List<Present> PresentHistory { get; set; }
 		public int NextPresentId { get; set; } = 1;
@@ -37,6 +37,10 @@ namespace GameServer {
 		public Dictionary<string, int> StampNew { get; set; }
 		// {from_user_name, generation_cnt, send_at, success} of proposals made to this player.
 		public List<JsonObject> ReceivedProposals { get; set; }
+	}
+
+	public partial class Player {
+		public LobbyState Lobby { get; set; }
 	}
 
 	// Player numbers the header, the shop and the menus share: whichever part's file lands first keeps them, drop the rest.
@@ -57,17 +61,18 @@ namespace GameServer {
 
 		static void SeedLobby(Player p) {
 			JsonObject d = LobbyData;
-			if (p.Presents == null) {
-				p.Presents = new List<Present>();
+			p.Lobby ??= new LobbyState();
+			if (p.Lobby.Presents == null) {
+				p.Lobby.Presents = new List<Present>();
 				foreach (JsonNode g in d["start_presents"].AsArray()) Give(p, g, g["message"]?.ToString() ?? "");
 			}
-			p.PresentHistory ??= new List<Present>();
-			p.Items ??= new Dictionary<string, int>();
-			p.PushNotification ??= Enumerable.Range(1, 4).ToDictionary(i => i.ToString(), i => 1);
-			p.MissionsAnnounced ??= new List<int>();
-			p.Stamps ??= d["stamps"].AsArray().Where(s => Int(s, "enabled") > 0).Select(s => Int(s, "id")).ToList();
-			p.StampNew ??= new Dictionary<string, int> { ["1"] = 1, ["2"] = 1 };
-			p.ReceivedProposals ??= new List<JsonObject>();
+			p.Lobby.PresentHistory ??= new List<Present>();
+			p.Lobby.Items ??= new Dictionary<string, int>();
+			p.Lobby.PushNotification ??= Enumerable.Range(1, 4).ToDictionary(i => i.ToString(), i => 1);
+			p.Lobby.MissionsAnnounced ??= new List<int>();
+			p.Lobby.Stamps ??= d["stamps"].AsArray().Where(s => Int(s, "enabled") > 0).Select(s => Int(s, "id")).ToList();
+			p.Lobby.StampNew ??= new Dictionary<string, int> { ["1"] = 1, ["2"] = 1 };
+			p.Lobby.ReceivedProposals ??= new List<JsonObject>();
 			p.Coin ??= Int(d, "start_coin");
 			p.FreeCoin ??= Int(d, "start_free_coin");
 			p.MaxStamina ??= Int(d, "start_max_stamina");
@@ -78,8 +83,8 @@ namespace GameServer {
 		// A new present in the box: {type, id, cnt[, mng_id, avatar_category, rarity, days]}.
 		static void Give(Player p, JsonNode g, string message) {
 			int days = Int(g, "days");
-			p.Presents.Add(new Present {
-				Id = p.NextPresentId++, ItemType = Int(g, "type"), ItemId = Int(g, "id"), Cnt = Int(g, "cnt"), Message = message,
+			p.Lobby.Presents.Add(new Present {
+				Id = p.Lobby.NextPresentId++, ItemType = Int(g, "type"), ItemId = Int(g, "id"), Cnt = Int(g, "cnt"), Message = message,
 				MngId = g["mng_id"]?.ToString(), AvatarCategory = Int(g, "avatar_category"), Rarity = Int(g, "rarity"),
 				CreatedAt = Now, ExpiresAt = days > 0 ? DateTime.Now.AddDays(days).ToString("yyyy-MM-dd HH:mm:ss") : "" });
 		}
@@ -114,15 +119,15 @@ namespace GameServer {
 			case 4: p.FreeCoin = N(p.FreeCoin) + x.Cnt; break;
 			case 5: p.GameMoney += x.Cnt; break;
 			case 12: p.MaxStamina = N(p.MaxStamina) + x.Cnt; p.Stamina = N(p.Stamina) + x.Cnt; break;
-			case 13: if (!p.Stamps.Contains(x.ItemId)) p.Stamps.Add(x.ItemId); p.StampNew["1"] = 1; break;
+			case 13: if (!p.Lobby.Stamps.Contains(x.ItemId)) p.Lobby.Stamps.Add(x.ItemId); p.Lobby.StampNew["1"] = 1; break;
 			default:
 				string key = x.ItemType + ":" + x.ItemId;
-				p.Items[key] = p.Items.GetValueOrDefault(key) + x.Cnt;
+				p.Lobby.Items[key] = p.Lobby.Items.GetValueOrDefault(key) + x.Cnt;
 				break;
 			}
 			x.ReceivedAt = now;
-			p.Presents.Remove(x);
-			p.PresentHistory.Insert(0, x);
+			p.Lobby.Presents.Remove(x);
+			p.Lobby.PresentHistory.Insert(0, x);
 		}
 
 		static bool Expired(Present x) => x.ExpiresAt != "" && DateTime.Parse(x.ExpiresAt) < DateTime.Now;
@@ -130,8 +135,8 @@ namespace GameServer {
 		// Progress of an achievement from the player state: {counter: login_days | presents_received | generation}.
 		static int Progress(Player p, JsonNode a) {
 			switch (a["counter"]?.ToString()) {
-			case "login_days": return p.LoginBonusDays;
-			case "presents_received": return p.PresentHistory.Count;
+			case "login_days": return p.Lobby.LoginBonusDays;
+			case "presents_received": return p.Lobby.PresentHistory.Count;
 			case "generation": return p.GenerationCnt;
 			default: return 0;
 			}
@@ -159,7 +164,7 @@ namespace GameServer {
 				answer = Ok(("banner", Keyed(d["banners"].AsArray().Where(b => b["type"].ToString() == (Str(post, "type") ?? "home")).Select(b => b.DeepClone()))));
 				break;
 			case "api_lobby/notice":
-				answer = Ok(("present_cnt", p.Presents.Count(x => !Expired(x))));
+				answer = Ok(("present_cnt", p.Lobby.Presents.Count(x => !Expired(x))));
 				break;
 			case "api_lobby/group-user-ids": {
 				// The player's group: itself and the others in it, most recent first.
@@ -176,13 +181,13 @@ namespace GameServer {
 				answer = Ok(("is_new_gasya", 0), ("is_first_gasya", 0), ("exist_be_able_get_board_parts", 0));
 				break;
 			case "api_menu":
-				answer = Ok(("birthday", p.Birthday), ("push_notification", Keyed(p.PushNotification.Select(kv => (JsonNode)new JsonObject { ["id"] = int.Parse(kv.Key), ["value"] = kv.Value }))));
+				answer = Ok(("birthday", p.Birthday), ("push_notification", Keyed(p.Lobby.PushNotification.Select(kv => (JsonNode)new JsonObject { ["id"] = int.Parse(kv.Key), ["value"] = kv.Value }))));
 				break;
 			case "api_menu/set-push-notice": {
 				// status 0: the toggle is on, 1: off (the client's own meaning).
 				string id = Str(post, "id");
-				if (id == null || !p.PushNotification.ContainsKey(id)) return Fail(400, "no such push notice");
-				p.PushNotification[id] = Str(post, "status") == "0" ? 1 : 0;
+				if (id == null || !p.Lobby.PushNotification.ContainsKey(id)) return Fail(400, "no such push notice");
+				p.Lobby.PushNotification[id] = Str(post, "status") == "0" ? 1 : 0;
 				answer = Ok();
 				break;
 			}
@@ -190,22 +195,22 @@ namespace GameServer {
 				answer = Ok(("info", Keyed(d["information"].AsArray().Select(n => n.DeepClone()))));
 				break;
 			case "api_present/list": {
-				p.Presents.RemoveAll(Expired);
-				var list = p.Presents.Select(x => (JsonNode)ItemKeys(x, new JsonObject {
+				p.Lobby.Presents.RemoveAll(Expired);
+				var list = p.Lobby.Presents.Select(x => (JsonNode)ItemKeys(x, new JsonObject {
 					["id"] = x.Id, ["item_id"] = x.ItemId, ["item_type"] = x.ItemType, ["cnt"] = x.Cnt, ["created_at"] = x.CreatedAt, ["message"] = x.Message,
 					["receivable_seconds"] = x.ExpiresAt == "" ? 0 : (int)(DateTime.Parse(x.ExpiresAt) - DateTime.Now).TotalSeconds, ["is_new"] = x.IsNew }));
-				answer = Ok(("page", 1), ("page_size", p.Presents.Count), ("presents", Keyed(list)));
-				p.Presents.ForEach(x => x.IsNew = 0);
+				answer = Ok(("page", 1), ("page_size", p.Lobby.Presents.Count), ("presents", Keyed(list)));
+				p.Lobby.Presents.ForEach(x => x.IsNew = 0);
 				break;
 			}
 			case "api_present/list-received":
-				answer = Ok(("receiveds", Keyed(p.PresentHistory.Select(x => (JsonNode)ItemKeys(x, new JsonObject {
+				answer = Ok(("receiveds", Keyed(p.Lobby.PresentHistory.Select(x => (JsonNode)ItemKeys(x, new JsonObject {
 					["item_id"] = x.ItemId, ["item_type"] = x.ItemType, ["cnt"] = x.Cnt, ["message"] = x.Message, ["created_at"] = x.CreatedAt, ["received_at"] = x.ReceivedAt })))));
 				break;
 			case "api_present/receive": {
 				string now = Now;
-				List<Present> take = Str(post, "all") == "1" ? p.Presents.Where(x => !Expired(x)).ToList()
-					: p.Presents.Where(x => x.Id.ToString() == Str(post, "id") && !Expired(x)).ToList();
+				List<Present> take = Str(post, "all") == "1" ? p.Lobby.Presents.Where(x => !Expired(x)).ToList()
+					: p.Lobby.Presents.Where(x => x.Id.ToString() == Str(post, "id") && !Expired(x)).ToList();
 				if (take.Count == 0) return Fail(1201, "this present has already been received or has expired");
 				foreach (Present x in take) Receive(p, x, now);
 				answer = Ok(("err_max_number_item", 0), ("game_money", p.GameMoney), ("stamina", p.Stamina), ("max_stamina", p.MaxStamina),
@@ -217,12 +222,12 @@ namespace GameServer {
 			case "api_stamp/list":
 				answer = Ok(("stamp_list", Keyed(d["stamps"].AsArray().Select(s => {
 					JsonObject o = s.DeepClone().AsObject();
-					o["enabled"] = p.Stamps.Contains(Int(s, "id")) ? 1 : 0;
+					o["enabled"] = p.Lobby.Stamps.Contains(Int(s, "id")) ? 1 : 0;
 					return (JsonNode)o;
-				}))), ("is_new_list", Keyed(p.StampNew.Select(kv => (JsonNode)new JsonObject { ["type"] = int.Parse(kv.Key), ["is_new"] = kv.Value }))));
+				}))), ("is_new_list", Keyed(p.Lobby.StampNew.Select(kv => (JsonNode)new JsonObject { ["type"] = int.Parse(kv.Key), ["is_new"] = kv.Value }))));
 				break;
 			case "api_stamp/update-new":
-				if (p.StampNew.ContainsKey(Str(post, "type") ?? "")) p.StampNew[Str(post, "type")] = 0;
+				if (p.Lobby.StampNew.ContainsKey(Str(post, "type") ?? "")) p.Lobby.StampNew[Str(post, "type")] = 0;
 				answer = Ok();
 				break;
 			case "api_tutorial_config/set-name": {
@@ -259,7 +264,7 @@ namespace GameServer {
 				break;
 			}
 			case "api_propose/received-history":
-				answer = Ok(("history_size", p.ReceivedProposals.Count.ToString()), ("histories", Keyed(p.ReceivedProposals.Select(h => h.DeepClone()))));
+				answer = Ok(("history_size", p.Lobby.ReceivedProposals.Count.ToString()), ("histories", Keyed(p.Lobby.ReceivedProposals.Select(h => h.DeepClone()))));
 				break;
 			default:
 				return null;
@@ -273,9 +278,9 @@ namespace GameServer {
 			JsonObject answer = Ok(("gender", p.Gender));
 			JsonObject bonus = d["login_bonus"].AsObject();
 			string today = DateTime.Now.ToString("yyyy-MM-dd");
-			if (p.LoginBonusDate != today) {
-				p.LoginBonusDate = today;
-				int day = ++p.LoginBonusDays;
+			if (p.Lobby.LoginBonusDate != today) {
+				p.Lobby.LoginBonusDate = today;
+				int day = ++p.Lobby.LoginBonusDays;
 				JsonArray sheet = bonus["sheet"].AsArray();
 				int size = sheet.Count, first = (day - 1) / size * size;
 				JsonNode r = sheet[(day - 1) % size];
@@ -303,7 +308,7 @@ namespace GameServer {
 					["current_sheet"] = Sheet(first), ["next_sheet1"] = Sheet(first + size), ["next_sheet2"] = Sheet(first + 2 * size) } });
 			}
 			// Cleared and not yet announced: rewards to the box, one popup (the single one's details when there is only one).
-			var cleared = d["achievements"].AsArray().Where(a => !p.MissionsAnnounced.Contains(Int(a, "id")) && Progress(p, a) >= Int(a, "clear_cnt")).ToList();
+			var cleared = d["achievements"].AsArray().Where(a => !p.Lobby.MissionsAnnounced.Contains(Int(a, "id")) && Progress(p, a) >= Int(a, "clear_cnt")).ToList();
 			if (cleared.Count > 0) {
 				JsonNode a = cleared[0];
 				JsonObject m = new JsonObject { ["id"] = Int(a, "id"), ["category"] = Int(a, "category"), ["clear_cnt"] = Int(a, "clear_cnt"),
@@ -316,7 +321,7 @@ namespace GameServer {
 					m["stamp_cnt"] = cleared.Count(c => Int(c, "reward_type") == 13);
 				}
 				foreach (JsonNode c in cleared) {
-					p.MissionsAnnounced.Add(Int(c, "id"));
+					p.Lobby.MissionsAnnounced.Add(Int(c, "id"));
 					Give(p, new JsonObject { ["type"] = Int(c, "reward_type"), ["id"] = Int(c, "reward_id"), ["cnt"] = Int(c, "reward_cnt"),
 						["mng_id"] = c["mng_id"]?.DeepClone(), ["avatar_category"] = Int(c, "avatar_category"), ["rarity"] = Int(c, "rarity") }, "任務達成報酬");
 				}
