@@ -198,7 +198,7 @@ namespace GameServer {
 				p.Lobby.Presents.RemoveAll(Expired);
 				var list = p.Lobby.Presents.Select(x => (JsonNode)ItemKeys(x, new JsonObject {
 					["id"] = x.Id, ["item_id"] = x.ItemId, ["item_type"] = x.ItemType, ["cnt"] = x.Cnt, ["created_at"] = x.CreatedAt, ["message"] = x.Message,
-					["receivable_seconds"] = x.ExpiresAt == "" ? 0 : (int)(DateTime.Parse(x.ExpiresAt) - DateTime.Now).TotalSeconds, ["is_new"] = x.IsNew }));
+					["receivable_seconds"] = x.ExpiresAt == "" ? -1 : (int)(DateTime.Parse(x.ExpiresAt) - DateTime.Now).TotalSeconds, ["is_new"] = x.IsNew }));
 				answer = Ok(("page", 1), ("page_size", p.Lobby.Presents.Count), ("presents", Keyed(list)));
 				p.Lobby.Presents.ForEach(x => x.IsNew = 0);
 				break;

@@ -5,10 +5,12 @@ public static class Scenes
 {
 	// "Class.field" -> one placeholder per position, carrying the class named (null: a plain placeholder object).
 	// For a field of a component type the class is that component's (or a subclass of it).
+	// For a GameObject field (a scene object the code shows, or with "prefab" first a prefab it instantiates): the scripts it carries.
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
 		{ "SceneLogin.PageList", new[] { "SceneLoginSplash", "SceneLoginHeadsUp", "SceneLoginUseRulesConsent", "SceneLoginUseRules", "SceneLoginNoConsent" } },
 		// Lobby: popups by their enums (PresentBox.Popup, LobbyNotice.Popup, HomeStampInput.Popup, Profile.Popup, HeaderMenu.Page),
-		// login bonus sheets by LoginBonusType / AppendType, a sheet's days.
+		// login bonus sheets by LoginBonusType / AppendType, a sheet's days, MissionReward.Popup, the notice carousel's
+		// three images (left, now, right), a banner's dots.
 		{ "PresentBox.DialogList", new string[6] },
 		{ "LobbyNotice.PopupList", new string[2] },
 		{ "HomeStampInput.PopupList", new string[2] },
@@ -21,10 +23,21 @@ public static class Scenes
 		{ "TotalLoginBonus.loginBonusCountLabel", new string[7] },
 		{ "TotalLoginBonus.loginBonusDayCountLabel", new string[7] },
 		{ "TotalLoginBonus.loginRandomFlash", new string[7] },
+		{ "HomeNoticePopup.PresentBoxPrefab", new[] { "prefab", "PresentBox" } },
+		{ "HomeNoticePopup.ProposeListPrefab", new[] { "prefab", "ProposeList" } },
+		{ "HomeNoticePopup.LobbyNoticePrefab", new[] { "prefab", "LobbyNotice" } },
+		{ "SceneLobby.ProfilePrefab", new[] { "prefab", "Profile" } },
+		{ "HeaderMenu.ProfilePrefab", new[] { "prefab", "Profile" } },
+		{ "SceneLobby.HomeNoticePopupObj", new[] { "HomeNoticePopup" } },
+		{ "MissionReward.PopupList", new[] { "MissionRewardSinglePopup", "MissionRewardMultiPopup" } },
+		{ "LobbyNoticeTipsImage.TipsImageObject", new string[3] },
+		{ "Banner.bannerCountObject", new string[5] },
+		{ "Banner.bannerActiveIconObject", new string[5] },
 	};
 
 	// Scene name -> the components its SceneRoot carries beside the scene's class.
 	public static readonly Dictionary<string, string[]> RootComponents = new Dictionary<string, string[]> {
-		{ "Lobby", new[] { "HomePlayerManager", "LobbyNoticeAPI" } },
+		// Lobby: fetched from the root (HomePlayerManager, LobbyNoticeAPI), and the mission button's scene object, which no field reaches.
+		{ "Lobby", new[] { "HomePlayerManager", "LobbyNoticeAPI", "HomeMissionListButton" } },
 	};
 }

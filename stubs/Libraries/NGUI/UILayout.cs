@@ -127,7 +127,7 @@ public class UITable : MonoBehaviour
 public class UIScrollView : MonoBehaviour
 {
 	public UIScrollBar horizontalScrollBar, verticalScrollBar;
-	public UICenterOnChild centerOnChild;
+	[HideInInspector] public UICenterOnChild centerOnChild;	// set by the UICenterOnChild below it
 	Vector3 mStart;
 	bool mInit;
 

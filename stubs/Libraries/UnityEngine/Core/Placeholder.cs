@@ -9,7 +9,8 @@ namespace UnityEngine
 {
 	public static class Placeholder
 	{
-		// Set by the start: "Class.field" -> the classes of the placeholders a positional list holds (null entry: none).
+		// Set by the start: "Class.field" -> the classes of the placeholders a positional list holds (null entry: none),
+		// or for a GameObject field the scripts its placeholder carries ("prefab" first: it is a prefab, not in the scene).
 		public static Func<string, string[]> Lists;
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -63,6 +64,17 @@ namespace UnityEngine
 					string[] list = Lists?.Invoke(t.Name + "." + f.Name);
 					if (list != null && ElementType(ft) is Type et) {
 						f.SetValue(o, Positional(ft, et, f.Name, list, go, chain));
+					} else if (list != null && ft == typeof(GameObject) && v == null) {
+						// A scene object the code shows, or ("prefab" first) a prefab it instantiates: it carries the scripts named.
+						bool prefab = list.Length > 0 && list[0] == "prefab";
+						GameObject carrier = Make(f.Name, prefab ? null : go.transform);
+						if (prefab) {
+							carrier.activeSelfFlag = false;	// an asset, not in any scene; its instances are active
+							carrier.asset = true;
+							carrier.ownScene = null;
+						}
+						foreach (string c in list) if (Find(c) is Type ct) Add(carrier, ct, chain);
+						f.SetValue(o, carrier);
 					} else if (v != null) {
 						continue;
 					} else if (ft == typeof(string)) {
@@ -105,6 +117,10 @@ namespace UnityEngine
 			if (ft == typeof(Transform)) return Make(field, go.transform).transform;
 			if (!typeof(Component).IsAssignableFrom(ft)) return Blank(ft, "");
 			foreach (Component up in chain.Values) if (ft.IsInstanceOfType(up)) return up;
+			// A prefab's part refers to the game's script on a parent it was instantiated under (an item row to its box).
+			if (ft.Assembly != typeof(Placeholder).Assembly)
+				for (Transform t = go.transform.parent; t != null; t = t.parent)
+					foreach (Component c in t.gameObject.components) if (ft.IsInstanceOfType(c)) return c;
 			return chain.ContainsKey(ft) || ft.IsAbstract ? null : Add(Make(field, go.transform), ft, chain);
 		}
 
