@@ -118,7 +118,7 @@ namespace GameServer {
 						if (type == 5) p.GameMoney += cnt;
 						else {
 							string item = type + ":" + kv.Value["item_id"];
-							p.Items[item] = p.Items.GetValueOrDefault(item) + cnt;
+							p.Lobby.Items[item] = p.Lobby.Items.GetValueOrDefault(item) + cnt;
 						}
 					}
 				string stage = r["stage_key"].ToString();
