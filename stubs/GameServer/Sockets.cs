@@ -629,7 +629,7 @@ namespace GameServer {
 				SetWave(wave + 1);
 				return;
 			}
-			if (type == 3 || type == 0) await Task.Delay(3000);
+			if (type == 3 || type == 0) await Task.Delay(1500);
 			await SendAll(new JsonObject { ["type"] = "clearStage" });
 			SaveResults();
 			await SendAll(new JsonObject { ["type"] = "toClearResult" });
