@@ -61,6 +61,10 @@ public static class Scenes
 		{ "MultiSelectStageItem.Attribute", new[] { "UISprite", "UISprite", "UISprite", "UISprite", "UISprite" } },
 		{ "MultiSelectConfirmation.Attribute", new[] { "UISprite", "UISprite", "UISprite", "UISprite", "UISprite" } },
 		{ "MultiSelectConfirmation.textureAttach", new[] { "OmIconTextureAttach", "OmIconTextureAttach", "OmIconTextureAttach" } },
+		// Matching room: the four members (the leader first); the lobby's encounter dialog: the three who entered the code.
+		{ "SceneMatching.playerInfoUiList", new[] { "MatchingPlayerInfoUI", "MatchingPlayerInfoUI", "MatchingPlayerInfoUI", "MatchingPlayerInfoUI" } },
+		{ "HomeEncounterDialog.playerInfoUiList", new[] { "EncounterPlayerInfoUI", "EncounterPlayerInfoUI", "EncounterPlayerInfoUI" } },
+		{ "SceneLobby.matchingRequst", new[] { "FightButton" } },
 	};
 
 	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.
