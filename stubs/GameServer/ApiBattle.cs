@@ -70,9 +70,13 @@ namespace GameServer {
 				return Ok(("stamina", p.Stamina), ("max_stamina", p.MaxStamina));
 			}
 			case "api_battle/result": {
-				// The emulator's result: the player's last battle result, as the battle room gives it.
-				JsonObject r = TakeBattleResult(p, state);
-				return r == null ? Fail(404, "no battle result") : Ok(("result_data", r));
+				// The emulator's result: the player's last battle result, as the battle room gives it; after a battle
+				// the server did not run (the emulator's is offline), a result with the player alone and nothing won.
+				JsonObject r = TakeBattleResult(p, state) ?? new JsonObject { ["battle_group_id"] = "", ["name"] = "", ["game_money"] = 0,
+					["rewards"] = new JsonObject(), ["clear_rewards"] = new JsonObject(), ["synchro_list"] = new JsonObject(),
+					["user_list"] = new JsonObject { ["0"] = new JsonObject { ["character_id"] = p.UserId, ["user_id"] = p.UserId, ["name"] = p.Name,
+						["generation_cnt"] = p.GenerationCnt, ["pos"] = 0, ["user_type"] = 1 } } };
+				return Ok(("result_data", r));
 			}
 			default:
 				return null;
