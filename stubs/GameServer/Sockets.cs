@@ -371,8 +371,11 @@ namespace GameServer {
 						JsonNode partner = State.Data["tutorial"]?["partner"] ?? State.Data["battle"]["npcs"][0];
 						room.Join(NewMember(1, 3, NpcCharacter(partner.AsObject()), null));
 					}
-					if (type == 0) await room.Send(room.members[0], new JsonObject { ["type"] = "reserveBattle", ["battleGroupId"] = room.id });
-					else await room.Send(room.members[0], room.LoadBattle());
+					// The tutorial's stage comes right after its reservation (the client waits for it, asking nothing).
+					if (type == 0) {
+						await room.Send(room.members[0], new JsonObject { ["type"] = "reserveBattle", ["battleGroupId"] = room.id });
+						await room.OnMember(room.members[0], "requestStageData", prms, state);
+					} else await room.Send(room.members[0], room.LoadBattle());
 				} finally { room.gate.Release(); }
 				return;
 			}
