@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Xunit;
+
+// Download and the parameter tables, from Main with taps against the game server stand-in and its file host.
+[Collection("Engine")]
+public class ResourceTests : IDisposable
+{
+	readonly Server server = new Server();
+	readonly string data;
+
+	public ResourceTests() { data = Path.Combine(server.Dir, "data"); }
+	public void Dispose() => server.Dispose();
+
+	// Login (terms agreed on a first run), Title's game start, until the Download scene is up.
+	Game ToDownload(bool firstRun)
+	{
+		var game = new Game("Main", server.Address, data);
+		Assert.True(game.Tap("SceneLoginHeadsUp.TouchScreen", 120));
+		if (firstRun) Assert.True(game.Tap("SceneLoginUseRulesConsent.OnButtonOK"));
+		Assert.True(game.Until(() => server.Requests().Contains("/api_account/game-start")));
+		Assert.True(game.Tap("SceneTitle.OnGameStart"));
+		Assert.True(game.Until(() => game.SceneName == "SceneDownload"));
+		return game;
+	}
+
+	string[] Files() => server.Requests().Where(r => r.StartsWith("/img/")).ToArray();
+
+	static object Tables(Game game) => game.GameType("OmGlobalValues").GetMethod("GetInstance").Invoke(null, null);
+	static object Call(object o, string method, params object[] args) => o.GetType().GetMethod(method).Invoke(o, args);
+
+	[Fact]
+	public void FirstDownloadFetchesTheListAndPackAndReloadsTheTablesFromTheCacheASecondFetchesOnlyTheList()
+	{
+		Game game = ToDownload(true);
+		Assert.True(game.Tap("SceneDownload.OnSelectedBasePack", 10));
+		Assert.True(game.Until(() => game.SceneName == "SceneLobby", 3000));
+		Assert.Equal(new[] { "/img/android/1_0/download_files.bin", "/img/android/1_0/pack_boot_01.bin" }, Files().Take(2));
+		Assert.True(File.Exists(Path.Combine(data, "cache/params/t_equipment.bin")));
+		object equipment = Enum.Parse(game.GameType("OmGlobalValues+ParamType"), "Equipment");
+		Assert.Equal("ブロンズソード", Call(Tables(game), "GetParamNameById", equipment, "1001"));
+
+		server.Clear();
+		game = ToDownload(false);	// the saved choice starts the download at once
+		Assert.True(game.Until(() => game.SceneName == "SceneLobby", 3000));
+		Assert.Equal(new[] { "/img/android/1_0/download_files.bin" }, Files().Take(2));
+		Assert.Equal("ブロンズソード", Call(Tables(game), "GetParamNameById", equipment, "1001"));
+	}
+
+	// C5: a damaged cached table ends its loader in the file error dialog (OK goes back to Title) instead of never ending.
+	[Fact]
+	public void DamagedCacheFileEndsInTheFileError()
+	{
+		Directory.CreateDirectory(Path.Combine(data, "cache/params"));
+		File.WriteAllText(Path.Combine(data, "cache/params/t_item.bin"), "damaged");
+		var game = new Game("Main", server.Address, data);
+		Assert.True(game.Until(() => (bool)Call(Tables(game), "IsDoneParamsTable") && game.Screen().Contains("ErrorDialog404")));
+		Assert.True(game.Tap("ErrorDialog404(Clone)/OmModalDialog.OnSelectedYes"));
+		Assert.True(game.Until(() => game.SceneName == "SceneTitle"));
+	}
+
+	// C7: a download list that cannot be read is a failed download, not an empty list that clears the cache.
+	[Fact]
+	public void UnreadableListFailsTheDownload()
+	{
+		Game game = ToDownload(true);
+		string host = Path.Combine(server.Dir, "host");
+		Directory.CreateDirectory(Path.Combine(host, "android/1_0"));
+		var list = ("download_files.json", Encoding.UTF8.GetBytes("not a list"));
+		byte[] bundle = (byte[])game.Type("Player", "AssetBundleWriter").GetMethod("AesAsset").Invoke(null, new object[] { "download_files.bin", new[] { list } });
+		File.WriteAllBytes(Path.Combine(host, "android/1_0/download_files.bin"), bundle);
+		game.GameType("Torteza.AppConfig").GetMethod("SetCustomResourceDomain").Invoke(null, new object[] { "file://" + host });
+		Assert.True(game.Tap("SceneDownload.OnSelectedBasePack", 10));
+		object scene = game.Scene;
+		FieldInfo state = scene.GetType().GetField("state", BindingFlags.Instance | BindingFlags.NonPublic);
+		Assert.True(game.Until(() => state.GetValue(scene).ToString() == "ErrorPlaying", 600));
+	}
+}
