@@ -30,6 +30,9 @@ public class ResourceTests : IDisposable
 	string[] Files() => server.Requests().Where(r => r.StartsWith("/img/")).ToArray();
 
 	static object Tables(Game game) => game.GameType("OmGlobalValues").GetMethod("GetInstance").Invoke(null, null);
+	// The game's encrypted asset file at path holding one asset, made by the Player's bundle writer.
+	static byte[] Writer(Game game, string path, (string, byte[]) asset) =>
+		(byte[])game.Type("Player", "AssetBundleWriter").GetMethod("AesAsset").Invoke(null, new object[] { path, new[] { asset } });
 	static object Call(object o, string method, params object[] args) => o.GetType().GetMethod(method).Invoke(o, args);
 
 	[Fact]
@@ -43,8 +46,13 @@ public class ResourceTests : IDisposable
 		object equipment = Enum.Parse(game.GameType("OmGlobalValues+ParamType"), "Equipment");
 		Assert.Equal("ブロンズソード", Call(Tables(game), "GetParamNameById", equipment, "1001"));
 
+		// The word table is read from the cache once it is there: a cached one of other words shows them.
+		var words = ("Japanese.json", Encoding.UTF8.GetBytes("{\"download_file_check\": \"cached words\"}"));
+		File.WriteAllBytes(Path.Combine(data, "cache/json/Japanese.json"), Writer(game, "json/Japanese.json", words));
+
 		server.Clear();
 		game = ToDownload(false);	// the saved choice starts the download at once
+		Assert.True(game.Until(() => game.Screen().Contains("StatusLabel: label \"cached words\"")));
 		Assert.True(game.Until(() => game.SceneName == "SceneLobby", 3000));
 		Assert.Equal(new[] { "/img/android/1_0/download_files.bin" }, Files().Take(2));
 		Assert.Equal("ブロンズソード", Call(Tables(game), "GetParamNameById", equipment, "1001"));
@@ -69,9 +77,7 @@ public class ResourceTests : IDisposable
 		Game game = ToDownload(true);
 		string host = Path.Combine(server.Dir, "host");
 		Directory.CreateDirectory(Path.Combine(host, "android/1_0"));
-		var list = ("download_files.json", Encoding.UTF8.GetBytes("not a list"));
-		byte[] bundle = (byte[])game.Type("Player", "AssetBundleWriter").GetMethod("AesAsset").Invoke(null, new object[] { "download_files.bin", new[] { list } });
-		File.WriteAllBytes(Path.Combine(host, "android/1_0/download_files.bin"), bundle);
+		File.WriteAllBytes(Path.Combine(host, "android/1_0/download_files.bin"), Writer(game, "download_files.bin", ("download_files.json", Encoding.UTF8.GetBytes("not a list"))));
 		game.GameType("Torteza.AppConfig").GetMethod("SetCustomResourceDomain").Invoke(null, new object[] { "file://" + host });
 		Assert.True(game.Tap("SceneDownload.OnSelectedBasePack", 10));
 		object scene = game.Scene;
