@@ -7,6 +7,7 @@ public static class Scenes
 	// "Name:Class" also names the placeholder; "@field" is the object of another serialized field of the same component;
 	// "!entry": the object is saved inactive.
 	// For a field of a component type the class is that component's (or a subclass of it).
+	// For a GameObject field (a scene object the code shows, or with "prefab" first a prefab it instantiates): the scripts it carries.
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
 		{ "SceneLogin.PageList", new[] { "SceneLoginSplash", "SceneLoginHeadsUp", "SceneLoginUseRulesConsent", "SceneLoginUseRules", "SceneLoginNoConsent" } },
 		{ "TitlePopupDataTakeover.PopupList", new[] { "EXPLANATION:OmModalDialog", "TAKEOVER_SELECT:OmModalDialog", "SECRET_CODE_JUDGE:OmModalDialog",
@@ -16,6 +17,31 @@ public static class Scenes
 		{ "SceneMaintenance.PageList", new[] { "@Maintenance", "!@Notice" } },
 		{ "SceneDownload.pageGameObjs", new string[] { null, null } },	// select type, download
 		{ "DownloadTipsImage.TipsImageObject", new string[] { null, null, null } },	// previous, current, next
+		// Lobby: popups by their enums (PresentBox.Popup, LobbyNotice.Popup, HomeStampInput.Popup, Profile.Popup, HeaderMenu.Page),
+		// login bonus sheets by LoginBonusType / AppendType, a sheet's days, MissionReward.Popup, the notice carousel's
+		// three images (left, now, right), a banner's dots.
+		{ "PresentBox.DialogList", new string[6] },
+		{ "LobbyNotice.PopupList", new string[2] },
+		{ "HomeStampInput.PopupList", new string[2] },
+		{ "Profile.PopupList", new string[3] },
+		{ "HeaderMenu.PageList", new string[11] },
+		{ "LoginBonusMain.loginBonusSheetObject", new[] { "SuccessionLoginBonus", "EventLoginBonus", "TotalLoginBonus", null } },
+		{ "LoginBonusMain.appendLoginBonusSheetObject", new[] { "SingleAppendLoginBonus", "SingleAppendLoginBonus", "SingleAppendLoginBonus", "SingleAppendLoginBonus", "SingleAppendLoginBonus", "MultiAppendLoginBonus" } },
+		{ "TotalLoginBonus.loginBonusItemTexture", new string[7] },
+		{ "TotalLoginBonus.loginAddedIcon", new string[7] },
+		{ "TotalLoginBonus.loginBonusCountLabel", new string[7] },
+		{ "TotalLoginBonus.loginBonusDayCountLabel", new string[7] },
+		{ "TotalLoginBonus.loginRandomFlash", new string[7] },
+		{ "HomeNoticePopup.PresentBoxPrefab", new[] { "prefab", "PresentBox" } },
+		{ "HomeNoticePopup.ProposeListPrefab", new[] { "prefab", "ProposeList" } },
+		{ "HomeNoticePopup.LobbyNoticePrefab", new[] { "prefab", "LobbyNotice" } },
+		{ "SceneLobby.ProfilePrefab", new[] { "prefab", "Profile" } },
+		{ "HeaderMenu.ProfilePrefab", new[] { "prefab", "Profile" } },
+		{ "SceneLobby.HomeNoticePopupObj", new[] { "HomeNoticePopup" } },
+		{ "MissionReward.PopupList", new[] { "MissionRewardSinglePopup", "MissionRewardMultiPopup" } },
+		{ "LobbyNoticeTipsImage.TipsImageObject", new string[3] },
+		{ "Banner.bannerCountObject", new string[5] },
+		{ "Banner.bannerActiveIconObject", new string[5] },
 	};
 
 	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.
@@ -31,5 +57,7 @@ public static class Scenes
 
 	// Scene name -> the components its SceneRoot carries beside the scene's class.
 	public static readonly Dictionary<string, string[]> RootComponents = new Dictionary<string, string[]> {
+		// Lobby: fetched from the root (HomePlayerManager, LobbyNoticeAPI), and the mission button's scene object, which no field reaches.
+		{ "Lobby", new[] { "HomePlayerManager", "LobbyNoticeAPI", "HomeMissionListButton" } },
 	};
 }
