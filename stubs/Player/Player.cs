@@ -53,6 +53,8 @@ public static class Player
 		}
 		Placeholder.Lists = key => Scenes.Lists.TryGetValue(key, out string[] l) ? l : null;
 		Placeholder.Components = key => Scenes.Components.TryGetValue(key, out string[] c) ? c : null;
+		Placeholder.Names = key => Scenes.Names.TryGetValue(key, out string n) ? n : null;
+		Placeholder.Same = key => Scenes.Same.TryGetValue(key, out string s) ? s : null;
 		Animator.Transitions = Scenes.Transitions;
 		StreamingAssets.Build();
 		EngineHost.SceneBuilder = Build;

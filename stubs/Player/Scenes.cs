@@ -55,6 +55,17 @@ public static class Scenes
 		{ "SceneTitle.ErrorNoneData", new[] { "TitlePopupErrorNoneData" } },
 	};
 
+	// "Class.field" -> the name of that field's object, where the code finds it by name.
+	public static readonly Dictionary<string, string> Names = new Dictionary<string, string> {
+		{ "DownloadTipsDot.DotObject", "DotOff[0]" },
+	};
+
+	// "Class.field" -> "Outer.field": the same object as that field of a component it sits below.
+	public static readonly Dictionary<string, string> Same = new Dictionary<string, string> {
+		{ "DownloadTipsImage.TipsDot", "SceneDownload.downloadTipsDot" },
+		{ "DownloadTipsImage.TipsText", "SceneDownload.downloadTipsText" },
+	};
+
 	// Scene name -> the components its SceneRoot carries beside the scene's class.
 	public static readonly Dictionary<string, string[]> RootComponents = new Dictionary<string, string[]> {
 		// Lobby: fetched from the root (HomePlayerManager, LobbyNoticeAPI), and the mission button's scene object, which no field reaches.

@@ -14,6 +14,10 @@ namespace UnityEngine
 		public static Func<string, string[]> Lists;
 		// Set by the start: "Class.field" -> the other components the object of that field carries in the scene.
 		public static Func<string, string[]> Components;
+		// Set by the start: "Class.field" -> the name of that field's object, where the code finds it by name.
+		public static Func<string, string> Names;
+		// Set by the start: "Class.field" -> "Outer.field": the same object as that field of a component being filled above.
+		public static Func<string, string> Same;
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -38,8 +42,8 @@ namespace UnityEngine
 				var c = (Component)New(type);
 				c.gameObject = go;
 				chain = new Dictionary<Type, Component>(chain) { [type] = c };
+				go.Attach(c);	// before its fields' objects, so that it starts before them as a scene's script does
 				Fill(c, go, chain);
-				go.Attach(c);
 				return c;
 			} finally {
 				EngineHost.EndBatch();
@@ -89,7 +93,8 @@ namespace UnityEngine
 					} else if (hidden) {
 						continue;	// nobody could assign it in the editor: it stays as code left it
 					} else if (typeof(Object).IsAssignableFrom(ft)) {
-						object r = Reference(ft, f.Name, go, chain);
+						string key = t.Name + "." + f.Name;
+						object r = Same?.Invoke(key) is string same ? Outer(same, chain) : Reference(ft, Names?.Invoke(key) ?? f.Name, go, chain);
 						f.SetValue(o, r);
 						GameObject held = r as GameObject ?? (r as Component)?.gameObject;
 						foreach (string c in Components?.Invoke(t.Name + "." + f.Name) ?? new string[0]) Add(held, Find(c), chain);
@@ -131,6 +136,13 @@ namespace UnityEngine
 				if (ft.IsArray) l[i] = e; else l.Add(e);
 			}
 			return l;
+		}
+
+		static object Outer(string key, Dictionary<Type, Component> chain)
+		{
+			int dot = key.LastIndexOf('.');
+			Component outer = chain.Values.First(c => c != null && c.GetType().Name == key.Substring(0, dot));
+			return outer.GetType().GetField(key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(outer);
 		}
 
 		static object Reference(Type ft, string field, GameObject go, Dictionary<Type, Component> chain)
