@@ -645,6 +645,7 @@ namespace GameServer {
 			foreach (Member m in members)
 				userList[userList.Count.ToString()] = new JsonObject { ["character_id"] = m.UserId, ["user_id"] = m.UserId,
 					["name"] = m.Character["name"]?.ToString() ?? "", ["generation_cnt"] = m.Character["generation_cnt"]?.GetValue<int>() ?? 1,
+					["gender"] = m.Character["gender"]?.GetValue<int>() ?? 1,
 					["pos"] = m.Pos, ["user_type"] = m.UserType, ["avatar"] = m.Character["avatar"]?.DeepClone() };
 			var synchro = new JsonObject();
 			for (int a = 0; a < members.Count; a++)
