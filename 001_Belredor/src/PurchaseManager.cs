@@ -40,7 +40,7 @@ public class PurchaseManager : MonoBehaviour
 		NativePurchaseBridge.Initialized(AvoEx.AesEncryptor.DecryptString(PublicKey));
 	}
 	
-	void update()
+	void Update()
 	{
 		isPlayingPurchase = NativePurchaseBridge.getIsPlaying();
 	}

@@ -57,8 +57,8 @@ public class SceneChangeGeneration : NativeBaseScene
 
 	private int _beforeGender = 1;
 	/// <summary>
-	/// Sent to the server as "gender"; the gender page is expected to set it before
-	/// SetChangeGenerationGender runs.
+	/// Sent to the server as "gender"; the info's gender until the gender page sets it, so resuming
+	/// at the skill page posts the gender the server holds.
 	/// </summary>
 	private int _selectedGender = 0;
 	private int _recommendGender = 2;
@@ -316,7 +316,7 @@ public class SceneChangeGeneration : NativeBaseScene
 				// "gender" and "recommend_gender" are required: a missing key or a non-numeric
 				// value throws and halts this coroutine.
 				string gender = data["gender"].ToString();
-				beforeGender = int.Parse(gender);
+				selectedGender = beforeGender = int.Parse(gender);
 
 				string recGender = data["recommend_gender"].ToString();
 				recommendGender = int.Parse(recGender);

@@ -83,6 +83,11 @@ public class SceneHoneymoonQuest : BattleBaseScene , IReceiveMessageObserver {
   private void ToFailedResuleScene() {
   }
 
+	public override void DestroyScene() {
+		BattleSocketManager.socketBattle.delObserver(this);
+		base.DestroyScene();
+	}
+
 	// Update is called once per frame
 	private void Update () {
 		UpdateState();

@@ -51,6 +51,8 @@ public class SceneHoneymoonQuestResult : SceneBaseBattleResult {
     public override void OnToNextFromResult()
     {
         base.OnToNextFromResult();
+        Belredor.Socket.BattleSocketManager.socketBattle.SocketClose();
+        Belredor.Socket.BattleSocketManager.socketBattle.delObserver(this);
         GameManager.ChangeScene(GameManager.Scene.ChangeGeneration, GameManager.Fade.WhiteOut, 0.5f, 0, true);
     }
     

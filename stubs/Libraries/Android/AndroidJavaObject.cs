@@ -105,9 +105,12 @@ namespace UnityEngine {
 
 	// The billing plugin (BillingManager / TransactionManager): no Google Play billing here, so a purchase
 	// fails after the game's start API and nothing is owned. Answers reach the game's "PurchaseManager"
-	// object as UnitySendMessage would, at the next frame.
+	// object as UnitySendMessage would, at the next frame. The game drops a failed start or payment API without telling
+	// the plugin, so a purchase whose API answer has not come within ApiWait seconds fails, as the store's own wait would.
 	public static class AndroidBilling {
+		const float ApiWait = 60f;
 		static volatile bool playing;
+		static float? deadline;
 		static string testData, testSignature;
 
 		// Tests only: the next purchase goes through with this purchase data and signature (sent to the game's payment API).
@@ -121,15 +124,24 @@ namespace UnityEngine {
 			string arg = a.Length > 0 ? a[0] as string : null;
 			switch (m) {
 			case "staticInitilalize": return true;
-			case "getIsPlaying": result = playing; return true;
+			case "getIsPlaying":
+				if (playing && deadline < Time.realtimeSinceStartup) {
+					deadline = null;
+					SendToGame("OnErrorRequestPurchaseForAndroid", "");
+				}
+				result = playing;
+				return true;
 			case "start":
 				playing = true;
+				deadline = Time.realtimeSinceStartup + ApiWait;
 				SendToGame("RequestPaymentStartApi", "product_id=" + arg + "&locale=" + AndroidDevice.Locale());
 				return true;
 			case "_onEndApiPaymentStart":
+				deadline = null;
 				if (Succeeded(arg) && testData != null) {
 					string d = testData, s = testSignature;
 					testData = testSignature = null;
+					deadline = Time.realtimeSinceStartup + ApiWait;
 					SendToGame("RequestPaymentPurchaseApiForAndroid", "data=" + Uri.EscapeDataString(d) + "&signature="
 						+ Uri.EscapeDataString(s ?? "") + "&locale=" + AndroidDevice.Locale());
 				} else {
@@ -137,10 +149,12 @@ namespace UnityEngine {
 				}
 				return true;
 			case "_onEndApiPaymentPurchase":
+				deadline = null;
 				SendToGame(Succeeded(arg) ? "OnCompleteRequestPurchaseForAndroid" : "OnErrorRequestPurchaseForAndroid", "");
 				return true;
 			case "restore":	// nothing owned: nothing to restore
 				playing = false;
+				deadline = null;
 				SendToGame("OnCloseNativeDialog", "");
 				return true;
 			case "openAlertDialog":	// nobody to tap it: closes at once
