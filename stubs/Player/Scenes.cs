@@ -7,6 +7,16 @@ public static class Scenes
 	// For a field of a component type the class is that component's (or a subclass of it).
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
 		{ "SceneLogin.PageList", new[] { "SceneLoginSplash", "SceneLoginHeadsUp", "SceneLoginUseRulesConsent", "SceneLoginUseRules", "SceneLoginNoConsent" } },
+		// Shop and life events (jobs D)
+		{ "ShopCoinBuyPopup.PopupList", new[] { "CoinBuyPopupAgeConfirmation", "CoinBuyPopupAgeInput", "CoinBuyPopupAgeInputConfirmation", "CoinBuyPopupAgeInputError",
+			"CoinBuyPopupParentalConsent", "CoinBuyPopupParentalPermission", null, "CoinBuyPopupUpperLimit", null, null } },
+		{ "ShopStaminaRecovery.PopupList", new[] { "ShopStaminaKitsuneko", "ShopStaminaUse", "ShopStaminaCoinLack", null, "ShopStaminaMaxError" } },
+		{ "CoinUseHistory.PopupList", new[] { "OmModalDialog" } },
+		{ "SceneChangeGeneration.FrontPageList", new string[8] },
+		{ "SceneChangeGeneration.BackPageList", new[] { "ChangeGenerationStaging1", "ChangeGenerationSeibetu", "ChangeGenerationStaging2", null, null,
+			"ChangeGenerationSkill", null, "ChangeGenerationSikiban" } },
+		{ "ChangeGenerationSkill.FrontStepList", new string[5] },
+		{ "ChangeGenerationSkill.BackStepList", new[] { "SkillSelectSkill", "SkillSelectItem", "SkillConfirmItem", "SkillConfirmSkill", "SkillResult" } },
 	};
 
 	// Scene name -> the components its SceneRoot carries beside the scene's class.
