@@ -16,6 +16,10 @@ public static class Scenes
 		{ "SceneChangeGeneration.BackPageList", new[] { "ChangeGenerationStaging1", "ChangeGenerationSeibetu", "ChangeGenerationStaging2", null, null,
 			"ChangeGenerationSkill", null, "ChangeGenerationSikiban" } },
 		{ "ChangeGenerationSkill.FrontStepList", new string[5] },
+		{ "ChangeGenerationSikiban.newAvatarIconBg", new string[4] },
+		{ "ChangeGenerationSikiban.newAvatarIconTexture", new string[4] },
+		{ "SkillSelectItem.itemTexture", new string[5] },
+		{ "SkillSelectItem.itemCountLabel", new string[5] },
 		{ "ChangeGenerationSkill.BackStepList", new[] { "SkillSelectSkill", "SkillSelectItem", "SkillConfirmItem", "SkillConfirmSkill", "SkillResult" } },
 	};
 
