@@ -46,7 +46,7 @@ namespace GameServer {
 			p.Coin ??= (int)ShopData["start_coin"];
 			p.FreeCoin ??= (int)ShopData["start_free_coin"];
 			p.MaxStamina ??= (int)ShopData["start_max_stamina"];
-			p.Stamina ??= p.MaxStamina;
+			p.Stamina ??= (int)ShopData["start_stamina"];
 			p.Birthday ??= "";
 			p.UsedOrderIds ??= new List<string>();
 			p.CoinLogs ??= new List<CoinLog>();

@@ -1,5 +1,12 @@
+using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Threading;
 using Belredor.Socket;
 using UnityEngine;
 using Xunit;
@@ -12,6 +19,102 @@ public class ShopLifeTests : System.IDisposable
 
 	public ShopLifeTests() { EngineHost.Reset(); Observers.Clear(); }
 	public void Dispose() { EngineHost.Reset(); Observers.Clear(); }
+
+	// The Player in a load context of its own (fresh static state, as a new process) with taps, against the game server
+	// stand-in; the server's lines (path, parameters, answer) are kept.
+	sealed class Run : AssemblyLoadContext, IDisposable
+	{
+		static readonly string root = Root();
+		readonly string dir = Path.Combine(Path.GetTempPath(), "shop-" + Guid.NewGuid().ToString("N"));
+		readonly Process server;
+		readonly List<string> lines = new List<string>();
+		readonly string address;
+		object tapper;
+
+		static string Root()
+		{
+			string r = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(r, "Assembly-CSharp.sln"))) r = Path.GetDirectoryName(r);
+			return r;
+		}
+
+		public Run() : base(true)
+		{
+			Directory.CreateDirectory(dir);
+			var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+			string config = AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug";
+			foreach (string a in new[] { Path.Combine(root, "stubs/GameServer/bin", config, "net10.0/GameServer.dll"), "--port", "0", "--state", Path.Combine(dir, "state.json") }) info.ArgumentList.Add(a);
+			server = Process.Start(info);
+			string first = server.StandardOutput.ReadLine();
+			address = first.Substring(first.LastIndexOf("//") + 2);
+			new Thread(() => { for (string l; (l = server.StandardOutput.ReadLine()) != null;) lock (lines) lines.Add(l); }) { IsBackground = true }.Start();
+		}
+
+		public void Dispose() { server.Kill(); server.WaitForExit(); }
+
+		protected override Assembly Load(AssemblyName name)
+		{
+			string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+			return name.Name != "System.Private.CoreLib" && File.Exists(path) && !name.Name.StartsWith("xunit") ? LoadFromAssemblyPath(path) : null;
+		}
+
+		public Type T(string name) => Assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+			?? LoadFromAssemblyName(new AssemblyName(name == "Player" || name.StartsWith("Player+") ? "Player" : "Assembly-CSharp")).GetType(name, true);
+		public object Static(string type, string method, params object[] args) =>
+			T(type).GetMethods().First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(null, args);
+
+		// Starts the game on a scene (the scene logs in by itself) with these taps, done in order 30 frames apart, frames at the Player's pace.
+		public void Start(string scene, params string[] taps)
+		{
+			Environment.SetEnvironmentVariable("STANDIN_DATA_DIR", dir);
+			Static("Player", "Start", scene, address);
+			Tap(taps);
+		}
+
+		public void Tap(params string[] taps)
+		{
+			Type tap = T("Player+Tap");
+			IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(tap));
+			foreach (string t in taps) list.Add(Activator.CreateInstance(tap, t));
+			tapper = Activator.CreateInstance(T("Player+Tapper"), list, 30);
+		}
+
+		// Runs frames until the condition holds and the taps are done (at most n frames); true if it held.
+		public bool Frames(Func<bool> until, int n = 3000)
+		{
+			MethodInfo frame = T("UnityEngine.EngineHost").GetMethod("RunFrame");
+			for (int i = 0; i < n; i++) {
+				if ((bool)tapper.GetType().GetProperty("Done").GetValue(tapper) && until()) return true;
+				frame.Invoke(null, new object[] { 1f / 60f });
+				tapper.GetType().GetMethod("Frame").Invoke(tapper, null);
+				Thread.Sleep(16);
+			}
+			return false;
+		}
+
+		public string[] Lines() { lock (lines) return lines.ToArray(); }
+		// The server's line for each request of this path.
+		public string[] Sent(string path) => Lines().Where(l => l.StartsWith("POST /" + path + " ")).ToArray();
+		public bool Answered(string path, string what) => Sent(path).Any(l => l.Substring(l.IndexOf(" -> ")).Contains(what));
+		public string Screen() => (string)Static("Player", "Screen");
+		public bool LoggedOn() => (bool)Static("Account.Controller", "IsLogon");
+
+		public object Component(object go, string type) =>
+			go.GetType().GetMethods().First(m => m.Name == "GetComponent" && m.IsGenericMethod).MakeGenericMethod(T(type)).Invoke(go, null);
+		public object AddComponent(object go, string type) =>
+			go.GetType().GetMethod("AddComponent", new[] { typeof(Type) }).Invoke(go, new object[] { T(type) });
+		public object Child(object parent, string name, string type)
+		{
+			object go = Activator.CreateInstance(T("UnityEngine.GameObject"), name);
+			Func<object, object> tr = o => o.GetType().GetProperty("transform").GetValue(o);
+			tr(go).GetType().GetProperty("parent").SetValue(tr(go), tr(parent));
+			return AddComponent(go, type);
+		}
+
+		// A prefab the scene instantiates, as its placeholder carrying the prefab's own class (filled as the prefab would be).
+		public object Prefab(string name, string type) =>
+			Static("UnityEngine.Placeholder", "Add", Static("UnityEngine.Placeholder", "Make", name, null), T(type));
+	}
 
 	static bool Observing(object scene) => Observers.Cast<object>().Any(o => ReferenceEquals(o, scene));
 
@@ -50,5 +153,99 @@ public class ShopLifeTests : System.IDisposable
 		var again = new GameObject("SceneRoot").AddComponent<SceneHoneymoonQuest>();
 		again.Start();
 		Assert.True(Observing(again));
+	}
+
+	static readonly string[] ToTheSkillPage = { "ChangeGenerationStaging1.OnSkipButton", "ChangeGenerationSeibetu.OnSelectOnnaButton",
+		"ChangeGenerationSeibetu.OnNextPage", "ChangeGenerationStaging2.OnSkipButton" };
+
+	[Fact]
+	public void ChangeOfGenerationRaisesTheGenerationAndKeepsTheNewborn()
+	{
+		using var run = new Run();
+		run.Start("ChangeGeneration", ToTheSkillPage.Concat(new[] { "SkillSelectSkill.OnZokuseiHenkou", "SkillSelectItem.OnUseItem:Item1",
+			"SkillConfirmItem.OnYes", "SkillSelectSkill.OnAddSkillIcon", "SkillSelectSkill.OnKakunin", "SkillConfirmSkill.OnYes",
+			"SkillResult.OnNextScene" }).ToArray());
+		Assert.True(run.Frames(() => run.Screen().Contains("Sikiban")));
+		Assert.True(run.Answered("api_change-generation/set-gender", "\"person_ability\""));
+		Assert.True(run.Answered("api_change-generation/use-person-ability-item", "\"my\":"));
+		Assert.True(run.Answered("api_change-generation/execute", "\"generation_cnt\":2"));
+		Assert.True(run.Answered("api_change-generation/execute", "\"hairStyle\":{\"type\":7,\"mng_id\":\"f00028\""));	// the fiance's hair, kept
+		run.Tap("ChangeGenerationSikiban.OnHomeButton");
+		Assert.True(run.Frames(() => run.Sent("api_lobby/top").Length > 0));
+	}
+
+	// The coin list opened from the Shop, its row template joined to it as in the prefab.
+	static object CoinList(Run run)
+	{
+		run.Start("Shop");
+		Assert.True(run.Frames(run.LoggedOn));
+		object top = run.Prefab("CoinBuyTop(Clone)", "ShopCoinBuyTop");
+		object template = top.Get("BuyItemList").Get("ItemTemplate");
+		object row = run.AddComponent(template, "ShopCoinBuyItemTemplate").Set("CoinBuyTop", top);
+		foreach (string label in new[] { "Name", "Number", "Money" }) row.Set(label, run.Child(template, label, "UILabel"));
+		Assert.True(run.Frames(() => run.Screen().Contains("コイン100個")));
+		return top;
+	}
+
+	static string Popup(object top) => top.Get("BuyPopup").Get("nowPopup").ToString();
+
+	// Types a birthday into the age input page and confirms it.
+	static void EnterBirthday(Run run, object top, string date)
+	{
+		Assert.True(run.Frames(() => Popup(top) == "AGE_INPUT"));
+		object input = run.Component(((IList)top.Get("BuyPopup").Get("PopupList"))[1], "CoinBuyPopupAgeInput");
+		input.Get("InputBox").GetType().GetProperty("value").SetValue(input.Get("InputBox"), date);
+		run.Tap("CoinBuyPopupAgeInput.InputKey", "CoinBuyPopupAgeInput.OnBtnYes");
+		run.Frames(() => true);
+	}
+
+	static void Buy(object top, int row)
+	{
+		top.Set("selectItemNubmer", row).Set("selectItemProductID", ((IList)top.Get("BuyItem").Get("ItemList"))[row].Get("productID"));
+		top.Call("CoinBuyInfoAccess");
+	}
+
+	[Fact]
+	public void CoinPackPurchaseEndsUnpaidUnlessATestSetsItThrough()
+	{
+		using var run = new Run();
+		object top = CoinList(run);
+		run.Tap("ShopCoinBuyItemTemplate.OnBuyButton", "CoinBuyPopupAgeConfirmation.OnBtnOK");
+		EnterBirthday(run, top, "19900101");
+		Assert.True(run.Frames(() => Popup(top) == "AGE_INPUT_CONFIRMATION"));
+		run.Tap("CoinBuyPopupAgeInputConfirmation.OnBtnYes");
+		object purchase = run.Static("PurchaseManager", "GetInstance");
+		Assert.True(run.Frames(() => run.Sent("api_coin/purchase-init").Length == 1 && purchase.Get("resultPurchase").ToString() == "Failed"));
+		Assert.True(run.Answered("api_coin/able-buy-info", "\"birthday\":\"19900101\""));	// kept by the server
+		Assert.Empty(run.Sent("api_coin/purchase-android"));
+
+		run.Static("UnityEngine.AndroidBilling", "SetPurchaseForTest", "{\"productId\":\"coin_100\",\"orderId\":\"test-1\"}", "test");
+		run.Tap("ShopCoinBuyItemTemplate.OnBuyButton");
+		Assert.True(run.Frames(() => run.Answered("api_coin/purchase-android", "\"coin\":100")));
+		Assert.True(run.Frames(() => purchase.Get("resultPurchase").ToString() == "Success"));
+	}
+
+	[Fact]
+	public void EligibilityChecksAgeConsentAndLimits()
+	{
+		using var run = new Run();
+		object top = CoinList(run);
+		run.Tap("ShopCoinBuyItemTemplate.OnBuyButton", "CoinBuyPopupAgeConfirmation.OnBtnOK");
+		EnterBirthday(run, top, "20171332");
+		Assert.True(run.Frames(() => Popup(top) == "AGE_INPUT_ERROR"));
+		Assert.Empty(run.Sent("api_birthday/update"));
+		run.Tap("CoinBuyPopupAgeInputError.OnBtnOK");
+		EnterBirthday(run, top, "20120101");	// under 16: parents must consent, 5000 a month
+		run.Tap("CoinBuyPopupAgeInputConfirmation.OnBtnYes");
+		Assert.True(run.Frames(() => Popup(top) == "PARENTAL_CONSENT"));
+		run.Tap("CoinBuyPopupParentalConsent.OnBtnNo");
+		Assert.True(run.Frames(() => Popup(top) == "PARENTAL_PERMISSION"));
+		Buy(top, 3);	// 9800
+		Assert.True(run.Frames(() => Popup(top) == "PARENTAL_CONSENT"));
+		run.Tap("CoinBuyPopupParentalConsent.OnBtnYes");
+		Assert.True(run.Frames(() => Popup(top) == "UPPER_LIMIT"));
+		Buy(top, 0);	// 120
+		Assert.True(run.Frames(() => run.Sent("api_coin/purchase-init").Length == 1));
+		Assert.Empty(run.Sent("api_coin/purchase-android"));
 	}
 }

@@ -127,7 +127,7 @@ public class UITable : MonoBehaviour
 public class UIScrollView : MonoBehaviour
 {
 	public UIScrollBar horizontalScrollBar, verticalScrollBar;
-	public UICenterOnChild centerOnChild;
+	[System.NonSerialized] public UICenterOnChild centerOnChild;	// set by the UICenterOnChild below it when enabled
 	Vector3 mStart;
 	bool mInit;
 
