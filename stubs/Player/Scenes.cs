@@ -10,7 +10,7 @@ public static class Scenes
 		// Shop and life events (jobs D)
 		{ "ShopCoinBuyPopup.PopupList", new[] { "CoinBuyPopupAgeConfirmation", "CoinBuyPopupAgeInput", "CoinBuyPopupAgeInputConfirmation", "CoinBuyPopupAgeInputError",
 			"CoinBuyPopupParentalConsent", "CoinBuyPopupParentalPermission", null, "CoinBuyPopupUpperLimit", null, null } },
-		{ "ShopStaminaRecovery.PopupList", new[] { "ShopStaminaKitsuneko", "ShopStaminaUse", "ShopStaminaCoinLack", null, "ShopStaminaMaxError" } },
+		{ "ShopStaminaRecovery.PopupList", new[] { "@StaminaKitsuneko", "@StaminaUse", "ShopStaminaCoinLack", null, "ShopStaminaMaxError" } },
 		{ "CoinUseHistory.PopupList", new[] { "OmModalDialog" } },
 		{ "SceneChangeGeneration.FrontPageList", new string[8] },
 		{ "SceneChangeGeneration.BackPageList", new[] { "ChangeGenerationStaging1", "ChangeGenerationSeibetu", "ChangeGenerationStaging2", null, null,

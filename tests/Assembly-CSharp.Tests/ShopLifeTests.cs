@@ -248,4 +248,53 @@ public class ShopLifeTests : System.IDisposable
 		Assert.True(run.Frames(() => run.Sent("api_coin/purchase-init").Length == 1));
 		Assert.Empty(run.Sent("api_coin/purchase-android"));
 	}
+
+	// The stamina popup opened from the Shop (20 of 30 stamina, 8 coins, 5 a recovery), recovered once.
+	static object Recover(Run run)
+	{
+		run.Start("Shop");
+		Assert.True(run.Frames(run.LoggedOn));
+		object popup = run.Prefab("StaminaRecovery(Clone)", "ShopStaminaRecovery");
+		Assert.True(run.Frames(() => popup.Get("nowPage").ToString() == "STAMINA_USE"));
+		run.Tap("ShopStaminaUse.OnBtnYes");
+		Assert.True(run.Frames(() => popup.Get("nowPage").ToString() == "STAMINA_CONFIRMATION"));
+		popup.Call("OnCloseButton");
+		return popup;
+	}
+
+	[Fact]
+	public void StaminaRecoverySpendsCoinsThenSendsToTheCoinList()
+	{
+		using var run = new Run();
+		Recover(run);
+		Assert.True(run.Answered("api_status/recovery-stamina", "\"stamina\":30,\"coin\":0,\"free_coin\":3,\"total_coin\":3"));
+		object again = run.Prefab("StaminaRecovery(Clone)", "ShopStaminaRecovery");
+		Assert.True(run.Frames(() => again.Get("nowPage").ToString() == "STAMINA_COIN_LACK"));
+		run.Tap("ShopStaminaCoinLack.OnBtnYes");
+		object shop = run.Static("GameManager", "GetCurrentScene");
+		Assert.True(run.Frames(() => shop.Get("instanceCoinBuyTop") != null));
+	}
+
+	[Fact]
+	public void CoinHistoryListsTheCoinsUsed()
+	{
+		using var run = new Run();
+		Recover(run);
+		run.Prefab("CoinUseHistory(Clone)", "CoinUseHistory");
+		Assert.True(run.Frames(() => run.Screen().Contains("label \"-5\"") && run.Screen().Contains("スタミナ回復")));
+		Assert.True(run.Answered("api_coin/used-history", "\"exist_next_page\":0"));
+	}
+
+	[Fact]
+	public void ResumingAtTheSkillPagePostsTheChosenGender()
+	{
+		using var run = new Run();
+		run.Start("ChangeGeneration", ToTheSkillPage);
+		Assert.True(run.Frames(() => run.Sent("api_change-generation/set-gender").Length == 1));
+		run.Static("Belredor.Gui.OmErrorDialogManager", "GetInstance").Call("OnToChangeGenerationSkill");	// the skill error dialog's way on
+		Assert.True(run.Frames(() => run.Sent("api_change-generation/set-gender").Length == 2));
+		string resumed = run.Sent("api_change-generation/set-gender")[1];
+		Assert.Contains("post={\"gender\":2,", resumed);
+		Assert.Contains("-> {\"result\":\"1\"", resumed);
+	}
 }
