@@ -17,9 +17,10 @@ public static class Scenes
 		{ "SceneDownload.pageGameObjs", new string[] { null, null } },	// select type, download
 		{ "DownloadTipsImage.TipsImageObject", new string[] { null, null, null } },	// previous, current, next
 		// Shop and life events (jobs D)
-		{ "ShopCoinBuyPopup.PopupList", new[] { "CoinBuyPopupAgeConfirmation", "CoinBuyPopupAgeInput", "CoinBuyPopupAgeInputConfirmation", "CoinBuyPopupAgeInputError",
-			"CoinBuyPopupParentalConsent", "CoinBuyPopupParentalPermission", null, "CoinBuyPopupUpperLimit", null, null } },
-		{ "ShopStaminaRecovery.PopupList", new[] { "@StaminaKitsuneko", "@StaminaUse", "ShopStaminaCoinLack", null, "ShopStaminaMaxError" } },
+		{ "ShopCoinBuyPopup.PopupList", new[] { "!CoinBuyPopupAgeConfirmation", "!CoinBuyPopupAgeInput", "!CoinBuyPopupAgeInputConfirmation",
+			"!CoinBuyPopupAgeInputError", "!CoinBuyPopupParentalConsent", "!CoinBuyPopupParentalPermission", null, "!CoinBuyPopupUpperLimit",
+			null, null } },
+		{ "ShopStaminaRecovery.PopupList", new[] { "!@StaminaKitsuneko", "!@StaminaUse", "!ShopStaminaCoinLack", null, "!ShopStaminaMaxError" } },
 		{ "CoinUseHistory.PopupList", new[] { "OmModalDialog" } },
 		{ "SceneChangeGeneration.FrontPageList", new string[8] },
 		{ "SceneChangeGeneration.BackPageList", new[] { "!ChangeGenerationStaging1", "!ChangeGenerationSeibetu", "!ChangeGenerationStaging2", null, null,

@@ -1,12 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Loader;
-using System.Threading;
 using Belredor.Socket;
 using UnityEngine;
 using Xunit;
@@ -20,84 +15,34 @@ public class ShopLifeTests : System.IDisposable
 	public ShopLifeTests() { EngineHost.Reset(); Observers.Clear(); }
 	public void Dispose() { EngineHost.Reset(); Observers.Clear(); }
 
-	// The Player in a load context of its own (fresh static state, as a new process) with taps, against the game server
-	// stand-in; the server's lines (path, parameters, answer) are kept.
-	sealed class Run : AssemblyLoadContext, IDisposable
+	// The game (Game.cs) against the server, with what these jobs ask of it: the server's line per request, the game's
+	// statics, and the prefabs the shop instantiates (placeholders carrying the prefab's own class).
+	sealed class Run : IDisposable
 	{
-		static readonly string root = Root();
-		readonly string dir = Path.Combine(Path.GetTempPath(), "shop-" + Guid.NewGuid().ToString("N"));
-		readonly Process server;
-		readonly List<string> lines = new List<string>();
-		readonly string address;
-		object tapper;
+		readonly Server server = new Server();
+		public Game Game;
 
-		static string Root()
-		{
-			string r = AppContext.BaseDirectory;
-			while (!File.Exists(Path.Combine(r, "Assembly-CSharp.sln"))) r = Path.GetDirectoryName(r);
-			return r;
-		}
+		public void Dispose() => server.Dispose();
 
-		public Run() : base(true)
-		{
-			Directory.CreateDirectory(dir);
-			var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-			string config = AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug";
-			foreach (string a in new[] { Path.Combine(root, "stubs/GameServer/bin", config, "net10.0/GameServer.dll"), "--port", "0", "--state", Path.Combine(dir, "state.json") }) info.ArgumentList.Add(a);
-			server = Process.Start(info);
-			string first = server.StandardOutput.ReadLine();
-			address = first.Substring(first.LastIndexOf("//") + 2);
-			new Thread(() => { for (string l; (l = server.StandardOutput.ReadLine()) != null;) lock (lines) lines.Add(l); }) { IsBackground = true }.Start();
-		}
-
-		public void Dispose() { server.Kill(); server.WaitForExit(); }
-
-		protected override Assembly Load(AssemblyName name)
-		{
-			string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-			return name.Name != "System.Private.CoreLib" && File.Exists(path) && !name.Name.StartsWith("xunit") ? LoadFromAssemblyPath(path) : null;
-		}
-
-		public Type T(string name) => Assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
-			?? LoadFromAssemblyName(new AssemblyName(name == "Player" || name.StartsWith("Player+") ? "Player" : "Assembly-CSharp")).GetType(name, true);
-		public object Static(string type, string method, params object[] args) =>
-			T(type).GetMethods().First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(null, args);
-
-		// Starts the game on a scene (the scene logs in by itself) with these taps, done in order 30 frames apart, frames at the Player's pace.
 		public void Start(string scene, params string[] taps)
 		{
-			Environment.SetEnvironmentVariable("STANDIN_DATA_DIR", dir);
-			Static("Player", "Start", scene, address);
+			Game = new Game(scene, server.Address, server.Dir);
+			Assert.True(Game.Until(LoggedOn));
 			Tap(taps);
 		}
 
-		public void Tap(params string[] taps)
-		{
-			Type tap = T("Player+Tap");
-			IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(tap));
-			foreach (string t in taps) list.Add(Activator.CreateInstance(tap, t));
-			tapper = Activator.CreateInstance(T("Player+Tapper"), list, 30);
-		}
+		public void Tap(params string[] taps) { foreach (string t in taps) Assert.True(Game.Tap(t), t); }
+		public bool Frames(Func<bool> until) => Game.Until(until, 3000);
 
-		// Runs frames until the condition holds and the taps are done (at most n frames); true if it held.
-		public bool Frames(Func<bool> until, int n = 3000)
-		{
-			MethodInfo frame = T("UnityEngine.EngineHost").GetMethod("RunFrame");
-			for (int i = 0; i < n; i++) {
-				if ((bool)tapper.GetType().GetProperty("Done").GetValue(tapper) && until()) return true;
-				frame.Invoke(null, new object[] { 1f / 60f });
-				tapper.GetType().GetMethod("Frame").Invoke(tapper, null);
-				Thread.Sleep(16);
-			}
-			return false;
-		}
-
-		public string[] Lines() { lock (lines) return lines.ToArray(); }
-		// The server's line for each request of this path.
-		public string[] Sent(string path) => Lines().Where(l => l.StartsWith("POST /" + path + " ")).ToArray();
-		public bool Answered(string path, string what) => Sent(path).Any(l => l.Substring(l.IndexOf(" -> ")).Contains(what));
-		public string Screen() => (string)Static("Player", "Screen");
+		public Type T(string name) => Game.Assemblies.Select(a => a.GetType(name)).First(t => t != null);
+		public object Static(string type, string method, params object[] args) =>
+			T(type).GetMethods().First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(null, args);
 		public bool LoggedOn() => (bool)Static("Account.Controller", "IsLogon");
+
+		// The server's line (path, parameters, answer) for each request of this path.
+		public string[] Sent(string path) => server.Lines().Where(l => l.StartsWith("POST /" + path + " ")).ToArray();
+		public bool Answered(string path, string what) => Sent(path).Any(l => l.Substring(l.IndexOf(" -> ")).Contains(what));
+		public string Screen() => Game.Screen();
 
 		public object Component(object go, string type) =>
 			go.GetType().GetMethods().First(m => m.Name == "GetComponent" && m.IsGenericMethod).MakeGenericMethod(T(type)).Invoke(go, null);
@@ -178,7 +123,6 @@ public class ShopLifeTests : System.IDisposable
 	static object CoinList(Run run)
 	{
 		run.Start("Shop");
-		Assert.True(run.Frames(run.LoggedOn));
 		object top = run.Prefab("CoinBuyTop(Clone)", "ShopCoinBuyTop");
 		object template = top.Get("BuyItemList").Get("ItemTemplate");
 		object row = run.AddComponent(template, "ShopCoinBuyItemTemplate").Set("CoinBuyTop", top);
@@ -194,9 +138,9 @@ public class ShopLifeTests : System.IDisposable
 	{
 		Assert.True(run.Frames(() => Popup(top) == "AGE_INPUT"));
 		object input = run.Component(((IList)top.Get("BuyPopup").Get("PopupList"))[1], "CoinBuyPopupAgeInput");
+		Assert.True(run.Frames(() => (bool)run.Static("UnityEngine.EngineHost", "IsStarted", input)));	// its Start clears the box
 		input.Get("InputBox").GetType().GetProperty("value").SetValue(input.Get("InputBox"), date);
 		run.Tap("CoinBuyPopupAgeInput.InputKey", "CoinBuyPopupAgeInput.OnBtnYes");
-		run.Frames(() => true);
 	}
 
 	static void Buy(object top, int row)
@@ -253,7 +197,6 @@ public class ShopLifeTests : System.IDisposable
 	static object Recover(Run run)
 	{
 		run.Start("Shop");
-		Assert.True(run.Frames(run.LoggedOn));
 		object popup = run.Prefab("StaminaRecovery(Clone)", "ShopStaminaRecovery");
 		Assert.True(run.Frames(() => popup.Get("nowPage").ToString() == "STAMINA_USE"));
 		run.Tap("ShopStaminaUse.OnBtnYes");
