@@ -240,4 +240,14 @@ public class ShopLifeTests : System.IDisposable
 		Assert.Contains("post={\"gender\":2,", resumed);
 		Assert.Contains("-> {\"result\":\"1\"", resumed);
 	}
+
+	[Fact]
+	public void HoneymoonResultGoesOnToTheChangeOfGeneration()
+	{
+		using var run = new Run();
+		run.Start("DebugMenu", "SceneDebugMenu.OnSelectedHoneymoonResult");
+		Assert.True(run.Frames(() => run.Game.SceneName == "SceneHoneymoonQuestResult"));
+		run.Tap("SceneHoneymoonQuestResult.OnBackKey");
+		Assert.True(run.Frames(() => run.Game.SceneName == "SceneChangeGeneration" && run.Sent("api_change-generation/info").Length == 1));
+	}
 }
