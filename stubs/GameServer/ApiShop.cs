@@ -15,12 +15,8 @@ namespace GameServer {
 		public string ProductPrice { get; set; }
 	}
 
+	// Coins, stamina and the birthday are the numbers the lobby keeps (ApiLobby.cs), seeded as it seeds them.
 	public partial class Player {
-		public string Birthday { get; set; }
-		public int? Coin { get; set; }
-		public int? FreeCoin { get; set; }
-		public int? Stamina { get; set; }
-		public int? MaxStamina { get; set; }
 		public int FreePlayCnt { get; set; }
 		public string BuyMonth { get; set; }
 		public int BuyEnThisMonth { get; set; }
@@ -43,11 +39,7 @@ namespace GameServer {
 		static JsonObject GenData => State.Data["change_generation"].AsObject();
 
 		static void SeedShop(Player p) {
-			p.Coin ??= (int)ShopData["start_coin"];
-			p.FreeCoin ??= (int)ShopData["start_free_coin"];
-			p.MaxStamina ??= (int)ShopData["start_max_stamina"];
-			p.Stamina ??= (int)ShopData["start_stamina"];
-			p.Birthday ??= "";
+			SeedLobby(p);
 			p.UsedOrderIds ??= new List<string>();
 			p.CoinLogs ??= new List<CoinLog>();
 			p.ProposeHistories ??= new List<JsonObject>();

@@ -9,10 +9,15 @@ namespace UnityEngine
 {
 	public static class Placeholder
 	{
-		// Set by the start: "Class.field" -> the classes of the placeholders a positional list holds (null entry: none).
+		// Set by the start: "Class.field" -> the classes of the placeholders a positional list holds (null entry: none),
+		// or for a GameObject field the scripts its placeholder carries ("prefab" first: it is a prefab, not in the scene).
 		public static Func<string, string[]> Lists;
 		// Set by the start: "Class.field" -> the other components the object of that field carries in the scene.
 		public static Func<string, string[]> Components;
+		// Set by the start: "Class.field" -> the name of that field's object, where the code finds it by name.
+		public static Func<string, string> Names;
+		// Set by the start: "Class.field" -> "Outer.field": the same object as that field of a component being filled above.
+		public static Func<string, string> Same;
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -37,8 +42,8 @@ namespace UnityEngine
 				var c = (Component)New(type);
 				c.gameObject = go;
 				chain = new Dictionary<Type, Component>(chain) { [type] = c };
+				go.Attach(c);	// before its fields' objects, so that it starts before them as a scene's script does
 				Fill(c, go, chain);
-				go.Attach(c);
 				return c;
 			} finally {
 				EngineHost.EndBatch();
@@ -66,6 +71,17 @@ namespace UnityEngine
 					string[] list = Lists?.Invoke(t.Name + "." + f.Name);
 					if (list != null && ElementType(ft) is Type et) {
 						lists.Add((f, et, list));
+					} else if (list != null && ft == typeof(GameObject) && v == null) {
+						// A scene object the code shows, or ("prefab" first) a prefab it instantiates: it carries the scripts named.
+						bool prefab = list.Length > 0 && list[0] == "prefab";
+						GameObject carrier = Make(f.Name, prefab ? null : go.transform);
+						if (prefab) {
+							carrier.activeSelfFlag = false;	// an asset, not in any scene; its instances are active
+							carrier.asset = true;
+							carrier.ownScene = null;
+						}
+						foreach (string c in list) if (Find(c) is Type ct) Add(carrier, ct, chain);
+						f.SetValue(o, carrier);
 					} else if (v != null) {
 						continue;
 					} else if (ft == typeof(string)) {
@@ -77,7 +93,8 @@ namespace UnityEngine
 					} else if (hidden) {
 						continue;	// nobody could assign it in the editor: it stays as code left it
 					} else if (typeof(Object).IsAssignableFrom(ft)) {
-						object r = Reference(ft, f.Name, go, chain);
+						string key = t.Name + "." + f.Name;
+						object r = Same?.Invoke(key) is string same ? Outer(same, chain) : Reference(ft, Names?.Invoke(key) ?? f.Name, go, chain);
 						f.SetValue(o, r);
 						GameObject held = r as GameObject ?? (r as Component)?.gameObject;
 						foreach (string c in Components?.Invoke(t.Name + "." + f.Name) ?? new string[0]) Add(held, Find(c), chain);
@@ -121,12 +138,23 @@ namespace UnityEngine
 			return l;
 		}
 
+		static object Outer(string key, Dictionary<Type, Component> chain)
+		{
+			int dot = key.LastIndexOf('.');
+			Component outer = chain.Values.First(c => c != null && c.GetType().Name == key.Substring(0, dot));
+			return outer.GetType().GetField(key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(outer);
+		}
+
 		static object Reference(Type ft, string field, GameObject go, Dictionary<Type, Component> chain)
 		{
 			if (ft == typeof(GameObject)) return Make(field, go.transform);
 			if (ft == typeof(Transform)) return Make(field, go.transform).transform;
 			if (!typeof(Component).IsAssignableFrom(ft)) return Blank(ft, "");
 			foreach (Component up in chain.Values) if (ft.IsInstanceOfType(up)) return up;
+			// A prefab's part refers to the game's script on a parent it was instantiated under (an item row to its box).
+			if (ft.Assembly != typeof(Placeholder).Assembly)
+				for (Transform t = go.transform.parent; t != null; t = t.parent)
+					foreach (Component c in t.gameObject.components) if (ft.IsInstanceOfType(c)) return c;
 			return chain.ContainsKey(ft) || ft.IsAbstract ? null : Add(Make(field, go.transform), ft, chain);
 		}
 
