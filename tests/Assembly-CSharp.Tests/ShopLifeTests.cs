@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Belredor.Socket;
 using UnityEngine;
 using Xunit;
@@ -16,23 +18,34 @@ public class ShopLifeTests : System.IDisposable
 	public void Dispose() { EngineHost.Reset(); Observers.Clear(); }
 
 	// The game (Game.cs) against the server, with what these jobs ask of it: the server's line per request, the game's
-	// statics, and the prefabs the shop instantiates (placeholders carrying the prefab's own class).
+	// statics and objects.
 	sealed class Run : IDisposable
 	{
-		readonly Server server = new Server();
+		Server server = new Server();
 		public Game Game;
+		readonly string device;	// the device's data folder, kept across server restarts
+
+		public Run() { device = server.Dir; }
 
 		public void Dispose() => server.Dispose();
 
 		public void Start(string scene, params string[] taps)
 		{
-			Game = new Game(scene, server.Address, server.Dir);
+			Game = new Game(scene, server.Address, device);
 			Assert.True(Game.Until(LoggedOn));
 			Tap(taps);
 		}
 
 		public void Tap(params string[] taps) { foreach (string t in taps) Assert.True(Game.Tap(t), t); }
 		public bool Frames(Func<bool> until) => Game.Until(until, 3000);
+		// A tap inside a frame, as a finger's is (Game.Tap's runs between frames, so a Destroy it makes lands a frame later
+		// than a coroutine it starts expects).
+		public void TapInFrame(string spec)
+		{
+			object tap = Activator.CreateInstance(T("Player+Tap"), spec);
+			Assert.True(Game.Until(() => tap.GetType().GetMethod("Target").Invoke(tap, null) != null));
+			Static("UnityEngine.EngineHost", "Post", (Action)(() => tap.GetType().GetMethod("TryRun").Invoke(tap, null)));
+		}
 
 		public Type T(string name) => Game.Assemblies.Select(a => a.GetType(name)).First(t => t != null);
 		public object Static(string type, string method, params object[] args) =>
@@ -46,19 +59,21 @@ public class ShopLifeTests : System.IDisposable
 
 		public object Component(object go, string type) =>
 			go.GetType().GetMethods().First(m => m.Name == "GetComponent" && m.IsGenericMethod).MakeGenericMethod(T(type)).Invoke(go, null);
-		public object AddComponent(object go, string type) =>
-			go.GetType().GetMethod("AddComponent", new[] { typeof(Type) }).Invoke(go, new object[] { T(type) });
-		public object Child(object parent, string name, string type)
-		{
-			object go = Activator.CreateInstance(T("UnityEngine.GameObject"), name);
-			Func<object, object> tr = o => o.GetType().GetProperty("transform").GetValue(o);
-			tr(go).GetType().GetProperty("parent").SetValue(tr(go), tr(parent));
-			return AddComponent(go, type);
-		}
+		// The popup the Shop instantiated for this button (its field instance...).
+		public object Popup(string field, string type) => Component(Game.Scene.Get(field), type);
 
-		// A prefab the scene instantiates, as its placeholder carrying the prefab's own class (filled as the prefab would be).
-		public object Prefab(string name, string type) =>
-			Static("UnityEngine.Placeholder", "Add", Static("UnityEngine.Placeholder", "Make", name, null), T(type));
+		// The player's numbers as play leaves them (battles spend stamina, the gasha coins): the server is stopped, its
+		// state file edited, and started again on it; the game then logs in again with its saved token.
+		public void Spend(int stamina, int freeCoin)
+		{
+			string path = Path.Combine(device, "state.json");
+			server.Dispose();
+			JsonNode state = JsonNode.Parse(File.ReadAllText(path));
+			foreach (JsonNode u in state["users"].AsArray()) { u["stamina"] = stamina; u["free_coin"] = freeCoin; }
+			File.WriteAllText(path, state.ToJsonString());
+			server = new Server("--state", path);
+			Start("Shop");
+		}
 	}
 
 	static bool Observing(object scene) => Observers.Cast<object>().Any(o => ReferenceEquals(o, scene));
@@ -119,16 +134,12 @@ public class ShopLifeTests : System.IDisposable
 		Assert.True(run.Frames(() => run.Sent("api_lobby/top").Length > 0));
 	}
 
-	// The coin list opened from the Shop, its row template joined to it as in the prefab.
+	// The coin list opened from the Shop's button.
 	static object CoinList(Run run)
 	{
-		run.Start("Shop");
-		object top = run.Prefab("CoinBuyTop(Clone)", "ShopCoinBuyTop");
-		object template = top.Get("BuyItemList").Get("ItemTemplate");
-		object row = run.AddComponent(template, "ShopCoinBuyItemTemplate").Set("CoinBuyTop", top);
-		foreach (string label in new[] { "Name", "Number", "Money" }) row.Set(label, run.Child(template, label, "UILabel"));
+		run.Start("Shop", "SceneShop.OnCoinBuyButton");
 		Assert.True(run.Frames(() => run.Screen().Contains("コイン100個")));
-		return top;
+		return run.Popup("instanceCoinBuyTop", "ShopCoinBuyTop");
 	}
 
 	static string Popup(object top) => top.Get("BuyPopup").Get("nowPopup").ToString();
@@ -193,16 +204,17 @@ public class ShopLifeTests : System.IDisposable
 		Assert.Empty(run.Sent("api_coin/purchase-android"));
 	}
 
-	// The stamina popup opened from the Shop (20 of 30 stamina, 8 coins, 5 a recovery), recovered once.
-	static object Recover(Run run)
+	// A player with 10 of 20 stamina and 7 coins recovers once from the Shop's stamina popup (5 coins).
+	static void Recover(Run run)
 	{
 		run.Start("Shop");
-		object popup = run.Prefab("StaminaRecovery(Clone)", "ShopStaminaRecovery");
+		run.Spend(10, 7);
+		run.Tap("SceneShop.OnCoinStaminaRecoveryButton");
+		object popup = run.Popup("instanceStaminaRecovery", "ShopStaminaRecovery");
 		Assert.True(run.Frames(() => popup.Get("nowPage").ToString() == "STAMINA_USE"));
 		run.Tap("ShopStaminaUse.OnBtnYes");
 		Assert.True(run.Frames(() => popup.Get("nowPage").ToString() == "STAMINA_CONFIRMATION"));
 		popup.Call("OnCloseButton");
-		return popup;
 	}
 
 	[Fact]
@@ -210,12 +222,12 @@ public class ShopLifeTests : System.IDisposable
 	{
 		using var run = new Run();
 		Recover(run);
-		Assert.True(run.Answered("api_status/recovery-stamina", "\"stamina\":30,\"coin\":0,\"free_coin\":3,\"total_coin\":3"));
-		object again = run.Prefab("StaminaRecovery(Clone)", "ShopStaminaRecovery");
+		Assert.True(run.Answered("api_status/recovery-stamina", "\"stamina\":20,\"coin\":0,\"free_coin\":2,\"total_coin\":2"));
+		run.Start("Shop", "SceneShop.OnCoinStaminaRecoveryButton");	// a later visit
+		object again = run.Popup("instanceStaminaRecovery", "ShopStaminaRecovery");
 		Assert.True(run.Frames(() => again.Get("nowPage").ToString() == "STAMINA_COIN_LACK"));
-		run.Tap("ShopStaminaCoinLack.OnBtnYes");
-		object shop = run.Static("GameManager", "GetCurrentScene");
-		Assert.True(run.Frames(() => shop.Get("instanceCoinBuyTop") != null));
+		run.TapInFrame("ShopStaminaCoinLack.OnBtnYes");
+		Assert.True(run.Frames(() => run.Screen().Contains("コイン100個")));	// the coin list
 	}
 
 	[Fact]
@@ -223,7 +235,7 @@ public class ShopLifeTests : System.IDisposable
 	{
 		using var run = new Run();
 		Recover(run);
-		run.Prefab("CoinUseHistory(Clone)", "CoinUseHistory");
+		run.Tap("SceneShop.OnCoinHistoryButton");
 		Assert.True(run.Frames(() => run.Screen().Contains("label \"-5\"") && run.Screen().Contains("スタミナ回復")));
 		Assert.True(run.Answered("api_coin/used-history", "\"exist_next_page\":0"));
 	}
