@@ -23,7 +23,6 @@ namespace GameServer {
 		public string PendingProductId { get; set; }
 		public List<string> UsedOrderIds { get; set; }
 		public List<CoinLog> CoinLogs { get; set; }
-		public List<JsonObject> ProposeHistories { get; set; }
 		// The change of generation: the fiance (a user id, none: the game data's partner), the chosen gender (0: none yet),
 		// the newborn's parts from set-gender, the three skills and the change items held.
 		public string FianceId { get; set; }
@@ -42,7 +41,6 @@ namespace GameServer {
 			SeedLobby(p);
 			p.UsedOrderIds ??= new List<string>();
 			p.CoinLogs ??= new List<CoinLog>();
-			p.ProposeHistories ??= new List<JsonObject>();
 			p.AbilityItems ??= GenData["ability_items"].AsObject().ToDictionary(kv => kv.Key, kv => (int)kv.Value["cnt"]);
 		}
 
@@ -50,7 +48,7 @@ namespace GameServer {
 		static JsonObject Shop(string path, JsonObject post, JsonObject get, State state) {
 			if (!path.StartsWith("api_coin/") && !path.StartsWith("api_birthday/") && !path.StartsWith("api_change-generation/")
 				&& path != "api_status/confirm-stamina" && path != "api_status/recovery-stamina"
-				&& path != "api_avatar/info-by-character" && path != "api_propose/received-history") return null;
+				&& path != "api_avatar/info-by-character") return null;
 			Player p = state.BySession(Str(post, "session_id"));
 			if (p == null) return Fail(401, "no session");
 			SeedShop(p);
@@ -144,11 +142,6 @@ namespace GameServer {
 			}
 			case "api_avatar/info-by-character":
 				return Answer("api_avatar/info", new JsonObject { ["session_id"] = p.SessionId, ["user_id"] = Str(post, "character_id") }, get, state);
-			case "api_propose/received-history": {
-				var rows = new JsonObject();
-				for (int i = 0; i < p.ProposeHistories.Count; i++) rows[(i + 1).ToString()] = p.ProposeHistories[i].DeepClone();
-				return Ok(("history_size", p.ProposeHistories.Count.ToString()), ("histories", rows));
-			}
 			case "api_change-generation/info": {
 				JsonObject me = Character(p, state), fiance = Fiance(p, state);
 				// The gender chosen already (set-gender) if any, else the player's; the other gender is recommended.
@@ -255,7 +248,7 @@ namespace GameServer {
 			JsonObject c = info["self_character"].AsObject();
 			info.Remove("self_character");
 			foreach (string k in new[] { "coin", "free_coin", "stamina", "max_stamina", "free_play_cnt", "birthday", "buy_month", "buy_en_this_month", "pending_product_id", "used_order_ids", "coin_logs",
-				"propose_histories", "new_avatar", "ability_choice", "ability_items", "fiance_id", "new_gender" }) c.Remove(k);
+				"new_avatar", "ability_choice", "ability_items", "fiance_id", "new_gender" }) c.Remove(k);
 			return c;
 		}
 
