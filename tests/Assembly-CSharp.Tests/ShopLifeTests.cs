@@ -148,12 +148,10 @@ public class ShopLifeTests : System.IDisposable
 	static void EnterBirthday(Run run, object top, string date)
 	{
 		Assert.True(run.Frames(() => Popup(top) == "AGE_INPUT"));
-		object input = run.Component(((IList)top.Get("BuyPopup").Get("PopupList"))[1], "CoinBuyPopupAgeInput");
-		Assert.True(run.Frames(() => (bool)run.Static("UnityEngine.EngineHost", "IsStarted", input)));	// its Start clears the box
-		input.Get("InputBox").GetType().GetProperty("value").SetValue(input.Get("InputBox"), date);
-		run.Tap("CoinBuyPopupAgeInput.InputKey", "CoinBuyPopupAgeInput.OnBtnYes");
+		run.Tap("CoinBuyPopupAgeInput/InputBox/UIInput.set_value:" + date, "CoinBuyPopupAgeInput.InputKey", "CoinBuyPopupAgeInput.OnBtnYes");
 	}
 
+	// A pack row's buy button.
 	static void Buy(object top, int row)
 	{
 		top.Set("selectItemNubmer", row).Set("selectItemProductID", ((IList)top.Get("BuyItem").Get("ItemList"))[row].Get("productID"));
