@@ -118,7 +118,8 @@ public static class Player
 				&& (path == null || ("/" + Path(b.transform)).EndsWith(path)));
 		}
 
-		// Calls the method on the instance; false while there is none.
+		// Calls the method on the instance within the next frame, as input is handled (before Update, so that what it
+		// destroys goes at that frame's end); false while there is none.
 		public bool TryRun()
 		{
 			MonoBehaviour target = Target();
@@ -127,13 +128,11 @@ public static class Player
 			}
 			MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
 				.First(x => x.Name == Method && x.GetParameters().Length == Args.Length);
-			object[] values = m.GetParameters().Select((p, i) => Convert(Args[i], p.ParameterType)).ToArray();
-			Console.WriteLine("[Tap] " + this + "(" + string.Join(",", Args) + ")");
-			try {
+			EngineHost.Post(() => {
+				object[] values = m.GetParameters().Select((p, i) => Convert(Args[i], p.ParameterType)).ToArray();
+				Console.WriteLine("[Tap] " + this + "(" + string.Join(",", Args) + ")");
 				m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, values, null);
-			} catch (Exception e) {
-				Debug.LogException(e);
-			}
+			});
 			return true;
 		}
 

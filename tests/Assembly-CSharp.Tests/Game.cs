@@ -91,7 +91,9 @@ public sealed class Game : AssemblyLoadContext
 		object tap = Activator.CreateInstance(Type("Player", "Player+Tap"), spec);
 		if (!Until(() => tap.GetType().GetMethod("Target").Invoke(tap, null) != null, max)) return false;
 		Frames(wait);
-		return (bool)tap.GetType().GetMethod("TryRun").Invoke(tap, null);
+		bool ran = (bool)tap.GetType().GetMethod("TryRun").Invoke(tap, null);
+		Frames(1);
+		return ran;
 	}
 
 	public object Scene => GameType("GameManager").GetMethod("GetCurrentScene").Invoke(null, null);

@@ -79,13 +79,24 @@ namespace UnityEngine
 			if (parent != null) go.transform.SetParent(parent, false);
 			foreach (Component c in src.components) {
 				if (c is Transform) continue;
-				Component n = (Component)c.MemberwiseClone();
+				Component n = c.GetType().Assembly == typeof(Object).Assembly ? (Component)c.MemberwiseClone() : Fresh(c);
 				n.destroyQueued = false;
 				map[c] = n;
 				go.Attach(n);
 			}
 			foreach (Transform child in src.transform.children.ToArray()) CloneTree(child.gameObject, go.transform, map);
 			return go;
+		}
+
+		// A game script is made anew, so that what is not serialized has its first value, and given the serialized
+		// fields of the original (public or [SerializeField], not [NonSerialized]), as Unity copies a script.
+		static Component Fresh(Component c)
+		{
+			var n = (Component)Placeholder.New(c.GetType());
+			for (Type t = c.GetType(); t != null && !IsEngineBase(t); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)))) f.SetValue(n, f.GetValue(c));
+			return n;
 		}
 
 		static void Remap(Component c, Dictionary<Object, Object> map)

@@ -51,7 +51,7 @@ namespace UnityEngine
 		}
 
 		// As the engine makes a script: with its parameterless constructor, else the one with fewest parameters, given defaults.
-		static object New(Type t)
+		internal static object New(Type t)
 		{
 			ConstructorInfo[] ctors = t.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			ConstructorInfo ctor = ctors.OrderBy(x => x.GetParameters().Length).First();
