@@ -27,7 +27,7 @@ namespace GameServer {
 		public int NextPresentId { get; set; } = 1;
 		// "type:id" -> count of what the present box handed over that has no number of its own here.
 		public Dictionary<string, int> Items { get; set; }
-		// push notice id (1-4) -> 1 on, 0 off.
+		// push notice id (1-4) -> the client's own number: 0 on (toggle checked), 1 off.
 		public Dictionary<string, int> PushNotification { get; set; }
 		public int LoginBonusDays { get; set; }
 		public string LoginBonusDate { get; set; }
@@ -68,7 +68,7 @@ namespace GameServer {
 			}
 			p.Lobby.PresentHistory ??= new List<Present>();
 			p.Lobby.Items ??= new Dictionary<string, int>();
-			p.Lobby.PushNotification ??= Enumerable.Range(1, 4).ToDictionary(i => i.ToString(), i => 1);
+			p.Lobby.PushNotification ??= Enumerable.Range(1, 4).ToDictionary(i => i.ToString(), i => 0);
 			p.Lobby.MissionsAnnounced ??= new List<int>();
 			p.Lobby.Stamps ??= d["stamps"].AsArray().Where(s => Int(s, "enabled") > 0).Select(s => Int(s, "id")).ToList();
 			p.Lobby.StampNew ??= new Dictionary<string, int> { ["1"] = 1, ["2"] = 1 };
@@ -184,10 +184,10 @@ namespace GameServer {
 				answer = Ok(("birthday", p.Birthday), ("push_notification", Keyed(p.Lobby.PushNotification.Select(kv => (JsonNode)new JsonObject { ["id"] = int.Parse(kv.Key), ["value"] = kv.Value }))));
 				break;
 			case "api_menu/set-push-notice": {
-				// status 0: the toggle is on, 1: off (the client's own meaning).
-				string id = Str(post, "id");
-				if (id == null || !p.Lobby.PushNotification.ContainsKey(id)) return Fail(400, "no such push notice");
-				p.Lobby.PushNotification[id] = Str(post, "status") == "0" ? 1 : 0;
+				// status 0: the toggle is on, 1: off; api_menu gives it back as value.
+				string id = Str(post, "id"), status = Str(post, "status");
+				if (id == null || !p.Lobby.PushNotification.ContainsKey(id) || (status != "0" && status != "1")) return Fail(400, "no such push notice");
+				p.Lobby.PushNotification[id] = int.Parse(status);
 				answer = Ok();
 				break;
 			}

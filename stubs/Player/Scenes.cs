@@ -5,7 +5,8 @@ public static class Scenes
 {
 	// "Class.field" -> one placeholder per position, carrying the class named (null: a plain placeholder object).
 	// For a field of a component type the class is that component's (or a subclass of it).
-	// For a GameObject field (a scene object the code shows, or with "prefab" first a prefab it instantiates): the scripts it carries.
+	// For a GameObject field (a scene object the code shows, "inactive" first if hidden at first, or with "prefab" first a prefab
+	// it instantiates): the scripts it carries.
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
 		{ "SceneLogin.PageList", new[] { "SceneLoginSplash", "SceneLoginHeadsUp", "SceneLoginUseRulesConsent", "SceneLoginUseRules", "SceneLoginNoConsent" } },
 		// Lobby: popups by their enums (PresentBox.Popup, LobbyNotice.Popup, HomeStampInput.Popup, Profile.Popup, HeaderMenu.Page),
@@ -29,6 +30,7 @@ public static class Scenes
 		{ "SceneLobby.ProfilePrefab", new[] { "prefab", "Profile" } },
 		{ "HeaderMenu.ProfilePrefab", new[] { "prefab", "Profile" } },
 		{ "SceneLobby.HomeNoticePopupObj", new[] { "HomeNoticePopup" } },
+		{ "Header.HeaderMenuObj", new[] { "inactive", "HeaderMenu" } },
 		{ "MissionReward.PopupList", new[] { "MissionRewardSinglePopup", "MissionRewardMultiPopup" } },
 		{ "LobbyNoticeTipsImage.TipsImageObject", new string[3] },
 		{ "Banner.bannerCountObject", new string[5] },

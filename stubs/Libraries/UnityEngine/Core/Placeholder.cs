@@ -10,7 +10,8 @@ namespace UnityEngine
 	public static class Placeholder
 	{
 		// Set by the start: "Class.field" -> the classes of the placeholders a positional list holds (null entry: none),
-		// or for a GameObject field the scripts its placeholder carries ("prefab" first: it is a prefab, not in the scene).
+		// or for a GameObject field the scripts its placeholder carries ("prefab" first: it is a prefab, not in the scene;
+		// "inactive" first: a scene object hidden at first).
 		public static Func<string, string[]> Lists;
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -65,9 +66,11 @@ namespace UnityEngine
 					if (list != null && ElementType(ft) is Type et) {
 						f.SetValue(o, Positional(ft, et, f.Name, list, go, chain));
 					} else if (list != null && ft == typeof(GameObject) && v == null) {
-						// A scene object the code shows, or ("prefab" first) a prefab it instantiates: it carries the scripts named.
+						// A scene object the code shows ("inactive" first: hidden until then), or ("prefab" first) a prefab it
+						// instantiates: it carries the scripts named.
 						bool prefab = list.Length > 0 && list[0] == "prefab";
 						GameObject carrier = Make(f.Name, prefab ? null : go.transform);
+						if (list.Length > 0 && list[0] == "inactive") carrier.activeSelfFlag = false;
 						if (prefab) {
 							carrier.activeSelfFlag = false;	// an asset, not in any scene; its instances are active
 							carrier.asset = true;
