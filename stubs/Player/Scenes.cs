@@ -3,12 +3,21 @@ using System.Collections.Generic;
 
 public static class Scenes
 {
-	// "Class.field" -> one placeholder per position, carrying the class named (null: a plain placeholder object).
+	// "Class.field" -> one placeholder per position, carrying the class named (null: a plain placeholder object);
+	// "Name:Class" also names the placeholder; "@field" is the object of another serialized field of the same component;
+	// "!entry": the object is saved inactive.
 	// For a field of a component type the class is that component's (or a subclass of it).
 	// For a GameObject field (a scene object the code shows, "inactive" first if hidden at first, or with "prefab" first a prefab
 	// it instantiates): the scripts it carries.
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
 		{ "SceneLogin.PageList", new[] { "SceneLoginSplash", "SceneLoginHeadsUp", "SceneLoginUseRulesConsent", "SceneLoginUseRules", "SceneLoginNoConsent" } },
+		{ "TitlePopupDataTakeover.PopupList", new[] { "EXPLANATION:OmModalDialog", "TAKEOVER_SELECT:OmModalDialog", "SECRET_CODE_JUDGE:OmModalDialog",
+			"SECRET_CODE:OmModalDialog", "SECRET_CODE_ERROR:OmModalDialog", "CODE_INPUT:OmModalDialog", "CONFILRMATION:OmModalDialog",
+			"COMPLET:OmModalDialog", "COMPLET_ERROR:OmModalDialog", "CODE_INPUT_ERROR:OmModalDialog" } },
+		{ "TitlePopupCacheClear.PopupList", new[] { "CACHE_CLEAR:OmModalDialog" } },
+		{ "SceneMaintenance.PageList", new[] { "@Maintenance", "!@Notice" } },
+		{ "SceneDownload.pageGameObjs", new string[] { null, null } },	// select type, download
+		{ "DownloadTipsImage.TipsImageObject", new string[] { null, null, null } },	// previous, current, next
 		// Lobby: popups by their enums (PresentBox.Popup, LobbyNotice.Popup, HomeStampInput.Popup, Profile.Popup, HeaderMenu.Page),
 		// login bonus sheets by LoginBonusType / AppendType, a sheet's days, MissionReward.Popup, the notice carousel's
 		// three images (left, now, right), a banner's dots.
@@ -35,6 +44,17 @@ public static class Scenes
 		{ "LobbyNoticeTipsImage.TipsImageObject", new string[3] },
 		{ "Banner.bannerCountObject", new string[5] },
 		{ "Banner.bannerActiveIconObject", new string[5] },
+	};
+
+	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.
+	public static readonly Dictionary<string, string> Transitions = new Dictionary<string, string> {
+		{ "Open", "Stop" },
+		{ "Close", "End" },
+	};
+
+	// "Class.field" -> the other components the object of that field carries.
+	public static readonly Dictionary<string, string[]> Components = new Dictionary<string, string[]> {
+		{ "SceneTitle.ErrorNoneData", new[] { "TitlePopupErrorNoneData" } },
 	};
 
 	// Scene name -> the components its SceneRoot carries beside the scene's class.

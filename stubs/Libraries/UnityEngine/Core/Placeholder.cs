@@ -13,6 +13,8 @@ namespace UnityEngine
 		// or for a GameObject field the scripts its placeholder carries ("prefab" first: it is a prefab, not in the scene;
 		// "inactive" first: a scene object hidden at first).
 		public static Func<string, string[]> Lists;
+		// Set by the start: "Class.field" -> the other components the object of that field carries in the scene.
+		public static Func<string, string[]> Components;
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -55,6 +57,7 @@ namespace UnityEngine
 
 		static void Fill(object o, GameObject go, Dictionary<Type, Component> chain)
 		{
+			var lists = new List<(FieldInfo f, Type et, string[] classes)>();	// filled last, so that "@field" finds its object
 			for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(Fields)) {
 					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
@@ -64,7 +67,7 @@ namespace UnityEngine
 					Type ft = f.FieldType;
 					string[] list = Lists?.Invoke(t.Name + "." + f.Name);
 					if (list != null && ElementType(ft) is Type et) {
-						f.SetValue(o, Positional(ft, et, f.Name, list, go, chain));
+						lists.Add((f, et, list));
 					} else if (list != null && ft == typeof(GameObject) && v == null) {
 						// A scene object the code shows ("inactive" first: hidden until then), or ("prefab" first) a prefab it
 						// instantiates: it carries the scripts named.
@@ -89,7 +92,10 @@ namespace UnityEngine
 					} else if (hidden) {
 						continue;	// nobody could assign it in the editor: it stays as code left it
 					} else if (typeof(Object).IsAssignableFrom(ft)) {
-						f.SetValue(o, Reference(ft, f.Name, go, chain));
+						object r = Reference(ft, f.Name, go, chain);
+						f.SetValue(o, r);
+						GameObject held = r as GameObject ?? (r as Component)?.gameObject;
+						foreach (string c in Components?.Invoke(t.Name + "." + f.Name) ?? new string[0]) Add(held, Find(c), chain);
 					} else if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && !chain.ContainsKey(ft)) {
 						object n = Activator.CreateInstance(ft);
 						Fill(n, go, new Dictionary<Type, Component>(chain) { [ft] = null });
@@ -97,16 +103,32 @@ namespace UnityEngine
 					}
 				}
 			}
+			foreach ((FieldInfo f, Type et, string[] classes) in lists) f.SetValue(o, Positional(o, f.FieldType, et, f.Name, classes, go, chain));
 		}
 
 		static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
 
-		static object Positional(Type ft, Type et, string field, string[] classes, GameObject go, Dictionary<Type, Component> chain)
+		static object Positional(object o, Type ft, Type et, string field, string[] classes, GameObject go, Dictionary<Type, Component> chain)
 		{
 			IList l = ft.IsArray ? Array.CreateInstance(et, classes.Length) : (IList)Activator.CreateInstance(ft);
 			for (int i = 0; i < classes.Length; i++) {
-				GameObject child = Make(classes[i] ?? field + i, go.transform);
-				Type ct = classes[i] == null ? null : Find(classes[i]);
+				// "!entry": the object is saved inactive in the scene.
+				bool inactive = classes[i] != null && classes[i].StartsWith("!");
+				string entry = inactive ? classes[i].Substring(1) : classes[i];
+				if (entry != null && entry.StartsWith("@")) {
+					// "@field": the object another serialized field of the same component holds.
+					object v = o.GetType().GetField(entry.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+					GameObject held = v as GameObject ?? (v as Component)?.gameObject;
+					if (inactive) held.activeSelfFlag = false;
+					object e0 = et == typeof(GameObject) ? held : et == typeof(Transform) ? held.transform : held.GetComponents<Component>().FirstOrDefault(et.IsInstanceOfType);
+					if (ft.IsArray) l[i] = e0; else l.Add(e0);
+					continue;
+				}
+				// "Name:Class" names the placeholder; "Class" alone names it after its class.
+				string[] nc = entry?.Split(':');
+				GameObject child = Make(nc == null ? field + i : nc[0], go.transform);
+				if (inactive) child.activeSelfFlag = false;
+				Type ct = nc == null ? null : Find(nc[nc.Length - 1]);
 				Component c = ct != null ? Add(child, ct, chain) : null;
 				object e = et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : c ?? (object)Add(child, et, chain);
 				if (ft.IsArray) l[i] = e; else l.Add(e);
