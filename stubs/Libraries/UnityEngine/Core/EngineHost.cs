@@ -321,7 +321,7 @@ namespace UnityEngine
 		public static void LogError(object message) => Console.WriteLine("[Error] " + message);
 		public static void LogException(Exception e)
 		{
-			string at = e.StackTrace?.Replace("\n", " | ") ?? "";
+			string at = e.StackTrace?.Split('\n')[0].Trim() ?? "";
 			if (at.StartsWith("at ")) at = at.Substring(3);
 			Console.WriteLine("[Exception] " + e.GetType().Name + ": " + e.Message.Replace('\n', ' ').Replace("\r", "") + (at.Length > 0 ? " at " + at : ""));
 		}
