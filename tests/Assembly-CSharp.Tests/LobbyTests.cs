@@ -1,13 +1,141 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
 public class LobbyTests : System.IDisposable
 {
+	Server server;
+	Server S => server ??= new Server();
+
 	public LobbyTests() { Reset(); }
-	public void Dispose() { Reset(); }
+	public void Dispose() { Reset(); server?.Dispose(); }
+
+	// The Lobby started by itself (it logs in on its own), with the file host's and home socket's addresses that the
+	// Login's get-domain gives.
+	Game Lobby(string device = "a")
+	{
+		var g = new Game("Lobby", S.Address, Path.Combine(S.Dir, device));
+		g.GameType("Torteza.AppConfig").GetMethod("SetCustomResourceDomain").Invoke(null, new object[] { "https://" + S.Address + "/img" });
+		g.GameType("Torteza.SocketIO.SocketIOSettings").GetMethod("SetCustomLobbyUrl").Invoke(null, new object[] { "wss://" + S.Address + "/system-multi/home/?EIO=3&transport=websocket" });
+		return g;
+	}
+
+	// The first visit of the day: login bonus, mission reward, login notice, each closed by its button.
+	static void LoginChain(Game g)
+	{
+		foreach (string t in new[] { "TotalLoginBonus.OnDecideButton", "MissionRewardMultiPopup.OnButtonOk", "LobbyNotice.OnListPopupCloseButton" })
+			Assert.True(g.Tap(t), t);
+	}
+
+	bool Requested(Game g, string path) => g.Until(() => S.Requests().Contains(path));
+
+	JsonNode Player(int i = 0) => JsonNode.Parse(File.ReadAllText(Path.Combine(S.Dir, "state.json")))["users"][i];
+
+	[Fact]
+	public void LobbyTopShowsTheLoginChainThenBanners()
+	{
+		Game g = Lobby();
+		Assert.True(g.Until(() => g.Screen().Contains("TotalLoginBonus/loginDayCountLabel: label \"1\"")));
+		LoginChain(g);
+		Assert.True(Requested(g, "/api_lobby/banner"));
+		string[] r = S.Requests();
+		Assert.True(System.Array.IndexOf(r, "/api_lobby/top") < System.Array.IndexOf(r, "/api_information/list"));
+		Assert.Contains("HeaderPanelCs/StaminaNow: label \"20\"", g.Screen());
+	}
+
+	[Fact]
+	public void LoginBonusComesOnceADayIntoThePresentBox()
+	{
+		LoginChain(Lobby());
+		Game g = Lobby();
+		Assert.True(g.Until(() => S.Requests().Count(x => x == "/api_lobby/top") == 2));
+		Assert.True(g.Tap("HomeNoticePopup.OnBtnPresentBox"));
+		Assert.True(g.Until(() => g.Screen().Contains("累計ログインボーナス 1日目")));
+		Assert.DoesNotContain("TotalLoginBonus", g.Screen());
+	}
+
+	[Fact]
+	public void HeaderMenuKeepsPushTogglesAndProfileName()
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		// The first call stands for the toggle's own change event when the menu reply sets it (the scene wires them).
+		foreach (string t in new[] { "Header.OnMenuOpenButton", "HeaderMenu.OnOption", "HeaderMenu.OnOperationNoticeTouch", "IconOperationOn/UIToggle.OnClick", "HeaderMenu.OnOperationNoticeTouch" })
+			Assert.True(g.Tap(t), t);
+		Assert.True(Requested(g, "/api_menu/set-push-notice"));
+		Assert.True(g.Tap("HeaderMenu.OnProfile"));
+		Assert.True(g.Tap("Profile.AccessNameInput:A"));	// one character: the server refuses it
+		Assert.True(g.Tap("Profile.AccessNameInput:Alice"));
+		Assert.True(g.Until(() => S.Requests().Count(x => x == "/api_tutorial_config/set-name") == 2));
+		g.Frames(30);
+		Assert.Equal("Alice", (string)Player()["name"]);
+		Assert.Equal(1, (int)Player()["lobby"]["push_notification"]["1"]);
+		Assert.Contains("ProfiPopup/MatchingLabel: label \"" + (string)Player()["user_code"] + "\"", g.Screen());
+	}
+
+	[Fact]
+	public void FooterBadgesAndButtonsChangeScene()
+	{
+		Game g = Lobby();
+		Assert.True(Requested(g, "/api_base/footer"));
+		Assert.True(g.Tap("Footer.OnBtnEquipmentIconON"));
+		Assert.True(g.Until(() => g.SceneName == "SceneEquipment"));
+	}
+
+	[Fact]
+	public void NoticeListOpensItsDetailAndBadgeCountsPresents()
+	{
+		Game g = Lobby();
+		Assert.True(g.Tap("TotalLoginBonus.OnDecideButton"));
+		Assert.True(g.Tap("MissionRewardMultiPopup.OnButtonOk"));
+		Assert.True(g.Tap("LobbyNoticeItem.OnLobbyNoticeItemTouch"));
+		Assert.True(g.Until(() => g.Screen().Contains("LobbyNoticeDetail/Detail: label \"メンテナンスのお知らせ\"")));
+		Assert.Contains("SceneRoot/ReceiptLabel: label \"8\"", g.Screen());
+	}
+
+	[Fact]
+	public void PresentsReceiveOneThenAllIntoCoinsMoneyAndStamina()
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		foreach (string t in new[] { "HomeNoticePopup.OnBtnPresentBox", "PresentBoxItem.ReceiptButton" })
+			Assert.True(g.Tap(t), t);
+		Assert.True(g.Until(() => g.Screen().Contains("HeaderPanelCs/MagatamaText: label \"150\"")));
+		foreach (string t in new[] { "PresentReceiptPopup.OnBtnOk", "PresentBoxPopup.OnBtnReceiptAll" })
+			Assert.True(g.Tap(t), t);
+		Assert.True(g.Until(() => g.Screen().Contains("HeaderPanelCs/StaminaMax: label \"/30\"")));
+		Assert.Contains("HeaderPanelCs/CoineText: label \"6800\"", g.Screen());
+		Assert.True(g.Tap("PresentReceiptAllPopup.OnBtnOK"));
+		Assert.True(g.Tap("PresentBoxPopup.OnBtnReceiptHistory"));
+		Assert.True(g.Until(() => S.Requests().Contains("/api_present/list-received")));
+		Assert.True(g.Until(() => g.Screen().Contains("PresentHistoryItem(Clone)")));
+		Assert.Empty(Player()["lobby"]["presents"].AsArray());
+	}
+
+	[Fact]
+	public void ReceivedProposalsListOpens()
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		Assert.True(g.Tap("HomeNoticePopup.OnBtnPropose"));
+		Assert.True(Requested(g, "/api_propose/received-history"));
+		Assert.True(g.Until(() => g.Screen().Contains("NumberLabel: label \"0\"")));
+	}
+
+	[Fact]
+	public void MissionsListNormalAndDailyFromTheLobby()
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		Assert.True(g.Tap("HomeMissionListButton.OnHomeMissionListButton"));
+		Assert.True(g.Until(() => g.Screen().Contains("NotAchievementNomalScroll/MissionTemplate(Clone):1/RewardPoint: label \"1/7\"")));
+		Assert.Contains("AchievementTodayScroll/MissionTemplate(Clone)/ItemPoint: label \"×300\"", g.Screen());
+	}
 
 	static void Reset()
 	{

@@ -72,7 +72,7 @@ namespace UnityEngine
 						// A scene object the code shows ("inactive" first: hidden until then), or ("prefab" first) a prefab it
 						// instantiates: it carries the scripts named.
 						bool prefab = list.Length > 0 && list[0] == "prefab";
-						GameObject carrier = Make(f.Name, prefab ? null : go.transform);
+						GameObject carrier = prefab ? Make(list.Length > 1 ? list[1] : f.Name) : Make(f.Name, go.transform);	// a prefab is named after its script
 						if (list.Length > 0 && list[0] == "inactive") carrier.activeSelfFlag = false;
 						if (prefab) {
 							carrier.activeSelfFlag = false;	// an asset, not in any scene; its instances are active
@@ -142,9 +142,9 @@ namespace UnityEngine
 			if (ft == typeof(Transform)) return Make(field, go.transform).transform;
 			if (!typeof(Component).IsAssignableFrom(ft)) return Blank(ft, "");
 			foreach (Component up in chain.Values) if (ft.IsInstanceOfType(up)) return up;
-			// A prefab's part refers to the game's script on a parent it was instantiated under (an item row to its box).
+			// A prefab's part refers to the game's script beside it or on a parent it was instantiated under (a row to its box).
 			if (ft.Assembly != typeof(Placeholder).Assembly)
-				for (Transform t = go.transform.parent; t != null; t = t.parent)
+				for (Transform t = go.transform; t != null; t = t.parent)
 					foreach (Component c in t.gameObject.components) if (ft.IsInstanceOfType(c)) return c;
 			return chain.ContainsKey(ft) || ft.IsAbstract ? null : Add(Make(field, go.transform), ft, chain);
 		}
