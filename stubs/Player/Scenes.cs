@@ -7,8 +7,8 @@ public static class Scenes
 	// "Name:Class" also names the placeholder; "@field" is the object of another serialized field of the same component;
 	// "!entry": the object is saved inactive.
 	// For a field of a component type the class is that component's (or a subclass of it).
-	// For a GameObject field (a scene object the code shows, "inactive" first if hidden at first, or with "prefab" first a prefab
-	// it instantiates): the scripts it carries.
+	// For a GameObject field (a scene object the code shows, "!Class" if saved inactive, or with "prefab" first a prefab it
+	// instantiates): the scripts it carries.
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
 		{ "SceneLogin.PageList", new[] { "SceneLoginSplash", "SceneLoginHeadsUp", "SceneLoginUseRulesConsent", "SceneLoginUseRules", "SceneLoginNoConsent" } },
 		{ "TitlePopupDataTakeover.PopupList", new[] { "EXPLANATION:OmModalDialog", "TAKEOVER_SELECT:OmModalDialog", "SECRET_CODE_JUDGE:OmModalDialog",
@@ -18,12 +18,14 @@ public static class Scenes
 		{ "SceneMaintenance.PageList", new[] { "@Maintenance", "!@Notice" } },
 		{ "SceneDownload.pageGameObjs", new string[] { null, null } },	// select type, download
 		{ "DownloadTipsImage.TipsImageObject", new string[] { null, null, null } },	// previous, current, next
-		// Lobby: popups by their enums (PresentBox.Popup, LobbyNotice.Popup, HomeStampInput.Popup, Profile.Popup, HeaderMenu.Page),
+		// Lobby: popups by their enums (PresentBox.Popup, LobbyNotice.Popup, HomeStampInput.Popup, Profile.Popup, HeaderMenu.Page), the
+		// stamp tabs (0 normal, 1 special),
 		// login bonus sheets by LoginBonusType / AppendType, a sheet's days, MissionReward.Popup, the notice carousel's
 		// three images (left, now, right), a banner's dots.
 		{ "PresentBox.DialogList", new string[6] },
 		{ "LobbyNotice.PopupList", new string[2] },
 		{ "HomeStampInput.PopupList", new string[2] },
+		{ "HomeStampInput.stampTabToggles", new string[2] },
 		{ "Profile.PopupList", new string[3] },
 		{ "HeaderMenu.PageList", new string[11] },
 		{ "LoginBonusMain.loginBonusSheetObject", new[] { "SuccessionLoginBonus", "EventLoginBonus", "TotalLoginBonus", null } },
@@ -40,8 +42,7 @@ public static class Scenes
 		{ "SceneLobby.infomationObject", new[] { "prefab", "LobbyNotice", "LobbyNoticeScroll" } },
 		{ "SceneLobby.ProfilePrefab", new[] { "prefab", "Profile" } },
 		{ "HeaderMenu.ProfilePrefab", new[] { "prefab", "Profile" } },
-		{ "SceneLobby.HomeNoticePopupObj", new[] { "HomeNoticePopup" } },
-		{ "Header.HeaderMenuObj", new[] { "inactive", "HeaderMenu" } },
+		{ "Header.HeaderMenuObj", new[] { "!HeaderMenu" } },
 		{ "MissionReward.PopupList", new[] { "MissionRewardSinglePopup", "MissionRewardMultiPopup" } },
 		{ "LobbyNoticeTipsImage.TipsImageObject", new string[3] },
 		{ "Banner.bannerCountObject", new string[5] },
@@ -57,6 +58,7 @@ public static class Scenes
 	// "Class.field" -> the other components the object of that field carries.
 	public static readonly Dictionary<string, string[]> Components = new Dictionary<string, string[]> {
 		{ "SceneTitle.ErrorNoneData", new[] { "TitlePopupErrorNoneData" } },
+		{ "SceneLobby.HomeNoticePopupObj", new[] { "HomeNoticePopup" } },
 	};
 
 	// Scene name -> the components its SceneRoot carries beside the scene's class.

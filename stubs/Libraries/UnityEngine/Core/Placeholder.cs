@@ -10,8 +10,8 @@ namespace UnityEngine
 	public static class Placeholder
 	{
 		// Set by the start: "Class.field" -> the classes of the placeholders a positional list holds (null entry: none),
-		// or for a GameObject field the scripts its placeholder carries ("prefab" first: it is a prefab, not in the scene;
-		// "inactive" first: a scene object hidden at first).
+		// or for a GameObject field the scripts its placeholder carries ("prefab" first: a prefab, not in the scene;
+		// "!Class": a scene object saved inactive).
 		public static Func<string, string[]> Lists;
 		// Set by the start: "Class.field" -> the other components the object of that field carries in the scene.
 		public static Func<string, string[]> Components;
@@ -69,17 +69,17 @@ namespace UnityEngine
 					if (list != null && ElementType(ft) is Type et) {
 						lists.Add((f, et, list));
 					} else if (list != null && ft == typeof(GameObject) && v == null) {
-						// A scene object the code shows ("inactive" first: hidden until then), or ("prefab" first) a prefab it
-						// instantiates: it carries the scripts named.
+						// A scene object the code shows ("!Class": saved inactive), or ("prefab" first) a prefab it instantiates:
+						// it carries the scripts named.
 						bool prefab = list.Length > 0 && list[0] == "prefab";
 						GameObject carrier = prefab ? Make(list.Length > 1 ? list[1] : f.Name) : Make(f.Name, go.transform);	// a prefab is named after its script
-						if (list.Length > 0 && list[0] == "inactive") carrier.activeSelfFlag = false;
+						if (list.Length > 0 && list[0].StartsWith("!")) carrier.activeSelfFlag = false;
 						if (prefab) {
 							carrier.activeSelfFlag = false;	// an asset, not in any scene; its instances are active
 							carrier.asset = true;
 							carrier.ownScene = null;
 						}
-						foreach (string c in list) if (Find(c) is Type ct) Add(carrier, ct, chain);
+						foreach (string c in list) if (Find(c.TrimStart('!')) is Type ct) Add(carrier, ct, chain);
 						f.SetValue(o, carrier);
 					} else if (v != null) {
 						continue;
