@@ -36,6 +36,38 @@ public class LobbyTests : System.IDisposable
 
 	JsonNode Player(int i = 0) => JsonNode.Parse(File.ReadAllText(Path.Combine(S.Dir, "state.json")))["users"][i];
 
+	// The user ids the player's lobby holds (its own first), from its HomePlayerManager.
+	static List<string> Group(Game g)
+	{
+		System.Type t = g.GameType("HomePlayerManager");
+		object pm = ((System.Collections.IEnumerable)g.Type("Libraries", "UnityEngine.EngineHost").GetMethod("Behaviours").Invoke(null, null)).Cast<object>().First(b => b.GetType() == t);
+		return new List<string>((List<string>)t.GetField("groupUserIdList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pm));
+	}
+
+	// Two devices in one lobby group, their frames taken in turn (each with its own data folder).
+	bool Both(Game a, Game b, System.Func<bool> until)
+	{
+		for (int i = 0; i < 1500 && !until(); i++) {
+			System.Environment.SetEnvironmentVariable("STANDIN_DATA_DIR", Path.Combine(S.Dir, "a"));
+			a.Frames(1);
+			System.Environment.SetEnvironmentVariable("STANDIN_DATA_DIR", Path.Combine(S.Dir, "b"));
+			b.Frames(1);
+		}
+		return until();
+	}
+
+	[Fact]
+	public void HomeSocketSeesAnotherPlayerArriveAndLeave()
+	{
+		Game a = Lobby("a");
+		Assert.True(a.Until(() => S.Lines().Any(l => l.Contains(" login ") && l.Contains("connected"))));
+		Game b = Lobby("b");
+		Assert.True(Both(a, b, () => Group(a).Contains("2")));
+		Assert.Equal(new[] { "2", "1" }, Group(b));
+		b.GameType("Belredor.Socket.HomeSocketManager").GetMethod("Close").Invoke(b.GameType("Belredor.Socket.HomeSocketManager").GetMethod("GetInstance").Invoke(null, null), null);
+		Assert.True(Both(a, b, () => !Group(a).Contains("2")));
+	}
+
 	[Fact]
 	public void LobbyTopShowsTheLoginChainThenBanners()
 	{
