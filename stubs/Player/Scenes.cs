@@ -26,6 +26,7 @@ public static class Scenes
 		{ "LobbyNotice.PopupList", new string[2] },
 		{ "HomeStampInput.PopupList", new string[2] },
 		{ "HomeStampInput.stampTabToggles", new string[2] },
+		{ "HomeStampInput.PopupObject", new[] { "!" } },	// the popups' holder, hidden until one opens
 		{ "Profile.PopupList", new string[3] },
 		{ "HeaderMenu.PageList", new string[11] },
 		{ "LoginBonusMain.loginBonusSheetObject", new[] { "SuccessionLoginBonus", "EventLoginBonus", "TotalLoginBonus", null } },

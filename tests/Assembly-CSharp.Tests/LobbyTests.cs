@@ -150,6 +150,20 @@ public class LobbyTests : System.IDisposable
 	}
 
 	[Fact]
+	public void StampListShowsWhatIsEnabledAndClosingMarksItRead()
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		Assert.True(g.Until(() => g.Screen().Contains("stampIconRoot/stamp_4_graw: sprite stamp_4_graw")));
+		Assert.Contains("stampIconRoot/stamp_1: sprite stamp_1", g.Screen());
+		Assert.True(g.Tap("HomeStampInput.OnOpenStampInputWindow"));
+		Assert.True(g.Tap("HomeStampInput.OnCloseStampInputWindow"));
+		Assert.True(Requested(g, "/api_stamp/update-new"));
+		g.Frames(30);
+		Assert.Equal(0, (int)Player()["lobby"]["stamp_new"]["2"]);
+	}
+
+	[Fact]
 	public void ReceivedProposalsListOpens()
 	{
 		Game g = Lobby();

@@ -83,7 +83,7 @@ namespace UnityEngine
 							carrier.asset = true;
 							carrier.ownScene = null;
 						}
-						foreach (string c in list) if (Find(c.TrimStart('!')) is Type ct) Add(carrier, ct, chain);
+						foreach (string c in list) if (c.TrimStart('!') != "" && Find(c.TrimStart('!')) is Type ct) Add(carrier, ct, chain);
 						f.SetValue(o, carrier);
 					} else if (v != null) {
 						continue;
