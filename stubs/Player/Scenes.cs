@@ -44,7 +44,7 @@ public static class Scenes
 		{ "SceneLobby.ProfilePrefab", new[] { "prefab", "Profile" } },
 		{ "HeaderMenu.ProfilePrefab", new[] { "prefab", "Profile" } },
 		{ "Header.HeaderMenuObj", new[] { "!HeaderMenu" } },
-		{ "MissionReward.PopupList", new[] { "MissionRewardSinglePopup", "MissionRewardMultiPopup" } },
+		{ "MissionReward.PopupList", new[] { "!MissionRewardSinglePopup", "!MissionRewardMultiPopup" } },
 		{ "LobbyNoticeTipsImage.TipsImageObject", new string[3] },
 		{ "Banner.bannerCountObject", new string[5] },
 		{ "Banner.bannerActiveIconObject", new string[5] },
