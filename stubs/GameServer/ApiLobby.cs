@@ -275,7 +275,10 @@ namespace GameServer {
 
 		// The home top: today's login bonus once a day, the missions cleared since the last visit (both into the present box).
 		static JsonObject Top(Player p, JsonObject d) {
-			JsonObject answer = Ok(("gender", p.Gender));
+			// The lively hours of the game data's ikeike_zone ({from, to} "HH:mm" of each day) change the lobby's music.
+			string hm = DateTime.Now.ToString("HH:mm");
+			bool ikeike = d["ikeike_zone"].AsArray().Any(z => string.CompareOrdinal(hm, z["from"].ToString()) >= 0 && string.CompareOrdinal(hm, z["to"].ToString()) < 0);
+			JsonObject answer = Ok(("gender", p.Gender), ("is_ikeike_zone", ikeike ? 1 : 0));
 			JsonObject bonus = d["login_bonus"].AsObject();
 			string today = DateTime.Now.ToString("yyyy-MM-dd");
 			if (p.Lobby.LoginBonusDate != today) {

@@ -119,6 +119,17 @@ public class LobbyTests : System.IDisposable
 		Assert.True(g.Until(() => g.SceneName == "SceneEquipment"));
 	}
 
+	[Theory]
+	[InlineData("SceneLobby.OnAbilityBordButton", "SceneAbilityBord")]
+	[InlineData("SceneLobby.OnChangeKitsunekoScene", "SceneKitsuneko")]
+	public void LobbyButtonsChangeScene(string tap, string scene)
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		Assert.True(g.Tap(tap));
+		Assert.True(g.Until(() => g.SceneName == scene));
+	}
+
 	[Fact]
 	public void NoticeListOpensItsDetailAndBadgeCountsPresents()
 	{
