@@ -153,6 +153,14 @@ public class LobbyTests : System.IDisposable
 			Assert.True(g.Tap(t), t);
 		Assert.True(g.Until(() => g.Screen().Contains("HeaderPanelCs/StaminaMax: label \"/30\"")));
 		Assert.Contains("HeaderPanelCs/CoineText: label \"6800\"", g.Screen());
+		// A row of the list still shown, already received: the server refuses, the box shows its error popup.
+		Assert.True(g.Tap("PresentBoxItem.ReceiptButton"));
+		System.Type box = g.GameType("PresentBox");
+		object shown() => box.GetField("nowSelectPopup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(
+			((System.Collections.IEnumerable)g.Type("Libraries", "UnityEngine.EngineHost").GetMethod("Behaviours").Invoke(null, null)).Cast<object>().Last(b => b.GetType() == box));	// the box opened (not its prefab)
+		Assert.True(g.Until(() => shown().ToString() == "PRESENT_RECEIPT_ERROR_POPUP"));
+		Assert.Contains(S.Lines(), l => l.Contains("already been received"));
+		Assert.True(g.Tap("PresentReceiptErrorPopup.OnBtnOK"));
 		Assert.True(g.Tap("PresentReceiptAllPopup.OnBtnOK"));
 		Assert.True(g.Tap("PresentBoxPopup.OnBtnReceiptHistory"));
 		Assert.True(g.Until(() => S.Requests().Contains("/api_present/list-received")));
