@@ -1,13 +1,206 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
 public class LobbyTests : System.IDisposable
 {
+	Server server;
+	Server S => server ??= new Server();
+
 	public LobbyTests() { Reset(); }
-	public void Dispose() { Reset(); }
+	public void Dispose() { Reset(); server?.Dispose(); }
+
+	// The Lobby started by itself (it logs in on its own), with the file host's and home socket's addresses that the
+	// Login's get-domain gives.
+	Game Lobby(string device = "a")
+	{
+		var g = new Game("Lobby", S.Address, Path.Combine(S.Dir, device));
+		g.GameType("Torteza.AppConfig").GetMethod("SetCustomResourceDomain").Invoke(null, new object[] { "https://" + S.Address + "/img" });
+		g.GameType("Torteza.SocketIO.SocketIOSettings").GetMethod("SetCustomLobbyUrl").Invoke(null, new object[] { "wss://" + S.Address + "/system-multi/home/?EIO=3&transport=websocket" });
+		return g;
+	}
+
+	// The first visit of the day: login bonus, mission reward, login notice, each closed by its button.
+	static void LoginChain(Game g)
+	{
+		foreach (string t in new[] { "TotalLoginBonus.OnDecideButton", "MissionRewardMultiPopup.OnButtonOk", "LobbyNotice.OnListPopupCloseButton" })
+			Assert.True(g.Tap(t), t);
+	}
+
+	bool Requested(Game g, string path) => g.Until(() => S.Requests().Contains(path));
+
+	JsonNode Player(int i = 0) => JsonNode.Parse(File.ReadAllText(Path.Combine(S.Dir, "state.json")))["users"][i];
+
+	// The user ids the player's lobby holds (its own first), from its HomePlayerManager.
+	static List<string> Group(Game g)
+	{
+		System.Type t = g.GameType("HomePlayerManager");
+		object pm = ((System.Collections.IEnumerable)g.Type("Libraries", "UnityEngine.EngineHost").GetMethod("Behaviours").Invoke(null, null)).Cast<object>().First(b => b.GetType() == t);
+		return new List<string>((List<string>)t.GetField("groupUserIdList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pm));
+	}
+
+	// Two devices in one lobby group, their frames taken in turn (each with its own data folder).
+	bool Both(Game a, Game b, System.Func<bool> until)
+	{
+		for (int i = 0; i < 1500 && !until(); i++) {
+			System.Environment.SetEnvironmentVariable("STANDIN_DATA_DIR", Path.Combine(S.Dir, "a"));
+			a.Frames(1);
+			System.Environment.SetEnvironmentVariable("STANDIN_DATA_DIR", Path.Combine(S.Dir, "b"));
+			b.Frames(1);
+		}
+		return until();
+	}
+
+	[Fact]
+	public void HomeSocketSeesAnotherPlayerArriveAndLeave()
+	{
+		Game a = Lobby("a");
+		Assert.True(a.Until(() => S.Lines().Any(l => l.Contains(" login ") && l.Contains("connected"))));
+		Game b = Lobby("b");
+		Assert.True(Both(a, b, () => Group(a).Contains("2")));
+		Assert.Equal(new[] { "2", "1" }, Group(b));
+		b.GameType("Belredor.Socket.HomeSocketManager").GetMethod("Close").Invoke(b.GameType("Belredor.Socket.HomeSocketManager").GetMethod("GetInstance").Invoke(null, null), null);
+		Assert.True(Both(a, b, () => !Group(a).Contains("2")));
+	}
+
+	[Fact]
+	public void LobbyTopShowsTheLoginChainThenBanners()
+	{
+		Game g = Lobby();
+		Assert.True(g.Until(() => g.Screen().Contains("TotalLoginBonus/loginDayCountLabel: label \"1\"")));
+		LoginChain(g);
+		Assert.True(Requested(g, "/api_lobby/banner"));
+		string[] r = S.Requests();
+		Assert.True(System.Array.IndexOf(r, "/api_lobby/top") < System.Array.IndexOf(r, "/api_information/list"));
+		Assert.Contains("HeaderPanelCs/StaminaNow: label \"20\"", g.Screen());
+	}
+
+	[Fact]
+	public void LoginBonusComesOnceADayIntoThePresentBox()
+	{
+		LoginChain(Lobby());
+		Game g = Lobby();
+		Assert.True(g.Until(() => S.Requests().Count(x => x == "/api_lobby/top") == 2));
+		Assert.True(g.Tap("HomeNoticePopup.OnBtnPresentBox"));
+		Assert.True(g.Until(() => g.Screen().Contains("累計ログインボーナス 1日目")));
+		Assert.DoesNotContain("TotalLoginBonus", g.Screen());
+	}
+
+	[Fact]
+	public void HeaderMenuKeepsPushTogglesAndProfileName()
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		// The first call stands for the toggle's own change event when the menu reply sets it (the scene wires them).
+		foreach (string t in new[] { "Header.OnMenuOpenButton", "HeaderMenu.OnOption", "HeaderMenu.OnOperationNoticeTouch", "IconOperationOn/UIToggle.OnClick", "HeaderMenu.OnOperationNoticeTouch" })
+			Assert.True(g.Tap(t), t);
+		Assert.True(Requested(g, "/api_menu/set-push-notice"));
+		Assert.True(g.Tap("HeaderMenu.OnProfile"));
+		Assert.True(g.Tap("Profile.AccessNameInput:A"));	// one character: the server refuses it
+		Assert.True(g.Tap("Profile.AccessNameInput:Alice"));
+		Assert.True(g.Until(() => S.Requests().Count(x => x == "/api_tutorial_config/set-name") == 2));
+		g.Frames(30);
+		Assert.Equal("Alice", (string)Player()["name"]);
+		Assert.Equal(1, (int)Player()["lobby"]["push_notification"]["1"]);
+		Assert.Contains("ProfiPopup/MatchingLabel: label \"" + (string)Player()["user_code"] + "\"", g.Screen());
+	}
+
+	[Fact]
+	public void FooterBadgesAndButtonsChangeScene()
+	{
+		Game g = Lobby();
+		Assert.True(Requested(g, "/api_base/footer"));
+		Assert.True(g.Tap("Footer.OnBtnEquipmentIconON"));
+		Assert.True(g.Until(() => g.SceneName == "SceneEquipment"));
+	}
+
+	[Theory]
+	[InlineData("SceneLobby.OnAbilityBordButton", "SceneAbilityBord")]
+	[InlineData("SceneLobby.OnChangeKitsunekoScene", "SceneKitsuneko")]
+	public void LobbyButtonsChangeScene(string tap, string scene)
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		Assert.True(g.Tap(tap));
+		Assert.True(g.Until(() => g.SceneName == scene));
+	}
+
+	[Fact]
+	public void NoticeListOpensItsDetailAndBadgeCountsPresents()
+	{
+		Game g = Lobby();
+		Assert.True(g.Tap("TotalLoginBonus.OnDecideButton"));
+		Assert.True(g.Tap("MissionRewardMultiPopup.OnButtonOk"));
+		Assert.True(g.Tap("LobbyNoticeItem.OnLobbyNoticeItemTouch"));
+		Assert.True(g.Until(() => g.Screen().Contains("LobbyNoticeDetail/Detail: label \"メンテナンスのお知らせ\"")));
+		Assert.Contains("SceneRoot/ReceiptLabel: label \"8\"", g.Screen());
+	}
+
+	[Fact]
+	public void PresentsReceiveOneThenAllIntoCoinsMoneyAndStamina()
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		foreach (string t in new[] { "HomeNoticePopup.OnBtnPresentBox", "PresentBoxItem.ReceiptButton" })
+			Assert.True(g.Tap(t), t);
+		Assert.True(g.Until(() => g.Screen().Contains("HeaderPanelCs/MagatamaText: label \"150\"")));
+		foreach (string t in new[] { "PresentReceiptPopup.OnBtnOk", "PresentBoxPopup.OnBtnReceiptAll" })
+			Assert.True(g.Tap(t), t);
+		Assert.True(g.Until(() => g.Screen().Contains("HeaderPanelCs/StaminaMax: label \"/30\"")));
+		Assert.Contains("HeaderPanelCs/CoineText: label \"6800\"", g.Screen());
+		// A row of the list still shown, already received: the server refuses, the box shows its error popup.
+		Assert.True(g.Tap("PresentBoxItem.ReceiptButton"));
+		System.Type box = g.GameType("PresentBox");
+		object shown() => box.GetField("nowSelectPopup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(
+			((System.Collections.IEnumerable)g.Type("Libraries", "UnityEngine.EngineHost").GetMethod("Behaviours").Invoke(null, null)).Cast<object>().Last(b => b.GetType() == box));	// the box opened (not its prefab)
+		Assert.True(g.Until(() => shown().ToString() == "PRESENT_RECEIPT_ERROR_POPUP"));
+		Assert.Contains(S.Lines(), l => l.Contains("already been received"));
+		Assert.True(g.Tap("PresentReceiptErrorPopup.OnBtnOK"));
+		Assert.True(g.Tap("PresentReceiptAllPopup.OnBtnOK"));
+		Assert.True(g.Tap("PresentBoxPopup.OnBtnReceiptHistory"));
+		Assert.True(g.Until(() => S.Requests().Contains("/api_present/list-received")));
+		Assert.True(g.Until(() => g.Screen().Contains("PresentHistoryItem(Clone)")));
+		Assert.Empty(Player()["lobby"]["presents"].AsArray());
+	}
+
+	[Fact]
+	public void StampListShowsWhatIsEnabledAndClosingMarksItRead()
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		Assert.True(g.Until(() => g.Screen().Contains("stampIconRoot/stamp_4_graw: sprite stamp_4_graw")));
+		Assert.Contains("stampIconRoot/stamp_1: sprite stamp_1", g.Screen());
+		Assert.True(g.Tap("HomeStampInput.OnOpenStampInputWindow"));
+		Assert.True(g.Tap("HomeStampInput.OnCloseStampInputWindow"));
+		Assert.True(Requested(g, "/api_stamp/update-new"));
+		g.Frames(30);
+		Assert.Equal(0, (int)Player()["lobby"]["stamp_new"]["2"]);
+	}
+
+	[Fact]
+	public void ReceivedProposalsListOpens()
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		Assert.True(g.Tap("HomeNoticePopup.OnBtnPropose"));
+		Assert.True(Requested(g, "/api_propose/received-history"));
+		Assert.True(g.Until(() => g.Screen().Contains("NumberLabel: label \"0\"")));
+	}
+
+	[Fact]
+	public void MissionsListNormalAndDailyFromTheLobby()
+	{
+		Game g = Lobby();
+		LoginChain(g);
+		Assert.True(g.Tap("HomeMissionListButton.OnHomeMissionListButton"));
+		Assert.True(g.Until(() => g.Screen().Contains("NotAchievementNomalScroll/MissionTemplate(Clone):1/RewardPoint: label \"1/7\"")));
+		Assert.Contains("AchievementTodayScroll/MissionTemplate(Clone)/ItemPoint: label \"×300\"", g.Screen());
+	}
 
 	static void Reset()
 	{
