@@ -98,6 +98,9 @@ public static class Scenes
 		{ "SceneMatching.playerInfoUiList", new[] { "MatchingPlayerInfoUI", "MatchingPlayerInfoUI", "MatchingPlayerInfoUI", "MatchingPlayerInfoUI" } },
 		{ "HomeEncounterDialog.playerInfoUiList", new[] { "EncounterPlayerInfoUI", "EncounterPlayerInfoUI", "EncounterPlayerInfoUI" } },
 		{ "SceneLobby.matchingRequst", new[] { "FightButton" } },
+		// Battle results: the icons of the first-clear and the dropped rewards.
+		{ "SceneBaseBattleResult.itemClearIcons", new[] { "UITexture", "UITexture", "UITexture" } },
+		{ "SceneBaseBattleResult.itemDropIcons", new[] { "UITexture", "UITexture", "UITexture", "UITexture", "UITexture" } },
 	};
 
 	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.
