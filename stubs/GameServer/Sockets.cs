@@ -192,7 +192,6 @@ namespace GameServer {
 	public class BattleRoom {
 		static readonly Dictionary<string, BattleRoom> rooms = new Dictionary<string, BattleRoom>();
 		static int nextId = 1;
-		static readonly Random random = new Random();
 
 		class Member {
 			public int Pos, UserType, Hp, MaxHp, Atk, Def, Skills;
@@ -585,10 +584,10 @@ namespace GameServer {
 					}
 					if (over) break;
 					foreach (Member m in members.Where(m => m.UserType >= 3 && m.Hp > 0 && m.NextAttack <= now).ToList()) {
-						m.NextAttack = now.AddSeconds(4 + random.NextDouble() * 2);
+						m.NextAttack = now.AddSeconds(4 + Random.Shared.NextDouble() * 2);
 						List<Foe> alive = foes.Where(f => f.Hp > 0).ToList();
 						if (alive.Count == 0) break;
-						Foe f = alive[random.Next(alive.Count)];
+						Foe f = alive[Random.Shared.Next(alive.Count)];
 						int damage = Math.Max(1, m.Atk + 10 - f.Def);
 						f.Hp = Math.Max(0, f.Hp - damage);
 						await SendAll(new JsonObject { ["type"] = "attackNpc", ["npcPos"] = m.Pos, ["targetPos"] = f.Pos, ["damage"] = damage, ["hp"] = f.Hp });
@@ -603,7 +602,7 @@ namespace GameServer {
 		async Task EnemyAttack(Foe f) {
 			List<Member> alive = members.Where(m => m.Hp > 0).ToList();
 			if (alive.Count == 0) return;
-			List<Member> targets = f.All ? alive : new List<Member> { alive[random.Next(alive.Count)] };
+			List<Member> targets = f.All ? alive : new List<Member> { alive[Random.Shared.Next(alive.Count)] };
 			var damageList = new JsonObject();
 			var characterList = new JsonObject();
 			int first = 0;
