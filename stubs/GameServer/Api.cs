@@ -102,6 +102,8 @@ namespace GameServer {
 				JsonObject c = JsonSerializer.SerializeToNode(p, State.Options).AsObject();
 				c.Remove("auth_token_id");
 				c.Remove("session_id");
+				c.Remove("lobby");
+				c.Remove("migration_key");
 				c.Remove("device_id");
 				c["my_user_id"] = me?.UserId ?? "0";
 				c["skill"] = new JsonObject();
