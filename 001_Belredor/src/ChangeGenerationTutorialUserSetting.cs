@@ -29,9 +29,9 @@ public class ChangeGenerationTutorialUserSetting : MonoBehaviour {
 		
 		int tutorialStep = OmGlobalValues.GetInstance().GetTutorialStep();
 		switch(tutorialStep) {
-		// At tutorial step 400 the gender has already been chosen, so the screen opens directly on
+		// At tutorial step 500 the gender has already been chosen, so the screen opens directly on
 		// name entry.
-		case 400:
+		case 500:
 			selectGenderObject.SetActive(false);
 			registUserNameObject.SetActive(true);
 			ChangeViewToNameSelect();

@@ -98,6 +98,8 @@ public class SceneDebugMenu : NativeBaseScene {
     {
         // Polled each frame rather than driven by events.
         UpdateLoginState();
+        // The server toggles' own start-up calls (before the first Update) are the ones skipped.
+        isFirstScene = false;
     }
 
     /// <summary>
@@ -229,8 +231,6 @@ public class SceneDebugMenu : NativeBaseScene {
         // 初回は処理しない.
         if (isFirstScene == true)
         {
-            // Handlers return while isFirstScene is true; nothing in this class sets it to false,
-            // so the early return always applies here.
             return;
         }
 

@@ -234,6 +234,8 @@ public class SceneDownload : NativeBaseScene
                     // to the lobby.
                     switch (step) {
                     case 1:
+                        GameManager.ChangeScene(GameManager.Scene.TutorialPrologue, GameManager.Fade.WhiteOut, 0.5f, 0f, true);
+                        break;
                     case 100:
                     case 200:
                         GameManager.ChangeScene(GameManager.Scene.MultiBattleTutorial, GameManager.Fade.WhiteOut, 0.5f, 0f, true);

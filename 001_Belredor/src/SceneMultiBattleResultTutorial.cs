@@ -717,9 +717,8 @@ public class SceneMultiBattleResultTutorial : SceneBaseBattleResult, IReceiveMes
             return;
         }
 
-        // Messages are handled only while the current scene is a SceneMultiBattleResult. Equals
-        // above makes any instance match.
-        if (GameManager.GetCurrentScene() is SceneMultiBattleResult == false)
+        // Messages are handled only while the current scene is this tutorial result scene.
+        if (GameManager.GetCurrentScene() is SceneMultiBattleResultTutorial == false)
         {
             return;
         }
@@ -766,6 +765,6 @@ public class SceneMultiBattleResultTutorial : SceneBaseBattleResult, IReceiveMes
 
     public override bool Equals(object o)
     {
-        return o is SceneMultiBattleResult;
+        return o is SceneMultiBattleResultTutorial;
     }
 }

@@ -99,6 +99,7 @@ namespace GameServer {
 				AuthTokenId = NewToken(),
 				SessionId = NewToken(),
 				DeviceId = deviceId ?? "",
+				TutorialStep = 1,
 				UserCode = Convert.ToHexString(RandomNumberGenerator.GetBytes(4)),
 				DexterityList = new Dictionary<string, Dictionary<string, int>>(),
 				AttributeList = new Dictionary<string, Dictionary<string, int>>(),
