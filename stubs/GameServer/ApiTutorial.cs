@@ -109,12 +109,13 @@ namespace GameServer {
 				if (types.Length != ids.Length || types.Length != colors.Length) return Fail(400, "type, avatar_id and color differ in length");
 				JsonArray parts = TutorialData["avatar_parts"].AsArray();
 				for (int i = 0; i < types.Length; i++) {
+					// Id 0: the part worn now, which the client knows only by its manage id.
 					JsonNode part = parts.FirstOrDefault(x => x["id"].GetValue<int>() == ids[i] && x["type"].GetValue<int>() == types[i]);
-					if (part == null) return Fail(400, "no avatar part " + ids[i] + " of type " + types[i]);
-					Part kept = p.Avatar.Values.FirstOrDefault(x => x.Type == types[i]);
-					if (kept != null) {
-						kept.MngId = part["mng_id"].ToString();
-						kept.Color = colors[i];
+					if (part == null && ids[i] != 0) return Fail(400, "no avatar part " + ids[i] + " of type " + types[i]);
+					Part worn = p.Avatar.Values.FirstOrDefault(x => x.Type == types[i]);
+					if (worn != null) {
+						worn.MngId = part?["mng_id"].ToString() ?? worn.MngId;
+						worn.Color = colors[i];
 					}
 				}
 				RaiseTutorialStep(p, StepChangeGeneration);

@@ -16,6 +16,26 @@ public static class Scenes
 		{ "SceneMaintenance.PageList", new[] { "@Maintenance", "!@Notice" } },
 		{ "SceneDownload.pageGameObjs", new string[] { null, null } },	// select type, download
 		{ "DownloadTipsImage.TipsImageObject", new string[] { null, null, null } },	// previous, current, next
+		{ "SceneChangeGenerationTutorial1.frontPageList", new string[3] },	// staging parent, staging baby, user setting
+		{ "SceneChangeGenerationTutorial1.backPageList", new[] { "!ChangeGenerationTutorialStagingParent", "!ChangeGenerationTutorialStagingBaby", "!ChangeGenerationTutorialUserSetting" } },
+		{ "SceneAvatarTutorial.avatarPopupList", new[] { "Sort:OmModalDialog", "NoneItem:OmModalDialog", "Save:OmModalDialog" } },
+		{ "AvatarTutorialBodyColor.bodyColorList", new string[4] },
+		{ "AvatarTutorialHair.partsParentList", new string[8] },
+		{ "AvatarTutorialHair.partsSelectFrameList", new string[8] },
+		{ "AvatarTutorialHair.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialHair.colorSelectObjList", new string[11] },
+		{ "AvatarTutorialEye.partsParentList", new string[8] },
+		{ "AvatarTutorialEye.partsSelectFrameList", new string[8] },
+		{ "AvatarTutorialEye.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialEye.colorSelectObjList", new string[11] },
+		{ "AvatarTutorialMouth.partsParentList", new string[8] },
+		{ "AvatarTutorialMouth.mouthPartsList", new string[8] },
+		{ "AvatarTutorialMouth.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialDecorate.partsParentList", new string[8] },
+		{ "AvatarTutorialDecorate.decoPartsList", new string[8] },
+		{ "AvatarTutorialDecorate.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialSortPopup.selectedSortIcon", new string[2] },
+		{ "AvatarTutorialSortPopup.selectedFilterIcon", new string[4] },
 	};
 
 	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.
