@@ -1,5 +1,8 @@
 using System.Collections;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -67,5 +70,100 @@ public class TutorialDebugTests : System.IDisposable
 		dev.value = true;
 		menu.OnChangeServerDev1();
 		Assert.Equal("app-test-dev1.example", Torteza.AppConfig.GetCustomAppDomain());
+	}
+}
+
+// The tutorial chain and the debug scenes, as the Player runs them with taps, against the game server stand-in.
+[Collection("Engine")]
+public class TutorialRunTests : System.IDisposable
+{
+	Server server = new Server();
+	readonly string state, device;
+
+	public TutorialRunTests()
+	{
+		state = Path.Combine(server.Dir, "state.json");
+		device = Path.Combine(server.Dir, "a");
+	}
+
+	public void Dispose() => server.Dispose();
+
+	// From Main by taps through Login (first run), Title and Download (first run) to the scene of the player's step.
+	Game Start(bool first = false)
+	{
+		var game = new Game("Main", server.Address, device);
+		if (first) Assert.True(game.Tap("SceneLoginUseRulesConsent.OnButtonOK"));
+		// The game-start button answers once the title's own requests are done.
+		Assert.True(game.Until(() => game.SceneName == "SceneTitle" && new[] { "isPlayingLogin", "isPlayingGetUrl", "isGetVerUp" }
+			.All(f => !(bool)game.Scene.GetType().GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.Scene))));
+		Assert.True(game.Tap("SceneTitle.OnGameStart"));
+		if (first) Assert.True(game.Tap("SceneDownload.OnSelectedBasePack"));
+		return game;
+	}
+
+	// A run stopped and started again: the server restarted on its kept state, with the player at that step.
+	Game Restart(int step)
+	{
+		server.Dispose();
+		JsonNode s = JsonNode.Parse(File.ReadAllText(state));
+		s["users"][0]["tutorial_step"] = step;
+		File.WriteAllText(state, s.ToJsonString());
+		server = new Server("--state", state);
+		return Start();
+	}
+
+	int Step() => (int)JsonNode.Parse(File.ReadAllText(state))["users"][0]["tutorial_step"];
+
+	[Fact]
+	public void NewAccountStartsWithThePrologueThenTheTutorialBattle()
+	{
+		Game game = Start(true);
+		Assert.True(game.Until(() => game.SceneName == "SceneTutorialPrologue"));
+		Assert.Equal(1, Step());
+		// The prologue ends with its animation, or with the skip button.
+		Assert.True(game.Until(() => game.SceneName != "SceneTutorialPrologue" || game.Tap("SceneTutorialPrologue.OnSlipBtn", 30, 1) && false));
+		Assert.True(game.Until(() => server.Lines().Any(l => l.Contains(" startTutorialBattle3 "))));
+		Assert.Equal("SceneMultiBattleTutorial", game.SceneName);
+	}
+
+	[Fact]
+	public void RestartsResumeAtTheirStepAndTheChainEndsInTheLobby()
+	{
+		Game game = Start(true);
+		Assert.True(game.Until(() => game.SceneName == "SceneTutorialPrologue"));
+
+		game = Restart(300);
+		Assert.True(game.Until(() => game.SceneName == "SceneMultiBattleResultTutorial"));
+		Assert.True(game.Until(() => game.Screen().Contains("label \"Tutorial\"")));
+		Assert.Equal(400, Step());
+
+		game = Restart(800);
+		Assert.True(game.Until(() => game.SceneName == "SceneChangeGenerationTutorial2"));
+
+		game = Restart(600);
+		Assert.True(game.Until(() => game.SceneName == "SceneAvatarTutorial"));
+		Assert.True(game.Tap("SceneAvatarTutorial.OnBackKey"));	// the tutorial panel's OK
+		Assert.True(game.Tap("SceneAvatarTutorial.OnAvatarDecideButton"));
+		Assert.True(game.Tap("Save/AvatarTutorialDecidePopup.OnDecideButton"));
+		Assert.True(game.Tap("SceneChangeGenerationTutorial2.OnSkipButton"));
+		Assert.True(game.Tap("SceneLobbyTutorial.OnBackKey"));
+		Assert.True(game.Until(() => game.SceneName == "SceneLobby"));
+		Assert.True(game.Until(() => game.Screen().Contains("RankText: label \"2\""), 3000), game.Screen());	// the new generation
+		Assert.Equal(0, Step());
+	}
+
+	[Fact]
+	public void DebugErrorDialogOpensTheServersErrorAndTutorialPanelsAreCleared()
+	{
+		var game = new Game("DebugErrorDialog", server.Address, device);
+		Assert.True(game.Tap("SceneDebugErrorDialog.OnSelectedDialog:3002", 120));
+		Assert.True(game.Until(() => game.Screen().Contains("3002[-]")));
+
+		var panels = new Game("DebugTutorialPanel", server.Address, device);
+		Assert.True(panels.Until(() => (bool)panels.GameType("Account.Controller").GetMethod("IsLogon").Invoke(null, null) && panels.Screen().Contains("PANEL_ID_KITSUNEKO")));
+		panels.Scene.GetType().GetMethod("OnPanelIdKituneko", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panels.Scene, null);
+		Assert.True(panels.Until(() => server.Requests().Contains("/api_tutorial_panel/clear")));
+		panels.Frames(30);
+		Assert.Contains(12, JsonNode.Parse(File.ReadAllText(state))["users"][0]["cleared_tutorial_panels"].AsArray().Select(n => (int)n));
 	}
 }
