@@ -42,6 +42,33 @@ public static class Scenes
 		{ "LobbyNoticeTipsImage.TipsImageObject", new string[3] },
 		{ "Banner.bannerCountObject", new string[5] },
 		{ "Banner.bannerActiveIconObject", new string[5] },
+		// Shop and life events (jobs D)
+		{ "ShopCoinBuyPopup.PopupList", new[] { "!CoinBuyPopupAgeConfirmation", "!CoinBuyPopupAgeInput", "!CoinBuyPopupAgeInputConfirmation",
+			"!CoinBuyPopupAgeInputError", "!CoinBuyPopupParentalConsent", "!CoinBuyPopupParentalPermission", null, "!CoinBuyPopupUpperLimit",
+			null, null } },
+		{ "ShopStaminaRecovery.PopupList", new[] { "!@StaminaKitsuneko", "!@StaminaUse", "!ShopStaminaCoinLack", null, "!ShopStaminaMaxError" } },
+		{ "CoinUseHistory.PopupList", new[] { "OmModalDialog" } },
+		// The shop's popups are prefabs (the Shop's buttons, the header's, a stage confirm's); a pack row and a history row
+		// are templates inside them.
+		{ "SceneShop.CoinBuyTop", new[] { "prefab", "ShopCoinBuyTop" } },
+		{ "SceneShop.StaminaRecovery", new[] { "prefab", "ShopStaminaRecovery" } },
+		{ "SceneShop.CoinUseHistory", new[] { "prefab", "CoinUseHistory" } },
+		{ "ShopCoinBuyTop.CoinHistory", new[] { "prefab", "CoinUseHistory" } },
+		{ "Header.CoinBuyTop", new[] { "prefab", "ShopCoinBuyTop" } },
+		{ "Header.StaminaRecovery", new[] { "prefab", "ShopStaminaRecovery" } },
+		{ "SceneSoloSelect.StaminaRecovery", new[] { "prefab", "ShopStaminaRecovery" } },
+		{ "SceneMultiSelect.StaminaRecovery", new[] { "prefab", "ShopStaminaRecovery" } },
+		{ "ShopCoinBuyItemList.ItemTemplate", new[] { "ShopCoinBuyItemTemplate" } },
+		{ "CoinUseHistory.CoinUseHistoryTemplate", new[] { "CoinUseHistoryTemplate" } },
+		{ "SceneChangeGeneration.FrontPageList", new string[8] },
+		{ "SceneChangeGeneration.BackPageList", new[] { "!ChangeGenerationStaging1", "!ChangeGenerationSeibetu", "!ChangeGenerationStaging2", null, null,
+			"!ChangeGenerationSkill", null, "!ChangeGenerationSikiban" } },
+		{ "ChangeGenerationSkill.FrontStepList", new string[5] },
+		{ "ChangeGenerationSikiban.newAvatarIconBg", new string[4] },
+		{ "ChangeGenerationSikiban.newAvatarIconTexture", new string[4] },
+		{ "SkillSelectItem.itemTexture", new string[5] },
+		{ "SkillSelectItem.itemCountLabel", new string[5] },
+		{ "ChangeGenerationSkill.BackStepList", new[] { "SkillSelectSkill", "SkillSelectItem", "SkillConfirmItem", "SkillConfirmSkill", "SkillResult" } },
 		// Tutorial scenes: the generation change pages by Page, the avatar popups by Popup, the avatar pages' slots.
 		{ "SceneChangeGenerationTutorial1.frontPageList", new string[3] },	// staging parent, staging baby, user setting
 		{ "SceneChangeGenerationTutorial1.backPageList", new[] { "!ChangeGenerationTutorialStagingParent", "!ChangeGenerationTutorialStagingBaby", "!ChangeGenerationTutorialUserSetting" } },
