@@ -90,7 +90,8 @@ public static class Player
 		Placeholder.Add(Placeholder.Make("OmSystemDialog"), typeof(OmSystemDialog));
 	}
 
-	// The player's finger on a button: Class.Method with its arguments, converted to the parameter types.
+	// The player's finger on a button: Class.Method with its arguments, converted to the parameter types; as NGUI's
+	// event delegates, a handler a menu built in code names may be private.
 	public sealed class Tap
 	{
 		public readonly string Class, Method;
@@ -126,7 +127,7 @@ public static class Player
 			if (target == null) {
 				return false;
 			}
-			MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+			MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 				.First(x => x.Name == Method && x.GetParameters().Length == Args.Length);
 			EngineHost.Post(() => {
 				object[] values = m.GetParameters().Select((p, i) => Convert(Args[i], p.ParameterType)).ToArray();

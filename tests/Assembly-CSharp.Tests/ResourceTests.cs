@@ -40,7 +40,7 @@ public class ResourceTests : IDisposable
 	{
 		Game game = ToDownload(true);
 		Assert.True(game.Tap("SceneDownload.OnSelectedBasePack", 10));
-		Assert.True(game.Until(() => game.SceneName == "SceneLobby", 3000));
+		Assert.True(game.Until(() => game.SceneName == "SceneTutorialPrologue", 3000));	// a new account begins the tutorial
 		Assert.Equal(new[] { "/img/android/1_0/download_files.bin", "/img/android/1_0/pack_boot_01.bin" }, Files().Take(2));
 		Assert.True(File.Exists(Path.Combine(data, "cache/params/t_equipment.bin")));
 		object equipment = Enum.Parse(game.GameType("OmGlobalValues+ParamType"), "Equipment");
@@ -53,7 +53,7 @@ public class ResourceTests : IDisposable
 		server.Clear();
 		game = ToDownload(false);	// the saved choice starts the download at once
 		Assert.True(game.Until(() => game.Screen().Contains("StatusLabel: label \"cached words\"")));
-		Assert.True(game.Until(() => game.SceneName == "SceneLobby", 3000));
+		Assert.True(game.Until(() => game.SceneName == "SceneTutorialPrologue", 3000));	// a new account begins the tutorial
 		Assert.Equal(new[] { "/img/android/1_0/download_files.bin" }, Files().Take(2));
 		Assert.Equal("ブロンズソード", Call(Tables(game), "GetParamNameById", equipment, "1001"));
 	}
