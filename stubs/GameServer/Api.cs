@@ -104,6 +104,9 @@ namespace GameServer {
 				c.Remove("session_id");
 				c.Remove("lobby");
 				c.Remove("migration_key");
+				c.Remove("cleared_stages");
+				c.Remove("battle_result");
+				c.Remove("battle_result_applied");
 				c.Remove("device_id");
 				c["my_user_id"] = me?.UserId ?? "0";
 				c["skill"] = new JsonObject();
