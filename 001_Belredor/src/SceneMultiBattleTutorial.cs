@@ -253,10 +253,10 @@ public class SceneMultiBattleTutorial : BattleBaseScene,
                 }
                 else
                 {
-                    // Creeps up 0.02 each frame, but Max keeps it at least LOADING_PERCENT_AUTO.
+                    // Creeps up 0.02 each frame, up to LOADING_PERCENT_AUTO.
                     // Example: base 80 and manager progress 50 give 80 + 20/100*50 = 90.
                     autoLoadingPercent += 0.02f;
-                    autoLoadingPercent = Mathf.Max(autoLoadingPercent, LOADING_PERCENT_AUTO);
+                    autoLoadingPercent = Mathf.Min(autoLoadingPercent, LOADING_PERCENT_AUTO);
                     float percent = autoLoadingPercent + (LOADING_PERCENT_LOADING_ALL - autoLoadingPercent) / 100f * battleManager.GetLoadingPercent();
                     // Capped at 99 so the bar never shows done before the models finish.
                     percent = Mathf.Min(percent, 99f);
