@@ -35,7 +35,8 @@ namespace GameServer {
 						if (q[k] != null) o[k] = q[k].DeepClone();
 					quests[quests.Count.ToString()] = o;
 				}
-				return Ok(("is_tutorial", p.TutorialStep > 0 ? 1 : 0), ("quest", quests));
+				// The list's guide panel (solo 6, multi 7: the client clears it as it opens) shows until it has been seen.
+				return Ok(("is_tutorial", p.ClearedTutorialPanels?.Contains(multi ? 7 : 6) == true ? 0 : 1), ("quest", quests));
 			}
 			case "api_quest/list-stage":
 			case "api_quest/list-stage-multi": {

@@ -218,7 +218,7 @@ namespace GameServer {
 		readonly SemaphoreSlim gate = new SemaphoreSlim(1, 1);
 		List<Foe> foes = new List<Foe>();
 		int wave, money;
-		bool playing, over;
+		bool playing, over, panelOpen;
 		DateTime waveEndAt = DateTime.MaxValue;
 		readonly List<(DateTime at, Member to, JsonObject msg)> later = new List<(DateTime, Member, JsonObject)>();
 
@@ -372,6 +372,10 @@ namespace GameServer {
 					}
 					// The tutorial's stage comes right after its reservation (the client waits for it, asking nothing).
 					if (type == 0) {
+						lock (state) {
+							Api.RaiseTutorialStep(p, Api.StepBattleStart);
+							state.Save();
+						}
 						await room.Send(room.members[0], new JsonObject { ["type"] = "reserveBattle", ["battleGroupId"] = room.id });
 						await room.OnMember(room.members[0], "requestStageData", prms, state);
 					} else await room.Send(room.members[0], room.LoadBattle());
@@ -494,6 +498,12 @@ namespace GameServer {
 				if (type == 0) later.Add((now.AddSeconds(2.5), me, new JsonObject { ["type"] = "openPanel", ["panelId"] = wave == 0 ? 1 : wave == 1 ? 2 : 4 }));
 				break;
 			case "closeTutorialPanel":
+				// The battle held still while the tutorial's panel was open.
+				panelOpen = false;
+				foreach (Foe f in foes) f.NextAttack = now.AddSeconds(f.Speed);
+				foreach (Member m in members) m.NextAttack = now.AddSeconds(4 + m.Pos);
+				await Send(me, new JsonObject { ["type"] = "toPlay" });
+				break;
 			case "selectTarget":
 			case "endSpecialSkill":
 				await Send(me, new JsonObject { ["type"] = "toPlay" });
@@ -570,13 +580,14 @@ namespace GameServer {
 					foreach (var l in later.Where(l => l.at <= now).ToList()) {
 						later.Remove(l);
 						if (l.to.Conn != null) await Send(l.to, l.msg);
+						if (l.msg["type"].ToString() == "openPanel") panelOpen = true;
 					}
 					if (now >= waveEndAt) {
 						waveEndAt = DateTime.MaxValue;
 						await EndWave();
 						continue;
 					}
-					if (!playing) continue;
+					if (!playing || panelOpen) continue;
 					foreach (Foe f in foes.Where(f => f.Hp > 0 && f.NextAttack <= now).ToList()) {
 						f.NextAttack = now.AddSeconds(f.Speed);
 						await EnemyAttack(f);
@@ -661,6 +672,7 @@ namespace GameServer {
 						["err_max_number_item"] = false, ["rewards"] = Api.RewardList(stage["rewards"]),
 						["user_list"] = userList.DeepClone(), ["synchro_list"] = synchro.DeepClone() };
 					Api.SetBattleResult(p, result, stage["first_rewards"]);
+					if (type == 0) Api.RaiseTutorialStep(p, Api.StepBattleEnd);
 				}
 				state.Save();
 			}

@@ -59,6 +59,18 @@ public class TutorialDebugTests : System.IDisposable
 	}
 
 	[Fact]
+	public void TutorialBattleLoadingGaugeAutoPartStopsAtItsMaximum()
+	{
+		var bm = new GameObject("battleManager").AddComponent<Belredor.Battle.BattleManager>().Set("refPlayingData", new Belredor.Data.BattlePlayingData())
+			.Set("refStageData", new Belredor.Data.BattleStageData());
+		var scene = Inactive<SceneMultiBattleTutorial>("SceneRoot").Set("battleManager", bm).Set("autoLoadingPercent", 79.99f);
+		FieldInfo state = typeof(SceneMultiBattleTutorial).GetField("state", BindingFlags.Instance | BindingFlags.NonPublic);
+		state.SetValue(scene, System.Enum.Parse(state.FieldType, "WaitModelData"));
+		for (int i = 0; i < 3; i++) scene.Call("Update");
+		Assert.Equal(80f, (float)scene.Get("autoLoadingPercent"));
+	}
+
+	[Fact]
 	public void DebugMenuSwitchesServerAfterItsStartUp()
 	{
 		typeof(SceneDebugMenu).GetField("isFirstScene", Static).SetValue(null, true);
@@ -114,20 +126,51 @@ public class TutorialRunTests : System.IDisposable
 
 	int Step() => (int)JsonNode.Parse(File.ReadAllText(state))["users"][0]["tutorial_step"];
 
+	int Sent(string type) => server.Lines().Count(l => l.StartsWith("WS battle ") && l.Contains("{\"type\":\"" + type + "\""));
+
 	[Fact]
-	public void NewAccountStartsWithThePrologueThenTheTutorialBattle()
+	public void NewAccountRunsTheWholeTutorialToTheLobby()
 	{
 		Game game = Start(true);
 		Assert.True(game.Until(() => game.SceneName == "SceneTutorialPrologue"));
 		Assert.Equal(1, Step());
 		// The prologue ends with its animation, or with the skip button.
 		Assert.True(game.Until(() => game.SceneName != "SceneTutorialPrologue" || game.Tap("SceneTutorialPrologue.OnSlipBtn", 30, 1) && false));
-		Assert.True(game.Until(() => server.Lines().Any(l => l.Contains(" startTutorialBattle3 "))));
-		Assert.Equal("SceneMultiBattleTutorial", game.SceneName);
+		// Each wave opens its tutorial panel, which holds the battle until it is closed; skills win the wave.
+		string[] panels = { "SkillInvocation", "Synchronize", "QTE" };
+		for (int wave = 0; wave < 3; wave++) {
+			Assert.True(game.Tap(panels[wave] + "(Clone)/OmModalDialog.OnSelectedYes", 1, 3000));
+			Assert.Equal(200, Step());
+			Assert.True(game.Until(() => Sent("toNextWave") > wave || game.Tap("BattleManager.OnTapSkillButton:1", 60, 1) && false, 3000));
+		}
+		Assert.True(game.Until(() => game.SceneName == "SceneMultiBattleResultTutorial" && game.Scene.Get("state").ToString() == "WaitNext", 3000));
+		Assert.Equal(400, Step());	// battle-clear
+		Assert.True(game.Tap("SceneMultiBattleResultTutorial.OnToNextFromResult"));
+		Assert.True(game.Tap("Propose(Clone)/OmModalDialog.OnSelectedYes"));
+		Assert.True(game.Tap("SceneMultiBattleResultTutorial.OnConfirmPropose"));
+		Assert.True(game.Tap("ChangeGenerationTutorialStagingParent.OnSkipButton", 30, 3000));
+		Assert.True(game.Tap("ChangeGenerationTutorialStagingBaby.OnSkipButton"));
+		Assert.True(game.Tap("ChangeGenerationTutorialUserSetting.CallBackKey"));	// the tutorial panel's OK
+		Assert.True(game.Tap("ChangeGenerationTutorialUserSetting.OnSelectWoman"));
+		Assert.True(game.Tap("ChangeGenerationTutorialUserSetting.OnGenderDecideButton"));
+		Assert.True(game.Tap("nameInputObject/UIInput.set_value:Aoi"));
+		Assert.True(game.Tap("ChangeGenerationTutorialUserSetting.InputUserName"));
+		Assert.True(game.Tap("ChangeGenerationTutorialUserSetting.OnUserNameDecideButton"));
+		Assert.True(game.Until(() => game.SceneName == "SceneAvatarTutorial"));
+		Assert.Equal(600, Step());
+		Assert.True(game.Tap("SceneAvatarTutorial.OnBackKey"));	// the tutorial panel's OK
+		Assert.True(game.Tap("SceneAvatarTutorial.OnAvatarDecideButton"));
+		Assert.True(game.Tap("Save/AvatarTutorialDecidePopup.OnDecideButton"));
+		Assert.True(game.Tap("SceneChangeGenerationTutorial2.OnSkipButton"));
+		Assert.True(game.Tap("SceneLobbyTutorial.OnBackKey"));
+		Assert.True(game.Until(() => game.SceneName == "SceneLobby"));
+		Assert.True(game.Until(() => game.Screen().Contains("PlayerName: label \"Aoi\"") && game.Screen().Contains("RankText: label \"2\""), 3000), game.Screen());
+		Assert.Equal(0, Step());
+		Assert.Equal(2, (int)JsonNode.Parse(File.ReadAllText(state))["users"][0]["gender"]);
 	}
 
 	[Fact]
-	public void RestartsResumeAtTheirStepAndTheChainEndsInTheLobby()
+	public void RestartsResumeAtTheirStep()
 	{
 		Game game = Start(true);
 		Assert.True(game.Until(() => game.SceneName == "SceneTutorialPrologue"));
@@ -142,14 +185,6 @@ public class TutorialRunTests : System.IDisposable
 
 		game = Restart(600);
 		Assert.True(game.Until(() => game.SceneName == "SceneAvatarTutorial"));
-		Assert.True(game.Tap("SceneAvatarTutorial.OnBackKey"));	// the tutorial panel's OK
-		Assert.True(game.Tap("SceneAvatarTutorial.OnAvatarDecideButton"));
-		Assert.True(game.Tap("Save/AvatarTutorialDecidePopup.OnDecideButton"));
-		Assert.True(game.Tap("SceneChangeGenerationTutorial2.OnSkipButton"));
-		Assert.True(game.Tap("SceneLobbyTutorial.OnBackKey"));
-		Assert.True(game.Until(() => game.SceneName == "SceneLobby"));
-		Assert.True(game.Until(() => game.Screen().Contains("RankText: label \"2\""), 3000), game.Screen());	// the new generation
-		Assert.Equal(0, Step());
 	}
 
 	[Fact]
