@@ -122,6 +122,7 @@ public static class Scenes
 		// Battle results: the icons of the first-clear and the dropped rewards.
 		{ "SceneBaseBattleResult.itemClearIcons", new[] { "UITexture", "UITexture", "UITexture" } },
 		{ "SceneBaseBattleResult.itemDropIcons", new[] { "UITexture", "UITexture", "UITexture", "UITexture", "UITexture" } },
+		{ "OmLoadingLong.dispGuardianData", new string[2] },	// the two guardians the long loading shows
 	};
 
 	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.

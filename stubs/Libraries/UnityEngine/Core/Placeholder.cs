@@ -120,6 +120,13 @@ namespace UnityEngine
 				// "!entry": the object is saved inactive in the scene.
 				bool inactive = classes[i] != null && classes[i].StartsWith("!");
 				string entry = inactive ? classes[i].Substring(1) : classes[i];
+				if (!typeof(Object).IsAssignableFrom(et)) {
+					// a list of a plain class: its entries, filled as a field of that class is
+					object n = Activator.CreateInstance(et, true);
+					Fill(n, go, chain);
+					if (ft.IsArray) l[i] = n; else l.Add(n);
+					continue;
+				}
 				if (entry != null && entry.StartsWith("@")) {
 					// "@field": the object another serialized field of the same component holds.
 					object v = o.GetType().GetField(entry.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
