@@ -97,7 +97,10 @@ namespace GameServer {
 				string userId = Str(post, "user_id");
 				Player p = string.IsNullOrEmpty(userId) ? me : state.ById(userId);
 				if (p == null) return Fail(404, "user not found");
+				M(p);
 				JsonObject c = JsonSerializer.SerializeToNode(p, State.Options).AsObject();
+				c.Remove("menus");
+				AvatarPartIds(c["avatar"].AsObject());
 				c.Remove("auth_token_id");
 				c.Remove("session_id");
 				c.Remove("device_id");
