@@ -142,7 +142,7 @@ public class PossessionExpansion : MonoBehaviour{
     }
 
     int status = ApiConnectCompletion.State;
-    if(status  == 3)
+    if(status  == 3 || ApiConnectCompletion.ResponseJson != null)
     {
       string jsonStr = ApiConnectCompletion.ResponseJson;
       IDictionary json = (Json.Deserialize(jsonStr) as IDictionary);

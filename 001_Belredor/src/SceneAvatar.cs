@@ -839,10 +839,7 @@ public class SceneAvatar : NativeBaseScene {
 						foreach(AvatarEquipmentInfo.PartsInfo parts in partsInfoList) {
 							if (parts.GetPartsId () == int.Parse (info ["id"].ToString ())) {
 								defaultAvatarInfo.RemoveCategoryParts(parts.GetCategory());
-								// Default parts are added by manage id and category, unlike the
-								// favourite, which keeps the whole PartsInfo through
-								// AddCategoryPartsFace.
-								defaultAvatarInfo.AddCategoryParts(parts.GetCategory(), parts.GetManageId(), int.Parse (info ["color"].ToString ()), 0);
+								defaultAvatarInfo.AddCategoryPartsFace(parts, int.Parse (info ["color"].ToString ()), AvatarEquipmentInfo.Category.None, string.Empty);
 								break;
 							}
 						}

@@ -1,9 +1,10 @@
 using UnityEngine;
 using Belredor.Data;
 using Belredor.UnitySpine;
+using Belredor.Avatar;
 
 /// <summary>
-/// Popup that shows a fixed sample avatar and can apply its look to the avatar scene.
+/// Popup that shows the server's default look (defaultAvatarInfo) and can apply it to the avatar scene.
 /// </summary>
 public class SceneAvatarPopupDefault : MonoBehaviour {
 	[SerializeField]	Transform spineRoot;
@@ -12,20 +13,24 @@ public class SceneAvatarPopupDefault : MonoBehaviour {
 	SpinePlayerSprite playerSprite;
 
 	/// <summary>
-	/// Builds the sample avatar under spineRoot; call before SetDefaultAvatarSetting, which needs
+	/// Builds the default look under spineRoot; call before SetDefaultAvatarSetting, which needs
 	/// both fields set.
 	/// </summary>
 	public void Boot(SceneAvatar _scene) {
 		sceneAvatar = _scene;
 
-		PlayerData playerData = new PlayerData();
-		playerData.Sex = PlayerData.PlayerSex.Man;
-		playerData.LoadDummyNpc("NPC3");
-		playerData.LoadAvatarSeries("j00001");
+		PlayerData playerData = OmGlobalValues.GetInstance().GetMyselfPlayerData().Clone();
+		for (int i = (int)AvatarEquipmentInfo.Category.Skin; i < (int)AvatarEquipmentInfo.Category.Max; i++) {
+			AvatarEquipmentInfo.PartsInfo parts = sceneAvatar.defaultAvatarInfo.GetCategoryParts((AvatarEquipmentInfo.Category)i);
+			if (parts != null) {
+				playerData.avatarInfo.RemoveCategoryParts(parts.GetCategory());
+				playerData.avatarInfo.AddCategoryPartsFace(parts, parts.GetColorNumber(), AvatarEquipmentInfo.Category.None, string.Empty);
+			}
+		}
 		playerSprite = SpinePlayerSprite.Create(playerData, spineRoot);
 	}
 
 	public void SetDefaultAvatarSetting() {
-		sceneAvatar.AvatarPresetSetting(playerSprite.GetPlayerData().avatarInfo);
+		sceneAvatar.AvatarPresetSetting(sceneAvatar.defaultAvatarInfo);
 	}
 }
