@@ -30,8 +30,6 @@ namespace GameServer {
 		public int EnabledViewSet { get; set; }
 		public int PossessionMax { get; set; }
 		public List<int> SeenEquipmentIds { get; set; } = new List<int>();
-		// "present_type:id" -> count.
-		public Dictionary<string, int> Items { get; set; } = new Dictionary<string, int>();
 		// Avatar part id -> colour, per category, of the favourite look; empty: none saved.
 		public Dictionary<string, int[]> Favorite { get; set; } = new Dictionary<string, int[]>();
 		public int EnabledAvatarChange { get; set; } = 1;
@@ -44,10 +42,17 @@ namespace GameServer {
 	}
 
 	public partial class Player {
-		public int GameMoney { get; set; }
-		public int FreeCoin { get; set; }
-		public int Coin { get; set; }
 		public MenuState Menus { get; set; }
+	}
+
+	// Player numbers the header, the shop and the menus share: whichever part's file lands first keeps them, drop the rest.
+	public partial class Player {
+		public int GameMoney { get; set; }
+		public int? Coin { get; set; }
+		public int? FreeCoin { get; set; }
+		public int? MaxStamina { get; set; }
+		// "type:id" -> count of the player's items (boosters 8, promoter boosters 9, tickets 3, kitsuneko points 7).
+		public Dictionary<string, int> Items { get; set; }
 	}
 
 	public static partial class Api {
@@ -56,30 +61,32 @@ namespace GameServer {
 			JsonNode v = n?[key];
 			return v == null ? def : int.TryParse(v.ToString(), out int r) ? r : def;
 		}
-		static List<int> Ints(JsonObject post, string key) {
+		static List<int> MenuInts(JsonObject post, string key) {
 			var l = new List<int>();
 			if (post[key] is JsonArray a) foreach (JsonNode n in a) l.Add(int.Parse(n.ToString()));
 			else if (post[key] != null) l.AddRange(post[key].ToString().Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse));
 			return l;
 		}
 		// The client reads every list as an object whose values are the entries.
-		static JsonObject Keyed(IEnumerable<JsonNode> entries) {
+		static JsonObject MenuList(IEnumerable<JsonNode> entries) {
 			var o = new JsonObject();
 			int i = 0;
 			foreach (JsonNode e in entries) o[(i++).ToString()] = e;
 			return o;
 		}
-		static JsonNode Copy(JsonNode n) => n == null ? null : JsonNode.Parse(n.ToJsonString());
-		static long Now() => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		static JsonNode CopyNode(JsonNode n) => n == null ? null : JsonNode.Parse(n.ToJsonString());
+		static long UnixNow() => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
 		static MenuState M(Player p) {
 			if (p.Menus != null) return p.Menus;
 			JsonObject w = D("wallet");
-			p.GameMoney = I(w, "game_money");
-			p.FreeCoin = I(w, "free_coin");
-			p.Coin = I(w, "coin");
+			if (p.GameMoney == 0) p.GameMoney = I(w, "game_money");
+			p.FreeCoin ??= I(w, "free_coin");
+			p.Coin ??= I(w, "coin");
+			p.MaxStamina ??= I(w, "max_stamina");
+			p.Items ??= new Dictionary<string, int>();
 			var m = p.Menus = new MenuState { PossessionMax = I(D("equipment_rules"), "possession_max"), AbilityPoint = I(w, "ability_point") };
-			foreach (var kv in D("items_start")) m.Items[kv.Key] = (int)kv.Value;
+			foreach (var kv in D("items_start")) p.Items[kv.Key] = Count(p, kv.Key) + (int)kv.Value;
 			foreach (JsonNode e in D("equipment_rules")["start"].AsArray()) {
 				Equip q = NewEquip(p, (int)e["equipment_id"]);
 				if (e["pos"] != null) {
@@ -140,25 +147,26 @@ namespace GameServer {
 			}
 			var boosters = D("items").Where(kv => I(kv.Value, "type") == 9)
 				.Select(kv => (JsonNode)new JsonObject { ["id"] = I(kv.Value, "id"), ["cnt"] = Count(p, kv.Key), ["max"] = I(kv.Value, "max") });
-			return new JsonObject { ["equipments"] = Keyed(recipes), ["boosters"] = Keyed(boosters) };
+			return new JsonObject { ["equipments"] = MenuList(recipes), ["boosters"] = MenuList(boosters) };
 		}
 
-		static int Count(Player p, string item) => p.Menus.Items.TryGetValue(item, out int n) ? n : 0;
+		static int Count(Player p, string item) => p.Items.TryGetValue(item, out int n) ? n : 0;
 		static void AddItem(Player p, string item, int n) {
 			int max = I(D("items")[item], "max", int.MaxValue);
-			p.Menus.Items[item] = Math.Min(max, Count(p, item) + n);
+			p.Items[item] = Math.Min(max, Count(p, item) + n);
 		}
 
 		// Free coins first, then paid ones; false if the player has not enough.
 		static bool SpendCoins(Player p, int n, bool paidOnly = false) {
+			int free = p.FreeCoin ?? 0, paid = p.Coin ?? 0;
 			if (paidOnly) {
-				if (p.Coin < n) return false;
-				p.Coin -= n;
-			} else if (p.FreeCoin >= n) {
-				p.FreeCoin -= n;
+				if (paid < n) return false;
+				p.Coin = paid - n;
+			} else if (free >= n) {
+				p.FreeCoin = free - n;
 			} else {
-				if (p.FreeCoin + p.Coin < n) return false;
-				p.Coin -= n - p.FreeCoin;
+				if (free + paid < n) return false;
+				p.Coin = paid - (n - free);
 				p.FreeCoin = 0;
 			}
 			return true;
@@ -200,7 +208,7 @@ namespace GameServer {
 		}
 
 		static JsonObject AvatarBody(Player p, Dictionary<string, int[]> parts) =>
-			Keyed(parts.Select(kv => (JsonNode)new JsonObject { ["id"] = kv.Value[0], ["color"] = kv.Value[1] }));
+			MenuList(parts.Select(kv => (JsonNode)new JsonObject { ["id"] = kv.Value[0], ["color"] = kv.Value[1] }));
 
 		static JsonObject AbilityRow(Player p, JsonNode row) {
 			MenuState m = p.Menus;
@@ -218,15 +226,12 @@ namespace GameServer {
 			MenuState m = p.Menus;
 			var attr = new JsonObject();
 			for (int a = 0; a <= 6; a++) attr[a.ToString()] = 0;
-			int stamina = I(D("wallet"), "max_stamina");
-			foreach (JsonNode row in State.Data["ability_board"].AsArray()) {
+			foreach (JsonNode row in State.Data["ability_board"].AsArray())
 				if (row["attribute"] != null) attr[row["attribute"].ToString()] = (int)attr[row["attribute"].ToString()] + AbilityBonus(m, row);
-				if (row["stat"]?.ToString() == "max_stamina") stamina += AbilityBonus(m, row);
-			}
 			o["all_attribute"] = attr;
 			o["ability_point"] = m.AbilityPoint;
 			o["atk"] = p.Atk; o["def"] = p.Def; o["hp"] = p.Hp; o["m_atk"] = p.MAtk; o["m_def"] = p.MDef;
-			o["max_stamina"] = stamina;
+			o["max_stamina"] = p.MaxStamina;
 			o["total_power"] = p.TotalPower;
 			o["generation_cnt"] = p.GenerationCnt;
 			return o;
@@ -239,21 +244,21 @@ namespace GameServer {
 			m.GachaToken = State.NewToken();
 			var list = new List<JsonNode>();
 			foreach (JsonNode g in State.Data["gacha"].AsArray()) {
-				var o = Copy(g).AsObject();
+				var o = CopyNode(g).AsObject();
 				o.Remove("pool");
-				o["play_mode"] = Keyed(g["play_mode"].AsArray().Select(pm => (JsonNode)PlayMode(p, pm)));
-				o["rarity_list"] = Keyed(g["rarity_list"].AsArray().Select(Copy));
-				o["rarity_list_for_fever"] = Keyed(g["rarity_list_for_fever"].AsArray().Select(Copy));
+				o["play_mode"] = MenuList(g["play_mode"].AsArray().Select(pm => (JsonNode)PlayMode(p, pm)));
+				o["rarity_list"] = MenuList(g["rarity_list"].AsArray().Select(CopyNode));
+				o["rarity_list_for_fever"] = MenuList(g["rarity_list_for_fever"].AsArray().Select(CopyNode));
 				list.Add(o);
 			}
-			return Keyed(list);
+			return MenuList(list);
 		}
 
 		static JsonObject PlayMode(Player p, JsonNode pm) {
-			var o = Copy(pm).AsObject();
+			var o = CopyNode(pm).AsObject();
 			o.Remove("extra_rewards");
 			int type = I(pm, "charged_type");
-			o["user_cnt"] = type == 3 ? Count(p, "3:" + I(pm, "charged_id")) : type == 4 ? p.Coin : p.FreeCoin + p.Coin;
+			o["user_cnt"] = type == 3 ? Count(p, "3:" + I(pm, "charged_id")) : type == 4 ? p.Coin ?? 0 : (p.FreeCoin ?? 0) + (p.Coin ?? 0);
 			o["one_time_token_id"] = p.Menus.GachaToken;
 			return o;
 		}
@@ -283,29 +288,29 @@ namespace GameServer {
 					["id"] = I(kv.Value, "id"), ["cnt"] = Count(p, kv.Key), ["exp"] = I(kv.Value, "exp"), ["rarity"] = I(kv.Value, "rarity"), ["max"] = I(kv.Value, "max") });
 				var guardians = D("equipment").GroupBy(kv => I(kv.Value, "guardian_id")).Where(g => g.Key != 0).Select(g => (JsonNode)new JsonObject {
 					["guardian_id"] = g.Key,
-					["weapon_ids"] = Keyed(g.Where(kv => I(kv.Value, "equipment_type") == 1).Select(kv => (JsonNode)int.Parse(kv.Key))),
-					["head_ids"] = Keyed(g.Where(kv => I(kv.Value, "equipment_type") == 2).Select(kv => (JsonNode)int.Parse(kv.Key))),
-					["tops_ids"] = Keyed(g.Where(kv => I(kv.Value, "equipment_type") == 3).Select(kv => (JsonNode)int.Parse(kv.Key))),
-					["bottoms_ids"] = Keyed(g.Where(kv => I(kv.Value, "equipment_type") == 4).Select(kv => (JsonNode)int.Parse(kv.Key))) });
+					["weapon_ids"] = MenuList(g.Where(kv => I(kv.Value, "equipment_type") == 1).Select(kv => (JsonNode)int.Parse(kv.Key))),
+					["head_ids"] = MenuList(g.Where(kv => I(kv.Value, "equipment_type") == 2).Select(kv => (JsonNode)int.Parse(kv.Key))),
+					["tops_ids"] = MenuList(g.Where(kv => I(kv.Value, "equipment_type") == 3).Select(kv => (JsonNode)int.Parse(kv.Key))),
+					["bottoms_ids"] = MenuList(g.Where(kv => I(kv.Value, "equipment_type") == 4).Select(kv => (JsonNode)int.Parse(kv.Key))) });
 				return Ok(("is_tutorial_for_buildup", 0), ("is_tutorial_for_equipment", 0), ("is_tutorial_for_promoter", 0),
 					("game_money", p.GameMoney), ("game_money_max", I(rules, "game_money_max")), ("enabled_view_set", m.EnabledViewSet),
 					("possession_max_cnt", m.PossessionMax), ("rank_up_for_equipment_type", rules["rank_up_for_equipment_type"].GetValue<double>()),
 					("rank_up_for_weapon_type", rules["rank_up_for_weapon_type"].GetValue<double>()), ("visible_head", p.VisibleHead ? 1 : 0),
-					("equipments", Keyed(m.Equipments.Select(q => (JsonNode)EquipJson(p, q)))),
-					("buildup", new JsonObject { ["boosters"] = Keyed(boosters), ["exp_table"] = Keyed(expTable),
-						["cost_game_money_by_lv"] = Keyed(Enumerable.Range(1, I(rules, "lv_max_all")).Select(lv => (JsonNode)new JsonObject { ["lv"] = lv, ["cost"] = I(rules, "buildup_cost") * lv })) }),
-					("promoter", PromoterJson(p, m.Equipments)), ("guardian_list", Keyed(guardians)),
-					("base_status", Copy(rules["base_status"])), ("enabled_sub_equipment_cnt", Keyed(rules["sub_equipment_cnt"].AsArray().Select(Copy))));
+					("equipments", MenuList(m.Equipments.Select(q => (JsonNode)EquipJson(p, q)))),
+					("buildup", new JsonObject { ["boosters"] = MenuList(boosters), ["exp_table"] = MenuList(expTable),
+						["cost_game_money_by_lv"] = MenuList(Enumerable.Range(1, I(rules, "lv_max_all")).Select(lv => (JsonNode)new JsonObject { ["lv"] = lv, ["cost"] = I(rules, "buildup_cost") * lv })) }),
+					("promoter", PromoterJson(p, m.Equipments)), ("guardian_list", MenuList(guardians)),
+					("base_status", CopyNode(rules["base_status"])), ("enabled_sub_equipment_cnt", MenuList(rules["sub_equipment_cnt"].AsArray().Select(CopyNode))));
 			}
 			case "api_equipment/load":
-				return Ok(("equipments", Keyed(m.Sets.Select(s => (JsonNode)new JsonObject { ["id"] = s.Id, ["pos"] = s.Pos, ["set_id"] = s.SetId }))));
+				return Ok(("equipments", MenuList(m.Sets.Select(s => (JsonNode)new JsonObject { ["id"] = s.Id, ["pos"] = s.Pos, ["set_id"] = s.SetId }))));
 			case "api_equipment/set": {
 				int setId = I(post, "set_id");
 				if (setId < 1 || setId > 6) return Fail(1007, "unknown set_id");
 				var slots = new List<SetSlot>();
 				foreach (string k in new[] { "weapon", "heads", "tops", "bottoms" }) {
 					int pos = 0;
-					foreach (int id in Ints(post, k)) {
+					foreach (int id in MenuInts(post, k)) {
 						if (id == 0) continue;
 						if (!m.Equipments.Any(q => q.Id == id)) return Fail(404, "equipment not owned: " + id);
 						slots.Add(new SetSlot { Id = id, Pos = pos++, SetId = setId });
@@ -330,7 +335,7 @@ namespace GameServer {
 				return Ok();
 			}
 			case "api_equipment/sell": {
-				var ids = Ints(post, "ids");
+				var ids = MenuInts(post, "ids");
 				var sold = m.Equipments.Where(q => ids.Contains(q.Id)).ToList();
 				if (sold.Count != ids.Count) return Fail(404, "equipment not owned");
 				if (sold.Any(q => q.Lock == 1 || I(Cat(q.EquipmentId), "enabled_sell") != 1 || m.Sets.Any(s => s.Id == q.Id && (s.SetId == 1 || s.SetId == 4))))
@@ -345,19 +350,19 @@ namespace GameServer {
 			case "api_equipment/buildup": {
 				Equip b = m.Equipments.FirstOrDefault(e => e.Id == I(post, "base_id"));
 				if (b == null) return Fail(404, "equipment not owned");
-				var ids = Ints(post, "equ_id");
+				var ids = MenuInts(post, "equ_id");
 				var mats = m.Equipments.Where(q => ids.Contains(q.Id) && q != b).ToList();
 				if (mats.Count != ids.Count) return Fail(404, "material not owned");
 				if (mats.Any(q => q.Lock == 1 || m.Sets.Any(s => s.Id == q.Id && (s.SetId == 1 || s.SetId == 4)))) return Fail(1007, "locked or worn material");
-				var matIds = Ints(post, "mat_id");
-				var matCnt = Ints(post, "mat_cnt");
+				var matIds = MenuInts(post, "mat_id");
+				var matCnt = MenuInts(post, "mat_cnt");
 				for (int i = 0; i < matIds.Count; i++) if (Count(p, "8:" + matIds[i]) < matCnt[i]) return Fail(1007, "not enough boosters");
 				if (mats.Count + matIds.Count == 0) return Fail(1007, "no material");
 				int cost = I(rules, "buildup_cost") * b.Lv * (mats.Count + matCnt.Sum());
 				if (p.GameMoney < cost) return Fail(1007, "not enough game money");
 				JsonObject c = Cat(b.EquipmentId);
 				int gain = mats.Sum(q => I(Cat(q.EquipmentId), "exp_for_buildup") * q.Lv);
-				for (int i = 0; i < matIds.Count; i++) { gain += I(D("items")["8:" + matIds[i]], "exp") * matCnt[i]; m.Items["8:" + matIds[i]] -= matCnt[i]; }
+				for (int i = 0; i < matIds.Count; i++) { gain += I(D("items")["8:" + matIds[i]], "exp") * matCnt[i]; p.Items["8:" + matIds[i]] -= matCnt[i]; }
 				int rarity = I(c, "rarity"), lvMax = I(c, "lv_max");
 				b.Exp = Math.Min(b.Exp + gain, NeedExp(lvMax, rarity));
 				while (b.Lv < lvMax && b.Exp >= NeedExp(b.Lv + 1, rarity)) b.Lv++;
@@ -365,7 +370,7 @@ namespace GameServer {
 				p.GameMoney -= cost;
 				m.Equipments.RemoveAll(mats.Contains);
 				Recompute(p);
-				return Ok(("equipments", Keyed(new JsonNode[] { EquipJson(p, b) })), ("result_buildup", new JsonObject { ["fever"] = 0, ["game_money"] = cost }));
+				return Ok(("equipments", MenuList(new JsonNode[] { EquipJson(p, b) })), ("result_buildup", new JsonObject { ["fever"] = 0, ["game_money"] = cost }));
 			}
 			case "api_equipment/promoter": {
 				Equip b = m.Equipments.FirstOrDefault(e => e.Id == I(post, "base_id"));
@@ -374,7 +379,7 @@ namespace GameServer {
 				int money = I(r, "game_money");
 				if (p.GameMoney < money) return Fail(1007, "not enough game money");
 				foreach (JsonNode bo in r["boosters"].AsArray()) if (Count(p, "9:" + (int)bo[0]) < (int)bo[1]) return Fail(1007, "not enough boosters");
-				foreach (JsonNode bo in r["boosters"].AsArray()) m.Items["9:" + (int)bo[0]] -= (int)bo[1];
+				foreach (JsonNode bo in r["boosters"].AsArray()) p.Items["9:" + (int)bo[0]] -= (int)bo[1];
 				p.GameMoney -= money;
 				Equip n = NewEquip(p, I(r, "promoted_equipment_id"));
 				n.EvolutionCnt = b.EvolutionCnt + 1;
@@ -382,13 +387,13 @@ namespace GameServer {
 				foreach (SetSlot s in m.Sets.Where(s => s.Id == b.Id)) s.Id = n.Id;
 				m.Equipments.Remove(b);
 				Recompute(p);
-				return Ok(("equipments", Keyed(new JsonNode[] { EquipJson(p, n) })), ("promoter", PromoterJson(p, new[] { n })),
+				return Ok(("equipments", MenuList(new JsonNode[] { EquipJson(p, n) })), ("promoter", PromoterJson(p, new[] { n })),
 					("result_promoter", new JsonObject { ["before_equipment_id"] = b.EquipmentId, ["game_money"] = money }));
 			}
 			case "api_equipment/confirm-equipment-max-count": {
 				JsonObject x = D("equipment_expansion");
 				return Ok(("enable_buy", m.PossessionMax + I(x, "item_cnt") <= I(x, "limit") ? 1 : 0), ("charge_cnt", I(x, "charge_cnt")),
-					("item_cnt", I(x, "item_cnt")), ("equipment_cnt", m.Equipments.Count), ("max_equipment_cnt", m.PossessionMax), ("user_cnt", p.FreeCoin + p.Coin));
+					("item_cnt", I(x, "item_cnt")), ("equipment_cnt", m.Equipments.Count), ("max_equipment_cnt", m.PossessionMax), ("user_cnt", (p.FreeCoin ?? 0) + (p.Coin ?? 0)));
 			}
 			case "api_equipment/buy-equipment-max-count": {
 				JsonObject x = D("equipment_expansion");
@@ -399,18 +404,18 @@ namespace GameServer {
 			}
 			case "api_avatar/edit": {
 				var parts = D("avatar_parts").Select(kv => kv.Value).Where(a => I(a, "gender") == 0 || I(a, "gender") == p.Gender).Select(a => {
-					var o = Copy(a).AsObject();
-					o["colors"] = Keyed(a["colors"].AsArray().Select(Copy));
+					var o = CopyNode(a).AsObject();
+					o["colors"] = MenuList(a["colors"].AsArray().Select(CopyNode));
 					o["created_at"] = "2026-01-01 00:00:00";
 					return (JsonNode)o;
 				});
 				return Ok(("enabled_avatar_change", m.EnabledAvatarChange), ("visible_head", p.VisibleHead ? 1 : 0), ("default_gender", p.Gender),
-					("user_avatar_body", Keyed(parts)));
+					("user_avatar_body", MenuList(parts)));
 			}
 			case "api_avatar/set": {
-				var types = Ints(post, "type");
-				var ids = Ints(post, "avatar_id");
-				var colors = Ints(post, "color");
+				var types = MenuInts(post, "type");
+				var ids = MenuInts(post, "avatar_id");
+				var colors = MenuInts(post, "color");
 				if (types.Count != ids.Count || ids.Count != colors.Count) return Fail(1007, "type, avatar_id and color differ in length");
 				var look = new Dictionary<string, int[]>();
 				for (int i = 0; i < ids.Count; i++) {
@@ -451,7 +456,7 @@ namespace GameServer {
 				string ticket = "3:" + I(mode, "charged_id");
 				if (type == 3) {
 					if (Count(p, ticket) < cnt) return Fail(1006, "not enough tickets");
-					m.Items[ticket] -= cnt;
+					p.Items[ticket] -= cnt;
 				} else if ((type == 2 || type == 4) && !SpendCoins(p, cnt, type == 4)) return Fail(1006, "not enough coins");
 				int roomLeft = m.PossessionMax - m.Equipments.Count;
 				var items = new List<JsonNode>();
@@ -473,17 +478,17 @@ namespace GameServer {
 						["burst_skill"] = I(c, "burst_skill"), ["equipment_skill"] = I(c, "equipment_skill"), ["passive_1"] = I(c, "passive_ability_1"),
 						["passive_2"] = I(c, "passive_ability_2"), ["rank"] = (int)q.Rank, ["evolution_cnt"] = 0, ["is_new"] = isNew ? 1 : 0, ["is_new_fever"] = 0 });
 				}
-				var extras = (mode["extra_rewards"]?.AsArray() ?? new JsonArray()).Select(Copy).ToList();
+				var extras = (mode["extra_rewards"]?.AsArray() ?? new JsonArray()).Select(CopyNode).ToList();
 				foreach (JsonNode e in extras) AddItem(p, I(e, "item_type") + ":" + I(e, "item_id"), I(e, "cnt"));
 				m.GachaToken = State.NewToken();
 				return Ok(("is_tutorial_for_gacha_fever", 0), ("gacha_rst", new JsonObject {
-					["err_max_number_item"] = roomLeft < items.Count ? 1 : 0, ["items"] = Keyed(items), ["extra_rewards"] = Keyed(extras),
-					["play_mode"] = Keyed(g["play_mode"].AsArray().Select(pm => (JsonNode)PlayMode(p, pm))) }));
+					["err_max_number_item"] = roomLeft < items.Count ? 1 : 0, ["items"] = MenuList(items), ["extra_rewards"] = MenuList(extras),
+					["play_mode"] = MenuList(g["play_mode"].AsArray().Select(pm => (JsonNode)PlayMode(p, pm))) }));
 			}
 			case "api_ability-bord/list":
 				return Ok(AbilityStatus(p, new JsonObject {
-					["ability_list"] = Keyed(State.Data["ability_board"].AsArray().Select(r => (JsonNode)AbilityRow(p, r))), ["is_tutorial"] = 0 })
-					.Select(kv => (kv.Key, Copy(kv.Value))).ToArray());
+					["ability_list"] = MenuList(State.Data["ability_board"].AsArray().Select(r => (JsonNode)AbilityRow(p, r))), ["is_tutorial"] = 0 })
+					.Select(kv => (kv.Key, CopyNode(kv.Value))).ToArray());
 			case "api_ability-bord/update": {
 				JsonNode row = State.Data["ability_board"].AsArray().FirstOrDefault(r => I(r, "id") == I(post, "id"));
 				if (row == null) return Fail(404, "unknown ability row");
@@ -493,9 +498,10 @@ namespace GameServer {
 				if (m.AbilityPoint < (int)now["ability_point"]) return Fail(1007, "not enough ability points");
 				m.AbilityPoint -= (int)now["ability_point"];
 				m.Ability[row["ability_id"].ToString()] = (int)now["lv"];
+				if (row["stat"]?.ToString() == "max_stamina") p.MaxStamina += I(row, "step");
 				Recompute(p);
 				JsonObject o = AbilityStatus(p, new JsonObject { ["ability_id"] = I(row, "ability_id"), ["next_ability_list"] = AbilityRow(p, row) });
-				return Ok(o.Select(kv => (kv.Key, Copy(kv.Value))).ToArray());
+				return Ok(o.Select(kv => (kv.Key, CopyNode(kv.Value))).ToArray());
 			}
 			case "api_item/list": {
 				var equip = new List<JsonNode>();
@@ -506,37 +512,37 @@ namespace GameServer {
 					var o = new JsonObject { ["present_type"] = I(kv.Value, "type"), ["id"] = I(kv.Value, "id"), ["cnt"] = n, ["max"] = I(kv.Value, "max") };
 					(I(kv.Value, "type") == 8 || I(kv.Value, "type") == 9 ? equip : others).Add(o);
 				}
-				return Ok(("items", Keyed(equip)), ("others", Keyed(others)));
+				return Ok(("items", MenuList(equip)), ("others", MenuList(others)));
 			}
 			case "api_kitsuneko/info": {
 				JsonObject k = D("kitsuneko"), r = KitsunekoRank(m);
-				long left = Math.Max(0, m.BonusEnd - Now());
+				long left = Math.Max(0, m.BonusEnd - UnixNow());
 				return Ok(("is_tutorial", 0), ("id", I(k, "id")), ("attribute", p.KitsunekoAttribute), ("bonus_effects_seconds", left),
 					("enabled_vip_bonus", left > 0 ? 1 : 0), ("evolution_cnt", I(r, "evolution_cnt")), ("next_rank_up_exp", I(r, "exp")), ("rank", m.KitsunekoRank),
-					("kitsuneko_point", Keyed(new JsonNode[] { new JsonObject { ["type"] = 1, ["cnt"] = Count(p, "7:1") } })),
-					("bonus_effects", Keyed(k["ranks"].AsArray().Select(x => (JsonNode)new JsonObject { ["rank"] = I(x, "rank"), ["effects"] = Keyed(x["effects"].AsArray().Select(Copy)) }))),
-					("shop_list", Keyed(k["shop_list"].AsArray().Select(s => { var o = Copy(s).AsObject(); o.Remove("extra_reward"); o["user_cnt"] = p.FreeCoin + p.Coin; return (JsonNode)o; }))));
+					("kitsuneko_point", MenuList(new JsonNode[] { new JsonObject { ["type"] = 1, ["cnt"] = Count(p, "7:1") } })),
+					("bonus_effects", MenuList(k["ranks"].AsArray().Select(x => (JsonNode)new JsonObject { ["rank"] = I(x, "rank"), ["effects"] = MenuList(x["effects"].AsArray().Select(CopyNode)) }))),
+					("shop_list", MenuList(k["shop_list"].AsArray().Select(s => { var o = CopyNode(s).AsObject(); o.Remove("extra_reward"); o["user_cnt"] = (p.FreeCoin ?? 0) + (p.Coin ?? 0); return (JsonNode)o; }))));
 			}
 			case "api_kitsuneko/add-point": {
 				JsonObject r = KitsunekoRank(m);
 				int need = I(r, "exp");
 				if (need == 0) return Fail(1007, "the kitsuneko is at its highest rank");
 				if (I(post, "point") != need || Count(p, "7:1") < need) return Fail(1007, "not enough kitsuneko points");
-				m.Items["7:1"] -= need;
+				p.Items["7:1"] -= need;
 				m.KitsunekoRank++;
 				r = KitsunekoRank(m);
 				return Ok(("rank", m.KitsunekoRank), ("next_rank_up_exp", I(r, "exp")), ("evolution_cnt", I(r, "evolution_cnt")),
-					("kitsuneko_point", Keyed(new JsonNode[] { new JsonObject { ["type"] = 1, ["cnt"] = Count(p, "7:1") } })));
+					("kitsuneko_point", MenuList(new JsonNode[] { new JsonObject { ["type"] = 1, ["cnt"] = Count(p, "7:1") } })));
 			}
 			case "api_kitsuneko/buy": {
 				JsonNode s = D("kitsuneko")["shop_list"].AsArray().FirstOrDefault(x => I(x, "shop_item_id") == I(post, "shop_item_id"));
 				if (s == null) return Fail(404, "unknown shop item");
-				if (Math.Max(m.BonusEnd, Now()) + I(s, "add_hour") * 3600L - Now() > I(D("kitsuneko"), "max_days") * 86400L) return Fail(1007, "the bonus cannot be extended further");
+				if (Math.Max(m.BonusEnd, UnixNow()) + I(s, "add_hour") * 3600L - UnixNow() > I(D("kitsuneko"), "max_days") * 86400L) return Fail(1007, "the bonus cannot be extended further");
 				if (!SpendCoins(p, I(s, "charged_cnt"))) return Fail(1006, "not enough coins");
-				m.BonusEnd = Math.Max(m.BonusEnd, Now()) + I(s, "add_hour") * 3600L;
-				var extra = (s["extra_reward"]?.AsArray() ?? new JsonArray()).Select(Copy).ToList();
+				m.BonusEnd = Math.Max(m.BonusEnd, UnixNow()) + I(s, "add_hour") * 3600L;
+				var extra = (s["extra_reward"]?.AsArray() ?? new JsonArray()).Select(CopyNode).ToList();
 				foreach (JsonNode e in extra) AddItem(p, I(e, "item_type") + ":" + I(e, "item_id"), I(e, "cnt"));
-				return Ok(("extra_reward", Keyed(extra)));
+				return Ok(("extra_reward", MenuList(extra)));
 			}
 			default:
 				return null;

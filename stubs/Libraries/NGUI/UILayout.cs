@@ -127,7 +127,7 @@ public class UITable : MonoBehaviour
 public class UIScrollView : MonoBehaviour
 {
 	public UIScrollBar horizontalScrollBar, verticalScrollBar;
-	public UICenterOnChild centerOnChild;
+	[HideInInspector] public UICenterOnChild centerOnChild;	// set by UICenterOnChild, as in NGUI
 	Vector3 mStart;
 	bool mInit;
 
