@@ -89,6 +89,10 @@ namespace Spine {
 			return attachments.TryGetValue(new KeyValuePair<int, string>(slotIndex, name), out a) ? a : null;
 		}
 
+		public void SetAttachment(int slotIndex, string name, Attachment attachment) {
+			attachments[new KeyValuePair<int, string>(slotIndex, name)] = attachment;
+		}
+
 		public void FindAttachmentsForSlot(int slotIndex, List<Attachment> found) {
 			foreach (var kv in attachments) if (kv.Key.Key == slotIndex) found.Add(kv.Value);
 		}

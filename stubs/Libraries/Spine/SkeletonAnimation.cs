@@ -16,13 +16,18 @@ namespace Spine.Unity {
 		SkeletonData skeletonData;
 
 		// Skeleton files are not read: the data is empty but for what every exported skeleton has,
-		// a "root" bone and a "default" skin. Animations looked up by name come back empty (duration 0).
+		// a "root" bone, a "default" skin and an atlas page drawn by one slot (a blank texture when the
+		// atlas is not here). Animations looked up by name come back empty (duration 0).
 		public SkeletonData GetSkeletonData(bool quiet) {
 			if (skeletonData == null) {
 				skeletonData = new SkeletonData { Name = name };
 				skeletonData.Bones.Add(new BoneData("root", null));
 				skeletonData.DefaultSkin = new Skin("default");
 				skeletonData.Skins.Add(skeletonData.DefaultSkin);
+				Material page = atlasAssets.Length > 0 && atlasAssets[0].materials.Length > 0 ? atlasAssets[0].materials[0]
+					: new Material(Shader.Find("Spine/Skeleton")) { name = name, mainTexture = new Texture2D(2, 2) };
+				skeletonData.Slots.Add(new SlotData(0, "default"));
+				skeletonData.DefaultSkin.SetAttachment(0, "default", new RegionAttachment("default") { RendererObject = new AtlasRegion { name = "default", page = new AtlasPage { name = page.name, rendererObject = page } } });
 			}
 			return skeletonData;
 		}
