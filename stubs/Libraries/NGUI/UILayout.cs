@@ -127,7 +127,7 @@ public class UITable : MonoBehaviour
 public class UIScrollView : MonoBehaviour
 {
 	public UIScrollBar horizontalScrollBar, verticalScrollBar;
-	[HideInInspector] public UICenterOnChild centerOnChild;	// set by UICenterOnChild, as in NGUI
+	[HideInInspector] public UICenterOnChild centerOnChild;	// set by the UICenterOnChild below it
 	Vector3 mStart;
 	bool mInit;
 
