@@ -33,6 +33,8 @@ namespace GameServer {
 		// Avatar part id -> colour, per category, of the favourite look; empty: none saved.
 		public Dictionary<string, int[]> Favorite { get; set; } = new Dictionary<string, int[]>();
 		public int EnabledAvatarChange { get; set; } = 1;
+		// "type:id" -> count of the player's items (boosters 8, promoter boosters 9, tickets 3, kitsuneko points 7).
+		public Dictionary<string, int> Items { get; set; } = new Dictionary<string, int>();
 		public string GachaToken { get; set; }
 		public int AbilityPoint { get; set; }
 		// ability_id -> level reached.
@@ -43,16 +45,6 @@ namespace GameServer {
 
 	public partial class Player {
 		public MenuState Menus { get; set; }
-	}
-
-	// Player numbers the header, the shop and the menus share: whichever part's file lands first keeps them, drop the rest.
-	public partial class Player {
-		public int GameMoney { get; set; }
-		public int? Coin { get; set; }
-		public int? FreeCoin { get; set; }
-		public int? MaxStamina { get; set; }
-		// "type:id" -> count of the player's items (boosters 8, promoter boosters 9, tickets 3, kitsuneko points 7).
-		public Dictionary<string, int> Items { get; set; }
 	}
 
 	public static partial class Api {
@@ -84,9 +76,8 @@ namespace GameServer {
 			p.FreeCoin ??= I(w, "free_coin");
 			p.Coin ??= I(w, "coin");
 			p.MaxStamina ??= I(w, "max_stamina");
-			p.Items ??= new Dictionary<string, int>();
 			var m = p.Menus = new MenuState { PossessionMax = I(D("equipment_rules"), "possession_max"), AbilityPoint = I(w, "ability_point") };
-			foreach (var kv in D("items_start")) p.Items[kv.Key] = Count(p, kv.Key) + (int)kv.Value;
+			foreach (var kv in D("items_start")) p.Menus.Items[kv.Key] = Count(p, kv.Key) + (int)kv.Value;
 			foreach (JsonNode e in D("equipment_rules")["start"].AsArray()) {
 				Equip q = NewEquip(p, (int)e["equipment_id"]);
 				if (e["pos"] != null) {
@@ -150,10 +141,10 @@ namespace GameServer {
 			return new JsonObject { ["equipments"] = MenuList(recipes), ["boosters"] = MenuList(boosters) };
 		}
 
-		static int Count(Player p, string item) => p.Items.TryGetValue(item, out int n) ? n : 0;
+		static int Count(Player p, string item) => p.Menus.Items.TryGetValue(item, out int n) ? n : 0;
 		static void AddItem(Player p, string item, int n) {
 			int max = I(D("items")[item], "max", int.MaxValue);
-			p.Items[item] = Math.Min(max, Count(p, item) + n);
+			p.Menus.Items[item] = Math.Min(max, Count(p, item) + n);
 		}
 
 		// Free coins first, then paid ones; false if the player has not enough.
@@ -362,7 +353,7 @@ namespace GameServer {
 				if (p.GameMoney < cost) return Fail(1007, "not enough game money");
 				JsonObject c = Cat(b.EquipmentId);
 				int gain = mats.Sum(q => I(Cat(q.EquipmentId), "exp_for_buildup") * q.Lv);
-				for (int i = 0; i < matIds.Count; i++) { gain += I(D("items")["8:" + matIds[i]], "exp") * matCnt[i]; p.Items["8:" + matIds[i]] -= matCnt[i]; }
+				for (int i = 0; i < matIds.Count; i++) { gain += I(D("items")["8:" + matIds[i]], "exp") * matCnt[i]; p.Menus.Items["8:" + matIds[i]] -= matCnt[i]; }
 				int rarity = I(c, "rarity"), lvMax = I(c, "lv_max");
 				b.Exp = Math.Min(b.Exp + gain, NeedExp(lvMax, rarity));
 				while (b.Lv < lvMax && b.Exp >= NeedExp(b.Lv + 1, rarity)) b.Lv++;
@@ -379,7 +370,7 @@ namespace GameServer {
 				int money = I(r, "game_money");
 				if (p.GameMoney < money) return Fail(1007, "not enough game money");
 				foreach (JsonNode bo in r["boosters"].AsArray()) if (Count(p, "9:" + (int)bo[0]) < (int)bo[1]) return Fail(1007, "not enough boosters");
-				foreach (JsonNode bo in r["boosters"].AsArray()) p.Items["9:" + (int)bo[0]] -= (int)bo[1];
+				foreach (JsonNode bo in r["boosters"].AsArray()) p.Menus.Items["9:" + (int)bo[0]] -= (int)bo[1];
 				p.GameMoney -= money;
 				Equip n = NewEquip(p, I(r, "promoted_equipment_id"));
 				n.EvolutionCnt = b.EvolutionCnt + 1;
@@ -456,7 +447,7 @@ namespace GameServer {
 				string ticket = "3:" + I(mode, "charged_id");
 				if (type == 3) {
 					if (Count(p, ticket) < cnt) return Fail(1006, "not enough tickets");
-					p.Items[ticket] -= cnt;
+					p.Menus.Items[ticket] -= cnt;
 				} else if ((type == 2 || type == 4) && !SpendCoins(p, cnt, type == 4)) return Fail(1006, "not enough coins");
 				int roomLeft = m.PossessionMax - m.Equipments.Count;
 				var items = new List<JsonNode>();
@@ -528,7 +519,7 @@ namespace GameServer {
 				int need = I(r, "exp");
 				if (need == 0) return Fail(1007, "the kitsuneko is at its highest rank");
 				if (I(post, "point") != need || Count(p, "7:1") < need) return Fail(1007, "not enough kitsuneko points");
-				p.Items["7:1"] -= need;
+				p.Menus.Items["7:1"] -= need;
 				m.KitsunekoRank++;
 				r = KitsunekoRank(m);
 				return Ok(("rank", m.KitsunekoRank), ("next_rank_up_exp", I(r, "exp")), ("evolution_cnt", I(r, "evolution_cnt")),
