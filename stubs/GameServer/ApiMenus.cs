@@ -73,9 +73,6 @@ namespace GameServer {
 			if (p.Menus != null) return p.Menus;
 			JsonObject w = D("wallet");
 			if (p.GameMoney == 0) p.GameMoney = I(w, "game_money");
-			p.FreeCoin ??= I(w, "free_coin");
-			p.Coin ??= I(w, "coin");
-			p.MaxStamina ??= I(w, "max_stamina");
 			var m = p.Menus = new MenuState { PossessionMax = I(D("equipment_rules"), "possession_max"), AbilityPoint = I(w, "ability_point") };
 			foreach (var kv in D("items_start")) p.Menus.Items[kv.Key] = Count(p, kv.Key) + (int)kv.Value;
 			foreach (JsonNode e in D("equipment_rules")["start"].AsArray()) {
@@ -410,9 +407,12 @@ namespace GameServer {
 				if (types.Count != ids.Count || ids.Count != colors.Count) return Fail(1007, "type, avatar_id and color differ in length");
 				var look = new Dictionary<string, int[]>();
 				for (int i = 0; i < ids.Count; i++) {
-					JsonNode part = D("avatar_parts")[ids[i].ToString()];
+					// Id 0: a part the client knows only by its manage id, the one worn now.
+					Part worn = p.Avatar.Values.FirstOrDefault(a => a.Type == types[i]);
+					JsonNode part = ids[i] == 0 ? D("avatar_parts").Select(a => a.Value).FirstOrDefault(a => I(a, "type") == types[i] && a["mng_id"].ToString() == worn?.MngId)
+						: D("avatar_parts")[ids[i].ToString()];
 					if (part == null || I(part, "type") != types[i]) return Fail(404, "unknown avatar part " + ids[i]);
-					look[types[i].ToString()] = new[] { ids[i], colors[i] };
+					look[types[i].ToString()] = new[] { I(part, "id"), colors[i] };
 				}
 				if (I(post, "set_type") == 2) {
 					m.Favorite = look;

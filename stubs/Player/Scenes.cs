@@ -89,7 +89,9 @@ public static class Scenes
 		{ "EquipGuardianDetail.guardianFuriganaLabel", new string[5] },
 		{ "EquipGuardianDetail.guardianTexture", new string[5] },
 		{ "EquipGuardianDetail.guardianDescription", new string[5] },
-		{ "PossessionExpansion.PageList", new[] { "PossessionExpansionPopup", "PossessionExpansionCompletion", "PossessionExpansionCoinLack", "PossessionExpansionImpossible" } },
+		{ "Header.HeaderMenuObj", new[] { "HeaderMenu" } },
+		{ "SceneShop.PossessionExtension", new[] { "prefab", "PossessionExpansion" } },
+		{ "PossessionExpansion.PageList", new[] { "@ExpansionPopup", "PossessionExpansionCompletion", "PossessionExpansionCoinLack", "PossessionExpansionImpossible" } },
 		{ "SceneAvatar.avatarPopupList", new string[14] },
 		{ "SceneAvatarBodyColor.bodyColorList", new string[4] },
 		{ "SceneAvatarPopupSort.selectedSortIcon", new string[2] },
@@ -132,6 +134,7 @@ public static class Scenes
 	// "Class.field" -> the other components the object of that field carries.
 	public static readonly Dictionary<string, string[]> Components = new Dictionary<string, string[]> {
 		{ "SceneTitle.ErrorNoneData", new[] { "TitlePopupErrorNoneData" } },
+		{ "SceneKitsunekoRankUp.scrollViewObject", new[] { "UICenterOnChild" } },
 	};
 
 	// Scene name -> the components its SceneRoot carries beside the scene's class.

@@ -37,6 +37,19 @@ public class MenuTests : IDisposable
 	void Wait(string path) => Assert.True(game.Until(() => Requested(path), 6000), path);
 	JsonObject Me() => JsonNode.Parse(File.ReadAllText(Path.Combine(server.Dir, "state.json")))["users"][0].AsObject();
 	string Posted(string path) => server.Lines().Last(l => l.StartsWith("POST /" + path + " "));
+	static bool Active(object c)
+	{
+		object go = c.GetType().GetProperty("gameObject").GetValue(c);
+		return (bool)go.GetType().GetProperty("activeInHierarchy").GetValue(go);
+	}
+
+	// A field of the first active instance of a game class, as the screen holds it.
+	object Field(string cls, string field)
+	{
+		var all = (System.Collections.IEnumerable)game.Type("Libraries", "UnityEngine.EngineHost").GetMethod("Behaviours").Invoke(null, null);
+		object o = all.Cast<object>().First(b => b.GetType().Name == cls && Active(b));
+		return o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(o);
+	}
 
 	[Fact]
 	public void EquipmentBuildUpRaisesTheLevelAndUsesTheMaterial()
@@ -54,7 +67,123 @@ public class MenuTests : IDisposable
 		Wait("api_equipment/buildup");
 		game.Frames(60);
 		Assert.Equal(before - 1, Me()["menus"]["equipments"].AsArray().Count);
-		Console.WriteLine(Posted("api_equipment/buildup"));
-		Console.WriteLine(game.Screen());
+		Assert.Contains("buildUpObject/levelLabel: label \"3/20\"", game.Screen());
+	}
+
+	[Fact]
+	public void SlotExpansionSpendsCoinsAndRaisesTheMaximum()
+	{
+		Open("Footer.OnBtnShopIconON", "SceneShop");
+		Tap("SceneShop.OnExtensionButton");
+		Tap("PossessionExpansionPopup.OnBtnYes");
+		Wait("api_equipment/buy-equipment-max-count");
+		Assert.True(game.Until(() => Field("PossessionExpansion", "nowPage").ToString() == "EXPANSION_COMPLETION"), "completion page");
+		Assert.Equal(60, (int)Me()["menus"]["possession_max"]);
+		Assert.Equal(0, (int)Me()["free_coin"]);
+	}
+
+	// The refusal (error 1006, not enough coins) shows the coin-lack page instead of leaving the confirm page.
+	[Fact]
+	public void SlotExpansionRefusalShowsTheCoinLackPage()
+	{
+		Open("Footer.OnBtnShopIconON", "SceneShop");
+		Tap("SceneShop.OnExtensionButton");
+		Tap("PossessionExpansionPopup.OnBtnYes");
+		Tap("PossessionExpansionCompletion.OnBtnYes");
+		Tap("PossessionExpansionPopup.OnBtnYes");	// no coins left
+		Assert.True(game.Until(() => server.Lines().Any(l => l.Contains("\"error_code\":1006"))), "refusal");
+		Assert.True(game.Until(() => Field("PossessionExpansion", "nowPage").ToString() == "EXPANSION_COIN_LACK"), "coin-lack page");
+	}
+
+	void OpenAvatar()
+	{
+		Open("Footer.OnBtnEquipmentIconON", "SceneEquipment");
+		Tap("SceneEquipment.OnSelectEquip");
+		Tap("EquipWeaponEquipment.OnAvatarSceneChangeButton");
+		Assert.True(game.Until(() => game.SceneName == "SceneAvatar", 6000), "Avatar");
+		Wait("api_avatar/edit");
+	}
+
+	void SaveAvatar()
+	{
+		Tap("SceneAvatar.OnAvatarDecideButton");
+		Tap("avatarPopupList11/OmModalDialog.OnSelectedYes");
+		Wait("api_avatar/set");
+	}
+
+	[Fact]
+	public void AvatarSavesTheChangedColour()
+	{
+		OpenAvatar();
+		Tap("SceneAvatar.OnBodyColorButton");
+		Tap("SceneAvatarBodyColor.OnBodyColorButton:Color3");
+		SaveAvatar();
+		Assert.Equal(3, (int)Me()["avatar"]["skin"]["color"]);
+	}
+
+	// The menu's "default" applies the server's default look (api_avatar/load-default), parts kept with their ids.
+	[Fact]
+	public void AvatarDefaultAppliesTheServersDefault()
+	{
+		OpenAvatar();
+		Tap("SceneAvatar.OnAvatarMenuButton");
+		Tap("SceneAvatar.OnDefaultButton");
+		Wait("api_avatar/load-default");
+		Tap("avatarPopupList4/OmModalDialog.OnSelectedYes");
+		SaveAvatar();
+		Assert.Contains("\"avatar_id\":[502,602,702,802,902,1002,1101]", Posted("api_avatar/set"));
+		Assert.Equal("f00028", Me()["avatar"]["hairStyle"]["mng_id"].ToString());
+	}
+
+	[Fact]
+	public void GashaDrawSpendsCoinsAndAddsTheEquipment()
+	{
+		Open("Footer.OnBtnGasyaIconON", "SceneGasha");
+		Wait("api_gacha/list");
+		int owned = Me()["menus"]["equipments"].AsArray().Count;
+		Tap("SceneGasha.OnMultiButton");	// 270 coins: not enough, the coin-lack popup
+		Assert.True(game.Until(() => (bool)Field("SceneGasha", "popupItemLessObject").GetType().GetProperty("activeSelf").GetValue(Field("SceneGasha", "popupItemLessObject"))), "coin-lack popup");
+		Tap("GashaPopupCoinLess.OnCancelButton");
+		Tap("SceneGasha.OnSingleButton");
+		Tap("GashaPopupExecute.OnDecideButton");
+		Wait("api_gacha/execute");
+		Assert.Equal(20, (int)Me()["free_coin"]);
+		Assert.Equal(owned + 1, Me()["menus"]["equipments"].AsArray().Count);
+	}
+
+	[Fact]
+	public void AbilityBoardLevelUpSpendsPoints()
+	{
+		Open("Footer.OnBtnAbirityBordIconON", "SceneAbilityBord");
+		Wait("api_ability-bord/list");
+		Tap("SceneAbilityBord.OnLvUpAtkBtn");
+		Tap("SceneAbilityBord.OnReleasePopupYesBtn");
+		Wait("api_ability-bord/update");
+		Assert.Equal(90, (int)Me()["menus"]["ability_point"]);
+		Assert.Equal(1, (int)Me()["menus"]["ability"]["2"]);
+	}
+
+	[Fact]
+	public void ItemListShowsTheItemsAndTheirDetail()
+	{
+		Open("Header.OnMenuOpenButton", "SceneLobby");
+		game.Frames(120);
+		Tap("HeaderMenu.OnItemList");
+		Assert.True(game.Until(() => game.SceneName == "SceneItemList", 20000), "ItemList");
+		Wait("api_item/list");
+		Tap("ItemListItem.OnOpenDetail");
+		game.Frames(30);
+		Assert.Contains("強化の小石", game.Screen());
+	}
+
+	[Fact]
+	public void KitsunekoGrowthRanksUp()
+	{
+		Open("SceneLobby.OnChangeKitsunekoScene", "SceneKitsuneko");
+		Wait("api_kitsuneko/info");
+		Tap("SceneKitsunekoRankUp.OnGrowthButton");
+		Wait("api_kitsuneko/add-point");
+		Assert.Equal(2, (int)Me()["menus"]["kitsuneko_rank"]);
+		Assert.Equal(200, (int)Me()["menus"]["items"]["7:1"]);
 	}
 }
