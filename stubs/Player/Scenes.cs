@@ -135,6 +135,7 @@ public static class Scenes
 	public static readonly Dictionary<string, string[]> Components = new Dictionary<string, string[]> {
 		{ "SceneTitle.ErrorNoneData", new[] { "TitlePopupErrorNoneData" } },
 		{ "SceneKitsunekoRankUp.scrollViewObject", new[] { "UICenterOnChild" } },
+		{ "SceneGasha.gashaBannerScrollView", new[] { "UICenterOnChild" } },
 	};
 
 	// "Class.field" -> the name of that field's object, where the code finds it by name.
