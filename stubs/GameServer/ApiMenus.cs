@@ -426,7 +426,8 @@ namespace GameServer {
 				return Ok();
 			}
 			case "api_avatar/load":
-				return Ok(("equipped_avatar_body", AvatarBody(p, m.Favorite)));
+				// No favourite saved: no look (the client offers to save one).
+				return m.Favorite.Count == 0 ? Ok() : Ok(("equipped_avatar_body", AvatarBody(p, m.Favorite)));
 			case "api_avatar/load-default": {
 				var look = D("avatar_default")[p.Gender.ToString()].AsArray()
 					.ToDictionary(id => I(D("avatar_parts")[id.ToString()], "type").ToString(), id => new[] { (int)id, 1 });
