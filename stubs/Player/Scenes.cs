@@ -123,6 +123,33 @@ public static class Scenes
 		{ "SceneAbilityBord.m_ScrollView", new string[2] },
 		{ "SceneAbilityBord.m_WidgetHeight", new string[2] },
 		{ "SceneKitsuneko.popupList", new[] { "KitsunekoPopupCheckBonus", "KitsunekoPopupCheckBonus", "KitsunekoPopupOnlyButton", "KitsunekoPopupConfirmBuyItem", "KitsunekoPopupOnlyButton", "KitsunekoPopupOnlyButton" } },
+		// Shop and life events (jobs D)
+		{ "ShopCoinBuyPopup.PopupList", new[] { "!CoinBuyPopupAgeConfirmation", "!CoinBuyPopupAgeInput", "!CoinBuyPopupAgeInputConfirmation",
+			"!CoinBuyPopupAgeInputError", "!CoinBuyPopupParentalConsent", "!CoinBuyPopupParentalPermission", null, "!CoinBuyPopupUpperLimit",
+			null, null } },
+		{ "ShopStaminaRecovery.PopupList", new[] { "!@StaminaKitsuneko", "!@StaminaUse", "!ShopStaminaCoinLack", null, "!ShopStaminaMaxError" } },
+		{ "CoinUseHistory.PopupList", new[] { "OmModalDialog" } },
+		// The shop's popups are prefabs (the Shop's buttons, the header's, a stage confirm's); a pack row and a history row
+		// are templates inside them.
+		{ "SceneShop.CoinBuyTop", new[] { "prefab", "ShopCoinBuyTop" } },
+		{ "SceneShop.StaminaRecovery", new[] { "prefab", "ShopStaminaRecovery" } },
+		{ "SceneShop.CoinUseHistory", new[] { "prefab", "CoinUseHistory" } },
+		{ "ShopCoinBuyTop.CoinHistory", new[] { "prefab", "CoinUseHistory" } },
+		{ "Header.CoinBuyTop", new[] { "prefab", "ShopCoinBuyTop" } },
+		{ "Header.StaminaRecovery", new[] { "prefab", "ShopStaminaRecovery" } },
+		{ "SceneSoloSelect.StaminaRecovery", new[] { "prefab", "ShopStaminaRecovery" } },
+		{ "SceneMultiSelect.StaminaRecovery", new[] { "prefab", "ShopStaminaRecovery" } },
+		{ "ShopCoinBuyItemList.ItemTemplate", new[] { "ShopCoinBuyItemTemplate" } },
+		{ "CoinUseHistory.CoinUseHistoryTemplate", new[] { "CoinUseHistoryTemplate" } },
+		{ "SceneChangeGeneration.FrontPageList", new string[8] },
+		{ "SceneChangeGeneration.BackPageList", new[] { "!ChangeGenerationStaging1", "!ChangeGenerationSeibetu", "!ChangeGenerationStaging2", null, null,
+			"!ChangeGenerationSkill", null, "!ChangeGenerationSikiban" } },
+		{ "ChangeGenerationSkill.FrontStepList", new string[5] },
+		{ "ChangeGenerationSikiban.newAvatarIconBg", new string[4] },
+		{ "ChangeGenerationSikiban.newAvatarIconTexture", new string[4] },
+		{ "SkillSelectItem.itemTexture", new string[5] },
+		{ "SkillSelectItem.itemCountLabel", new string[5] },
+		{ "ChangeGenerationSkill.BackStepList", new[] { "SkillSelectSkill", "SkillSelectItem", "SkillConfirmItem", "SkillConfirmSkill", "SkillResult" } },
 	};
 
 	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.
