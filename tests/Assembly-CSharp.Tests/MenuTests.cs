@@ -98,10 +98,13 @@ public class MenuTests : IDisposable
 	void OpenAvatar()
 	{
 		Open("Footer.OnBtnEquipmentIconON", "SceneEquipment");
+		Wait("api_equipment/load");
 		Tap("SceneEquipment.OnSelectEquip");
 		Tap("EquipWeaponEquipment.OnAvatarSceneChangeButton");
 		Assert.True(game.Until(() => game.SceneName == "SceneAvatar", 6000), "Avatar");
 		Wait("api_avatar/edit");
+		Assert.True(game.Until(() => game.Scene.GetType().GetField("playerSprite", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(game.Scene) != null
+			&& (bool)game.Scene.GetType().GetMethod("AvatarChangeIsDone").Invoke(game.Scene, null), 6000), "avatar built");
 	}
 
 	void SaveAvatar()
