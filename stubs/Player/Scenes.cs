@@ -7,7 +7,8 @@ public static class Scenes
 	// "Name:Class" also names the placeholder; "@field" is the object of another serialized field of the same component;
 	// "!entry": the object is saved inactive.
 	// For a field of a component type the class is that component's (or a subclass of it).
-	// For a GameObject field (a scene object the code shows, or with "prefab" first a prefab it instantiates): the scripts it carries.
+	// For a GameObject field (a scene object the code shows, "!Class" if saved inactive, or with "prefab" first a prefab it
+	// instantiates): the scripts it carries.
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
 		{ "SceneLogin.PageList", new[] { "SceneLoginSplash", "SceneLoginHeadsUp", "SceneLoginUseRulesConsent", "SceneLoginUseRules", "SceneLoginNoConsent" } },
 		{ "TitlePopupDataTakeover.PopupList", new[] { "EXPLANATION:OmModalDialog", "TAKEOVER_SELECT:OmModalDialog", "SECRET_CODE_JUDGE:OmModalDialog",
@@ -17,12 +18,15 @@ public static class Scenes
 		{ "SceneMaintenance.PageList", new[] { "@Maintenance", "!@Notice" } },
 		{ "SceneDownload.pageGameObjs", new string[] { null, null } },	// select type, download
 		{ "DownloadTipsImage.TipsImageObject", new string[] { null, null, null } },	// previous, current, next
-		// Lobby: popups by their enums (PresentBox.Popup, LobbyNotice.Popup, HomeStampInput.Popup, Profile.Popup, HeaderMenu.Page),
+		// Lobby: popups by their enums (PresentBox.Popup, LobbyNotice.Popup, HomeStampInput.Popup, Profile.Popup, HeaderMenu.Page), the
+		// stamp tabs (0 normal, 1 special),
 		// login bonus sheets by LoginBonusType / AppendType, a sheet's days, MissionReward.Popup, the notice carousel's
 		// three images (left, now, right), a banner's dots.
 		{ "PresentBox.DialogList", new string[6] },
 		{ "LobbyNotice.PopupList", new string[2] },
 		{ "HomeStampInput.PopupList", new string[2] },
+		{ "HomeStampInput.stampTabToggles", new string[2] },
+		{ "HomeStampInput.PopupObject", new[] { "!" } },	// the popups' holder, hidden until one opens
 		{ "Profile.PopupList", new string[3] },
 		{ "HeaderMenu.PageList", new string[11] },
 		{ "LoginBonusMain.loginBonusSheetObject", new[] { "SuccessionLoginBonus", "EventLoginBonus", "TotalLoginBonus", null } },
@@ -34,11 +38,13 @@ public static class Scenes
 		{ "TotalLoginBonus.loginRandomFlash", new string[7] },
 		{ "HomeNoticePopup.PresentBoxPrefab", new[] { "prefab", "PresentBox" } },
 		{ "HomeNoticePopup.ProposeListPrefab", new[] { "prefab", "ProposeList" } },
-		{ "HomeNoticePopup.LobbyNoticePrefab", new[] { "prefab", "LobbyNotice" } },
+		{ "HomeNoticePopup.LobbyNoticePrefab", new[] { "prefab", "LobbyNotice", "LobbyNoticeScroll" } },
+		{ "SceneLobby.NoticePrefab", new[] { "prefab", "LobbyNotice", "LobbyNoticeScroll" } },
+		{ "SceneLobby.infomationObject", new[] { "prefab", "LobbyNotice", "LobbyNoticeScroll" } },
 		{ "SceneLobby.ProfilePrefab", new[] { "prefab", "Profile" } },
 		{ "HeaderMenu.ProfilePrefab", new[] { "prefab", "Profile" } },
-		{ "SceneLobby.HomeNoticePopupObj", new[] { "HomeNoticePopup" } },
-		{ "MissionReward.PopupList", new[] { "MissionRewardSinglePopup", "MissionRewardMultiPopup" } },
+		{ "Header.HeaderMenuObj", new[] { "!HeaderMenu" } },
+		{ "MissionReward.PopupList", new[] { "!MissionRewardSinglePopup", "!MissionRewardMultiPopup" } },
 		{ "LobbyNoticeTipsImage.TipsImageObject", new string[3] },
 		{ "Banner.bannerCountObject", new string[5] },
 		{ "Banner.bannerActiveIconObject", new string[5] },
@@ -89,7 +95,6 @@ public static class Scenes
 		{ "EquipGuardianDetail.guardianFuriganaLabel", new string[5] },
 		{ "EquipGuardianDetail.guardianTexture", new string[5] },
 		{ "EquipGuardianDetail.guardianDescription", new string[5] },
-		{ "Header.HeaderMenuObj", new[] { "HeaderMenu" } },
 		{ "SceneShop.PossessionExtension", new[] { "prefab", "PossessionExpansion" } },
 		{ "PossessionExpansion.PageList", new[] { "@ExpansionPopup", "PossessionExpansionCompletion", "PossessionExpansionCoinLack", "PossessionExpansionImpossible" } },
 		{ "SceneAvatar.avatarPopupList", new string[14] },
@@ -150,6 +155,27 @@ public static class Scenes
 		{ "SkillSelectItem.itemTexture", new string[5] },
 		{ "SkillSelectItem.itemCountLabel", new string[5] },
 		{ "ChangeGenerationSkill.BackStepList", new[] { "SkillSelectSkill", "SkillSelectItem", "SkillConfirmItem", "SkillConfirmSkill", "SkillResult" } },
+		// Tutorial scenes: the generation change pages by Page, the avatar popups by Popup, the avatar pages' slots.
+		{ "SceneChangeGenerationTutorial1.frontPageList", new string[3] },	// staging parent, staging baby, user setting
+		{ "SceneChangeGenerationTutorial1.backPageList", new[] { "!ChangeGenerationTutorialStagingParent", "!ChangeGenerationTutorialStagingBaby", "!ChangeGenerationTutorialUserSetting" } },
+		{ "SceneAvatarTutorial.avatarPopupList", new[] { "Sort:OmModalDialog", "NoneItem:OmModalDialog", "Save:OmModalDialog" } },
+		{ "AvatarTutorialBodyColor.bodyColorList", new string[4] },
+		{ "AvatarTutorialHair.partsParentList", new string[8] },
+		{ "AvatarTutorialHair.partsSelectFrameList", new string[8] },
+		{ "AvatarTutorialHair.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialHair.colorSelectObjList", new string[11] },
+		{ "AvatarTutorialEye.partsParentList", new string[8] },
+		{ "AvatarTutorialEye.partsSelectFrameList", new string[8] },
+		{ "AvatarTutorialEye.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialEye.colorSelectObjList", new string[11] },
+		{ "AvatarTutorialMouth.partsParentList", new string[8] },
+		{ "AvatarTutorialMouth.mouthPartsList", new string[8] },
+		{ "AvatarTutorialMouth.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialDecorate.partsParentList", new string[8] },
+		{ "AvatarTutorialDecorate.decoPartsList", new string[8] },
+		{ "AvatarTutorialDecorate.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialSortPopup.selectedSortIcon", new string[2] },
+		{ "AvatarTutorialSortPopup.selectedFilterIcon", new string[4] },
 	};
 
 	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.
@@ -163,6 +189,7 @@ public static class Scenes
 		{ "SceneTitle.ErrorNoneData", new[] { "TitlePopupErrorNoneData" } },
 		{ "SceneKitsunekoRankUp.scrollViewObject", new[] { "UICenterOnChild" } },
 		{ "SceneGasha.gashaBannerScrollView", new[] { "UICenterOnChild" } },
+		{ "SceneLobby.HomeNoticePopupObj", new[] { "HomeNoticePopup" } },
 	};
 
 	// "Class.field" -> the name of that field's object, where the code finds it by name.
