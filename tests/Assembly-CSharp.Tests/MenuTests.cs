@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
-// The menus (jobs C) as the player reaches them: from Main through Login, Title and Download to the Lobby, then by taps,
+// The menus (jobs C) as the player reaches them: from the Lobby by taps,
 // against the game server stand-in; what the server kept is read from its state file.
 [Collection("Engine")]
 public class MenuTests : IDisposable
@@ -18,18 +18,18 @@ public class MenuTests : IDisposable
 		server.Dispose();
 	}
 
-	// Boots to the Lobby, then taps the footer or header button (or, for Kitsuneko, the Lobby's) that opens the scene.
+	// Starts on the Lobby (it logs in by itself; a new account's tutorial is the tutorial's part), with the file host's and
+	// home socket's addresses that the Login's get-domain gives, then taps the footer or header button (or, for Kitsuneko,
+	// the Lobby's) that opens the scene.
 	void Open(string button, string scene)
 	{
-		game = new Game("Main", server.Address, Path.Combine(server.Dir, "device"));
-		Tap("SceneLoginHeadsUp.TouchScreen");
-		Tap("SceneLoginUseRulesConsent.OnButtonOK");
-		Wait("api_account/game-start");
-		Tap("SceneTitle.OnGameStart");
-		Tap("SceneDownload.OnSelectedBasePack");
+		game = new Game("Lobby", server.Address, Path.Combine(server.Dir, "device"));
+		game.GameType("Torteza.AppConfig").GetMethod("SetCustomResourceDomain").Invoke(null, new object[] { "https://" + server.Address + "/img" });
+		game.GameType("Torteza.SocketIO.SocketIOSettings").GetMethod("SetCustomLobbyUrl").Invoke(null, new object[] { "wss://" + server.Address + "/system-multi/home/?EIO=3&transport=websocket" });
 		Assert.True(game.Until(() => game.SceneName == "SceneLobby", 6000), "Lobby");
-		Assert.True(game.Tap(button), button);
-		Assert.True(game.Until(() => game.SceneName == scene), scene);
+		Wait("api_avatar/info");
+		Tap(button);
+		Assert.True(game.Until(() => game.SceneName == scene, 6000), scene);
 	}
 
 	void Tap(string spec) => Assert.True(game.Tap(spec, 30, 6000), spec);
