@@ -176,6 +176,32 @@ public static class Scenes
 		{ "AvatarTutorialDecorate.partsThumbnailTexture", new string[8] },
 		{ "AvatarTutorialSortPopup.selectedSortIcon", new string[2] },
 		{ "AvatarTutorialSortPopup.selectedFilterIcon", new string[4] },
+		// Battles (jobs E): pages by SceneSoloSelect.Page, the six quest buttons (Fire .. Special), ten areas a page.
+		{ "SceneSoloSelect.PageList", new string[3] },
+		{ "SoloStageSelect.grayBG", new string[6] },
+		{ "SoloStageSelect.AreaPoint", new[] { "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel" } },
+		{ "SoloAreaSelect.AreaButton", new string[10] },
+		{ "SoloAreaSelect.AreaWhite", new string[10] },
+		{ "SoloAreaSelect.AreaOrange", new string[10] },
+		{ "SoloAreaSelect.AreaPurple", new string[10] },
+		{ "SoloAreaSelect.BtnAreaGray", new string[10] },
+		{ "SoloAreaSelect.AreaNumber", new[] { "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel", "UILabel" } },
+		{ "SoloAreaSelect.ImgClear", new string[10] },
+		{ "SoloAreaSelect.ImgNew", new string[10] },
+		{ "SoloConfirmation.Attribute", new string[5] },
+		{ "SoloConfirmation.textureAttach", new[] { "OmIconTextureAttach", "OmIconTextureAttach", "OmIconTextureAttach" } },
+		// Multi select: pages by SceneMultiSelect.Page; attribute icons and reward icons of a stage.
+		{ "SceneMultiSelect.BackPageList", new string[3] },
+		{ "MultiSelectStageItem.Attribute", new[] { "UISprite", "UISprite", "UISprite", "UISprite", "UISprite" } },
+		{ "MultiSelectConfirmation.Attribute", new[] { "UISprite", "UISprite", "UISprite", "UISprite", "UISprite" } },
+		{ "MultiSelectConfirmation.textureAttach", new[] { "OmIconTextureAttach", "OmIconTextureAttach", "OmIconTextureAttach" } },
+		// Matching room: the four members (the leader first); the lobby's encounter dialog: the three who entered the code.
+		{ "SceneMatching.playerInfoUiList", new[] { "MatchingPlayerInfoUI", "MatchingPlayerInfoUI", "MatchingPlayerInfoUI", "MatchingPlayerInfoUI" } },
+		{ "HomeEncounterDialog.playerInfoUiList", new[] { "EncounterPlayerInfoUI", "EncounterPlayerInfoUI", "EncounterPlayerInfoUI" } },
+		{ "SceneLobby.matchingRequst", new[] { "FightButton" } },
+		// Battle results: the icons of the first-clear and the dropped rewards.
+		{ "SceneBaseBattleResult.itemClearIcons", new[] { "UITexture", "UITexture", "UITexture" } },
+		{ "SceneBaseBattleResult.itemDropIcons", new[] { "UITexture", "UITexture", "UITexture", "UITexture", "UITexture" } },
 	};
 
 	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.
