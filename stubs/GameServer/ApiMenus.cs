@@ -72,7 +72,6 @@ namespace GameServer {
 		static MenuState M(Player p) {
 			if (p.Menus != null) return p.Menus;
 			JsonObject w = D("wallet");
-			if (p.GameMoney == 0) p.GameMoney = I(w, "game_money");
 			var m = p.Menus = new MenuState { PossessionMax = I(D("equipment_rules"), "possession_max"), AbilityPoint = I(w, "ability_point") };
 			foreach (var kv in D("items_start")) p.Menus.Items[kv.Key] = Count(p, kv.Key) + (int)kv.Value;
 			foreach (JsonNode e in D("equipment_rules")["start"].AsArray()) {

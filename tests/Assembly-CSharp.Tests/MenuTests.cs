@@ -54,7 +54,12 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void EquipmentBuildUpRaisesTheLevelAndUsesTheMaterial()
 	{
-		Open("Footer.OnBtnEquipmentIconON", "SceneEquipment");
+		Open("HomeNoticePopup.OnBtnPresentBox", "SceneLobby");	// the presents' game money pays for the build-up
+		Wait("api_present/list");
+		Tap("PresentBoxPopup.OnBtnReceiptAll");
+		Wait("api_present/receive");
+		Tap("Footer.OnBtnEquipmentIconON");
+		Assert.True(game.Until(() => game.SceneName == "SceneEquipment", 6000), "Equipment");
 		Wait("api_equipment/load");
 		int before = Me()["menus"]["equipments"].AsArray().Count;
 		Tap("SceneEquipment.OnSelectBuildUp");
