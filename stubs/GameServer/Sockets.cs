@@ -20,6 +20,7 @@ namespace GameServer {
 		readonly string path;
 		readonly bool battle;
 		internal string userId, room;
+		internal string homeGroup;	// a battle socket's player's lobby group (its login's groupId)
 
 		SocketConn(WebSocket ws, string path) {
 			this.ws = ws;
@@ -113,6 +114,7 @@ namespace GameServer {
 					userId = p.UserId;
 					if (battle) {
 						room = Str(prms, "battleGroupId") ?? "";
+						homeGroup = Str(prms, "groupId");
 						answer = new JsonObject { ["type"] = "connectedBattle", ["userId"] = userId,
 							["battleType"] = Num(Str(prms, "battleType")), ["battleGroupId"] = room };
 					} else {
@@ -170,6 +172,14 @@ namespace GameServer {
 			foreach (var c in to) await c.Subscribe(msg);
 		}
 
+		// Sends to the home sockets of a lobby group but one user; logged.
+		internal static async Task SendToGroup(string group, string exceptUserId, JsonObject msg) {
+			List<SocketConn> to;
+			lock (all) to = all.Where(c => !c.battle && c.userId != null && c.userId != exceptUserId && c.room == group).ToList();
+			Program.Log("WS /home room " + group + " -> [" + string.Join(",", to.Select(c => c.userId)) + "] " + msg.ToJsonString(State.Wire));
+			foreach (var c in to) await c.Subscribe(msg);
+		}
+
 		internal static JsonObject Error(int code, string msg) {
 			return new JsonObject { ["type"] = "error", ["error_code"] = code, ["error_msg"] = msg };
 		}
@@ -221,6 +231,9 @@ namespace GameServer {
 		bool playing, over;
 		DateTime waveEndAt = DateTime.MaxValue;
 		readonly List<(DateTime at, Member to, JsonObject msg)> later = new List<(DateTime, Member, JsonObject)>();
+		Member host;
+		string hostCode, homeGroup;
+		bool waiting;
 
 		BattleRoom(State state, int type, string questId, string stageId) {
 			this.state = state;
@@ -381,6 +394,9 @@ namespace GameServer {
 			case "startMatching": {
 				string code = SocketConn.Str(prms, "userCode"), groupId = SocketConn.Str(prms, "battleGroupId");
 				string q = SocketConn.Str(prms, "questId"), s = SocketConn.Str(prms, "questStageId");
+				// Another's code without a battle (the lobby's matching dialog): the battle that player waits in for co-op.
+				if (string.IsNullOrEmpty(groupId) && code != null && !string.Equals(code, p.UserCode, StringComparison.OrdinalIgnoreCase))
+					lock (rooms) groupId = rooms.Values.FirstOrDefault(r => r.waiting && string.Equals(r.hostCode, code, StringComparison.OrdinalIgnoreCase))?.id ?? "";
 				if (groupId != null) {
 					lock (rooms) room = rooms.TryGetValue(groupId, out BattleRoom r) && !r.over ? r : null;
 				} else {
@@ -404,6 +420,7 @@ namespace GameServer {
 						JsonArray npcs = State.Data["battle"]["npcs"].AsArray();
 						for (int i = 0; i < npcs.Count && i < 3; i++) room.Join(NewMember(i + 1, 3, NpcCharacter(npcs[i].AsObject()), null));
 						await room.Send(room.members[0], room.LoadBattle());
+						await room.StartWaiting(p);
 					} finally { room.gate.Release(); }
 					return;
 				}
@@ -424,6 +441,7 @@ namespace GameServer {
 					var msg = new JsonObject { ["type"] = "newCommer", ["users"] = Users(new[] { joiner }),
 						["characterList"] = room.CharacterList(new[] { joiner }), ["startWave"] = room.wave };
 					foreach (Member m in room.members.Where(m => m != joiner && m.Conn != null).ToList()) await room.Send(m, msg);
+					if (!room.members.Any(m => m.UserType == 3)) await room.EndWaiting();
 				} finally { room.gate.Release(); }
 				return;
 			}
@@ -506,6 +524,7 @@ namespace GameServer {
 				me.Conn.room = null;
 				me.Conn = null;
 				me.Hp = 0;
+				if (me == host) await EndWaiting();
 				if (!members.Any(m => m.Human && m.Conn != null)) End();
 				break;
 			default:
@@ -617,6 +636,7 @@ namespace GameServer {
 				["targetPos"] = targets[0].Pos, ["damage"] = first, ["damageList"] = damageList });
 			await SendAll(new JsonObject { ["type"] = "changeCharacterStatus", ["characterList"] = characterList });
 			if (!members.Any(m => m.Human && m.Hp > 0)) {
+				await EndWaiting();
 				await SendAll(new JsonObject { ["type"] = "gameOver" });
 				End();
 			}
@@ -632,6 +652,7 @@ namespace GameServer {
 				return;
 			}
 			if (type == 3 || type == 0) await Task.Delay(1500);
+			await EndWaiting();
 			await SendAll(new JsonObject { ["type"] = "clearStage" });
 			SaveResults();
 			await SendAll(new JsonObject { ["type"] = "toClearResult" });
@@ -674,6 +695,26 @@ namespace GameServer {
 			Program.Log("WS battle " + id + " over");
 		}
 
+		// A new multi battle with NPC places: the lobby group of its first player sees that player waiting for co-op
+		// (matchingStatus, with the user code a tap on the avatar joins by) until the battle is full or over.
+		async Task StartWaiting(Player p) {
+			host = members[0];
+			hostCode = p.UserCode;
+			homeGroup = host.Conn.homeGroup;
+			waiting = homeGroup != null;
+			if (waiting)
+				await SocketConn.SendToGroup(homeGroup, host.UserId, new JsonObject { ["type"] = "matchingStatus", ["userId"] = host.UserId, ["isEnable"] = 1,
+					["questId"] = int.Parse(questId), ["questStageId"] = int.Parse(stageId), ["questName"] = stage["name"].ToString(), ["userCode"] = hostCode ?? "" });
+		}
+
+		// The wait's end: the host's client is told to say it on its home socket (endMatchingStatus); a host gone, the room says it.
+		async Task EndWaiting() {
+			if (!waiting) return;
+			waiting = false;
+			if (host.Conn != null) await Send(host, new JsonObject { ["type"] = "endMatchingStatus" });
+			else await SocketConn.SendToGroup(homeGroup, host.UserId, new JsonObject { ["type"] = "matchingStatus", ["userId"] = host.UserId, ["isEnable"] = 0 });
+		}
+
 		// A battle socket closed: its player leaves the battle; the battle ends with its last player.
 		public static async Task Left(SocketConn conn) {
 			BattleRoom room;
@@ -682,6 +723,7 @@ namespace GameServer {
 			await room.gate.WaitAsync();
 			try {
 				foreach (Member m in room.members.Where(m => m.Conn == conn)) m.Conn = null;
+				if (room.host != null && room.host.Conn == null) await room.EndWaiting();
 				if (!room.over && !room.members.Any(m => m.Human && m.Conn != null)) room.End();
 			} finally { room.gate.Release(); }
 		}

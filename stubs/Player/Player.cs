@@ -132,7 +132,12 @@ public static class Player
 			EngineHost.Post(() => {
 				object[] values = m.GetParameters().Select((p, i) => Convert(Args[i], p.ParameterType)).ToArray();
 				Console.WriteLine("[Tap] " + this + "(" + string.Join(",", Args) + ")");
-				m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, values, null);
+				Input.finger = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);	// the finger, at the screen's centre
+				try {
+					m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, values, null);
+				} finally {
+					Input.finger = null;
+				}
 			});
 			return true;
 		}

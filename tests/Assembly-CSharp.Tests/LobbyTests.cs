@@ -22,6 +22,7 @@ public class LobbyTests : System.IDisposable
 		var g = new Game("Lobby", S.Address, Path.Combine(S.Dir, device));
 		g.GameType("Torteza.AppConfig").GetMethod("SetCustomResourceDomain").Invoke(null, new object[] { "https://" + S.Address + "/img" });
 		g.GameType("Torteza.SocketIO.SocketIOSettings").GetMethod("SetCustomLobbyUrl").Invoke(null, new object[] { "wss://" + S.Address + "/system-multi/home/?EIO=3&transport=websocket" });
+		g.GameType("Torteza.SocketIO.SocketIOSettings").GetMethod("SetCustomBattleUrl").Invoke(null, new object[] { "wss://" + S.Address + "/system-multi/battle/?EIO=3&transport=websocket" });
 		return g;
 	}
 
@@ -44,6 +45,22 @@ public class LobbyTests : System.IDisposable
 		return new List<string>((List<string>)t.GetField("groupUserIdList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pm));
 	}
 
+	// The player's avatars in its lobby (loaded), by user id.
+	static System.Collections.IDictionary Shown(Game g)
+	{
+		System.Type t = g.GameType("HomePlayerManager");
+		object pm = ((System.Collections.IEnumerable)g.Type("Libraries", "UnityEngine.EngineHost").GetMethod("Behaviours").Invoke(null, null)).Cast<object>().FirstOrDefault(b => b.GetType() == t);
+		return pm == null ? new Dictionary<string, object>() : (System.Collections.IDictionary)t.GetField("playerSpriteTable", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pm);
+	}
+
+	// Where an avatar stands in a player's lobby (x, y).
+	static (float, float) Position(Game g, string userId)
+	{
+		object sprite = Shown(g)[userId], transform = sprite.GetType().GetProperty("transform").GetValue(sprite);
+		object p = transform.GetType().GetProperty("localPosition").GetValue(transform);
+		return ((float)p.GetType().GetField("x").GetValue(p), (float)p.GetType().GetField("y").GetValue(p));
+	}
+
 	// Two devices in one lobby group, their frames taken in turn (each with its own data folder).
 	bool Both(Game a, Game b, System.Func<bool> until)
 	{
@@ -64,8 +81,33 @@ public class LobbyTests : System.IDisposable
 		Game b = Lobby("b");
 		Assert.True(Both(a, b, () => Group(a).Contains("2")));
 		Assert.Equal(new[] { "2", "1" }, Group(b));
+		// b's stamp over b's avatar in a's lobby; a's tap on the background walks a's avatar there in b's.
+		Assert.True(Both(a, b, () => Shown(a).Contains("2") && Shown(b).Contains("1")));
+		Assert.True(b.Tap("HomeStampInput.OnSelectedStamp:2"));
+		Assert.True(Both(a, b, () => a.Screen().Split('\n').Any(l => l.Contains("SpinePlayerAttachUI(Clone)/") && l.EndsWith("sprite stamp_2"))));
+		Assert.True(a.Tap("HomePlayerManager.OnTapBackground"));
+		Assert.True(Both(a, b, () => Position(b, "1") == Position(a, "1")));
 		b.GameType("Belredor.Socket.HomeSocketManager").GetMethod("Close").Invoke(b.GameType("Belredor.Socket.HomeSocketManager").GetMethod("GetInstance").Invoke(null, null), null);
 		Assert.True(Both(a, b, () => !Group(a).Contains("2")));
+	}
+
+	// a starts a multi battle: b's lobby shows a waiting for co-op; b's tap on a's avatar asks, and yes enters a's battle.
+	[Fact]
+	public void APlayerWaitingForCoopOpensTheMatchingDialog()
+	{
+		Game a = Lobby("a");
+		foreach (string t in new[] { "Header.OnMenuOpenButton", "HeaderMenu.OnProfile", "Profile.AccessNameInput:Aoi" })
+			Assert.True(a.Tap(t), t);
+		Assert.True(Requested(a, "/api_tutorial_config/set-name"));
+		Game b = Lobby("b");
+		Assert.True(Both(a, b, () => Shown(b).Contains("1")));
+		foreach (string t in new[] { "SceneLobby.OnBattleButton", "SceneBattleSelect.OnBtnMulti", "MultiSelectEventSelect.OnMainEventTouch", "MultiSelectStageItem.StageItemTouch", "MultiSelectConfirmation.OnStartButton" })
+			Assert.True(a.Tap(t), t);
+		Assert.True(Both(a, b, () => S.Lines().Any(l => l.Contains("\"type\":\"matchingStatus\"") && l.Contains("\"isEnable\":1"))));
+		Assert.True(b.Tap("Aoi/SpinePlayerSprite.OnClickPlayer"));
+		Assert.Contains("1代目 Aoiさんと「竜の巣」で共闘しますか？", b.Screen());
+		Assert.True(b.Tap("confirmDialog/OmModalDialog.OnSelectedYes"));
+		Assert.True(Both(a, b, () => S.Lines().Any(l => l.Contains("\"type\":\"newCommer\""))));
 	}
 
 	[Fact]

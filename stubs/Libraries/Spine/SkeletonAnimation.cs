@@ -16,13 +16,15 @@ namespace Spine.Unity {
 		SkeletonData skeletonData;
 
 		// Skeleton files are not read: the data is empty but for what every exported skeleton has,
-		// a "root" bone and a "default" skin, one slot showing a region of one atlas page (a blank material
+		// a "root" bone (with the chain of bones the players' sprites look up by path) and a "default" skin, one slot showing a region of one atlas page (a blank material
 		// and texture), and empty animations for callers that set up on the first or play them by position.
 		// Animations looked up by name come back empty (duration 0).
 		public SkeletonData GetSkeletonData(bool quiet) {
 			if (skeletonData == null) {
 				skeletonData = new SkeletonData { Name = name };
 				skeletonData.Bones.Add(new BoneData("root", null));
+				foreach (string bone in new[] { "Move", "Rot", "hip", "spine", "head" })
+					skeletonData.Bones.Add(new BoneData(bone, skeletonData.Bones.Items[skeletonData.Bones.Count - 1]));
 				skeletonData.DefaultSkin = new Skin("default");
 				skeletonData.Skins.Add(skeletonData.DefaultSkin);
 				skeletonData.Slots.Add(new SlotData(0, "slot") { AttachmentName = "region" });

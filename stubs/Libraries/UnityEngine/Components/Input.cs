@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: no input device is attached, so nothing is ever pressed or touched.
+// Stand-in for UnityEngine.Input: no input device is attached; only the Player's tap touches the screen, with one finger while the tapped handler runs.
 using System;
 
 namespace UnityEngine
@@ -16,9 +16,10 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly Touch[] none = new Touch[0];
-		public static int touchCount => none.Length;
-		public static Touch[] touches => (Touch[])none.Clone();
+		// Set by the Player while a tap runs: the screen point its finger touches (null: no finger).
+		public static Vector2? finger;
+		public static int touchCount => finger == null ? 0 : 1;
+		public static Touch[] touches => finger == null ? new Touch[0] : new[] { new Touch { position = finger.Value, phase = TouchPhase.Began } };
 		public static Vector3 mousePosition => Vector3.zero;
 		public static bool GetMouseButton(int button) => false;
 		public static bool GetMouseButtonDown(int button) => false;
