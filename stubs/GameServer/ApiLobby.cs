@@ -25,7 +25,7 @@ namespace GameServer {
 		public List<Present> Presents { get; set; }
 		public List<Present> PresentHistory { get; set; }
 		public int NextPresentId { get; set; } = 1;
-		// "type:id" -> count of what the present box handed over that has no number of its own here.
+		// "type:id" -> count of the player's items (boosters 8 and 9, tickets 3, kitsuneko points 7, ...), the menus' too.
 		public Dictionary<string, int> Items { get; set; }
 		// push notice id (1-4) -> the client's own number: 0 on (toggle checked), 1 off.
 		public Dictionary<string, int> PushNotification { get; set; }

@@ -33,8 +33,6 @@ namespace GameServer {
 		// Avatar part id -> colour, per category, of the favourite look; empty: none saved.
 		public Dictionary<string, int[]> Favorite { get; set; } = new Dictionary<string, int[]>();
 		public int EnabledAvatarChange { get; set; } = 1;
-		// "type:id" -> count of the player's items (boosters 8, promoter boosters 9, tickets 3, kitsuneko points 7).
-		public Dictionary<string, int> Items { get; set; } = new Dictionary<string, int>();
 		public string GachaToken { get; set; }
 		public int AbilityPoint { get; set; }
 		// ability_id -> level reached.
@@ -70,10 +68,11 @@ namespace GameServer {
 		static long UnixNow() => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
 		static MenuState M(Player p) {
+			SeedLobby(p);	// the items are the Lobby's (presents and rewards put theirs there)
 			if (p.Menus != null) return p.Menus;
 			JsonObject w = D("wallet");
 			var m = p.Menus = new MenuState { PossessionMax = I(D("equipment_rules"), "possession_max"), AbilityPoint = I(w, "ability_point") };
-			foreach (var kv in D("items_start")) p.Menus.Items[kv.Key] = Count(p, kv.Key) + (int)kv.Value;
+			foreach (var kv in D("items_start")) p.Lobby.Items[kv.Key] = Count(p, kv.Key) + (int)kv.Value;
 			foreach (JsonNode e in D("equipment_rules")["start"].AsArray()) {
 				Equip q = NewEquip(p, (int)e["equipment_id"]);
 				if (e["pos"] != null) {
@@ -137,10 +136,10 @@ namespace GameServer {
 			return new JsonObject { ["equipments"] = MenuList(recipes), ["boosters"] = MenuList(boosters) };
 		}
 
-		static int Count(Player p, string item) => p.Menus.Items.TryGetValue(item, out int n) ? n : 0;
+		static int Count(Player p, string item) => p.Lobby.Items.TryGetValue(item, out int n) ? n : 0;
 		static void AddItem(Player p, string item, int n) {
 			int max = I(D("items")[item], "max", int.MaxValue);
-			p.Menus.Items[item] = Math.Min(max, Count(p, item) + n);
+			p.Lobby.Items[item] = Math.Min(max, Count(p, item) + n);
 		}
 
 		// Free coins first, then paid ones; false if the player has not enough.
@@ -349,7 +348,7 @@ namespace GameServer {
 				if (p.GameMoney < cost) return Fail(1007, "not enough game money");
 				JsonObject c = Cat(b.EquipmentId);
 				int gain = mats.Sum(q => I(Cat(q.EquipmentId), "exp_for_buildup") * q.Lv);
-				for (int i = 0; i < matIds.Count; i++) { gain += I(D("items")["8:" + matIds[i]], "exp") * matCnt[i]; p.Menus.Items["8:" + matIds[i]] -= matCnt[i]; }
+				for (int i = 0; i < matIds.Count; i++) { gain += I(D("items")["8:" + matIds[i]], "exp") * matCnt[i]; p.Lobby.Items["8:" + matIds[i]] -= matCnt[i]; }
 				int rarity = I(c, "rarity"), lvMax = I(c, "lv_max");
 				b.Exp = Math.Min(b.Exp + gain, NeedExp(lvMax, rarity));
 				while (b.Lv < lvMax && b.Exp >= NeedExp(b.Lv + 1, rarity)) b.Lv++;
@@ -366,7 +365,7 @@ namespace GameServer {
 				int money = I(r, "game_money");
 				if (p.GameMoney < money) return Fail(1007, "not enough game money");
 				foreach (JsonNode bo in r["boosters"].AsArray()) if (Count(p, "9:" + (int)bo[0]) < (int)bo[1]) return Fail(1007, "not enough boosters");
-				foreach (JsonNode bo in r["boosters"].AsArray()) p.Menus.Items["9:" + (int)bo[0]] -= (int)bo[1];
+				foreach (JsonNode bo in r["boosters"].AsArray()) p.Lobby.Items["9:" + (int)bo[0]] -= (int)bo[1];
 				p.GameMoney -= money;
 				Equip n = NewEquip(p, I(r, "promoted_equipment_id"));
 				n.EvolutionCnt = b.EvolutionCnt + 1;
@@ -447,7 +446,7 @@ namespace GameServer {
 				string ticket = "3:" + I(mode, "charged_id");
 				if (type == 3) {
 					if (Count(p, ticket) < cnt) return Fail(1006, "not enough tickets");
-					p.Menus.Items[ticket] -= cnt;
+					p.Lobby.Items[ticket] -= cnt;
 				} else if ((type == 2 || type == 4) && !SpendCoins(p, cnt, type == 4)) return Fail(1006, "not enough coins");
 				int roomLeft = m.PossessionMax - m.Equipments.Count;
 				var items = new List<JsonNode>();
@@ -519,7 +518,7 @@ namespace GameServer {
 				int need = I(r, "exp");
 				if (need == 0) return Fail(1007, "the kitsuneko is at its highest rank");
 				if (I(post, "point") != need || Count(p, "7:1") < need) return Fail(1007, "not enough kitsuneko points");
-				p.Menus.Items["7:1"] -= need;
+				p.Lobby.Items["7:1"] -= need;
 				m.KitsunekoRank++;
 				r = KitsunekoRank(m);
 				return Ok(("rank", m.KitsunekoRank), ("next_rank_up_exp", I(r, "exp")), ("evolution_cnt", I(r, "evolution_cnt")),

@@ -1,5 +1,6 @@
 // Stand-in for what the scene files hold that a job reaches: lists the code indexes by position, and components a scene fetches from its own root.
 using System.Collections.Generic;
+using System.Linq;
 
 public static class Scenes
 {
@@ -102,17 +103,17 @@ public static class Scenes
 		{ "SceneAvatarPopupSort.selectedSortIcon", new string[2] },
 		{ "SceneAvatarPopupSort.selectedFilterIcon", new string[4] },
 		{ "SceneAvatarHair.partsParentList", new string[8] },
-		{ "SceneAvatarHair.partsThumbnailTexture", new string[8] },
+		{ "SceneAvatarHair.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
 		{ "SceneAvatarHair.partsSelectFrameList", new string[8] },
 		{ "SceneAvatarEye.partsParentList", new string[8] },
 		{ "SceneAvatarEye.partsSelectFrameList", new string[8] },
-		{ "SceneAvatarEye.partsThumbnailTexture", new string[8] },
+		{ "SceneAvatarEye.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
 		{ "SceneAvatarMouth.partsParentList", new string[8] },
 		{ "SceneAvatarMouth.mouthPartsList", new string[8] },
-		{ "SceneAvatarMouth.partsThumbnailTexture", new string[8] },
+		{ "SceneAvatarMouth.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
 		{ "SceneAvatarDecorate.partsParentList", new string[8] },
 		{ "SceneAvatarDecorate.decoPartsList", new string[8] },
-		{ "SceneAvatarDecorate.partsThumbnailTexture", new string[8] },
+		{ "SceneAvatarDecorate.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
 		{ "SceneAvatarHair.colorSelectObjList", new string[11] },
 		{ "SceneAvatarEye.colorSelectObjList", new string[11] },
 		{ "GashaDrawAnimation.orbAnimation", new string[10] },
@@ -162,18 +163,18 @@ public static class Scenes
 		{ "AvatarTutorialBodyColor.bodyColorList", new string[4] },
 		{ "AvatarTutorialHair.partsParentList", new string[8] },
 		{ "AvatarTutorialHair.partsSelectFrameList", new string[8] },
-		{ "AvatarTutorialHair.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialHair.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
 		{ "AvatarTutorialHair.colorSelectObjList", new string[11] },
 		{ "AvatarTutorialEye.partsParentList", new string[8] },
 		{ "AvatarTutorialEye.partsSelectFrameList", new string[8] },
-		{ "AvatarTutorialEye.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialEye.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
 		{ "AvatarTutorialEye.colorSelectObjList", new string[11] },
 		{ "AvatarTutorialMouth.partsParentList", new string[8] },
 		{ "AvatarTutorialMouth.mouthPartsList", new string[8] },
-		{ "AvatarTutorialMouth.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialMouth.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
 		{ "AvatarTutorialDecorate.partsParentList", new string[8] },
 		{ "AvatarTutorialDecorate.decoPartsList", new string[8] },
-		{ "AvatarTutorialDecorate.partsThumbnailTexture", new string[8] },
+		{ "AvatarTutorialDecorate.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
 		{ "AvatarTutorialSortPopup.selectedSortIcon", new string[2] },
 		{ "AvatarTutorialSortPopup.selectedFilterIcon", new string[4] },
 		// Battles (jobs E): pages by SceneSoloSelect.Page, the six quest buttons (Fire .. Special), ten areas a page.
@@ -229,6 +230,10 @@ public static class Scenes
 		{ "DownloadTipsImage.TipsDot", "SceneDownload.downloadTipsDot" },
 		{ "DownloadTipsImage.TipsText", "SceneDownload.downloadTipsText" },
 	};
+
+	// The game's classes that only its code adds (AddComponent on objects it builds): a placeholder has none of them
+	// (the header and footer, parked with the cached player sprites, are not taken for unfinished sprites and dropped).
+	public static readonly string[] Built = { "SpinePlayerSprite" };
 
 	// Scene name -> the components its SceneRoot carries beside the scene's class.
 	public static readonly Dictionary<string, string[]> RootComponents = new Dictionary<string, string[]> {

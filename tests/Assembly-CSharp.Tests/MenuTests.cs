@@ -54,10 +54,7 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void EquipmentBuildUpRaisesTheLevelAndUsesTheMaterial()
 	{
-		Open("HomeNoticePopup.OnBtnPresentBox", "SceneLobby");	// the presents' game money pays for the build-up
-		Wait("api_present/list");
-		Tap("PresentBoxPopup.OnBtnReceiptAll");
-		Wait("api_present/receive");
+		TakePresents();	// the presents' game money pays for the build-up
 		Tap("Footer.OnBtnEquipmentIconON");
 		Assert.True(game.Until(() => game.SceneName == "SceneEquipment", 6000), "Equipment");
 		Wait("api_equipment/load");
@@ -119,6 +116,24 @@ public class MenuTests : IDisposable
 		Wait("api_avatar/set");
 	}
 
+	// An empty slot of the hair page (two front parts) is passed over, not taken for a part.
+	[Fact]
+	public void AvatarHairEmptySlotSelectsNothing()
+	{
+		OpenAvatar();
+		Tap("SceneAvatar.OnHairButton");
+		Tap("SceneAvatarHair.OnCategoryFrontButton");
+		TextWriter console = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(log);
+		try {
+			Tap("SceneAvatarHair.OnPartsSelectButton:IconBg3");
+		} finally {
+			Console.SetOut(console);
+		}
+		Assert.DoesNotContain("ArgumentOutOfRange", log.ToString());
+	}
+
 	[Fact]
 	public void AvatarSavesTheChangedColour()
 	{
@@ -157,6 +172,8 @@ public class MenuTests : IDisposable
 		Wait("api_gacha/execute");
 		Assert.Equal(20, (int)Me()["free_coin"]);
 		Assert.Equal(owned + 1, Me()["menus"]["equipments"].AsArray().Count);
+		for (int i = 0; i < 5; i++) Tap("GashaDrawAnimation.OnOrbFlashTrigger");	// the draw waits for the five orbs
+		Assert.True(game.Until(() => game.Screen().Contains("gashaResultPopup/equipmentNameLabel"), 1200), "result popup");
 	}
 
 	[Fact]
@@ -171,10 +188,20 @@ public class MenuTests : IDisposable
 		Assert.Equal(1, (int)Me()["menus"]["ability"]["2"]);
 	}
 
+	void TakePresents()
+	{
+		Open("HomeNoticePopup.OnBtnPresentBox", "SceneLobby");
+		Wait("api_present/list");
+		Tap("PresentBoxPopup.OnBtnReceiptAll");
+		Wait("api_present/receive");
+	}
+
+	// A ticket received as a present counts among the items (one item store: 2 to start with, 3 from the box).
 	[Fact]
 	public void ItemListShowsTheItemsAndTheirDetail()
 	{
-		Open("Header.OnMenuOpenButton", "SceneLobby");
+		TakePresents();
+		Tap("Header.OnMenuOpenButton");
 		game.Frames(120);
 		Tap("HeaderMenu.OnItemList");
 		Assert.True(game.Until(() => game.SceneName == "SceneItemList", 20000), "ItemList");
@@ -182,6 +209,8 @@ public class MenuTests : IDisposable
 		Tap("ItemListItem.OnOpenDetail");
 		game.Frames(30);
 		Assert.Contains("強化の小石", game.Screen());
+		Tap("SceneItemList.OnChangeOtherButton");
+		Assert.Contains("itemCountLabel: label \"5\"", game.Screen());
 	}
 
 	[Fact]
@@ -192,6 +221,20 @@ public class MenuTests : IDisposable
 		Tap("SceneKitsunekoRankUp.OnGrowthButton");
 		Wait("api_kitsuneko/add-point");
 		Assert.Equal(2, (int)Me()["menus"]["kitsuneko_rank"]);
-		Assert.Equal(200, (int)Me()["menus"]["items"]["7:1"]);
+		Assert.Equal(200, (int)Me()["lobby"]["items"]["7:1"]);
+	}
+
+	// The coin count is the header's (kept across scenes): 50 coins buy the 30-coin day.
+	[Fact]
+	public void KitsunekoBonusExtensionSpendsCoins()
+	{
+		Open("SceneLobby.OnChangeKitsunekoScene", "SceneKitsuneko");
+		Wait("api_kitsuneko/info");
+		Tap("BonusExtensionItem.OnDecideButton");
+		Assert.Contains("extension/magatamaCountLabel: label \"50\"", game.Screen());
+		Tap("KitsunekoPopupConfirmBuyItem.OnDecideButton");
+		Wait("api_kitsuneko/buy");
+		Assert.Equal(20, (int)Me()["free_coin"]);
+		Assert.True((long)Me()["menus"]["bonus_end"] > DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 86000);
 	}
 }

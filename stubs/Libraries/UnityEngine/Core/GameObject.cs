@@ -66,7 +66,7 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			foreach (Component c in components) if (c is T t) return t;
-			return placeholder && Placeholder.Add(this, typeof(T)) is T blank ? blank : default;
+			return placeholder && Placeholder.Answer(this, typeof(T)) is T blank ? blank : default;
 		}
 		public T[] GetComponents<T>() { var l = new List<T>(); foreach (Component c in components) if (c is T t) l.Add(t); return l.ToArray(); }
 
@@ -79,7 +79,7 @@ namespace UnityEngine
 				T r = ch.gameObject.GetComponentInChildren<T>(includeInactive);
 				if (r != null) return r;
 			}
-			return placeholder && Placeholder.Add(this, typeof(T)) is T blank ? blank : default;
+			return placeholder && Placeholder.Answer(this, typeof(T)) is T blank ? blank : default;
 		}
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive)

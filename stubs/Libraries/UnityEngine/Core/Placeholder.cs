@@ -19,6 +19,8 @@ namespace UnityEngine
 		public static Func<string, string> Names;
 		// Set by the start: "Class.field" -> "Outer.field": the same object as that field of a component being filled above.
 		public static Func<string, string> Same;
+		// Set by the start: the game's classes that only its code adds to objects it builds, which no scene or prefab carries.
+		public static string[] Built = new string[0];
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -29,6 +31,9 @@ namespace UnityEngine
 			if (parent != null) go.transform.SetParent(parent, false);
 			return go;
 		}
+
+		// A placeholder's answer to GetComponent: a blank of the asked class, none of a class no saved object carries.
+		internal static Component Answer(GameObject go, Type type) => Array.IndexOf(Built, type.Name) < 0 ? Add(go, type) : null;
 
 		// Puts a component in place as a scene would: its serialized fields are filled before its Awake.
 		public static Component Add(GameObject go, Type type) => Add(go, type, new Dictionary<Type, Component>());
@@ -128,11 +133,12 @@ namespace UnityEngine
 					continue;
 				}
 				if (entry != null && entry.StartsWith("@")) {
-					// "@field": the object another serialized field of the same component holds.
+					// "@field": the object another serialized field of the same component holds (of a list, its entry at this position).
 					object v = o.GetType().GetField(entry.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+					if (v is IList vl) v = vl[i];
 					GameObject held = v as GameObject ?? (v as Component)?.gameObject;
 					if (inactive) held.activeSelfFlag = false;
-					object e0 = et == typeof(GameObject) ? held : et == typeof(Transform) ? held.transform : held.GetComponents<Component>().FirstOrDefault(et.IsInstanceOfType);
+					object e0 = et == typeof(GameObject) ? held : et == typeof(Transform) ? held.transform : held.GetComponents<Component>().FirstOrDefault(et.IsInstanceOfType) ?? Add(held, et, chain);
 					if (ft.IsArray) l[i] = e0; else l.Add(e0);
 					continue;
 				}
