@@ -163,18 +163,18 @@ public static class Scenes
 		{ "AvatarTutorialBodyColor.bodyColorList", new string[4] },
 		{ "AvatarTutorialHair.partsParentList", new string[8] },
 		{ "AvatarTutorialHair.partsSelectFrameList", new string[8] },
-		{ "AvatarTutorialHair.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
+		{ "AvatarTutorialHair.partsThumbnailTexture", new string[8] },
 		{ "AvatarTutorialHair.colorSelectObjList", new string[11] },
 		{ "AvatarTutorialEye.partsParentList", new string[8] },
 		{ "AvatarTutorialEye.partsSelectFrameList", new string[8] },
-		{ "AvatarTutorialEye.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
+		{ "AvatarTutorialEye.partsThumbnailTexture", new string[8] },
 		{ "AvatarTutorialEye.colorSelectObjList", new string[11] },
 		{ "AvatarTutorialMouth.partsParentList", new string[8] },
 		{ "AvatarTutorialMouth.mouthPartsList", new string[8] },
-		{ "AvatarTutorialMouth.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
+		{ "AvatarTutorialMouth.partsThumbnailTexture", new string[8] },
 		{ "AvatarTutorialDecorate.partsParentList", new string[8] },
 		{ "AvatarTutorialDecorate.decoPartsList", new string[8] },
-		{ "AvatarTutorialDecorate.partsThumbnailTexture", Enumerable.Repeat("@partsParentList", 8).ToArray() },	// the icon inside each slot
+		{ "AvatarTutorialDecorate.partsThumbnailTexture", new string[8] },
 		{ "AvatarTutorialSortPopup.selectedSortIcon", new string[2] },
 		{ "AvatarTutorialSortPopup.selectedFilterIcon", new string[4] },
 		// Battles (jobs E): pages by SceneSoloSelect.Page, the six quest buttons (Fire .. Special), ten areas a page.
