@@ -55,6 +55,7 @@ public static class Player
 		Placeholder.Components = key => Scenes.Components.TryGetValue(key, out string[] c) ? c : null;
 		Placeholder.Names = key => Scenes.Names.TryGetValue(key, out string n) ? n : null;
 		Placeholder.Same = key => Scenes.Same.TryGetValue(key, out string s) ? s : null;
+		Placeholder.Built = Scenes.Built;
 		Animator.Transitions = Scenes.Transitions;
 		StreamingAssets.Build();
 		EngineHost.SceneBuilder = Build;
@@ -132,7 +133,12 @@ public static class Player
 			EngineHost.Post(() => {
 				object[] values = m.GetParameters().Select((p, i) => Convert(Args[i], p.ParameterType)).ToArray();
 				Console.WriteLine("[Tap] " + this + "(" + string.Join(",", Args) + ")");
-				m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, values, null);
+				Input.finger = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);	// the finger, at the screen's centre
+				try {
+					m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, values, null);
+				} finally {
+					Input.finger = null;
+				}
 			});
 			return true;
 		}
