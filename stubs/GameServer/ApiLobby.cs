@@ -97,6 +97,13 @@ namespace GameServer {
 			return list;
 		}
 
+		// A proposal made to this player in a battle (the battle socket's propose), for its received history.
+		internal static void ReceiveProposal(Player to, Player from, int success) {
+			SeedLobby(to);
+			to.Lobby.ReceivedProposals.Add(new JsonObject { ["from_user_name"] = from.Name, ["generation_cnt"] = from.GenerationCnt,
+				["send_at"] = Now, ["success"] = success });
+		}
+
 		static JsonObject Keyed(IEnumerable<JsonNode> items) {
 			var o = new JsonObject();
 			int i = 0;

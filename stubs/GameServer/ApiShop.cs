@@ -141,6 +141,9 @@ namespace GameServer {
 				return Ok(("stamina", p.Stamina), ("coin", p.Coin), ("free_coin", p.FreeCoin), ("total_coin", p.Coin + p.FreeCoin));
 			}
 			case "api_avatar/info-by-character":
+				// A battle's NPC member, or a player.
+				if (state.ById(Str(post, "character_id")) == null && BattleRoom.Npc(Str(post, "character_id")) is JsonObject npc)
+					return Ok(("self_character", npc));
 				return Answer("api_avatar/info", new JsonObject { ["session_id"] = p.SessionId, ["user_id"] = Str(post, "character_id") }, get, state);
 			case "api_change-generation/info": {
 				JsonObject me = Character(p, state), fiance = Fiance(p, state);
@@ -252,15 +255,16 @@ namespace GameServer {
 			return c;
 		}
 
-		// The fiance: the player of FianceId, else the game data's partner (of the other gender, with the player's series).
+		// The fiance: the player of FianceId, else the game data's partner (of the other gender, with the player's series),
+		// named as the NPC member of FianceId if it is one.
 		static JsonObject Fiance(Player p, State state) {
 			Player f = state.ById(p.FianceId);
 			if (f != null && f != p) return Character(f, state);
 			JsonObject c = Character(p, state);
-			JsonObject partner = GenData["partner"].AsObject();
-			c["user_id"] = "0";
-			c["name"] = (string)partner["name"];
-			c["gender"] = 3 - p.Gender;
+			JsonObject partner = GenData["partner"].AsObject(), npc = BattleRoom.Npc(p.FianceId);
+			c["user_id"] = npc?["user_id"]?.ToString() ?? "0";
+			c["name"] = npc?["name"]?.ToString() ?? (string)partner["name"];
+			c["gender"] = npc?["gender"]?.GetValue<int>() ?? 3 - p.Gender;
 			c["person_ability"] = (int)partner["person_ability"];
 			foreach (var kv in partner["avatar"].AsObject()) c["avatar"][kv.Key]["mng_id"] = (string)kv.Value;
 			return c;

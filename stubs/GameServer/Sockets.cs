@@ -266,6 +266,12 @@ namespace GameServer {
 			return c;
 		}
 
+		// The game data's NPC member of this user id, as the battle reads it (null: none).
+		internal static JsonObject Npc(string userId) {
+			JsonNode npc = State.Data["battle"]["npcs"].AsArray().FirstOrDefault(n => n["user_id"].ToString() == userId);
+			return npc == null ? null : NpcCharacter(npc.AsObject());
+		}
+
 		static JsonObject NpcCharacter(JsonObject npc) {
 			var c = npc.DeepClone().AsObject();
 			int hp = c["hp"].GetValue<int>();
@@ -360,11 +366,16 @@ namespace GameServer {
 				try {
 					lock (state) room.Join(NewMember(0, 1, Character(p), conn));
 					if (type == 2) {
-						// The fiance: the player proposed to, or the game data's first NPC (fianceId 0).
-						Player f;
-						lock (state) f = state.ById(SocketConn.Str(prms, "fianceId"));
+						// The fiance: the player or NPC member proposed to, or the game data's first NPC (fianceId 0); kept for the
+						// change of generation.
+						string fianceId = SocketConn.Str(prms, "fianceId");
 						JsonObject c;
-						lock (state) c = f != null ? Character(f) : NpcCharacter(State.Data["battle"]["npcs"][0].AsObject());
+						lock (state) {
+							Player f = state.ById(fianceId);
+							c = f != null ? Character(f) : Npc(fianceId) ?? NpcCharacter(State.Data["battle"]["npcs"][0].AsObject());
+							p.FianceId = fianceId;
+							state.Save();
+						}
 						room.Join(NewMember(1, 4, c, null));
 					} else if (type == 0) {
 						JsonNode partner = State.Data["tutorial"]?["partner"] ?? State.Data["battle"]["npcs"][0];
@@ -455,6 +466,13 @@ namespace GameServer {
 					if ((a == p.UserId && b == target) || (b == p.UserId && a == target)) value = kv.Value["value"].GetValue<int>();
 				}
 				int answer = value >= State.Data["battle"]["synchro_propose"].GetValue<int>() ? 1 : 0;
+				lock (state) {
+					Player to = state.ById(target);
+					if (to != null) {
+						Api.ReceiveProposal(to, p, answer);
+						state.Save();
+					}
+				}
 				await SocketConn.SendTo("/battle", new[] { target }, new JsonObject { ["type"] = "proposed", ["userId"] = p.UserId });
 				var reply = new JsonObject { ["type"] = "resultPropose", ["answer"] = answer, ["targetUserId"] = target };
 				Program.Log("WS battle -> " + conn.userId + ": " + reply.ToJsonString(State.Wire));

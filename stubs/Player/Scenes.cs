@@ -6,7 +6,8 @@ public static class Scenes
 	// "Class.field" -> one placeholder per position, carrying the class named (null: a plain placeholder object);
 	// "Name:Class" also names the placeholder; "@field" is the object of another serialized field of the same component;
 	// "!entry": the object is saved inactive.
-	// For a field of a component type the class is that component's (or a subclass of it).
+	// For a field of a component type the class is that component's (or a subclass of it); an empty entry for a single
+	// component: None in the scene (the code makes its own).
 	// For a GameObject field (a scene object the code shows, "!Class" if saved inactive, or with "prefab" first a prefab it
 	// instantiates): the scripts it carries.
 	public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]> {
@@ -66,6 +67,7 @@ public static class Scenes
 		{ "SceneMultiSelect.StaminaRecovery", new[] { "prefab", "ShopStaminaRecovery" } },
 		{ "ShopCoinBuyItemList.ItemTemplate", new[] { "ShopCoinBuyItemTemplate" } },
 		{ "CoinUseHistory.CoinUseHistoryTemplate", new[] { "CoinUseHistoryTemplate" } },
+		{ "SceneHoneymoonQuest.battleManager", new string[0] },	// made by Initialize
 		{ "SceneChangeGeneration.FrontPageList", new string[8] },
 		{ "SceneChangeGeneration.BackPageList", new[] { "!ChangeGenerationStaging1", "!ChangeGenerationSeibetu", "!ChangeGenerationStaging2", null, null,
 			"!ChangeGenerationSkill", null, "!ChangeGenerationSikiban" } },

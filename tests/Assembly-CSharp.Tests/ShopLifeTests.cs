@@ -32,6 +32,9 @@ public class ShopLifeTests : System.IDisposable
 		public void Start(string scene, params string[] taps)
 		{
 			Game = new Game(scene, server.Address, device);
+			// The file and battle socket addresses, as the login splash sets them from api_account/get-domain.
+			Static("Torteza.AppConfig", "SetCustomResourceDomain", "https://" + server.Address + "/img");
+			Static("Torteza.SocketIO.SocketIOSettings", "SetCustomBattleUrl", "wss://" + server.Address + "/system-multi/battle/?EIO=3&transport=websocket");
 			Assert.True(Game.Until(LoggedOn));
 			Tap(taps);
 		}
@@ -53,6 +56,7 @@ public class ShopLifeTests : System.IDisposable
 		public bool LoggedOn() => (bool)Static("Account.Controller", "IsLogon");
 
 		// The server's line (path, parameters, answer) for each request of this path.
+		public string[] Lines() => server.Lines();
 		public string[] Sent(string path) => server.Lines().Where(l => l.StartsWith("POST /" + path + " ")).ToArray();
 		public bool Answered(string path, string what) => Sent(path).Any(l => l.Substring(l.IndexOf(" -> ")).Contains(what));
 		public string Screen() => Game.Screen();
@@ -259,5 +263,27 @@ public class ShopLifeTests : System.IDisposable
 		Assert.True(run.Frames(() => run.Game.SceneName == "SceneHoneymoonQuestResult"));
 		run.Tap("SceneHoneymoonQuestResult.OnBackKey");
 		Assert.True(run.Frames(() => run.Game.SceneName == "SceneChangeGeneration" && run.Sent("api_change-generation/info").Length == 1));
+	}
+
+	// The multi battle's result after a yes to its NPC member (resultPropose answer 1): the Propose scene's success, the
+	// honeymoon battle with that fiance on the battle socket, its result, the change of generation with the fiance.
+	[Fact]
+	public void ProposalLeadsThroughTheHoneymoonBattleToTheChangeOfGeneration()
+	{
+		using var run = new Run();
+		run.Start("BattleSelect");
+		Type propose = run.T("ScenePropose");
+		run.Static("GameManager", "PushSceneParams", new Dictionary<string, object> { [(string)propose.GetField("PARAM_TARGET_CHARACTER_ID").GetValue(null)] = "900102",
+			[(string)propose.GetField("PARAM_IS_SUCCESS").GetValue(null)] = true });
+		run.Static("GameManager", "ChangeScene", Enum.Parse(run.T("GameManager+Scene"), "Propose"), Enum.Parse(run.T("GameManager+Fade"), "None"), 0.5f, 0f, true);
+		Assert.True(run.Frames(() => run.Game.SceneName == "ScenePropose" && run.Game.Scene.Get("state").ToString() == "PlaySuccess"));
+		Assert.True(run.Answered("api_avatar/info-by-character", "\"name\":\"Briar\""));
+		run.Tap("ScenePropose.OnToHoneymoon");
+		Assert.True(run.Frames(() => run.Lines().Any(l => l.Contains("\"type\":\"startBattle\""))));
+		Assert.Contains(run.Lines(), l => l.Contains(" startHoneymoonBattle {") && l.Contains("\"fianceId\":\"900102\""));
+		for (int i = 0; i < 200 && run.Game.SceneName == "SceneHoneymoonQuest"; i++) run.Game.Tap("BattleManager.OnTapSkillButton:1", 15, 15);
+		Assert.True(run.Frames(() => run.Game.SceneName == "SceneHoneymoonQuestResult" && run.Lines().Any(l => l.Contains("\"type\":\"battleResultData\""))));
+		run.Tap("SceneHoneymoonQuestResult.OnToNextFromResult");
+		Assert.True(run.Frames(() => run.Answered("api_change-generation/info", "\"fiance_avatar\":{") && run.Answered("api_change-generation/info", "\"name\":\"Briar\"")));
 	}
 }

@@ -85,6 +85,8 @@ namespace UnityEngine
 						}
 						foreach (string c in list) if (c.TrimStart('!') != "" && Find(c.TrimStart('!')) is Type ct) Add(carrier, ct, chain);
 						f.SetValue(o, carrier);
+					} else if (list != null && list.Length == 0) {
+						continue;	// None in the scene: the code makes its own
 					} else if (v != null) {
 						continue;
 					} else if (ft == typeof(string)) {
