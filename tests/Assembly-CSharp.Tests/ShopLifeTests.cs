@@ -265,18 +265,27 @@ public class ShopLifeTests : System.IDisposable
 		Assert.True(run.Frames(() => run.Game.SceneName == "SceneChangeGeneration" && run.Sent("api_change-generation/info").Length == 1));
 	}
 
-	// The multi battle's result after a yes to its NPC member (resultPropose answer 1): the Propose scene's success, the
-	// honeymoon battle with that fiance on the battle socket, its result, the change of generation with the fiance.
+	// What the multi battle's result does on the answer (resultPropose) to a proposal to its NPC member 900102.
+	static void Propose(Run run, bool yes)
+	{
+		Type propose = run.T("ScenePropose");
+		run.Static("GameManager", "PushSceneParams", new Dictionary<string, object> { [(string)propose.GetField("PARAM_TARGET_CHARACTER_ID").GetValue(null)] = "900102",
+			[(string)propose.GetField("PARAM_IS_SUCCESS").GetValue(null)] = yes });
+		run.Static("GameManager", "ChangeScene", Enum.Parse(run.T("GameManager+Scene"), "Propose"), Enum.Parse(run.T("GameManager+Fade"), "None"), 0.5f, 0f, true);
+		Assert.True(run.Frames(() => run.Game.SceneName == "ScenePropose" && run.Game.Scene.Get("state").ToString() == (yes ? "PlaySuccess" : "EndFailed")));
+	}
+
+	// A no: the failure production, back to the Lobby. A yes: the success production, the honeymoon battle with that fiance
+	// on the battle socket, its result, the change of generation with the fiance.
 	[Fact]
 	public void ProposalLeadsThroughTheHoneymoonBattleToTheChangeOfGeneration()
 	{
 		using var run = new Run();
 		run.Start("BattleSelect");
-		Type propose = run.T("ScenePropose");
-		run.Static("GameManager", "PushSceneParams", new Dictionary<string, object> { [(string)propose.GetField("PARAM_TARGET_CHARACTER_ID").GetValue(null)] = "900102",
-			[(string)propose.GetField("PARAM_IS_SUCCESS").GetValue(null)] = true });
-		run.Static("GameManager", "ChangeScene", Enum.Parse(run.T("GameManager+Scene"), "Propose"), Enum.Parse(run.T("GameManager+Fade"), "None"), 0.5f, 0f, true);
-		Assert.True(run.Frames(() => run.Game.SceneName == "ScenePropose" && run.Game.Scene.Get("state").ToString() == "PlaySuccess"));
+		Propose(run, false);
+		run.Tap("ScenePropose.OnBackKey");
+		Assert.True(run.Frames(() => run.Sent("api_lobby/top").Length > 0));
+		Propose(run, true);
 		Assert.True(run.Answered("api_avatar/info-by-character", "\"name\":\"Briar\""));
 		run.Tap("ScenePropose.OnToHoneymoon");
 		Assert.True(run.Frames(() => run.Lines().Any(l => l.Contains("\"type\":\"startBattle\""))));
