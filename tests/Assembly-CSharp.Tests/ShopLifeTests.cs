@@ -275,16 +275,13 @@ public class ShopLifeTests : System.IDisposable
 		Assert.True(run.Frames(() => run.Game.SceneName == "ScenePropose" && run.Game.Scene.Get("state").ToString() == (yes ? "PlaySuccess" : "EndFailed")));
 	}
 
-	// A no: the failure production, back to the Lobby. A yes: the success production, the honeymoon battle with that fiance
-	// on the battle socket, its result, the change of generation with the fiance.
+	// A yes: the success production, the honeymoon battle with that fiance on the battle socket, its result, the change of
+	// generation with the fiance. A no: the failure production, back to the Lobby.
 	[Fact]
 	public void ProposalLeadsThroughTheHoneymoonBattleToTheChangeOfGeneration()
 	{
 		using var run = new Run();
 		run.Start("BattleSelect");
-		Propose(run, false);
-		run.Tap("ScenePropose.OnBackKey");
-		Assert.True(run.Frames(() => run.Sent("api_lobby/top").Length > 0));
 		Propose(run, true);
 		Assert.True(run.Answered("api_avatar/info-by-character", "\"name\":\"Briar\""));
 		run.Tap("ScenePropose.OnToHoneymoon");
@@ -294,5 +291,8 @@ public class ShopLifeTests : System.IDisposable
 		Assert.True(run.Frames(() => run.Game.SceneName == "SceneHoneymoonQuestResult" && run.Lines().Any(l => l.Contains("\"type\":\"battleResultData\""))));
 		run.Tap("SceneHoneymoonQuestResult.OnToNextFromResult");
 		Assert.True(run.Frames(() => run.Answered("api_change-generation/info", "\"fiance_avatar\":{") && run.Answered("api_change-generation/info", "\"name\":\"Briar\"")));
+		Propose(run, false);
+		run.Tap("ScenePropose.OnBackKey");
+		Assert.True(run.Frames(() => run.Game.SceneName == "SceneLobby"));
 	}
 }
