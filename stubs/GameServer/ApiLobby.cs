@@ -185,7 +185,8 @@ namespace GameServer {
 					("user_id", int.Parse(p.UserId)), ("total_power", p.TotalPower), ("gender", p.Gender), ("name", p.Name), ("recovery_list", RecoveryList(p)));
 				break;
 			case "api_base/footer":
-				answer = Ok(("is_new_gasya", 0), ("is_first_gasya", 0), ("exist_be_able_get_board_parts", 0));
+				// No gacha news is kept; the board's badge shows while the player has ability points to spend.
+				answer = Ok(("is_new_gasya", 0), ("is_first_gasya", 0), ("exist_be_able_get_board_parts", M(p).AbilityPoint > 0 ? 1 : 0));
 				break;
 			case "api_menu":
 				answer = Ok(("birthday", p.Birthday), ("push_notification", Keyed(p.Lobby.PushNotification.Select(kv => (JsonNode)new JsonObject { ["id"] = int.Parse(kv.Key), ["value"] = kv.Value }))));
