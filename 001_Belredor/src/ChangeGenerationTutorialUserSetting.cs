@@ -54,7 +54,7 @@ public class ChangeGenerationTutorialUserSetting : MonoBehaviour {
 		}
 
 		// selectedGender is still its default here, which keeps the decide button disabled until a
-		// gender is tapped when that default is Unknown.
+		// gender is tapped when that default is None.
 		SelectGender(selectedGender);
 	}
 

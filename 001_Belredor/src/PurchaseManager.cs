@@ -69,7 +69,7 @@ public class PurchaseManager : MonoBehaviour
 		{
 			if(api.IsDone)
 			{
-				// The callback runs only in the DONE state. A finished API in any other state is
+				// The callback runs only in the STATE_SUCCESS state. A finished API in any other state is
 				// dropped without a callback, but it is still removed.
 				if(api.State == Torteza.Net.ApiConnect.STATE_SUCCESS)
 				{

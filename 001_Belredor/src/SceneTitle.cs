@@ -98,7 +98,7 @@ public class SceneTitle : NativeBaseScene
             }
             else
             {
-                // A finished request that did not reach STATE_DONE falls through to the break with
+                // A finished request that did not reach STATE_SUCCESS falls through to the break with
                 // no popup shown.
                 if ( ConnectApiConfrim.State == Torteza.Net.ApiConnect.STATE_SUCCESS )
                 {

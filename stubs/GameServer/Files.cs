@@ -13,9 +13,9 @@ namespace GameServer {
 	// Paths: /img/<platform>/1_0/<relative path>. The listed files are the word tables of 001_Belredor/Resources/Json/Localize
 	// (json/<name>.json) and the parameter tables of 001_Belredor/StreamingAssets/params (params/<name>.bin from <name>.csv),
 	// each as the game's encrypted asset; the packs hold them all under their relative paths. Any other path is missing art:
-	// an encrypted asset holding a blank texture named after the file.
+	// an encrypted asset holding blank textures (Blank).
 	public static class Files {
-		static readonly string[] Packs = { "pack_boot_01.bin", "pack_all_01.bin" };
+		static readonly string[] Packs = { "pack_boot_01.bin", "pack_all_01.bin", "pack_full_01.bin" };	// Download's two, the debug resource manager's full pack
 
 		public static async Task Handle(HttpContext ctx) {
 			string[] parts = ctx.Request.Path.Value.Split('/', 5);
@@ -37,13 +37,26 @@ namespace GameServer {
 				body = Asset(rel, source);
 				what = "file";
 			} else {
-				body = AssetBundleWriter.AesAsset(rel, (Path.GetFileNameWithoutExtension(rel) + ".png", new byte[0]));
+				body = AssetBundleWriter.AesAsset(rel, Blank(rel));
 				what = "blank asset";
 			}
 			Program.Log(ctx.Request.Method + " " + ctx.Request.Path + " -> " + what + ", " + body.Length + " bytes");
 			ctx.Response.StatusCode = 200;
 			ctx.Response.ContentType = "application/octet-stream";
 			await ctx.Response.Body.WriteAsync(body);
+		}
+
+		// Missing art: a blank texture named after the file. An avatar part's (avatar/spine/<mng_id>/<kind>_<mng_id>...) holds a
+		// blank layer for each colour the part has in the game data, named as the loader reads colours (<kind>_NN), or one
+		// layer without a colour.
+		static (string, byte[])[] Blank(string rel) {
+			string name = Path.GetFileNameWithoutExtension(rel);
+			string[] dirs = rel.Split('/');
+			if (dirs.Length != 4 || dirs[0] != "avatar" || dirs[1] != "spine" || !name.Contains("_" + dirs[2])) return new[] { (name + ".png", new byte[0]) };
+			string kind = name.Substring(0, name.IndexOf("_" + dirs[2]));
+			JsonNode part = State.Data["avatar_parts"].AsObject().Select(p => p.Value).FirstOrDefault(p => p["mng_id"].ToString() == dirs[2]);
+			int[] colors = part?["colors"].AsArray().Select(c => c.GetValue<int>()).ToArray() ?? new int[0];
+			return colors.Length == 0 ? new[] { (kind + ".png", new byte[0]) } : colors.Select(c => (kind + "_" + c.ToString("D2") + ".png", new byte[0])).ToArray();
 		}
 
 		// Relative path -> plain source file.

@@ -201,7 +201,7 @@ namespace GameServer {
 	// computes every number, the clients only animate them (E §2).
 	public class BattleRoom {
 		static readonly Dictionary<string, BattleRoom> rooms = new Dictionary<string, BattleRoom>();
-		static int nextId = 1;
+		static int nextId = 1001;	// room ids, not to be taken for the client's default battle id ("1")
 
 		class Member {
 			public int Pos, UserType, Hp, MaxHp, Atk, Def, Skills;

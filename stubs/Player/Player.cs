@@ -55,6 +55,7 @@ public static class Player
 		Placeholder.Components = key => Scenes.Components.TryGetValue(key, out string[] c) ? c : null;
 		Placeholder.Names = key => Scenes.Names.TryGetValue(key, out string n) ? n : null;
 		Placeholder.Same = key => Scenes.Same.TryGetValue(key, out string s) ? s : null;
+		Placeholder.Saved = key => Scenes.Saved.TryGetValue(key, out string[] v) ? v : null;
 		Placeholder.Built = Scenes.Built;
 		Animator.Transitions = Scenes.Transitions;
 		StreamingAssets.Build();

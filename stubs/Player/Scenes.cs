@@ -1,4 +1,4 @@
-// Stand-in for what the scene files hold that a job reaches: lists the code indexes by position, and components a scene fetches from its own root.
+// Stand-in for what the scene files hold that a job reaches: lists the code indexes by position, saved positions, parents, values and wired events, and components a scene fetches from its own root.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -206,6 +206,36 @@ public static class Scenes
 		{ "SceneBaseBattleResult.itemClearIcons", new[] { "UITexture", "UITexture", "UITexture" } },
 		{ "SceneBaseBattleResult.itemDropIcons", new[] { "UITexture", "UITexture", "UITexture", "UITexture", "UITexture" } },
 		{ "OmLoadingLong.dispGuardianData", new string[2] },	// the two guardians the long loading shows
+		{ "ResultNoticeUI.messageLabelList", new string[3] },	// the notice's scrolling labels
+		{ "SceneKitsunekoRankUp.rankUpAnimation", new[] { "!" } },	// the growth animation, hidden until it plays
+		{ "MissionList.NotAchievementScroll", new[] { "!" } },	// the missions open on the completed panel
+		{ "FooterApi.AbirityBordIconExc", new[] { "!" } },	// the footer's badge, hidden until the server's footer shows it
+	};
+
+	// "Class.field" (a list's entry: "Class.field[i]") -> what the scene saved on that field's object: "parent=field" (it sits
+	// below the object of another field of the same component), "position=x,y,z" (its local position), "member=value" (of its
+	// component; for an event list, the method of the component being filled that it calls).
+	public static readonly Dictionary<string, string[]> Saved = new Dictionary<string, string[]> {
+		// Download: the tips carousel's slots (previous, current, next), one move apart.
+		{ "DownloadTipsImage.TipsImageObject[0]", new[] { "position=-500,0,0" } },
+		{ "DownloadTipsImage.TipsImageObject[2]", new[] { "position=500,0,0" } },
+		// Lobby: the options' push toggles call the menu's handlers; the stamp window opens on its first tab; the missions'
+		// lists sit in their panels, with their scroll bars at the top.
+		{ "HeaderMenu.IconOperationOn", new[] { "onChange=OnOperationNoticeTouch" } },
+		{ "HeaderMenu.IconFavorReturnOn", new[] { "onChange=OnFavorReturnNoticeTouch" } },
+		{ "HeaderMenu.IconEventOn", new[] { "onChange=OnEventNoticeTouch" } },
+		{ "HeaderMenu.IconStaminaOn", new[] { "onChange=OnStaminaNoticeTouch" } },
+		{ "HomeStampInput.stampTabToggles[0]", new[] { "value=true" } },
+		{ "MissionList.AchievementTodayScroll", new[] { "parent=AchievementScroll" } },
+		{ "MissionList.AchievementNomalScroll", new[] { "parent=AchievementScroll" } },
+		{ "MissionList.NotAchievementTodayScroll", new[] { "parent=NotAchievementScroll" } },
+		{ "MissionList.NotAchievementNomalScroll", new[] { "parent=NotAchievementScroll" } },
+		{ "MissionList.AchievementTodayScrollBar", new[] { "value=0" } },
+		{ "MissionList.AchievementNomalScrollBar", new[] { "value=0" } },
+		{ "MissionList.NotAchievementTodayScrollBar", new[] { "value=0" } },
+		{ "MissionList.NotAchievementNomalScrollBar", new[] { "value=0" } },
+		// Kitsuneko: the growth's skeleton, inside the hidden animation object, saved with its animation.
+		{ "SceneKitsunekoRankUp.kitsunekoRenderer", new[] { "parent=rankUpAnimation", "AnimationName=neko_evolution_end" } },
 	};
 
 	// The animator controllers' exit transitions (state -> the state it leads to), for the states the code waits on.

@@ -47,7 +47,8 @@ public class BattleTests : IDisposable
 		for (int i = 0; i < 150 && game.SceneName == "SceneSoloBattle"; i++) game.Tap("BattleManager.OnTapSkillButton:1", 15, 1);
 		Wait(game, () => game.SceneName == "SceneSoloBattleResult", 900);
 		// useSkill names the battle the room gave (BattleManager read it where nothing set it).
-		Assert.Contains(server.Lines(), l => l.Contains(" useSkill {") && l.Contains("\"battleGroupId\":\"1\""));
+		string room = System.Text.RegularExpressions.Regex.Match(string.Join("\n", server.Lines()), "\"battle_group_id\":\"(\\d+)\"").Groups[1].Value;
+		Assert.Contains(server.Lines(), l => l.Contains(" useSkill {") && l.Contains("\"battleGroupId\":\"" + room + "\""));
 		Wait(game, () => game.Screen().Contains("moneyLabel: label \"135\""), 600);	// the stage's 100 and its three enemies'
 		Assert.Contains("\"1-1\"", File.ReadAllText(Path.Combine(server.Dir, "state.json")));	// cleared
 	}

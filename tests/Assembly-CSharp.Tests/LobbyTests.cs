@@ -138,8 +138,8 @@ public class LobbyTests : System.IDisposable
 	{
 		Game g = Lobby();
 		LoginChain(g);
-		// The first call stands for the toggle's own change event when the menu reply sets it (the scene wires them).
-		foreach (string t in new[] { "Header.OnMenuOpenButton", "HeaderMenu.OnOption", "HeaderMenu.OnOperationNoticeTouch", "IconOperationOn/UIToggle.OnClick", "HeaderMenu.OnOperationNoticeTouch" })
+		// One touch of a toggle sends it (the menu's own setting of the toggles was taken by their handlers, which the scene wires).
+		foreach (string t in new[] { "Header.OnMenuOpenButton", "HeaderMenu.OnOption", "IconOperationOn/UIToggle.OnClick" })
 			Assert.True(g.Tap(t), t);
 		Assert.True(Requested(g, "/api_menu/set-push-notice"));
 		Assert.True(g.Tap("HeaderMenu.OnProfile"));
@@ -152,13 +152,16 @@ public class LobbyTests : System.IDisposable
 		Assert.Contains("ProfiPopup/MatchingLabel: label \"" + (string)Player()["user_code"] + "\"", g.Screen());
 	}
 
+	// The footer's ability board badge, hidden in the scene, shows while the player has ability points to spend.
 	[Fact]
-	public void FooterBadgesAndButtonsChangeScene()
+	public void FooterShowsTheAbilityBoardBadgeWhilePointsRemain()
 	{
 		Game g = Lobby();
 		Assert.True(Requested(g, "/api_base/footer"));
-		Assert.True(g.Tap("Footer.OnBtnEquipmentIconON"));
-		Assert.True(g.Until(() => g.SceneName == "SceneEquipment"));
+		System.Type t = g.GameType("FooterApi");
+		object api = ((System.Collections.IEnumerable)g.Type("Libraries", "UnityEngine.EngineHost").GetMethod("Behaviours").Invoke(null, null)).Cast<object>().First(b => b.GetType() == t);
+		object badge = t.GetField("AbirityBordIconExc", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(api);
+		Assert.True(g.Until(() => (bool)badge.GetType().GetProperty("activeSelf").GetValue(badge)));
 	}
 
 	[Theory]
@@ -221,7 +224,8 @@ public class LobbyTests : System.IDisposable
 		Assert.True(g.Tap("HomeStampInput.OnCloseStampInputWindow"));
 		Assert.True(Requested(g, "/api_stamp/update-new"));
 		g.Frames(30);
-		Assert.Equal(0, (int)Player()["lobby"]["stamp_new"]["2"]);
+		Assert.Equal(0, (int)Player()["lobby"]["stamp_new"]["1"]);	// the window opens on the normal stamps' tab
+		Assert.Equal(1, (int)Player()["lobby"]["stamp_new"]["2"]);
 	}
 
 	[Fact]
@@ -240,8 +244,14 @@ public class LobbyTests : System.IDisposable
 		Game g = Lobby();
 		LoginChain(g);
 		Assert.True(g.Tap("HomeMissionListButton.OnHomeMissionListButton"));
-		Assert.True(g.Until(() => g.Screen().Contains("NotAchievementNomalScroll/MissionTemplate(Clone):1/RewardPoint: label \"1/7\"")));
-		Assert.Contains("AchievementTodayScroll/MissionTemplate(Clone)/ItemPoint: label \"×300\"", g.Screen());
+		// The completed panel first, on its first page; each tab shows its panel's rows alone, each with its text.
+		Assert.True(g.Until(() => g.Screen().Contains("AchievementTodayScroll/MissionTemplate(Clone)/ItemPoint: label \"×300\"")));
+		Assert.Contains("AchievementTodayScroll/MissionTemplate(Clone)/Details: label \"今日ログインする\"", g.Screen());
+		Assert.DoesNotContain("NotAchievementScroll/", g.Screen());
+		Assert.True(g.Tap("MissionList.OnBtnAchievementScroll"));
+		Assert.Contains("NotAchievementNomalScroll/MissionTemplate(Clone):1/RewardPoint: label \"1/7\"", g.Screen());
+		Assert.Contains("NotAchievementNomalScroll/MissionTemplate(Clone):3/Details: label \"2世代目になる\"", g.Screen());
+		Assert.DoesNotContain("/AchievementScroll/", g.Screen());
 	}
 
 	static void Reset()

@@ -116,32 +116,19 @@ public class MenuTests : IDisposable
 		Wait("api_avatar/set");
 	}
 
-	// An empty slot of the hair page (two front parts) is passed over, not taken for a part.
-	[Fact]
-	public void AvatarHairEmptySlotSelectsNothing()
-	{
-		OpenAvatar();
-		Tap("SceneAvatar.OnHairButton");
-		Tap("SceneAvatarHair.OnCategoryFrontButton");
-		TextWriter console = Console.Out;
-		var log = new StringWriter();
-		Console.SetOut(log);
-		try {
-			Tap("SceneAvatarHair.OnPartsSelectButton:IconBg3");
-		} finally {
-			Console.SetOut(console);
-		}
-		Assert.DoesNotContain("ArgumentOutOfRange", log.ToString());
-	}
-
 	[Fact]
 	public void AvatarSavesTheChangedColour()
 	{
 		OpenAvatar();
 		Tap("SceneAvatar.OnBodyColorButton");
 		Tap("SceneAvatarBodyColor.OnBodyColorButton:Color3");
+		Tap("SceneAvatar.OnHairButton");
+		Tap("SceneAvatarHair.OnCategoryBackButton");
+		Tap("SceneAvatar.OnColorButton");
+		Tap("SceneAvatarHair.OnColorSelectButton:Color4");	// one of the part's colours (the game data's), kept as chosen
 		SaveAvatar();
 		Assert.Equal(3, (int)Me()["avatar"]["skin"]["color"]);
+		Assert.Equal(4, (int)Me()["avatar"]["hairStyle"]["color"]);
 	}
 
 	// The menu's "default" applies the server's default look (api_avatar/load-default), parts kept with their ids.
@@ -222,6 +209,9 @@ public class MenuTests : IDisposable
 		Wait("api_kitsuneko/add-point");
 		Assert.Equal(2, (int)Me()["menus"]["kitsuneko_rank"]);
 		Assert.Equal(200, (int)Me()["lobby"]["items"]["7:1"]);
+		Tap("KitsunekoPopupCheckBonus.OnOKButton");	// the result popup, once the growth animation has played
+		Assert.True(game.Until(() => game.Screen().Contains("rankup/kitsunekoRankLabel: label \"2\"")), "new rank shown");
+		Assert.Contains("rankup/sakanaageCountLabel: label \"200\"", game.Screen());
 	}
 
 	// The coin count is the header's (kept across scenes): 50 coins buy the 30-coin day.

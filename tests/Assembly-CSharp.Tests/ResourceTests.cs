@@ -39,6 +39,12 @@ public class ResourceTests : IDisposable
 	public void FirstDownloadFetchesTheListAndPackAndReloadsTheTablesFromTheCacheASecondFetchesOnlyTheList()
 	{
 		Game game = ToDownload(true);
+		// The tips: each tap moves the images one place, the slot that leaves the row taking the image beyond.
+		foreach ((string tap, string shown) in new[] { ("OnRightButton", "TipsImageObject0: texture img_download_tips_003"),
+			("OnRightButton", "TipsImageObject1: texture img_download_tips_004"), ("OnLeftButton", "TipsImageObject1: texture img_download_tips_001") }) {
+			Assert.True(game.Tap("SceneDownload." + tap));
+			Assert.True(game.Until(() => game.Screen().Contains(shown), 60), shown);
+		}
 		Assert.True(game.Tap("SceneDownload.OnSelectedBasePack", 10));
 		Assert.True(game.Until(() => game.SceneName == "SceneTutorialPrologue", 3000));	// a new account begins the tutorial
 		Assert.Equal(new[] { "/img/android/1_0/download_files.bin", "/img/android/1_0/pack_boot_01.bin" }, Files().Take(2));

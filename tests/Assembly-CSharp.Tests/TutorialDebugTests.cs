@@ -188,7 +188,7 @@ public class TutorialRunTests : System.IDisposable
 	}
 
 	[Fact]
-	public void DebugErrorDialogOpensTheServersErrorAndTutorialPanelsAreCleared()
+	public void DebugScenesOpenTheServersErrorClearTutorialPanelsAndFetchTheFullPack()
 	{
 		var game = new Game("DebugErrorDialog", server.Address, device);
 		Assert.True(game.Tap("SceneDebugErrorDialog.OnSelectedDialog:3002", 120));
@@ -200,5 +200,13 @@ public class TutorialRunTests : System.IDisposable
 		Assert.True(panels.Until(() => server.Requests().Contains("/api_tutorial_panel/clear")));
 		panels.Frames(30);
 		Assert.Contains(12, JsonNode.Parse(File.ReadAllText(state))["users"][0]["cleared_tutorial_panels"].AsArray().Select(n => (int)n));
+
+		var resources = new Game("DebugResourceManager", server.Address, device);
+		resources.GameType("Torteza.AppConfig").GetMethod("SetCustomResourceDomain").Invoke(null, new object[] { "https://" + server.Address + "/img" });
+		Assert.True(resources.Tap("SceneDebugResourceManager.OnSelectedResourceFileList", 120));	// the list first: a pack fetches what it lists
+		Assert.True(resources.Until(() => resources.Screen().Contains("State:Done File List")));
+		Assert.True(resources.Tap("SceneDebugResourceManager.OnSelectedPackFullLoad"));
+		Assert.True(resources.Until(() => resources.Screen().Contains("State:Success Pack File")));
+		Assert.Contains("/img/android/1_0/pack_full_01.bin", server.Requests());
 	}
 }

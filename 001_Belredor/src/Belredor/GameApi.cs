@@ -55,7 +55,7 @@ namespace Belredor
 				{
 					bool isSuccess = false;
 					string resStr = string.Empty;
-					// Only OperationEnd counts as success; any other finished state reports false
+					// Only STATE_SUCCESS counts as success; any other finished state reports false
 					// with an empty string.
 					if (this.api.State == ApiConnect.STATE_SUCCESS)
 					{

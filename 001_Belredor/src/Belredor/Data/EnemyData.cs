@@ -1049,7 +1049,7 @@ namespace Belredor.Data
             int upMax = (int)OmProjectSettings.Attribute.Max;
 
             // Unity's integer Range excludes its upper bound. The result runs from None up to the
-            // value just before Shin, so Shin is never returned.
+            // value just before Max, so Max is never returned.
             int randId = UnityEngine.Random.Range(attrId, upMax);
             return (OmProjectSettings.Attribute)randId;
         }

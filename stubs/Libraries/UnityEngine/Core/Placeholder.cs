@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
@@ -19,6 +20,8 @@ namespace UnityEngine
 		public static Func<string, string> Names;
 		// Set by the start: "Class.field" -> "Outer.field": the same object as that field of a component being filled above.
 		public static Func<string, string> Same;
+		// Set by the start: "Class.field" (a list's entry: "Class.field[i]") -> what the scene saved on that field's object.
+		public static Func<string, string[]> Saved;
 		// Set by the start: the game's classes that only its code adds to objects it builds, which no scene or prefab carries.
 		public static string[] Built = new string[0];
 
@@ -90,6 +93,7 @@ namespace UnityEngine
 						}
 						foreach (string c in list) if (c.TrimStart('!') != "" && Find(c.TrimStart('!')) is Type ct) Add(carrier, ct, chain);
 						f.SetValue(o, carrier);
+						Restore(o, t.Name + "." + f.Name, carrier);
 					} else if (list != null && list.Length == 0) {
 						continue;	// None in the scene: the code makes its own
 					} else if (v != null) {
@@ -108,6 +112,7 @@ namespace UnityEngine
 						f.SetValue(o, r);
 						GameObject held = r as GameObject ?? (r as Component)?.gameObject;
 						foreach (string c in Components?.Invoke(t.Name + "." + f.Name) ?? new string[0]) Add(held, Find(c), chain);
+						Restore(o, key, r);
 					} else if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && !chain.ContainsKey(ft)) {
 						object n = Activator.CreateInstance(ft);
 						Fill(n, go, new Dictionary<Type, Component>(chain) { [ft] = null });
@@ -115,12 +120,12 @@ namespace UnityEngine
 					}
 				}
 			}
-			foreach ((FieldInfo f, Type et, string[] classes) in lists) f.SetValue(o, Positional(o, f.FieldType, et, f.Name, classes, go, chain));
+			foreach ((FieldInfo f, Type et, string[] classes) in lists) f.SetValue(o, Positional(o, f.FieldType, et, f.DeclaringType.Name, f.Name, classes, go, chain));
 		}
 
 		static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
 
-		static object Positional(object o, Type ft, Type et, string field, string[] classes, GameObject go, Dictionary<Type, Component> chain)
+		static object Positional(object o, Type ft, Type et, string owner, string field, string[] classes, GameObject go, Dictionary<Type, Component> chain)
 		{
 			IList l = ft.IsArray ? Array.CreateInstance(et, classes.Length) : (IList)Activator.CreateInstance(ft);
 			for (int i = 0; i < classes.Length; i++) {
@@ -151,16 +156,56 @@ namespace UnityEngine
 				Type ct = nc == null ? null : Find(nc[nc.Length - 1]);
 				Component c = ct != null ? Add(child, ct, chain) : null;
 				object e = et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : c ?? (object)Add(child, et, chain);
+				Restore(o, owner + "." + field + "[" + i + "]", e);
 				if (ft.IsArray) l[i] = e; else l.Add(e);
 			}
 			return l;
 		}
 
+		// A field the outer component declares after the one being filled is filled now, as it will hold the same object.
 		static object Outer(string key, Dictionary<Type, Component> chain)
 		{
 			int dot = key.LastIndexOf('.');
 			Component outer = chain.Values.First(c => c != null && c.GetType().Name == key.Substring(0, dot));
-			return outer.GetType().GetField(key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(outer);
+			FieldInfo f = outer.GetType().GetField(key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (f.GetValue(outer) == null) f.SetValue(outer, Reference(f.FieldType, Names?.Invoke(key) ?? f.Name, outer.gameObject, chain));
+			return f.GetValue(outer);
+		}
+
+		// What the scene saved on a field's object: "parent=field" (it sits below the object of another field of the component
+		// being filled), "position=x,y,z" (its local position), "member=value" (a member of the field's component, or of the
+		// first component on its object that has it; an event list calls the named method of the component being filled).
+		static void Restore(object o, string key, object v)
+		{
+			GameObject held = v as GameObject ?? (v as Component)?.gameObject;
+			foreach (string s in (held == null ? null : Saved?.Invoke(key)) ?? new string[0]) {
+				string name = s.Substring(0, s.IndexOf('=')), value = s.Substring(s.IndexOf('=') + 1);
+				if (name == "parent") {
+					object p = o.GetType().GetField(value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+					held.transform.SetParent((p as GameObject)?.transform ?? ((Component)p).transform, false);
+				} else if (name == "position") {
+					float[] xyz = value.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+					held.transform.localPosition = new Vector3(xyz[0], xyz[1], xyz[2]);
+				} else {
+					object target = v is Component && Member(v.GetType(), name) != null ? v : held.components.First(c => Member(c.GetType(), name) != null);
+					MemberInfo m = Member(target.GetType(), name);
+					Type mt = (m as FieldInfo)?.FieldType ?? ((PropertyInfo)m).PropertyType;
+					object current = m is FieldInfo fi ? fi.GetValue(target) : ((PropertyInfo)m).GetValue(target);
+					if (current is List<EventDelegate> events) events.Add(new EventDelegate((MonoBehaviour)o, value));
+					else if (m is FieldInfo mf) mf.SetValue(target, Convert.ChangeType(value, mt, CultureInfo.InvariantCulture));
+					else ((PropertyInfo)m).SetValue(target, Convert.ChangeType(value, mt, CultureInfo.InvariantCulture));
+				}
+			}
+		}
+
+		static MemberInfo Member(Type t, string name)
+		{
+			for (; t != null; t = t.BaseType) {
+				MemberInfo m = (MemberInfo)t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					?? t.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (m != null) return m;
+			}
+			return null;
 		}
 
 		static object Reference(Type ft, string field, GameObject go, Dictionary<Type, Component> chain)
