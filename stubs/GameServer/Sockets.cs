@@ -657,8 +657,8 @@ namespace GameServer {
 			foreach (Member m in targets) {
 				int damage = Math.Max(1, f.Atk - m.Def);
 				if (first == 0) first = damage;
-				// The tutorial battle cannot be lost: its player keeps 1 HP.
-				m.Hp = Math.Max(type == 0 && m.Human ? 1 : 0, m.Hp - damage);
+				// The tutorial battle cannot be lost: its player and partner keep 1 HP (the partner strikes what the taps leave).
+				m.Hp = Math.Max(type == 0 ? 1 : 0, m.Hp - damage);
 				damageList[m.Pos.ToString()] = new JsonObject { ["damage"] = damage };
 				characterList[m.UserId] = new JsonObject { ["hp"] = m.Hp };
 			}
