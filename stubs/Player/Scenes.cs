@@ -212,19 +212,20 @@ public static class Scenes
 		{ "FooterApi.AbirityBordIconExc", new[] { "!" } },	// the footer's badge, hidden until the server's footer shows it
 	};
 
-	// "Class.field" (a list's entry: "Class.field[i]") -> what the scene saved on that field's object: "parent=field" (it sits
-	// below the object of another field of the same component), "position=x,y,z" (its local position), "member=value" (of its
+	// "Class.field" (a list's entry: "Class.field[i]") -> what the scene saved on that field's object: "parent=field" or
+	// "parent=list[i]" (it sits below the object of another field of the same component), "position=x,y,z" (its local position), "member=value" (of its
 	// component; for an event list, the method of the component being filled that it calls).
 	public static readonly Dictionary<string, string[]> Saved = new Dictionary<string, string[]> {
 		// Download: the tips carousel's slots (previous, current, next), one move apart.
 		{ "DownloadTipsImage.TipsImageObject[0]", new[] { "position=-500,0,0" } },
 		{ "DownloadTipsImage.TipsImageObject[2]", new[] { "position=500,0,0" } },
-		// Lobby: the options' push toggles call the menu's handlers; the stamp window opens on its first tab; the missions'
-		// lists sit in their panels, with their scroll bars at the top.
-		{ "HeaderMenu.IconOperationOn", new[] { "onChange=OnOperationNoticeTouch" } },
-		{ "HeaderMenu.IconFavorReturnOn", new[] { "onChange=OnFavorReturnNoticeTouch" } },
-		{ "HeaderMenu.IconEventOn", new[] { "onChange=OnEventNoticeTouch" } },
-		{ "HeaderMenu.IconStaminaOn", new[] { "onChange=OnStaminaNoticeTouch" } },
+		// Lobby: the options' push toggles sit in the options (on the menu's option page) and call the menu's handlers; the
+		// stamp window opens on its first tab; the missions' lists sit in their panels, with their scroll bars at the top.
+		{ "HeaderMenu.OptionPopup", new[] { "parent=PageList[2]" } },
+		{ "HeaderMenu.IconOperationOn", new[] { "parent=OptionPopup", "onChange=OnOperationNoticeTouch" } },
+		{ "HeaderMenu.IconFavorReturnOn", new[] { "parent=OptionPopup", "onChange=OnFavorReturnNoticeTouch" } },
+		{ "HeaderMenu.IconEventOn", new[] { "parent=OptionPopup", "onChange=OnEventNoticeTouch" } },
+		{ "HeaderMenu.IconStaminaOn", new[] { "parent=OptionPopup", "onChange=OnStaminaNoticeTouch" } },
 		{ "HomeStampInput.stampTabToggles[0]", new[] { "value=true" } },
 		{ "MissionList.AchievementTodayScroll", new[] { "parent=AchievementScroll" } },
 		{ "MissionList.AchievementNomalScroll", new[] { "parent=AchievementScroll" } },

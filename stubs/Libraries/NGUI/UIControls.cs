@@ -105,10 +105,18 @@ public class UIToggle : MonoBehaviour
 	public int group;
 	public UIWidget activeSprite;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	bool mValue;
+	bool mValue, mStarted;
 
 	protected void OnEnable() { if (!all.Contains(this)) all.Add(this); }
 	protected void OnDisable() { all.Remove(this); }
+
+	// A toggle set before it starts keeps the value silently and announces it once when it starts (onChange).
+	protected void Start()
+	{
+		mStarted = true;
+		mValue = !mValue;
+		value = !mValue;
+	}
 
 	// Turning one toggle of a group on turns the others of that group off.
 	public bool value {
@@ -116,6 +124,7 @@ public class UIToggle : MonoBehaviour
 		set {
 			if (mValue == value) return;
 			mValue = value;
+			if (!mStarted) return;
 			if (value && group != 0) {
 				foreach (UIToggle t in all.ToArray()) {
 					if (t != this && t != null && t.group == group) t.value = false;

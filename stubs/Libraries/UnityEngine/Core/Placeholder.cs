@@ -70,6 +70,7 @@ namespace UnityEngine
 		static void Fill(object o, GameObject go, Dictionary<Type, Component> chain)
 		{
 			var lists = new List<(FieldInfo f, Type et, string[] classes)>();	// filled last, so that "@field" finds its object
+			var saved = new List<(string key, object v)>();	// restored after the lists, so that "parent=list[i]" finds its object
 			for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(Fields)) {
 					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
@@ -93,7 +94,7 @@ namespace UnityEngine
 						}
 						foreach (string c in list) if (c.TrimStart('!') != "" && Find(c.TrimStart('!')) is Type ct) Add(carrier, ct, chain);
 						f.SetValue(o, carrier);
-						Restore(o, t.Name + "." + f.Name, carrier);
+						saved.Add((t.Name + "." + f.Name, carrier));
 					} else if (list != null && list.Length == 0) {
 						continue;	// None in the scene: the code makes its own
 					} else if (v != null) {
@@ -112,7 +113,7 @@ namespace UnityEngine
 						f.SetValue(o, r);
 						GameObject held = r as GameObject ?? (r as Component)?.gameObject;
 						foreach (string c in Components?.Invoke(t.Name + "." + f.Name) ?? new string[0]) Add(held, Find(c), chain);
-						Restore(o, key, r);
+						saved.Add((key, r));
 					} else if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && !chain.ContainsKey(ft)) {
 						object n = Activator.CreateInstance(ft);
 						Fill(n, go, new Dictionary<Type, Component>(chain) { [ft] = null });
@@ -121,6 +122,7 @@ namespace UnityEngine
 				}
 			}
 			foreach ((FieldInfo f, Type et, string[] classes) in lists) f.SetValue(o, Positional(o, f.FieldType, et, f.DeclaringType.Name, f.Name, classes, go, chain));
+			foreach ((string key, object v) in saved) Restore(o, key, v);
 		}
 
 		static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
@@ -172,16 +174,18 @@ namespace UnityEngine
 			return f.GetValue(outer);
 		}
 
-		// What the scene saved on a field's object: "parent=field" (it sits below the object of another field of the component
-		// being filled), "position=x,y,z" (its local position), "member=value" (a member of the field's component, or of the
-		// first component on its object that has it; an event list calls the named method of the component being filled).
+		// What the scene saved on a field's object: "parent=field" or "parent=list[i]" (it sits below the object of another
+		// field of the component being filled), "position=x,y,z" (its local position), "member=value" (a property of the field's component, or of the
+		// first component on its object that has it; an event list field calls the named method of the component being filled).
 		static void Restore(object o, string key, object v)
 		{
 			GameObject held = v as GameObject ?? (v as Component)?.gameObject;
 			foreach (string s in (held == null ? null : Saved?.Invoke(key)) ?? new string[0]) {
 				string name = s.Substring(0, s.IndexOf('=')), value = s.Substring(s.IndexOf('=') + 1);
 				if (name == "parent") {
-					object p = o.GetType().GetField(value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+					string[] at = value.TrimEnd(']').Split('[');
+					object p = o.GetType().GetField(at[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+					if (at.Length > 1) p = ((IList)p)[int.Parse(at[1])];
 					held.transform.SetParent((p as GameObject)?.transform ?? ((Component)p).transform, false);
 				} else if (name == "position") {
 					float[] xyz = value.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
@@ -189,11 +193,8 @@ namespace UnityEngine
 				} else {
 					object target = v is Component && Member(v.GetType(), name) != null ? v : held.components.First(c => Member(c.GetType(), name) != null);
 					MemberInfo m = Member(target.GetType(), name);
-					Type mt = (m as FieldInfo)?.FieldType ?? ((PropertyInfo)m).PropertyType;
-					object current = m is FieldInfo fi ? fi.GetValue(target) : ((PropertyInfo)m).GetValue(target);
-					if (current is List<EventDelegate> events) events.Add(new EventDelegate((MonoBehaviour)o, value));
-					else if (m is FieldInfo mf) mf.SetValue(target, Convert.ChangeType(value, mt, CultureInfo.InvariantCulture));
-					else ((PropertyInfo)m).SetValue(target, Convert.ChangeType(value, mt, CultureInfo.InvariantCulture));
+					if (m is FieldInfo fi && fi.GetValue(target) is List<EventDelegate> events) events.Add(new EventDelegate((MonoBehaviour)o, value));
+					else ((PropertyInfo)m).SetValue(target, Convert.ChangeType(value, ((PropertyInfo)m).PropertyType, CultureInfo.InvariantCulture));
 				}
 			}
 		}
