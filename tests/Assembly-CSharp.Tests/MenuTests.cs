@@ -212,6 +212,8 @@ public class MenuTests : IDisposable
 		Tap("KitsunekoPopupCheckBonus.OnOKButton");	// the result popup, once the growth animation has played
 		Assert.True(game.Until(() => game.Screen().Contains("rankup/kitsunekoRankLabel: label \"2\"")), "new rank shown");
 		Assert.Contains("rankup/sakanaageCountLabel: label \"200\"", game.Screen());
+		Assert.Contains("rankup/vipEffectDetail: label \"ご縁ゲージの下がりにくさ1.2倍\\n", game.Screen());	// the rank's effects as words
+		Assert.DoesNotContain("[Warning] None Word", game.Screen());
 	}
 
 	// The coin count is the header's (kept across scenes): 50 coins buy the 30-coin day.
