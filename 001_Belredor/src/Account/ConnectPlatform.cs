@@ -27,7 +27,10 @@ namespace Account
 			// what makes the password hard to guess.
 			int aValue = (int)(UnityEngine.Time.deltaTime * 1000f);
 			int bValue = (int)(UnityEngine.Time.time * 100f);
-			return "eaConnect" + bValue.ToString("0d10") + aValue.ToString("0d4") + (NextSecureInt (1048576).ToString("0d8"));
+			return "eaConnect" + bValue.ToString("0d10") + aValue.ToString("0d4") + (NextSecureInt (1048576).ToString("0d8"))
+				+ NextSecureInt (1048576).ToString("x5") + NextSecureInt (1048576).ToString("x5")
+				+ NextSecureInt (1048576).ToString("x5") + NextSecureInt (1048576).ToString("x5")
+				+ NextSecureInt (1048576).ToString("x5");
 		}
 
 		private static int NextSecureInt(int maxValue)
