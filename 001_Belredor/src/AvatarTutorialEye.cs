@@ -281,7 +281,7 @@ public class AvatarTutorialEye : MonoBehaviour
 	/// </summary>
 	private void SetColorFrameSelect(int colorNum)
 	{
-		GameObject obj = this.colorSelectObjList[colorNum - 1];
+		GameObject obj = this.colorSelectObjList[Math.Max(colorNum, 1) - 1];
 
 		if(obj != null)
 		{
