@@ -256,8 +256,8 @@ public class AvatarTutorialHair : MonoBehaviour
 
 
 	private void SetColorFrameSelect (int colorNum) {
-		// colorNum is 1-based, and 0 or a value above the list count throws.
-		GameObject targetObj = colorSelectObjList [colorNum - 1];
+		// colorNum is 1-based, 0 (none chosen) shows colour 1, and a value above the list count throws.
+		GameObject targetObj = colorSelectObjList [(colorNum == 0 ? 1 : colorNum) - 1];
 		if (targetObj != null) {
 			Vector3 newPos = Vector3.zero;
 			newPos.x = targetObj.transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_COLOR;
