@@ -236,7 +236,7 @@ public class AvatarTutorialMouth : MonoBehaviour
         page = 0;
 
         //リストのページ数計算
-        maxPage = mouthList.Count / mouthPartsList.Count;
+        maxPage = (mouthList.Count - 1) / mouthPartsList.Count;
 
         //リストのページ数が1以上の時だけ矢印ボタンをアクティブ
         if (maxPage > 0)
