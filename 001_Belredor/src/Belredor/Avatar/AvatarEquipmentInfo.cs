@@ -518,6 +518,8 @@ namespace Belredor.Avatar
 					spineFileLoader.Dispose(true);
 					spineFileLoader = null;
 				}
+				isDoneSpineImage = false;
+				isErrorSpineImage = false;
 			}
 
 			//*********************************************
@@ -755,9 +757,10 @@ namespace Belredor.Avatar
 
 		public AvatarEquipmentInfo Clone()
 		{
-			// The clone's playerSex and cacheInfoDic stay at their defaults. Only the parts are
+			// The clone's cacheInfoDic stays at its default. Only the sex and the parts are
 			// copied.
 			AvatarEquipmentInfo info = new AvatarEquipmentInfo();
+			info.playerSex = this.playerSex;
 
 			foreach( Category key in partsInfoTable.Keys )
 			{
