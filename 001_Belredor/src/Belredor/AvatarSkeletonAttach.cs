@@ -72,6 +72,7 @@ namespace Belredor
 				attachAvatarInfo.LoadSpineImageAsync();
 				state = State.LoadImages;
 				isDone = false;
+				isError = false;
 			}
 
 			//-------------------------------------------------------------------------
