@@ -22,26 +22,31 @@ public class BattleDamageViewController : MonoBehaviour
 					int								startValue		= 0;
 	[SerializeField] private float					movePosY		= 150;
 					int								startScaleType	= SCALE_TYPE_DEFAULT;
+					Vector3							startPos		= Vector3.zero;
 
 	/// <summary>
-	/// A one-shot request is replayed first; if it was the only pending request, the else branch
-	/// then deactivates the object while its coroutine is running, and Unity stops coroutines on
-	/// inactive objects.
+	/// A one-shot request is replayed first; if it was the only pending request, the object is
+	/// left active so that its coroutine keeps running.
 	/// </summary>
 	private void Start()
 	{
 		isStarted = true;
+		if(damageNumber != null)
+		{
+			startPos = damageNumber.transform.localPosition;
+		}
+		bool isPendingPlay = isPlaying;
 		if(isPlayingOneShot == true)
 		{
 			isPlayingOneShot = false;
 			PlayOneShot(startValue, startScaleType);
 		}
-		if(isPlaying == true)
+		if(isPendingPlay == true)
 		{
 			isPlaying = false;
 			Play(startValue, startScaleType);
 		}
-		else
+		else if(isPlaying == false)
 		{
 			this.gameObject.SetActive(false);
 		}
@@ -96,9 +101,9 @@ public class BattleDamageViewController : MonoBehaviour
 	{
 		isPlaying = true;
 	
-		Vector3 pos					= damageNumber.transform.localPosition;
-		// The horizontal offset is an integer drawn from -50 to 49, and it builds up if the same
-		// number is played more than once.
+		Vector3 pos					= startPos;
+		// The horizontal offset is an integer drawn from -50 to 49, measured from the starting
+		// position of the number.
 		pos.x						+= Random.Range(-50, 50);
 		damageNumber.transform.localPosition = pos;
 	
