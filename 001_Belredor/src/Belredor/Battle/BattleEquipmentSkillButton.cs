@@ -104,9 +104,11 @@ namespace Belredor.Battle
 			//再発動コマンド情報が無いのは理由があるから弾く
 			if (canUsedSkill == false) {
 				this.iconTexture.color = DISABLE_COLOR;			//無効色に染める
-				// Unlike the branch below, this path does not check for a null collider, so it
-				// throws if Start has not yet found one.
-				buttonColider.enabled = false;					//反応は無効
+				// Like the branch below, this path checks for a null collider, so it
+				// skips the collider if Start has not yet found one.
+				if (buttonColider != null) {
+					buttonColider.enabled = false;				//反応は無効
+				}
 				return;
 			}
 			// Without a collider neither colour nor collider changes, and the icon keeps whatever
