@@ -299,8 +299,8 @@ namespace Belredor.Battle
 				}
 				if (spGaugeBar != null)
 				{
-					// The gauge value runs from 0 to 100, so 50 gives a fill of 0.5.
-					spGaugeBar.fillAmount								 = spGauge / 100.0f;
+					// The gauge value runs from 0 to 100 and maps onto the visible range, so 50 gives a fill of 0.6.
+					spGaugeBar.fillAmount								 = SP_GAUGE_UI_START_VALUE + (spGauge / 100.0f) * SP_GAUGE_UI_LENGTH_VALUE;
 				}
 
 				switch (spGaugeState)
