@@ -42,10 +42,13 @@ namespace Belredor.Battle
         {
             if (isUpdateData)
             {
-                UpdatePlayerSprite();
-                // Cleared even when the sprite is not initialized yet, so that load is tried only
-                // once.
-                isUpdateData = false;
+                // Cleared only once the sprite is initialized (or there is none), so that load is
+                // tried again until then.
+                if (sprite == null || sprite.IsDoneInitialize())
+                {
+                    UpdatePlayerSprite();
+                    isUpdateData = false;
+                }
             }
         }
 
