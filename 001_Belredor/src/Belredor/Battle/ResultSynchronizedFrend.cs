@@ -86,7 +86,7 @@ namespace Belredor.Battle
     {
       resultData = _resultData;
 
-      BattleResultData.SynchroResult synchroResult = resultData.GetMyselfProposeTargetResult();
+      BattleResultData.SynchroResult synchroResult = resultData.GetMyselfFrendTargetResult();
 
 
       // The fetch starts only while neither avatar exists, so repeat calls send no duplicate

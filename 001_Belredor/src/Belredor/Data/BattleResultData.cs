@@ -667,14 +667,14 @@ namespace Belredor.Data
         }
         /// <summary>
         /// This picks the highest same-gender pair that includes the player and has a value of at
-        /// least 100. It reads and writes the propose cache, so an existing propose result is
+        /// least 100. It reads and writes the friend cache, so an existing friend result is
         /// returned here unchanged.
         /// </summary>
         public SynchroResult GetMyselfFrendTargetResult()
         {
-            if (myselfProposeResult != null)
+            if (myselfFrendResult != null)
             {
-                return myselfProposeResult;
+                return myselfFrendResult;
             }
             SynchroResult maxResult = null;
 
@@ -721,9 +721,9 @@ namespace Belredor.Data
                     }
                 }
                 // The cache is overwritten even when nothing matched, which can set it to null.
-                myselfProposeResult = maxResult;
+                myselfFrendResult = maxResult;
             }
-            return myselfProposeResult;
+            return myselfFrendResult;
         }
 
         public int getFriendBonus() {
