@@ -383,7 +383,7 @@ namespace Belredor.Data
         {
             get
             {
-                return AesEncryptor.DecryptInt(_aesAttackSpeed);
+                return AesEncryptor.DecryptFloat(_aesAttackSpeed);
             }
             set
             {
