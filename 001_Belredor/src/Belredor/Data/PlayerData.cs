@@ -768,7 +768,9 @@ namespace Belredor.Data
       clone.skillInfo = skillInfo.Clone();
 
       // 複製した方がよさそう.
-      clone.avatarInfo = this.avatarInfo.Clone();
+      if (this.avatarInfo != null) {
+        clone.avatarInfo = this.avatarInfo.Clone();
+      }
 
       // Stamp data is copied only when present. Otherwise the clone keeps the empty instance
       // created by its constructor.
