@@ -107,7 +107,7 @@ namespace Belredor
 			removeList.Clear();
 
 			// 処理
-			foreach (var p in processList)
+			foreach (var p in processList.ToArray())
 			{
 				bool isCompleted = p.Execute();
 				if (isCompleted)
