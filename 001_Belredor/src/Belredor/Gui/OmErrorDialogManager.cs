@@ -760,8 +760,14 @@ namespace Belredor.Gui
                     CloseApiConnect();
                 }
 
-                dialogCenterTable.Clear();
-                dialogSizeTable.Clear();
+                foreach (var key in new List<GameObject>(dialogSizeTable.Keys))
+                {
+                    if (key.transform.IsChildOf(currentDialog.transform))
+                    {
+                        dialogSizeTable.Remove(key);
+                        dialogCenterTable.Remove(key);
+                    }
+                }
                 Destroy(currentDialog.gameObject);
                 currentDialog = null;
                 // Clearing the parameters here means closed actions must run before this method is

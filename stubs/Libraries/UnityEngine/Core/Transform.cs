@@ -66,6 +66,7 @@ namespace UnityEngine
 		}
 
 		public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
+		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
 		// Direct child by name, or a path "a/b/c" through direct children; inactive children count.
 		// Below a placeholder a missing child is a blank placeholder of that name.
