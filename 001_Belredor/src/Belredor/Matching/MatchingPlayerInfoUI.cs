@@ -34,6 +34,15 @@ namespace Belredor.Matching
                     waitSprite.gameObject.SetActive(true);
                 }
 
+                nameLabel.text = string.Empty;
+                generationLabel.text = string.Empty;
+                genderLabel.text = string.Empty;
+
+                if (leaderMarkSprite != null)
+                {
+                    leaderMarkSprite.gameObject.SetActive(false);
+                }
+
                 return;
             }
 
