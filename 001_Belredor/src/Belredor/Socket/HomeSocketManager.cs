@@ -100,7 +100,7 @@ namespace Belredor.Socket
         }
 
         /// <summary>
-        /// Coordinates are sent as text formatted with float.ToString, which uses the current
+        /// Coordinates are sent as text formatted with float.ToString in the invariant
         /// culture.
         /// </summary>
         public static void SendMovePosition(Vector3 pos)
@@ -108,8 +108,8 @@ namespace Belredor.Socket
             if (instance != null && instance.socketHomeState == SocketHomeState.Connecting)
             {
                 Dictionary<string, string> data = new Dictionary<string, string>();
-                data.Add("worldX", pos.x.ToString());
-                data.Add("worldY", pos.y.ToString());
+                data.Add("worldX", pos.x.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                data.Add("worldY", pos.y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 socketHome.Emit("moveCharacter", data);
             }
         }
