@@ -539,7 +539,7 @@ namespace Belredor.UnitySpine {
 			Dictionary<int,int> damageDic = GetDamageAll(actionInfo);
 			Dictionary<int,SpinePlayerSprite> playerDic = GetTargetPlayerSprites(actionInfo);
 
-			if (playerDic != null ) {
+			if (damageDic != null && playerDic != null ) {
 				foreach( KeyValuePair<int, SpinePlayerSprite> pair in playerDic ) {
 					SpinePlayerSprite sprite = pair.Value;
 					// Skips positions at or past the dictionary's entry count, so it assumes keys
@@ -1007,7 +1007,7 @@ namespace Belredor.UnitySpine {
 							"oncompletetarget", gameObj
 					));
 			} else {
-				EndAction();
+				OnCompleteiTween();
 			}
 		}
 		
