@@ -140,6 +140,7 @@ namespace  Belredor.UnitySpine {
 				if (action.isInterruptAction == true) {
 					executeIndex = -1;
 					comboInputCount = 0;
+					isInterrupted = true;
 					if (CallbackInterruptAction != null ) {
 						isCanceled = false;
 
