@@ -282,7 +282,7 @@ namespace Belredor.UnitySpine
                 if (ResourceManager.IsUsedCacheAssetBundle() == true)
                 {
                     //キャッシュアセットの場合は破棄処理を行う
-                    foreach (Material mat in meshRenderer.materials)
+                    foreach (Material mat in meshRenderer.sharedMaterials)
                     {
                         mat.mainTexture = null;
                     }
@@ -1164,12 +1164,12 @@ namespace Belredor.UnitySpine
                                 if (!String.IsNullOrEmpty(rectName))
                                 {
                                     Rect rect = new Rect(pos, size);
-                                    rectKeys.Add(rectName);
-                                    rectTable.Add(rectName, rect);
+                                    if (!rectTable.ContainsKey(rectName)) { rectKeys.Add(rectName); }
+                                    rectTable[rectName] = rect;
 
                                     if (!String.IsNullOrEmpty(imgName))
                                     {
-                                        matTable.Add(rectName, imgName);
+                                        matTable[rectName] = imgName;
                                     }
                                     isStartRectLine = false;
                                 }
@@ -1185,15 +1185,14 @@ namespace Belredor.UnitySpine
                                 if (!String.IsNullOrEmpty(rectName))
                                 {
                                     Rect rect = new Rect(pos, size);
-                                    rectKeys.Add(rectName);
-                                    // Dictionary.Add throws on a duplicate region name, so two
-                                    // regions sharing a name anywhere in the atlas abort the whole
-                                    // load.
-                                    rectTable.Add(rectName, rect);
+                                    if (!rectTable.ContainsKey(rectName)) { rectKeys.Add(rectName); }
+                                    // A repeated region name, as with indexed sequence frames,
+                                    // overwrites the earlier entry in the tables and is listed once.
+                                    rectTable[rectName] = rect;
 
                                     if (!String.IsNullOrEmpty(imgName))
                                     {
-                                        matTable.Add(rectName, imgName);
+                                        matTable[rectName] = imgName;
                                     }
                                 }
                             }
@@ -1226,12 +1225,12 @@ namespace Belredor.UnitySpine
                     if (!String.IsNullOrEmpty(rectName))
                     {
                         Rect rect = new Rect(pos, size);
-                        rectKeys.Add(rectName);
-                        rectTable.Add(rectName, rect);
+                        if (!rectTable.ContainsKey(rectName)) { rectKeys.Add(rectName); }
+                        rectTable[rectName] = rect;
 
                         if (!String.IsNullOrEmpty(imgName))
                         {
-                            matTable.Add(rectName, imgName);
+                            matTable[rectName] = imgName;
                         }
                     }
                 }
