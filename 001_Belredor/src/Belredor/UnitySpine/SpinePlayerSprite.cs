@@ -230,7 +230,7 @@ namespace Belredor.UnitySpine
 			// loading the avatar.
 			if (isCloneObject == false)
 			{
-				if ((isCloneTexture == true) || (playerData.avatarInfo != null))
+				if ((playerData != null) && ((isCloneTexture == true) || (playerData.avatarInfo != null)))
 				{
 					this.CreateAvatarWorkTexture();
 				}
@@ -762,8 +762,8 @@ namespace Belredor.UnitySpine
 					foreach (KeyValuePair<Material, byte[]> pair in cloneTexBytesList)
 					{
 						Texture2D cloneTex = cloneBaseTexList[pair.Key.name];
-						byte[] rawData = cloneTex.GetRawTextureData();
-						ChangeAvatarTextureRGBA16(pair.Key, rawData);
+						byte[] rawData = (cloneTex != null) ? cloneTex.GetRawTextureData() : null;
+						if (rawData != null) { ChangeAvatarTextureRGBA16(pair.Key, rawData); }
 						newTextureList.Add(pair.Key, rawData);
 					}
 					cloneTexBytesList = newTextureList;
