@@ -30,6 +30,7 @@ public class ButtonTouchMove : MonoBehaviour {
 	// Use this for initialization
 	private void Start(){
 
+		StartPosition = base.gameObject.transform.localPosition;
 		GameObject parentCameraObject = GameObject.Find ( ParentCameraName );
 		if( parentCameraObject )
 		{
