@@ -36,7 +36,7 @@ public class DownloadTipsDot : MonoBehaviour
 			for (int i = 0; i < DotList.Count; i++) {
 				// Dots are found by name, so each must be named "DotOff[i]" for its index.
 				GameObject obj = GameObject.Find ("DotOff[" + i.ToString () + "]");
-				obj.transform.position = new Vector3 (obj.transform.position.x + (tipsBitStartX + i * tipsBitRange) * omNGUIRootFront.transform.localScale.x,
+				obj.transform.position = new Vector3 (obj.transform.position.x + (tipsBitStartX + i * tipsBitRange) * rootScale,
 					obj.transform.position.y,
 					obj.transform.position.z);
 			}
