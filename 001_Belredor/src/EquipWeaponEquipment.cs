@@ -740,9 +740,13 @@ public class EquipWeaponEquipment : MonoBehaviour {
 				}
 				else
 				{
-					// If no cosmetic is set for the category, the main item is shown instead. This
-					// expects a main item to exist for head, tops and bottoms.
+					// If no cosmetic is set for the category, the main item is shown instead. A
+					// category with neither a cosmetic nor a main item is skipped.
 					lData = equipedMainEquipmentList.Find(x => x.equipmentType == i + 1);
+					if (lData == null)
+					{
+						continue;
+					}
 					if (lData.level >= lData.maxLevel)
 					{
 						lookWeaponLevelLabel[lData.equipmentType - 2].text = Torteza.Localize.GetWord("weapon_equipment_level_max");
