@@ -53,6 +53,7 @@ public class EquipWeaponSortPopup : MonoBehaviour {
         foreach (var d in _filter) {
             filter.Add(d);
         }
+        decideButton.isEnabled = filter.Count > 0;
 
         // UI更新
         UpdateSortIcon();
