@@ -106,6 +106,11 @@ public class EventLoginBonus : MonoBehaviour
             if (loginSheetInfo.currentSheet[i].isHighlite == 1)
             {
                 adjust++;
+                // Highlights after the first have no icon to load, so they count as loaded here.
+                if (adjust > 1)
+                {
+                    loadedCount++;
+                }
                 continue;
             }
 
@@ -268,6 +273,11 @@ public class EventLoginBonus : MonoBehaviour
             if (nextSheet[i].isHighlite == 1)
             {
                 hilighteCount++;
+                // Highlights after the first have no icon to load, so they count as loaded here.
+                if (hilighteCount > 1)
+                {
+                    loadedCount_next++;
+                }
                 continue;
             }
             loginBonusCountLabel[i - hilighteCount].text = string.Format(Localize.GetWord("login_bonus_item_count"), nextSheet[i].count);
@@ -351,6 +361,9 @@ public class EventLoginBonus : MonoBehaviour
         EventLoginBonus eventSheet = nextSheet.GetComponent<EventLoginBonus>();
         if (eventSheet != null)
         {
+            // Private fields are not copied by Instantiate, so the copy is given them here.
+            eventSheet.loginBonusMain = loginBonusMain;
+            eventSheet.loginSheetInfo = loginSheetInfo;
             // Reads nextSheet2.Count without a null check, so nextSheet2 must be non-null whenever
             // nextSheet1 has entries.
             eventSheet.NextSheetMaking(loginBonus.day, loginSheetInfo.nextSheet1, loginSheetInfo.nextSheet2.Count > 0);
