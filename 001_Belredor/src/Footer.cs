@@ -105,9 +105,9 @@ public class Footer : MonoBehaviour
                     // before this runs again for the same objects.
                     FooterSizeTable.Add(obj, colSize);
                     FooterCenterTable.Add(obj, colCenter);
-                    // Destroy takes effect at end of frame, so the new collider is added later in
+                    // The old collider is removed at once, so the new collider can be added later in
                     // LateUpdate.
-                    Destroy(col);
+                    DestroyImmediate(col);
                 }
             }
             else if (parent.layer == CAMERA_LAYER_2DUI)
@@ -122,7 +122,7 @@ public class Footer : MonoBehaviour
                     var colCenter = new Vector2(col.center.x, col.center.y);
                     FooterSizeTable2D.Add(obj, colSize);
                     FooterCenterTable2D.Add(obj, colCenter);
-                    Destroy(col);
+                    DestroyImmediate(col);
                 }
             }
         }
@@ -300,8 +300,8 @@ public class Footer : MonoBehaviour
             ButtonColorReset();
         }
 
-        // Conversion runs in Update and re-adding in LateUpdate, after the old colliders' removal
-        // has been queued.
+        // Conversion runs in Update and re-adding in LateUpdate, after the old colliders have been
+        // removed.
         ColliderConvert();        
     }
 
