@@ -56,6 +56,7 @@ public class GashaDrawAnimationOrbController : MonoBehaviour
 		((Component)orbFlash).gameObject.SetActive(true);
 		orbFlash.state.End += endDel;
 		AnimationState.EventDelegate eventDel = GameManager.OnSpineEventSound;
+		orbFlash.state.Event -= eventDel;
 		orbFlash.state.Event += eventDel;
 	}
 
@@ -75,6 +76,7 @@ public class GashaDrawAnimationOrbController : MonoBehaviour
 		((Component)orbFlash).gameObject.SetActive(true);
 		orbFlash.state.End += endDel;
 		AnimationState.EventDelegate eventDel = GameManager.OnSpineEventSound;
+		orbFlash.state.Event -= eventDel;
 		orbFlash.state.Event += eventDel;
 	}
 }
