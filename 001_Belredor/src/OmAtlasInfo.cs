@@ -20,6 +20,7 @@ public class OmAtlasInfo : MonoBehaviour {
 				string path				= texturePath.ToLower();
 
 				newMaterial.mainTexture	= ResourceManager.LoadLocalFullPath(path) as Texture2D;
+				atlas.spriteMaterial	= newMaterial;
 				#if UNITY_EDITOR
 				if(null == newMaterial.mainTexture)
 				{
