@@ -193,22 +193,16 @@ public class OmModalDialog : MonoBehaviour
     private void Start()
     {
         // Default sprite names are saved here so ResetButtons can restore them; it pairs them with
-        // buttonYesList by index, so a null slot shifts the pairs.
+        // buttonYesList by index, so a null slot keeps a null entry.
         btnYesDefNames.Clear();
         foreach (UISprite icon in buttonYesList)
         {
-            if (icon != null)
-            {
-                btnYesDefNames.Add(icon.spriteName);
-            }
+            btnYesDefNames.Add(icon != null ? icon.spriteName : null);
         }
         btnNoDefNames.Clear();
         foreach (UISprite icon in buttonNoList)
         {
-            if (icon != null)
-            {
-                btnNoDefNames.Add(icon.spriteName);
-            }
+            btnNoDefNames.Add(icon != null ? icon.spriteName : null);
         }
 
         /// 初回起動時はAnimatorが描画前に呼ばれるのでStart()で再生.
