@@ -218,11 +218,11 @@ public class OmSystemDialog : MonoBehaviour
 	/// </summary>
 	public void CloseNow()
 	{
-		// Jumps to the End animation without setting state, so Update reaches End only once
-		// IsClosed sees the End hash.
+		// Jumps to the End animation and sets state to End straight away.
 		if (this.animator != null)
 		{
 			this.animator.Play("End");
+			this.state = State.End;
 		}
 	}
 
