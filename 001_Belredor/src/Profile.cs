@@ -233,11 +233,11 @@ public class Profile : MonoBehaviour
 						// indexer, not TryGetValueJ.
 						IDictionary skill = character[ "skill" ] as IDictionary;
 						
-						if( skill.Contains( "person_skill" ) )
+						if( skill != null && skill.Contains( "person_skill" ) )
 						{
 							IDictionary personSkill = skill[ "person_skill" ] as IDictionary;
 							
-							if( personSkill.Contains( "equipment_skill" ) )
+							if( personSkill != null && personSkill.Contains( "equipment_skill" ) )
 							{
 								IDictionary equipmentSkill = personSkill[ "equipment_skill" ] as IDictionary;
 								
