@@ -435,8 +435,9 @@ public class ProposeProduction : MonoBehaviour {
 			// hash.
 			int animHash = Animator.StringToHash("HoneymoonEnd");
 			if(stateInfo.shortNameHash == animHash) {
-				return true;
+				return false;
 			}
+			return true;
 		}
 		return false;
 	}

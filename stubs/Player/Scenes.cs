@@ -235,6 +235,8 @@ public static class Scenes
 		{ "MissionList.AchievementNomalScrollBar", new[] { "value=0" } },
 		{ "MissionList.NotAchievementTodayScrollBar", new[] { "value=0" } },
 		{ "MissionList.NotAchievementNomalScrollBar", new[] { "value=0" } },
+		// Propose tutorial: its production is the tutorial's, which ends with the success production.
+		{ "SceneProposeTutorial.productionCtrl", new[] { "isTutorial=true" } },
 		// Kitsuneko: the growth's skeleton, inside the hidden animation object, saved with its animation.
 		{ "SceneKitsunekoRankUp.kitsunekoRenderer", new[] { "parent=rankUpAnimation", "AnimationName=neko_evolution_end" } },
 	};

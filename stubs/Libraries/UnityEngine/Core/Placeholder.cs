@@ -175,7 +175,7 @@ namespace UnityEngine
 		}
 
 		// What the scene saved on a field's object: "parent=field" or "parent=list[i]" (it sits below the object of another
-		// field of the component being filled), "position=x,y,z" (its local position), "member=value" (a property of the field's component, or of the
+		// field of the component being filled), "position=x,y,z" (its local position), "member=value" (a property or field of the field's component, or of the
 		// first component on its object that has it; an event list field calls the named method of the component being filled).
 		static void Restore(object o, string key, object v)
 		{
@@ -194,6 +194,7 @@ namespace UnityEngine
 					object target = v is Component && Member(v.GetType(), name) != null ? v : held.components.First(c => Member(c.GetType(), name) != null);
 					MemberInfo m = Member(target.GetType(), name);
 					if (m is FieldInfo fi && fi.GetValue(target) is List<EventDelegate> events) events.Add(new EventDelegate((MonoBehaviour)o, value));
+					else if (m is FieldInfo sf) sf.SetValue(target, Convert.ChangeType(value, sf.FieldType, CultureInfo.InvariantCulture));
 					else ((PropertyInfo)m).SetValue(target, Convert.ChangeType(value, ((PropertyInfo)m).PropertyType, CultureInfo.InvariantCulture));
 				}
 			}
