@@ -371,6 +371,10 @@ public class SceneAbilityBord : NativeBaseScene
 	private IEnumerator UpDateAbilityBord()
 	{
 		yield return StartCoroutine(ConnectUpDateAbilityBord());
+		if (m_ApiConnect == null || m_ApiConnect.State != 3)
+		{
+			yield break;
+		}
 		
 		m_SkeletonAnimation.gameObject.SetActive(true);
 		m_SkeletonAnimationMask.SetActive(true);
