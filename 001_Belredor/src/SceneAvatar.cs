@@ -992,7 +992,11 @@ public class SceneAvatar : NativeBaseScene {
 			AvatarEquipmentInfo avatarInfo = playerSprite.GetPlayerData().avatarInfo;
 			AvatarEquipmentInfo.PartsInfo nowInfo = avatarInfo.GetCategoryParts(partsCategory);
 
-			// The decoration overload does not set isNoneSave, unlike the other overload.
+			// Like the other overload, only a different manage id marks the look unsaved.
+			if (nowInfo == null || !manageId.Equals(nowInfo.GetManageId())) {
+				isNoneSave = true;
+			}
+
 			avatarInfo.RemoveCategoryParts(partsCategory);
 			avatarInfo.AddCategoryParts(partsCategory, manageId, colorNumber, 0);
 
