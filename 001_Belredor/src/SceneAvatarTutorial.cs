@@ -298,8 +298,13 @@ public class SceneAvatarTutorial : NativeBaseScene
 		
 		yield return StartCoroutine(SaveAvatarData());
 
+		if (connect == null || connect.State != 3) {
+			isFinished = false;
+			yield break;
+		}
+
 		// The white-out fade runs after SaveAvatarData has returned, and the scene changes in the
-		// fade callback. The save state is not checked first.
+		// fade callback. A failed save leaves the scene open.
 		GameManager.EndFade();
 		GameManager.PlayFade(GameManager.Fade.WhiteOut, 0.15f, () =>
 		                     {
