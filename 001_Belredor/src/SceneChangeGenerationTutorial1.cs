@@ -107,13 +107,16 @@ public class SceneChangeGenerationTutorial1 : NativeBaseScene
 
 	private IEnumerator Co_DecideGender(int gender)
 	{
-		// The view moves to name select whether or not the gender call succeeded; successSetGender
-		// is set but not checked here.
+		// The view moves to name select only when the gender call succeeded; on failure the user
+		// stays on the gender page and can choose again.
 		yield return StartCoroutine(SetFirstGender(gender));
-		ChangeGenerationTutorialUserSetting setting = backPageList[(int)Page.UserSetting].GetComponent<ChangeGenerationTutorialUserSetting>();
-		if (setting != null)
+		if (successSetGender == true)
 		{
-			setting.ChangeViewToNameSelect();
+			ChangeGenerationTutorialUserSetting setting = backPageList[(int)Page.UserSetting].GetComponent<ChangeGenerationTutorialUserSetting>();
+			if (setting != null)
+			{
+				setting.ChangeViewToNameSelect();
+			}
 		}
 	}
 
