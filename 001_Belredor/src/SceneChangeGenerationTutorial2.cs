@@ -76,8 +76,8 @@ public class SceneChangeGenerationTutorial2 : NativeBaseScene
         yield return StartCoroutine(LoadAvatarInfo());
         yield return StartCoroutine(MakeNewGenAvatar());
 
-        // avatarAttach is null when Sex is neither Man nor Woman, and this loop would then throw.
-        while (!avatarAttach.IsDone())
+        // avatarAttach is null when Sex is neither Man nor Woman, and this wait is then skipped.
+        while (avatarAttach != null && !avatarAttach.IsDone())
         {
             yield return null;
         }
