@@ -9,8 +9,7 @@ using System;
 public class SceneDebugResourceManager : NativeBaseScene
 {
 	/// <summary>
-	/// Drives Update: only DownloadFile and DownloadPack do per-frame work; WaitMenu and
-	/// PlayingList just idle.
+	/// Only labels what was last started; Update polls every running download.
 	/// </summary>
 	enum State
     {
@@ -119,7 +118,7 @@ public class SceneDebugResourceManager : NativeBaseScene
     }
 
     /// <summary>
-    /// Runs only in DownloadPack, where packFileLoader was set just before the state change.
+    /// Runs each frame while packFileLoader is set.
     /// </summary>
     void UpdateDownloadPack()
     {
@@ -143,18 +142,14 @@ public class SceneDebugResourceManager : NativeBaseScene
 	// Update is called once per frame
 	void Update () {
 
-        switch (state)
+        // Each kind of download is polled while it runs, whatever was selected since.
+        if (downloaderList.Count > 0)
         {
-            case State.WaitMenu:
-                break;
-            case State.PlayingList:
-                break;
-            case State.DownloadFile:
-                UpdateDownloadFile();
-                break;
-            case State.DownloadPack:
-                UpdateDownloadPack();
-                break;
+            UpdateDownloadFile();
+        }
+        if (packFileLoader != null)
+        {
+            UpdateDownloadPack();
         }
 	}
 
