@@ -196,7 +196,7 @@ public class SceneDownload : NativeBaseScene
         case State.WaitDownloading:
             // ダウンロード中.
             if (downloadBar.IsError()) {
-                state = State.ErrorPlaying;
+                state = State.ErrorOpen;
             } else if (!downloadBar.IsPlaying()) {
                 // ダウンロード終了.
                 if (Torteza.Resource.ResourceManager.IsUsedCacheAssetBundle()) {
@@ -268,6 +268,8 @@ public class SceneDownload : NativeBaseScene
             break;
 
 		case State.ErrorOpen:
+            OpenDownloadError();
+            state = State.ErrorPlaying;
             break;
 
 		case State.ErrorPlaying:

@@ -89,5 +89,6 @@ public class ResourceTests : IDisposable
 		object scene = game.Scene;
 		FieldInfo state = scene.GetType().GetField("state", BindingFlags.Instance | BindingFlags.NonPublic);
 		Assert.True(game.Until(() => state.GetValue(scene).ToString() == "ErrorPlaying", 600));
+		Assert.True(game.Until(() => game.Screen().Contains("ErrorDialog404"), 60));	// the download error's dialog is up
 	}
 }
