@@ -276,6 +276,14 @@ public class SceneGasha : NativeBaseScene
         gashaDetailList = gashaDetailList.OrderByDescending(x => x.displayPriority).ToList();
 
         // 初期表示のデータセット
+        if (gashaDetailList.Count == 0)
+        {
+            yield break;
+        }
+        if (gashaPage >= gashaDetailList.Count)
+        {
+            gashaPage = gashaDetailList.Count - 1;
+        }
         showingDetail = gashaDetailList[gashaPage];
 
         // ガシャ画面の作成
@@ -849,12 +857,17 @@ public class SceneGasha : NativeBaseScene
     {
         // イテレーター冒頭で変数を保存しておかないと考えないといけないし、
         int modeId = mode.playModeId;
-        // Cleared before the call so a result screen cannot reuse the mode from an earlier draw.
+        // Cleared before the call so a result screen cannot reuse the mode or result from an earlier draw.
         playedGashaMode = null;
+        gashaResult = null;
         // ガシャ実行APIを叩きに行く
         yield return StartCoroutine(PlayGasha(mode, showingDetail.id));
         // 通信終わったら開かれてるポップアップは閉じて演出開始
         ClosePopup();
+        if (gashaResult == null)
+        {
+            yield break;
+        }
 
         // The mode is looked up again by id after the call because PlayGasha swaps
         // showingDetail.playMode for the server's new list; the passed-in mode object is no longer
@@ -1349,8 +1362,8 @@ public class SceneGasha : NativeBaseScene
         // ステータス取得
         if (connect.State == Torteza.Net.ApiConnect.STATE_SUCCESS)
         {
-            // The previous result is dropped only on success; on failure gashaResult keeps the
-            // earlier draw's data, which ShowGashaResult would then show again.
+            // The previous result is dropped only on success; on failure gashaResult keeps
+            // whatever value it held before the call.
             if (gashaResult != null)
             {
                 gashaResult = null;
