@@ -295,8 +295,7 @@ public class SceneKitsunekoRankUp : MonoBehaviour
 		
 		rankUpAnimation.SetActive(true);
 		Spine.AnimationState.StartEndDelegate endDel = OnEndAnimation;
-		// These handlers are added every time this runs and are never removed, so they pile up
-		// over repeated rank-ups.
+		// These handlers are added each time this runs and removed once the animation ends.
 		kitsunekoRenderer.state.End += endDel;
 		Spine.AnimationState.EventDelegate eventDel = GameManager.OnSpineEventSound;
 		kitsunekoRenderer.state.Event += eventDel;
@@ -315,6 +314,8 @@ public class SceneKitsunekoRankUp : MonoBehaviour
 		while(rankUpAnimation.activeSelf) {
 			yield return null;
 		}
+		kitsunekoRenderer.state.End -= endDel;
+		kitsunekoRenderer.state.Event -= eventDel;
 		
 		if (!isFirstAnimation) {
 			isFirstAnimation = true;
