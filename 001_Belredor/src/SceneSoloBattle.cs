@@ -313,8 +313,8 @@ public class SceneSoloBattle : BattleBaseScene, IReceiveMessageObserver {
 					this.state = State.Ready;
 				} else {
 					
-					//状態遷移
-					this.state = State.ClearStage;
+					//状態遷移（『toClearResult』の受信を待つ）
+					this.state = State.End;
 				}
 			}
 
