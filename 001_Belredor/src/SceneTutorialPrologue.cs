@@ -6,6 +6,8 @@ public class SceneTutorialPrologue : NativeBaseScene
     [SerializeField]
     private     SpineProductionUtility      SpineProduction;
 
+    private     bool                        isIntroEnded;
+
 
     // 初期化
     void Start()
@@ -17,10 +19,10 @@ public class SceneTutorialPrologue : NativeBaseScene
 
     void Update()
     {
-        // When the intro animation ends, this runs every frame; ChangScenePlayFade restarts the
-        // fade each time.
-        if ( ! SpineProduction.Sprite.IsPlayingAnimation() )
+        // When the intro animation ends, ChangScenePlayFade is started once.
+        if ( ! isIntroEnded && ! SpineProduction.Sprite.IsPlayingAnimation() )
         {
+            isIntroEnded = true;
             ChangScenePlayFade();
         }
     }
