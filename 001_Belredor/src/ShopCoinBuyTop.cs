@@ -301,7 +301,7 @@ public class ShopCoinBuyTop : MonoBehaviour {
                     
                 } else {
 
-                    if (response.Contains("error_code")) {
+                    if (response != null && response.Contains("error_code")) {
 
                     }
 
