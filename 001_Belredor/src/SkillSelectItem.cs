@@ -31,9 +31,8 @@ public class SkillSelectItem : MonoBehaviour {
 	{
 		changeGeneration = _scene;
 
-		// The five item slots are filled only when the scene holds at least one attribute item;
-		// otherwise every slot keeps its prefab state and stays clickable.
-		if (changeGeneration.attributeItems.Count > 0) {
+		// The five item slots are always filled; a slot whose item is not held is disabled.
+		{
 			for(int i = 0;i < 5;i++) {
 				int count = 0;
 				var item = changeGeneration.attributeItems.Find(x => x.id == attributeArray[i]);
