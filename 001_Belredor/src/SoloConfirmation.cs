@@ -85,7 +85,7 @@ public class SoloConfirmation : MonoBehaviour {
 		// Slots beyond the reward count are hidden. Every slot's press state is still reset.
 		for( int i = 0 ; i < textureAttach.Length ; i++ )
 		{
-			SoloSelectItemInfo iteminfo = textureAttach[i].GetComponentInChildren<SoloSelectItemInfo>();
+			SoloSelectItemInfo iteminfo = textureAttach[i].GetComponentInChildren<SoloSelectItemInfo>(true);
 			if( i < SoloSelect.SelectArea.Rewards.Count )
 			{
 				textureAttach[i].gameObject.SetActive( true );
