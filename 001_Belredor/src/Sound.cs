@@ -570,7 +570,7 @@ public class Sound : MonoBehaviour
     {
         if (soundOn)
         {
-            currentBGMSrc.Play();
+            currentBGMSrc.UnPause();
         }
     }
 
@@ -731,7 +731,7 @@ public class Sound : MonoBehaviour
 
 
     /// <summary>
-    /// Keys already in seClipTable are skipped but not removed from the list; count still stops the
+    /// Keys already in seClipTable are removed from the list without loading; count still stops the
     /// pass after LOAD_CLIP_COUNT_IN_FRAME new loads.
     /// </summary>
     bool _ProcessLoadSettingSe()
@@ -746,6 +746,7 @@ public class Sound : MonoBehaviour
                 string filename = Path.GetFileNameWithoutExtension(seSettingTable[key].ToString());
                 if (seClipTable.ContainsKey(key))
                 {
+                    removeKeys.Add(key);
                     continue;
                 }
                 AudioClip clip = ResourceManager.LoadLocalSe("Se/" + filename);

@@ -25,6 +25,7 @@ namespace UnityEngine
 
 		public void Play() { if (playing && !paused) offset = 0f; playing = true; paused = false; startedAt = Time.time; }
 		public void Pause() { if (!playing || paused) return; offset = Elapsed; paused = true; }
+		public void UnPause() { if (!paused) return; paused = false; startedAt = Time.time; }
 		public void Stop() { playing = paused = false; offset = 0f; }
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
 	}
