@@ -492,7 +492,7 @@ namespace Torteza.Net
 					// This key is added only to the POST set.
 					encryptPost.Add("IV", iv);
 
-					Http.Request(url,
+					HttpObj = Http.Request(url,
 								 encryptGet,
 								 encryptPost,
 								 callbackHttpConnectSuccess,
@@ -502,7 +502,7 @@ namespace Torteza.Net
 				}
 				else
 				{
-					Http.Request(url,
+					HttpObj = Http.Request(url,
 								 getParams,
 								 postParams,
 								 callbackHttpConnectSuccess,
@@ -560,11 +560,13 @@ namespace Torteza.Net
 		/// </summary>
 		public void CancelConnection()
 		{
-			if(HttpObj != null)
-			{
-				Http.CancelRequest(HttpObj);
-			}
+			// Cleared first, so the error callback that cancelling fires is ignored.
+			IHttpData cancelObj = HttpObj;
 			HttpObj			= null;
+			if(cancelObj != null)
+			{
+				Http.CancelRequest(cancelObj);
+			}
 			State			= STATE_ERROR;
 			ResponseJson	= null;
 			ResponseStatus	= HttpStatus.ERROR_APP;
@@ -583,11 +585,12 @@ namespace Torteza.Net
 
 			IsDone = true;
 
-			if(HttpObj != null)
-			{
-				Http.CancelRequest(HttpObj);
-			}
+			IHttpData cancelObj = HttpObj;
 			HttpObj = null;
+			if(cancelObj != null)
+			{
+				Http.CancelRequest(cancelObj);
+			}
 		}
 
 		/// <summary>
@@ -821,6 +824,11 @@ namespace Torteza.Net
 		/// <param name="data">HTTP通信レスポンス.</param>
 		void callbackHttpConnectError(IHttpData data)
 		{
+			// A cancelled request reports here too; only the current one counts.
+			if(data != HttpObj)
+			{
+				return;
+			}
 			State			= STATE_ERROR;
 			ResponseStatus	= data.Status;
 
