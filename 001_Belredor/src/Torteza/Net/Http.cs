@@ -387,6 +387,7 @@ namespace Torteza.Net
 			private Action<IHttpData> ErrorCallback;
 			private int beforeProgress;
 			private RetryMode ThreadRetryMode;
+			private Methods Method;
 
 			public HttpThread(string url, Methods method, RetryMode mode) : this(url, method, null, mode, true) {}
 
@@ -396,6 +397,7 @@ namespace Torteza.Net
 				Data = new HttpData();
 				Url = url;
 				Form = form;
+				Method = method;
 				ThreadRetryMode = mode;
 				NowRetryCount = 0;
 				if(isAutoRetry) {
@@ -512,7 +514,7 @@ namespace Torteza.Net
 							headerss.Add(System.Convert.ToString(pair.Key), System.Convert.ToString(pair.Value));
 						}
 						
-						www = new WWW(Url, form.data , headerss);
+						www = (Method == Methods.GET) ? new WWW(Url) : new WWW(Url, form.data , headerss);
 						Data.url = Url;
 						wwwStartTime = nowTime;
 						int secondInt = GetTimeOutSeconds();
