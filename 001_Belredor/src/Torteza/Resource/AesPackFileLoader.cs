@@ -553,6 +553,7 @@ namespace Torteza.Resource
 					// until then the frame returns without doing anything else.
 					assetWWW = new WWW(fullPath);
 					timeOut = DateTime.Now.AddSeconds(30);
+					beforeProgress = 0f;
 				}
 				else
 				{
@@ -595,13 +596,25 @@ namespace Torteza.Resource
 				{
 					// The decrypted zip is written to the cache first and then opened from disk,
 					// so unpacking reads the saved file rather than the download buffer.
-					byte[] decryptedBytes = AvoEx.AesEncryptor.Decrypt(assetWWW.bytes);
-					ResourceManager.SaveCache(filePath, decryptedBytes);
-					Resources.UnloadUnusedAssets();
-					string savePath = ResourceManager.GetCachePath() + filePath;
-					zipFileObj = ZipFile.Read(savePath);
-					zipFilePath = savePath;
-					zipFileIndex = 0;
+					try
+					{
+						byte[] decryptedBytes = AvoEx.AesEncryptor.Decrypt(assetWWW.bytes);
+						ResourceManager.SaveCache(filePath, decryptedBytes);
+						Resources.UnloadUnusedAssets();
+						string savePath = ResourceManager.GetCachePath() + filePath;
+						zipFileObj = ZipFile.Read(savePath);
+						zipFilePath = savePath;
+						zipFileIndex = 0;
+					}
+					catch (Exception e)
+					{
+						DisposeZipFile();
+						// Forgotten, so a later request downloads the pack again.
+						ResourceManager.DeleteCache(filePath);
+						isDone = true;
+						isError = true;
+						errorMsg = "Can't Read Pack File : " + e.Message;
+					}
 				}
 
 				if (assetWWW != null)
