@@ -293,6 +293,10 @@ namespace Torteza.Resource
 			}
 			if (decodeBundleRequest != null)
 			{
+				if (decodeBundleRequest.assetBundle != null)
+				{
+					decodeBundleRequest.assetBundle.Unload(true);
+				}
 				decodeBundleRequest = null;
 			}
 			if (textureBundleRequest != null)
