@@ -202,7 +202,15 @@ namespace Torteza.Resource
 			private void SaveEnd(IAsyncResult ar)
 			{
 				Func<string, byte[], bool> func = ar.AsyncState as Func<string, byte[], bool>;
-				bool ret = func.EndInvoke(ar);
+				bool ret;
+				try
+				{
+					ret = func.EndInvoke(ar);
+				}
+				catch (Exception)
+				{
+					ret = false;
+				}
 				if (ret == false)
 				{
 					this.AsyncObject._IsError = true;
