@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using System.Text;
+using System.Globalization;
 using MiniJSON;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,7 +24,10 @@ namespace Torteza.Resource
 				string timeStr = JsonAccessor.TryGetValueJ(dic, "updatedAt", string.Empty);
 				if (!string.IsNullOrEmpty(timeStr))
 				{
-					this.updatedAt = DateTime.Parse(timeStr);
+					if (!DateTime.TryParse(timeStr, out this.updatedAt))
+					{
+						this.updatedAt = DateTime.Parse(timeStr, CultureInfo.InvariantCulture);
+					}
 				}
 				else
 				{
@@ -282,8 +286,8 @@ namespace Torteza.Resource
 				FileInfo fileInfo = downloadFileInfo[key];
 				Dictionary<string, System.Object> dic = new Dictionary<string, object>();
 				dic.Add("hash", fileInfo.hash);
-				// Timestamps are written with DateTime.ToString and read back with DateTime.Parse,
-				// both using the current culture.
+				// Timestamps are written with DateTime.ToString in the current culture and read back
+				// with it first, then with the invariant culture.
 				dic.Add("updatedAt", fileInfo.updatedAt.ToString());
 				dic.Add ("fileSizeMB", fileInfo.fileSizeMB.ToString ());
 				writeDic.Add(key, dic);
