@@ -333,7 +333,17 @@ namespace Torteza.Resource
 				//解凍
 				string fileFullPath = ResourceManager.GetCachePath() + filePath;
 
-				zipFileObj = ZipFile.Read(fileFullPath);
+				try
+				{
+					zipFileObj = ZipFile.Read(fileFullPath);
+				}
+				catch (Exception)
+				{
+					zipFilePath = fileFullPath;
+					DisposeZipFile();
+					ToErrorStatus();
+					return;
+				}
 				zipFilePath = fileFullPath;
 				zipFileIndex = 0;
 				Main.RegistProceses (UpdateUnpack);
@@ -462,6 +472,12 @@ namespace Torteza.Resource
 					if (!IsInsideDirectory(saveFilePath, cacheDir))
 					{
 						throw new IOException("Invalid zip entry path: " + entry.FileName);
+					}
+					// Directory entries hold no data; their folders are created with the files.
+					if (entry.IsDirectory)
+					{
+						zipFileIndex++;
+						continue;
 					}
 					// Removing the old file first lets extraction replace it.
 					if (System.IO.File.Exists(saveFilePath))
