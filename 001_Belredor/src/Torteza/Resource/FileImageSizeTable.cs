@@ -57,6 +57,11 @@ namespace Torteza.Resource
 		/// </summary>
 		public static void Save()
 		{
+			if (table == null)
+			{
+				return;
+			}
+
 			StringBuilder data = new StringBuilder();
 
 			if (table != null)
@@ -125,8 +130,12 @@ namespace Torteza.Resource
 				string jsonString = System.IO.File.ReadAllText(saveFilePath, System.Text.Encoding.UTF8);
 				object json = MiniJSON.Json.Deserialize(jsonString);
 				var jsonDictionary = json as System.Collections.IDictionary;
+				if (jsonDictionary == null)
+				{
+					return;
+				}
 
-				// Throws if the file is not a JSON object, since jsonDictionary is then null.
+				// An empty table is kept if the file is not a JSON object.
 				foreach (var key in jsonDictionary.Keys)
 				{
 					string filepath = key.ToString();
