@@ -144,6 +144,10 @@ namespace Torteza.Utility
 				crc.Update(buff, 0, point);
 				long ccrc = crc.GetValue();
 				pushLong(ccrc);
+				if(state != WLSTRAGE_STATE_READY)
+				{
+					return ret;
+				}
 				
 				string strPath = strageName;
 				// Everything before the last '/' is the directory, so strageName must contain a
@@ -187,6 +191,10 @@ namespace Torteza.Utility
 				crc.Update(buff, 0, point);
 				long ccrc = crc.GetValue();
 				pushLong(ccrc);
+				if(state != WLSTRAGE_STATE_READY)
+				{
+					return ret;
+				}
 
 				string strPath = strageName;
 				strPath = strPath.Substring(0, strPath.LastIndexOf("/"));
@@ -568,6 +576,7 @@ namespace Torteza.Utility
 				bAry[i] = buff[point+i];
 			}
 			point += addPoint;
+			ret = true;
 			return ret;
 		}
 		/// <summary>
