@@ -360,6 +360,7 @@ public class TotalLoginBonus : MonoBehaviour
             // 次のシートの生成
             int loginDayCount = loginBonus.day;
             bool isAfterSheet = loginSheetInfo.nextSheet2.Count > 0;
+            total.loginBonusMain = loginBonusMain;
             total.NextSheetMaking(loginDayCount, loginSheetInfo.nextSheet1, isAfterSheet);
         }
 
