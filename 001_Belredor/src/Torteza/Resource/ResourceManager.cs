@@ -63,7 +63,7 @@ namespace Torteza.Resource
 
             /// <summary>
             /// A missing or empty updatedAt becomes MinValue, so any dated server entry counts as
-            /// newer. DateTime.Parse throws on text it cannot parse.
+            /// newer. Text that neither the current nor the invariant culture reads throws.
             /// </summary>
             public void Parse(System.Collections.IDictionary dic)
             {
@@ -72,7 +72,10 @@ namespace Torteza.Resource
                 string day = JsonAccessor.TryGetValueJ(dic, "updatedAt", string.Empty);
                 if (!string.IsNullOrEmpty(day))
                 {
-                    updatedAt = System.DateTime.Parse(day);
+                    if (!System.DateTime.TryParse(day, out updatedAt))
+                    {
+                        updatedAt = System.DateTime.Parse(day, System.Globalization.CultureInfo.InvariantCulture);
+                    }
                 }
                 else 
                 { 
