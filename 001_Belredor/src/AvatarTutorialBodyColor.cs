@@ -60,7 +60,7 @@ public class AvatarTutorialBodyColor : MonoBehaviour {
 	{
 		AvatarEquipmentInfo.PartsInfo info = scene.GetPlayerData().avatarInfo.GetCategoryParts(scene.partsCategory);
 		if(info != null) {
-			Vector3 pos = this.bodyColorList[info.GetColorNumber() - 1].transform.localPosition;
+			Vector3 pos = this.bodyColorList[Mathf.Max(info.GetColorNumber(), 1) - 1].transform.localPosition;
 			bodyColorSelectFrame.transform.localPosition = new Vector3(pos.x + SELECT_FRAME_POS_DELTA_X, SELECT_FRAME_POS_Y, 0f);
 		}		
 	}

@@ -43,8 +43,9 @@ public class SceneAvatarBodyColor : MonoBehaviour
 			return;
 		}
 
-		// The colour number is 1-based, so colour 1 maps to the first button in bodyColorList.
-		var frame_pos = this.bodyColorList[info.GetColorNumber() - 1].transform.localPosition;
+		// The colour number is 1-based, so colour 1 maps to the first button in bodyColorList; 0
+		// (none chosen) shows colour 1.
+		var frame_pos = this.bodyColorList[Mathf.Max(info.GetColorNumber(), 1) - 1].transform.localPosition;
 		// The frame keeps a fixed Y and only follows the button's X, shifted left by 3.
 		this.bodyColorSelectFrame.transform.localPosition = new Vector3(frame_pos.x + SELECT_FRAME_POS_DELTA_X, SELECT_FRAME_POS_Y, 0);
 	}

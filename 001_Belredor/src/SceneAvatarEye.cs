@@ -287,8 +287,8 @@ public class SceneAvatarEye : MonoBehaviour
 
 	public void SetColorFrameSelect(int colorNum)
 	{
-		// colorNum is 1-based, so 1 maps to element 0. A value of 0 would index -1 and throw.
-		GameObject gameObject = colorSelectObjList[colorNum - 1];
+		// colorNum is 1-based, so 1 maps to element 0. A value of 0 (none chosen) shows colour 1.
+		GameObject gameObject = colorSelectObjList[Mathf.Max(colorNum, 1) - 1];
 		if (gameObject != null)
 		{
 			Vector3 localPosition = Vector3.zero;

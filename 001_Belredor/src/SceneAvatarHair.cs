@@ -243,8 +243,8 @@ public class SceneAvatarHair : MonoBehaviour
     public void SetColorFrameSelect( int colorNum )
     {
         // colorNum is 1-based and must lie in 1..colorSelectObjList.Count. A stored value of 0
-        // would index -1 and throw.
-        GameObject selectObj = colorSelectObjList[( colorNum - 1 )];
+        // (none chosen) shows colour 1.
+        GameObject selectObj = colorSelectObjList[( Mathf.Max( colorNum, 1 ) - 1 )];
         if ( selectObj != null ) {
             Vector3 pos = Vector3.zero;
 
