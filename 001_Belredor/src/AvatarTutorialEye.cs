@@ -419,9 +419,8 @@ public class AvatarTutorialEye : MonoBehaviour
 
 		this.SortEyeBrowList();
 
-		// Integer division: with 8 frames, 16 parts give maxPage 2, so a third, empty page is
-		// reachable; 15 parts give 1, the last index and the count of pages beyond the first.
-		this.maxPage = this.eyeBrowList.Count / this.partsSelectFrameList.Count;
+		// The last page index: with 8 frames, 16 parts give maxPage 1 and 17 parts give 2.
+		this.maxPage = (this.eyeBrowList.Count - 1) / this.partsSelectFrameList.Count;
 
 		// Only when the palette is already open does the colour frame move to this category's
 		// saved colour before the view refreshes.
@@ -446,9 +445,8 @@ public class AvatarTutorialEye : MonoBehaviour
 
 		this.SortEyeList();
 
-		// Same rule as the eyebrow list: maxPage is the last reachable page index, and an exact
-		// multiple of the frame count leaves a trailing empty page.
-		this.maxPage = this.eyeList.Count / this.partsSelectFrameList.Count;
+		// Same rule as the eyebrow list: maxPage is the last page index.
+		this.maxPage = (this.eyeList.Count - 1) / this.partsSelectFrameList.Count;
 
 		if (this.colorPalletView.activeSelf)
 		{

@@ -301,7 +301,7 @@ public class AvatarTutorialHair : MonoBehaviour
 		}
 		SortHairFrontList ();
 		// maxPage is the last page index. With 13 parts and 6 frames, pages 0 to 2 exist.
-		maxPage = hairFrontList.Count / partsSelectFrameList.Count;
+		maxPage = (hairFrontList.Count - 1) / partsSelectFrameList.Count;
 		// If the palette is already open, the frame moves to the colour stored for the newly
 		// chosen side.
 		if (colorPalletView.activeSelf) {
@@ -320,7 +320,7 @@ public class AvatarTutorialHair : MonoBehaviour
 			hairStyleList.Clear ();
 		}
 		SortHairStyleList ();
-		maxPage = hairStyleList.Count / partsSelectFrameList.Count;
+		maxPage = (hairStyleList.Count - 1) / partsSelectFrameList.Count;
 		if (colorPalletView.activeSelf) {
 			SetColorFrameSelect (scene.hairBackColorNum);
 		}
