@@ -286,7 +286,7 @@ public class Header : MonoBehaviour {
 
                     // The component is removed now, but the replacement is added in LateUpdate.
                     // For the rest of this frame the object has no collider.
-                    Destroy(findCol2D);//取得したら不要なので削除しちゃう
+                    DestroyImmediate(findCol2D);//取得したら不要なので削除しちゃう
                 }
             }
             else if(parentObj.layer == CAMERA_LAYER_2DUI)
@@ -306,7 +306,7 @@ public class Header : MonoBehaviour {
                     HeaderSizeTable2D.Add(obj, size);
                     HeaderCenterTable2D.Add(obj, center);
 
-                    Destroy(findCol3D);//取得したら不要なので削除しちゃう
+                    DestroyImmediate(findCol3D);//取得したら不要なので削除しちゃう
                 }
             }
         }
