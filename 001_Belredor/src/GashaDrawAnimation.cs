@@ -411,6 +411,7 @@ public class GashaDrawAnimation : MonoBehaviour
 			backgroundAnimation.AnimationName = "gasya_bg_roop";
 		};
 		backgroundAnimation.state.End += endDel_flash;
+		backgroundAnimation.state.Event -= eventDel;
 		backgroundAnimation.state.Event += eventDel;
 		float waitTime = 0f;
 		if (kitsunekoPattern != KitsunekoPattern.NoArrival)
@@ -454,6 +455,7 @@ public class GashaDrawAnimation : MonoBehaviour
 		backgroundAnimation.AnimationName = endAnimName;
 		AnimationState.StartEndDelegate endDel_end = OnEndTriggerAnimation;
 		backgroundAnimation.state.End += endDel_end;
+		backgroundAnimation.state.Event -= eventDel;
 		backgroundAnimation.state.Event += eventDel;
 	}
 
