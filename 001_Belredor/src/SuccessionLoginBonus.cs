@@ -98,6 +98,11 @@ public class SuccessionLoginBonus : MonoBehaviour
             if (loginSheetInfo.currentSheet[i].isHighlite == (int)LoginBonusMain.SheetType.Append)
 			{
                 adjust++;
+                // Append rewards after the first have no icon to load, so they count as loaded here.
+                if (adjust > 1)
+                {
+                    loadedCount++;
+                }
                 continue;
 			}
 
@@ -236,6 +241,11 @@ public class SuccessionLoginBonus : MonoBehaviour
             if (nextSheet[i].isHighlite == (int)LoginBonusMain.SheetType.Append)
 			{
                 adjust++;
+                // Append rewards after the first have no icon to load, so they count as loaded here.
+                if (adjust > 1)
+                {
+                    loadedCount_next++;
+                }
                 continue;
 			}
 
@@ -336,6 +346,8 @@ public class SuccessionLoginBonus : MonoBehaviour
         if (succession != null)
         {
             // 次のシートの生成
+            // Private fields are not copied by Instantiate, so the copy is given them here.
+            succession.loginBonusMain = loginBonusMain;
             succession.NextSheetMaking(loginBonus.day, loginSheetInfo.nextSheet1, loginSheetInfo.nextSheet2.Count > 0);
         }
 
