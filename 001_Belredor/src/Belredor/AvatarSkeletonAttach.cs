@@ -387,11 +387,11 @@ namespace Belredor
 								if( isVisibleInfo == true && string.IsNullOrEmpty( rectKey ) == false )
 								{
 									Rect rect = new Rect( pos, size );
-									atlasRectKeys.Add( rectKey );
-									atlasRectTable.Add( rectKey, rect );
+									if( atlasRectTable.ContainsKey( rectKey ) == false ) { atlasRectKeys.Add( rectKey ); }
+									atlasRectTable[ rectKey ] = rect;
 									if( string.IsNullOrEmpty( lastMaterialName ) == false )
 									{
-										atlasMaterialTable.Add( rectKey, lastMaterialName );
+										atlasMaterialTable[ rectKey ] = lastMaterialName;
 									}
 									isVisibleInfo = false;
 								}
@@ -403,11 +403,11 @@ namespace Belredor
 								if( isVisibleInfo == true && string.IsNullOrEmpty( rectKey ) == false )
 								{
 									Rect lastRect = new Rect( pos, size );
-									atlasRectKeys.Add( rectKey );
-									atlasRectTable.Add( rectKey, lastRect );
+									if( atlasRectTable.ContainsKey( rectKey ) == false ) { atlasRectKeys.Add( rectKey ); }
+									atlasRectTable[ rectKey ] = lastRect;
 									if( string.IsNullOrEmpty( lastMaterialName ) == false )
 									{
-										atlasMaterialTable.Add( rectKey, lastMaterialName );
+										atlasMaterialTable[ rectKey ] = lastMaterialName;
 									}
 								}
 								isVisibleInfo = true;
@@ -443,11 +443,11 @@ namespace Belredor
 					if( isVisibleInfo == true && string.IsNullOrEmpty( rectKey ) == false )
 					{
 						Rect lastRect = new Rect( pos, size );
-						atlasRectKeys.Add( rectKey );
-						atlasRectTable.Add( rectKey, lastRect );
+						if( atlasRectTable.ContainsKey( rectKey ) == false ) { atlasRectKeys.Add( rectKey ); }
+						atlasRectTable[ rectKey ] = lastRect;
 						if( string.IsNullOrEmpty( lastMaterialName ) == false )
 						{
-							atlasMaterialTable.Add( rectKey, lastMaterialName );
+							atlasMaterialTable[ rectKey ] = lastMaterialName;
 						}
 					}
 				}
