@@ -303,7 +303,8 @@ public class SceneMultiBattleTutorial : BattleBaseScene,
                     }
                     else
                     {
-                        state = State.ClearStage;
+                        // Waits, listening, for "toClearResult".
+                        state = State.End;
                     }
                 }
                 break;
