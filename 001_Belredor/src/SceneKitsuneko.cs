@@ -217,6 +217,10 @@ public class SceneKitsuneko : NativeBaseScene
         // The whole amount still needed for the next rank is spent in one request, so the rank
         // rises by one step per call.
         yield return StartCoroutine(KitsunekoGrowth(nextRankUpCount));
+        if (connect.State != 3)
+        {
+            yield break;
+        }
 
         yield return StartCoroutine(rankup.PlayRankUpAnimation());
 
@@ -224,8 +228,7 @@ public class SceneKitsuneko : NativeBaseScene
         var pop = resultPopup.GetComponent<KitsunekoPopupCheckBonus>();
         if (pop != null)
         {
-            // Find returns null if no effect has the new rank; growthResult is also still null if
-            // the growth request failed, which would throw here.
+            // Find returns null if no effect has the new rank.
             VipBonusEffect effect = bonusEffectInfo.Find(x => x.rank == growthResult.rank);
             pop.Boot(effect);
             pop.callbackOk = Co_CloseResultPopup;
