@@ -64,7 +64,7 @@ public class ResourceTests : IDisposable
 		Assert.Equal("ブロンズソード", Call(Tables(game), "GetParamNameById", equipment, "1001"));
 	}
 
-	// C5: a damaged cached table ends its loader in the file error dialog (OK goes back to Title) instead of never ending.
+	// A damaged cached table ends its loader in the file error dialog (OK goes back to Title) instead of never ending.
 	[Fact]
 	public void DamagedCacheFileEndsInTheFileError()
 	{
@@ -76,7 +76,7 @@ public class ResourceTests : IDisposable
 		Assert.True(game.Until(() => game.SceneName == "SceneTitle"));
 	}
 
-	// C7: a download list that cannot be read is a failed download, not an empty list that clears the cache.
+	// A download list that cannot be read is a failed download, not an empty list that clears the cache.
 	[Fact]
 	public void UnreadableListFailsTheDownload()
 	{
