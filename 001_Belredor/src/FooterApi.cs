@@ -82,7 +82,7 @@ public class FooterApi : MonoBehaviour
 			else
 			{
 				// 受信成功.
-				if (ConnectApiFooter.State == 3)
+				if (ConnectApiFooter.State == Torteza.Net.ApiConnect.STATE_SUCCESS)
 				{
 					string jsonStr = ConnectApiFooter.ResponseJson;
 					var json = MiniJSON.Json.Deserialize(jsonStr) as Dictionary<string, object>;

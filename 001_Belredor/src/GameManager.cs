@@ -783,7 +783,7 @@ public class GameManager : MonoBehaviour
 
       if (autoMyselfAvatarApi.IsDone)
       {
-        if (autoMyselfAvatarApi.State == 3)
+        if (autoMyselfAvatarApi.State == ApiConnect.STATE_SUCCESS)
         {
           PlayerData myselfData = new PlayerData();
           IDictionary jsonData = Json.Deserialize(autoMyselfAvatarApi.ResponseJson) as IDictionary;

@@ -380,7 +380,7 @@ public class Header : MonoBehaviour {
             {
                 // Only State 3 stores data. Any other finished state clears the flag below and
                 // leaves HeaderParam unchanged.
-                if (ConnectApiHeader.State == 3)
+                if (ConnectApiHeader.State == Torteza.Net.ApiConnect.STATE_SUCCESS)
                 {
                     string json = ConnectApiHeader.ResponseJson;
                     var result = (System.Collections.IDictionary)MiniJSON.Json.Deserialize(json);
@@ -1124,7 +1124,7 @@ public class Header : MonoBehaviour {
                 // On a finished response that is not State 3, the flag stays true. Since IsDone
                 // remains true, this branch is re-checked every frame without starting a new
                 // request.
-                if (ConnectApiMenu.State == 3)
+                if (ConnectApiMenu.State == Torteza.Net.ApiConnect.STATE_SUCCESS)
                 {
                     string json = ConnectApiMenu.ResponseJson;
                     var result = (System.Collections.IDictionary)MiniJSON.Json.Deserialize(json);

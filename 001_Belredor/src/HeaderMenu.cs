@@ -1079,7 +1079,7 @@ public class HeaderMenu : MonoBehaviour
         if ( optionApi != null && optionApi.IsDone )
         {
             // API接続成功
-            if ( optionApi.State == 4 )
+            if ( optionApi.State == Torteza.Net.ApiConnect.STATE_ERROR )
             {
                 // 送信データのonoffを反転させる
                 sendData.value = ( sendData.value == 1 ? 0 : 1 );

@@ -302,7 +302,7 @@ public class SceneAbilityBord : NativeBaseScene
 
 		// Only state 3 is parsed; for any other state the earlier values stay, and the row, zero
 		// by default, is drawn as is.
-		if (m_ApiConnect.State == 3)
+		if (m_ApiConnect.State == ApiConnect.STATE_SUCCESS)
 		{
 			string jsonStr = m_ApiConnect.ResponseJson;
 
@@ -371,7 +371,7 @@ public class SceneAbilityBord : NativeBaseScene
 	private IEnumerator UpDateAbilityBord()
 	{
 		yield return StartCoroutine(ConnectUpDateAbilityBord());
-		if (m_ApiConnect == null || m_ApiConnect.State != 3)
+		if (m_ApiConnect == null || m_ApiConnect.State != ApiConnect.STATE_SUCCESS)
 		{
 			yield break;
 		}
@@ -427,7 +427,7 @@ public class SceneAbilityBord : NativeBaseScene
 			yield return null;
 		}
 
-		if (m_ApiConnect.State == 3)
+		if (m_ApiConnect.State == ApiConnect.STATE_SUCCESS)
 		{
 			string jsonStr = m_ApiConnect.ResponseJson;
 

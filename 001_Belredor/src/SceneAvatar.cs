@@ -563,7 +563,7 @@ public class SceneAvatar : NativeBaseScene {
 
 		// State 3 is the only state treated as success. On any other state the parts list stays
 		// empty and the flags keep their defaults.
-		if (connect.State == 3) {
+		if (connect.State == ApiConnect.STATE_SUCCESS) {
 			string jsonStr = connect.ResponseJson;
 			IDictionary data = (IDictionary)Json.Deserialize (jsonStr);
 
@@ -697,7 +697,7 @@ public class SceneAvatar : NativeBaseScene {
 			yield return null;
 		}
 
-		if (connect.State == 3) {
+		if (connect.State == ApiConnect.STATE_SUCCESS) {
 			if (saveType == 1) {
 				UpdateUserAvatarFace();
 			}
@@ -759,7 +759,7 @@ public class SceneAvatar : NativeBaseScene {
 			yield return null;
 		}
 
-		if (connect.State == 3) {
+		if (connect.State == ApiConnect.STATE_SUCCESS) {
 			string jsonStr = connect.ResponseJson;
 			IDictionary data = (IDictionary)Json.Deserialize (jsonStr);
 
@@ -819,7 +819,7 @@ public class SceneAvatar : NativeBaseScene {
 			yield return null;
 		}
 
-		if (connect.State == 3) {
+		if (connect.State == ApiConnect.STATE_SUCCESS) {
 			string jsonStr = connect.ResponseJson;
 			IDictionary data = (IDictionary)Json.Deserialize (jsonStr);
 
@@ -875,7 +875,7 @@ public class SceneAvatar : NativeBaseScene {
 			yield return null;
 		}
 
-		if (connect.State == 3) {
+		if (connect.State == ApiConnect.STATE_SUCCESS) {
 		    ChangeAvaterHoldButton();
 		} else {
             // On failure the flag is flipped back to its value before the tap, because the callers
@@ -920,7 +920,7 @@ public class SceneAvatar : NativeBaseScene {
             yield return null;
         }
 
-        if (connect.State == 3) {
+        if (connect.State == ApiConnect.STATE_SUCCESS) {
             if (isShowHead) {
                 isShowHead = false;
             } else {

@@ -298,7 +298,7 @@ public class SceneAvatarTutorial : NativeBaseScene
 		
 		yield return StartCoroutine(SaveAvatarData());
 
-		if (connect == null || connect.State != 3) {
+		if (connect == null || connect.State != Torteza.Net.ApiConnect.STATE_SUCCESS) {
 			isFinished = false;
 			yield break;
 		}
@@ -523,7 +523,7 @@ public class SceneAvatarTutorial : NativeBaseScene
 		
 		// Parts are read only on state 3. Any other state leaves partsInfoList empty, isShowHead
 		// false and userData null, so CreateAvatar falls back to the default male avatar.
-		if (connect.State == 3) {
+		if (connect.State == Torteza.Net.ApiConnect.STATE_SUCCESS) {
 			string jsonStr = connect.ResponseJson;
 			IDictionary data = (IDictionary)Json.Deserialize(jsonStr);
 			if (data != null) {
@@ -681,7 +681,7 @@ public class SceneAvatarTutorial : NativeBaseScene
 
 		// isShowHead flips only when the request succeeds. The callback runs in both branches, so
 		// after a failure the view is redrawn with the old state.
-		if (connect.State == 3) {
+		if (connect.State == Torteza.Net.ApiConnect.STATE_SUCCESS) {
 			if (isShowHead) {
 				isShowHead = false;
 			} else {

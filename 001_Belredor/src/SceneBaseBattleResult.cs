@@ -337,7 +337,7 @@ public class SceneBaseBattleResult : NativeBaseScene, Torteza.SocketIO.IReceiveM
 	/// </summary>
 	private void UpdateWaitResultApi() {
 		if (resultApi.IsDone) {
-			if (resultApi.State == 3) {
+			if (resultApi.State == Torteza.Net.ApiConnect.STATE_SUCCESS) {
 				// result_dataを取ってくる
 				if (resultData == null) {
 					var dic = Json.Deserialize(resultApi.ResponseJson) as IDictionary;

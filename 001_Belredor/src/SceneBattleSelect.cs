@@ -376,7 +376,7 @@ public class SceneBattleSelect : NativeBaseScene{
         while( !connect.IsDone ) yield return null;
         
         // Only State 3 is handled as a success. Any other state leaves the banner list empty.
-        if( connect.State == 3 )
+        if( connect.State == ApiConnect.STATE_SUCCESS )
         {
             var jsonStr = connect.ResponseJson;
             var data = (IDictionary)Json.Deserialize(jsonStr);
@@ -517,7 +517,7 @@ public class SceneBattleSelect : NativeBaseScene{
         }
         
         // On failure, the earlier BattleSelect values stay as they were.
-        if( battleSelectConnect.State == 3 )
+        if( battleSelectConnect.State == ApiConnect.STATE_SUCCESS )
         {
             var jsonStr = battleSelectConnect.ResponseJson;
             var data = MiniJSON.Json.Deserialize(jsonStr) as IDictionary;

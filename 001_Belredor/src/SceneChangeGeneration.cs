@@ -306,7 +306,7 @@ public class SceneChangeGeneration : NativeBaseScene
 
 		// Only state 3 is treated as a usable response; otherwise every field keeps its default or
 		// previous value.
-		if (connect.State == 3)
+		if (connect.State == ApiConnect.STATE_SUCCESS)
 		{
 			string jsonStr = connect.ResponseJson;
 
@@ -414,7 +414,7 @@ public class SceneChangeGeneration : NativeBaseScene
 			yield return null;
 		}
 		
-		if (connect.State == 3)
+		if (connect.State == ApiConnect.STATE_SUCCESS)
 		{
 			string jsonStr = connect.ResponseJson;
 
@@ -587,7 +587,7 @@ public class SceneChangeGeneration : NativeBaseScene
 			yield return null;
 		}
 		
-		if (connect.State == 3)
+		if (connect.State == ApiConnect.STATE_SUCCESS)
 		{
 			string jsonStr = connect.ResponseJson;
 			
@@ -674,7 +674,7 @@ public class SceneChangeGeneration : NativeBaseScene
 			yield return null;
 		}
 		
-		if (connect.State == 3)
+		if (connect.State == ApiConnect.STATE_SUCCESS)
 		{
 			string jsonStr = connect.ResponseJson;
 			

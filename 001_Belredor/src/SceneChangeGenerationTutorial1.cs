@@ -289,7 +289,7 @@ public class SceneChangeGenerationTutorial1 : NativeBaseScene
 
 		// State 3 is the only state treated as success; on any other state parentUserData keeps
 		// its previous value.
-		if (connect.State == 3)
+		if (connect.State == ApiConnect.STATE_SUCCESS)
 		{
 			string jsonStr = connect.ResponseJson;
 			IDictionary data = (IDictionary)MiniJSON.Json.Deserialize(jsonStr);
@@ -334,7 +334,7 @@ public class SceneChangeGenerationTutorial1 : NativeBaseScene
 		{
 			yield return null;
 		}
-		if (connect.State == 3)
+		if (connect.State == ApiConnect.STATE_SUCCESS)
 		{
 			successSetGender = true;
 		}
@@ -372,7 +372,7 @@ public class SceneChangeGenerationTutorial1 : NativeBaseScene
 		{
 			yield return null;
 		}
-		if (connect.State == 3)
+		if (connect.State == ApiConnect.STATE_SUCCESS)
 		{
 			successSetUserName = true;
 		}

@@ -188,7 +188,7 @@ public class SceneChangeGenerationTutorial2 : NativeBaseScene
             yield return null;
         }
 
-        if (connect.State == 3)
+        if (connect.State == ApiConnect.STATE_SUCCESS)
         {
             string jsonStr = connect.ResponseJson;
             IDictionary data = (IDictionary)MiniJSON.Json.Deserialize(jsonStr);

@@ -105,7 +105,7 @@ public class SceneDebugErrorDialog : NativeBaseScene {
 				bool isStateGood = false;
 
 				// The result is computed but not used.
-				isStateGood = (this.connect.State == 3) ? true : false;
+				isStateGood = (this.connect.State == ApiConnect.STATE_SUCCESS) ? true : false;
 
 				this.connect = null;
 			}

@@ -59,7 +59,7 @@ public class SceneDebugTortezaMember : NativeBaseScene
         if (connect != null && connect.IsDone == true)
         {
             // Only state 3 is treated as success; every other state is logged as a failure.
-            if (connect.State == 3)
+            if (connect.State == ApiConnect.STATE_SUCCESS)
             {
                 AddConnectLog("Success:" + connect.ResponseJson + "\n");
             }

@@ -217,7 +217,7 @@ public class SceneKitsuneko : NativeBaseScene
         // The whole amount still needed for the next rank is spent in one request, so the rank
         // rises by one step per call.
         yield return StartCoroutine(KitsunekoGrowth(nextRankUpCount));
-        if (connect.State != 3)
+        if (connect.State != ApiConnect.STATE_SUCCESS)
         {
             yield break;
         }
@@ -298,7 +298,7 @@ public class SceneKitsuneko : NativeBaseScene
         while ( !connect.IsDone ) { yield return 0; }
         // State 3 is treated as the only success value; any other state leaves all fields
         // unchanged but still clears the indicator below.
-        if ( connect.State == 3 )
+        if ( connect.State == ApiConnect.STATE_SUCCESS )
         {
             //受信文字列
             string jsonStr = connect.ResponseJson;
@@ -436,7 +436,7 @@ public class SceneKitsuneko : NativeBaseScene
         isConnecting = true;
         GameManager.OpenIndicator();
         while ( !connect.IsDone ) { yield return 0; }
-        if ( connect.State == 3 )
+        if ( connect.State == ApiConnect.STATE_SUCCESS )
         {
             // 情報をクリア
             if (growthResult != null)
@@ -501,7 +501,7 @@ public class SceneKitsuneko : NativeBaseScene
         isConnecting = true;
         GameManager.OpenIndicator();
         while (connect.IsDone == false) { yield return 0; }
-        if (connect.State == 3)
+        if (connect.State == ApiConnect.STATE_SUCCESS)
         {
             string jsonStr = connect.ResponseJson;
 

@@ -768,7 +768,7 @@ public class SceneLobby : NativeBaseScene
 
 		// The response is parsed only when State is 3; in any other state the lists stay empty and
 		// the popups are skipped.
-		if (connect.State == 3)
+		if (connect.State == ApiConnect.STATE_SUCCESS)
 		{
 			string jsonStr = connect.ResponseJson;
 
@@ -951,7 +951,7 @@ public class SceneLobby : NativeBaseScene
 			yield return null;
 		}
 
-		if (connect.State == 3)
+		if (connect.State == ApiConnect.STATE_SUCCESS)
 		{
 			string jsonStr = connect.ResponseJson;
 

@@ -103,7 +103,7 @@ public class SceneLobbyTutorial : NativeBaseScene
 		}
 
 		// 通信成功時
-		if (connect.State == 3)
+		if (connect.State == ApiConnect.STATE_SUCCESS)
 		{
 			if (callback != null)
 			{

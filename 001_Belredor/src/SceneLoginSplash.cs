@@ -103,7 +103,7 @@ public class SceneLoginSplash : MonoBehaviour {
         }
 
         // 成功したら変更
-        if (domainApi.State == 3)
+        if (domainApi.State == ApiConnect.STATE_SUCCESS)
         {
             System.Collections.IDictionary json = MiniJSON.Json.Deserialize(domainApi.ResponseJson) as System.Collections.IDictionary;
 

@@ -93,7 +93,7 @@ public class SceneMaintenance : NativeBaseScene
 
         // On any state other than 3 the labels are filled from the current Mainte values, which
         // start at isMaintenance 1 with an empty time.
-        if (ApiConnectMaintenance.State == 3)
+        if (ApiConnectMaintenance.State == ApiConnect.STATE_SUCCESS)
         {
             string jsonStr = ApiConnectMaintenance.ResponseJson;
 

@@ -140,7 +140,7 @@ public class SceneMultiSelect : NativeBaseScene
 
                 // The list is parsed only when State is 3; for any other finished state nothing is
                 // loaded, but the flag is still cleared so no retry happens.
-                if (ConnectApiStage.State == 3)
+                if (ConnectApiStage.State == ApiConnect.STATE_SUCCESS)
                 {
                     string jsonString = ConnectApiStage.ResponseJson;
                     IDictionary deserial = MiniJSON.Json.Deserialize(jsonString) as IDictionary;
@@ -226,7 +226,7 @@ public class SceneMultiSelect : NativeBaseScene
                 else
                 {
 
-                    if (ConnecApiArea.State == 3)
+                    if (ConnecApiArea.State == ApiConnect.STATE_SUCCESS)
                     {
 
                         string jsonString = ConnecApiArea.ResponseJson;

@@ -116,7 +116,7 @@ public class ShopCoinBuyTop : MonoBehaviour {
 
                 // Only State 3 parses the reply; any other finished state skips building the list
                 // but still closes the indicator.
-                if (ConnectApiCoinBuyItem.State == 3) {
+                if (ConnectApiCoinBuyItem.State == Torteza.Net.ApiConnect.STATE_SUCCESS) {
 
                     // 成功
                     string json = ConnectApiCoinBuyItem.ResponseJson;
@@ -353,7 +353,7 @@ public class ShopCoinBuyTop : MonoBehaviour {
 
             } else {
 
-                if (ConnectApiBirthdayInput.State == 3) {
+                if (ConnectApiBirthdayInput.State == Torteza.Net.ApiConnect.STATE_SUCCESS) {
                     // 成功
 
                     string json = ConnectApiBirthdayInput.ResponseJson;

@@ -106,7 +106,7 @@ public class ShopStaminaRecovery : MonoBehaviour
 			{
 				// Only state 3 is parsed; any other finished state just ends polling with no popup
 				// change.
-				if (ConnectApiStaminaData.State == 3)
+				if (ConnectApiStaminaData.State == ApiConnect.STATE_SUCCESS)
 				{
 					string resonse = ConnectApiStaminaData.ResponseJson;
 					IDictionary data = (IDictionary)MiniJSON.Json.Deserialize(resonse);
@@ -169,7 +169,7 @@ public class ShopStaminaRecovery : MonoBehaviour
 			}
 			else
 			{
-				if (ConnectApiStaminaRecovery.State == 3)
+				if (ConnectApiStaminaRecovery.State == ApiConnect.STATE_SUCCESS)
 				{
 					string responseJson = ConnectApiStaminaRecovery.ResponseJson;
 					IDictionary dictionary = MiniJSON.Json.Deserialize(responseJson) as IDictionary;

@@ -166,7 +166,7 @@ public class SoloConfirmation : MonoBehaviour {
 		bool isOk = false;
 		// Both branches parse the body the same way. The result flag alone decides success,
 		// whatever the connection state.
-		if (apiConnect.State == 3)
+		if (apiConnect.State == Torteza.Net.ApiConnect.STATE_SUCCESS)
 		{
 			IDictionary dic = MiniJSON.Json.Deserialize(apiConnect.ResponseJson) as IDictionary;
 			if ( dic != null && dic.Contains("result"))

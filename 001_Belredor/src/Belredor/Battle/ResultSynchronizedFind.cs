@@ -301,7 +301,7 @@ namespace Belredor.Battle
         {
           // Only state 3 builds an avatar. Any other finished state leaves findLeftSprite null, so
           // the pair never becomes visible in Update.
-          if (leftCaharaApi.State == 3)
+          if (leftCaharaApi.State == ApiConnect.STATE_SUCCESS)
           {
             PlayerData data = new PlayerData();
             var body_dict = Json.Deserialize(leftCaharaApi.ResponseJson) as IDictionary;
@@ -333,7 +333,7 @@ namespace Belredor.Battle
         {
           // Same rule as the left side: only state 3 creates the right avatar, so a failed request
           // keeps the pair hidden.
-          if (rightCaharaApi.State == 3)
+          if (rightCaharaApi.State == ApiConnect.STATE_SUCCESS)
           {
             PlayerData data = new PlayerData();
             var body_dict = Json.Deserialize(rightCaharaApi.ResponseJson) as IDictionary;

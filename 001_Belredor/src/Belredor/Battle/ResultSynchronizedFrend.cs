@@ -312,7 +312,7 @@ namespace Belredor.Battle
         {
           // Only state 3 builds the avatar. On any other result findLeftSprite stays null and the
           // pair is never revealed.
-          if (leftCaharaApi.State == 3)
+          if (leftCaharaApi.State == ApiConnect.STATE_SUCCESS)
           {
             PlayerData data = new PlayerData();
             var body_dict = Json.Deserialize(leftCaharaApi.ResponseJson) as IDictionary;
@@ -343,7 +343,7 @@ namespace Belredor.Battle
         if (rightCaharaApi.IsDone)
         {
           // As on the left, only state 3 creates the right avatar.
-          if (rightCaharaApi.State == 3)
+          if (rightCaharaApi.State == ApiConnect.STATE_SUCCESS)
           {
             PlayerData data = new PlayerData();
             var body_dict = Json.Deserialize(rightCaharaApi.ResponseJson) as IDictionary;

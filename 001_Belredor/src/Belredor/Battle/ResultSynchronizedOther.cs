@@ -276,7 +276,7 @@ namespace Belredor.Battle
 			{
 				// Only State 3 builds an avatar; any other finished state just drops the request,
 				// and the avatars are then never shown.
-				if ( leftCaharaApi.State == 3 )
+				if ( leftCaharaApi.State == ApiConnect.STATE_SUCCESS )
 				{
 					var data = new PlayerData();
 					var body = Json.Deserialize( leftCaharaApi.ResponseJson ) as IDictionary;
@@ -302,7 +302,7 @@ namespace Belredor.Battle
 		{
 			if ( rightCaharaApi != null && rightCaharaApi.IsDone )
 			{
-				if ( rightCaharaApi.State == 3 )
+				if ( rightCaharaApi.State == ApiConnect.STATE_SUCCESS )
 				{
 					var data = new PlayerData();
 					var body = Json.Deserialize( rightCaharaApi.ResponseJson ) as IDictionary;

@@ -234,7 +234,7 @@ namespace Belredor.Data
         {
             if ( _myselfInfoConnect.IsDone ) {
                 //--- プレイヤーデータ読み込み完了 ---
-                if ( _myselfInfoConnect.State == 3 ) {
+                if ( _myselfInfoConnect.State == ApiConnect.STATE_SUCCESS ) {
                     IDictionary _dictionary = Json.Deserialize(_myselfInfoConnect.ResponseJson) as IDictionary;
                 
                 
