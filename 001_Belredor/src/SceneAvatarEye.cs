@@ -163,9 +163,9 @@ public class SceneAvatarEye : MonoBehaviour
 		}
 		// Each page covers one slot per frame. With 12 frames, page 1 covers items 12 to 23. The
 		// loop stops early at the end of the list, so the last page can be partly filled.
-		int num = page * partsSelectFrameList.Count;
-		int num2 = num + partsSelectFrameList.Count;
-		for (int i = num; i < num2; i++)
+		int pageStart = page * partsSelectFrameList.Count;
+		int pageEnd = pageStart + partsSelectFrameList.Count;
+		for (int i = pageStart; i < pageEnd; i++)
 		{
 			if (category == EyeCategory.Eyebrow)
 			{
@@ -192,65 +192,64 @@ public class SceneAvatarEye : MonoBehaviour
 		{
 			// The frame is hidden first and shown again only if the equipped part is on this page.
 			// That way it never points at a slot from an earlier page.
-			partsSelectFrame.SetActive(value: false);
+			partsSelectFrame.SetActive(false);
 			AvatarEquipmentInfo.PartsInfo categoryParts = sceneAvatar.GetPlayerData().avatarInfo.GetCategoryParts(sceneAvatar.partsCategory);
 			for (int j = 0; j < partsThumbnailTexture.Count; j++)
 			{
-				UISprite component = partsSelectFrameList[j].GetComponent<UISprite>();
-				UIButton component2 = partsSelectFrameList[j].GetComponent<UIButton>();
+				UISprite selectFrameBg = partsSelectFrameList[j].GetComponent<UISprite>();
+				UIButton button = partsSelectFrameList[j].GetComponent<UIButton>();
 				if (j < pageList.Count)
 				{
-					partsThumbnailTexture[j].gameObject.SetActive(value: true);
-					OmIconTextureAttach component3 = partsThumbnailTexture[j].GetComponent<OmIconTextureAttach>();
-					if (component3 != null)
+					partsThumbnailTexture[j].gameObject.SetActive(true);
+					OmIconTextureAttach iconAttach = partsThumbnailTexture[j].GetComponent<OmIconTextureAttach>();
+					if (iconAttach != null)
 					{
 						// The old texture is cleared before loading, so the previous page's image
 						// is not left on this slot.
 						partsThumbnailTexture[j].mainTexture = null;
-						component3.Load(pageList[j].GetIconInfo());
+						iconAttach.Load(pageList[j].GetIconInfo());
 						// A part locked to the other sex is drawn grey and its button is disabled.
 						// A part with no sex set stays selectable for everyone.
 						if (pageList[j].GetGender() == PlayerData.PlayerSex.None || pageList[j].GetGender() == OmGlobalValues.GetInstance().GetMyselfPlayerData().Sex)
 						{
 							partsThumbnailTexture[j].color = Color.white;
-							if (component2 != null)
+							if (button != null)
 							{
-								component2.isEnabled = true;
+								button.isEnabled = true;
 							}
 						}
 						else
 						{
 							partsThumbnailTexture[j].color = Color.gray;
-							if (component2 != null)
+							if (button != null)
 							{
-								component2.isEnabled = false;
+								button.isEnabled = false;
 							}
 						}
 					}
-					if (component != null)
+					if (selectFrameBg != null)
 					{
-						component.spriteName = string.Empty;
+						selectFrameBg.spriteName = string.Empty;
 					}
 					// The equipped part also decides whether the original-colour swatch is shown
 					// (collaboration part) or greyed out.
 					if (categoryParts.GetManageId().Equals(pageList[j].GetManageId()))
 					{
-						partsSelectFrame.SetActive(value: true);
+						partsSelectFrame.SetActive(true);
 						Vector3 localPosition = Vector3.zero;
-						// These offsets match the SELECT_FRAME_POS_DELTA_*_PARTS constants and
-						// must stay in step with OnPartsSelectButton.
-						localPosition.x = partsParentList[j].transform.localPosition.x + 4f;
-						localPosition.y = partsParentList[j].transform.localPosition.y + -7f;
+						// The same offsets as OnPartsSelectButton.
+						localPosition.x = partsParentList[j].transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_PARTS;
+						localPosition.y = partsParentList[j].transform.localPosition.y + SELECT_FRAME_POS_DELTA_Y_PARTS;
 						partsSelectFrame.transform.localPosition = localPosition;
 						if (pageList[j].IsCollaborate())
 						{
-							originColorGray.SetActive(value: false);
-							colorSelectObjList[colorSelectObjList.Count - 1].SetActive(value: true);
+							originColorGray.SetActive(false);
+							colorSelectObjList[colorSelectObjList.Count - 1].SetActive(true);
 						}
 						else
 						{
-							originColorGray.SetActive(value: true);
-							colorSelectObjList[colorSelectObjList.Count - 1].SetActive(value: false);
+							originColorGray.SetActive(true);
+							colorSelectObjList[colorSelectObjList.Count - 1].SetActive(false);
 						}
 					}
 				}
@@ -258,29 +257,29 @@ public class SceneAvatarEye : MonoBehaviour
 				{
 					// Unused slots get the plain background and an enabled button. The click
 					// handler still ignores them because their thumbnail is hidden.
-					partsThumbnailTexture[j].gameObject.SetActive(value: false);
-					if (component != null)
+					partsThumbnailTexture[j].gameObject.SetActive(false);
+					if (selectFrameBg != null)
 					{
-						component.spriteName = "bg_item";
+						selectFrameBg.spriteName = ICON_BG_NORMAL;
 					}
-					if (component2 != null)
+					if (button != null)
 					{
-						component2.isEnabled = true;
+						button.isEnabled = true;
 					}
 				}
 			}
 			return;
 		}
-		foreach (UITexture item in partsThumbnailTexture)
+		foreach (UITexture thumbnail in partsThumbnailTexture)
 		{
-			item.gameObject.SetActive(value: false);
+			thumbnail.gameObject.SetActive(false);
 		}
-		foreach (GameObject item2 in partsSelectFrameList)
+		foreach (GameObject selectFrameObj in partsSelectFrameList)
 		{
-			UISprite component4 = item2.GetComponent<UISprite>();
-			if (component4 != null)
+			UISprite selectFrameBg = selectFrameObj.GetComponent<UISprite>();
+			if (selectFrameBg != null)
 			{
-				component4.spriteName = "bg_item";
+				selectFrameBg.spriteName = ICON_BG_NORMAL;
 			}
 		}
 	}
@@ -288,29 +287,29 @@ public class SceneAvatarEye : MonoBehaviour
 	public void SetColorFrameSelect(int colorNum)
 	{
 		// colorNum is 1-based, so 1 maps to element 0. A value of 0 (none chosen) shows colour 1.
-		GameObject gameObject = colorSelectObjList[Mathf.Max(colorNum, 1) - 1];
-		if (gameObject != null)
+		GameObject selectObj = colorSelectObjList[Mathf.Max(colorNum, 1) - 1];
+		if (selectObj != null)
 		{
 			Vector3 localPosition = Vector3.zero;
-			localPosition.x = gameObject.transform.localPosition.x + -4f;
+			localPosition.x = selectObj.transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_COLOR;
 			// Colour 11 uses a wider frame (160 instead of 108) and sits 1 unit further right than
 			// the other swatches.
 			if (colorNum == 11)
 			{
 				localPosition.x += 1f;
 			}
-			localPosition.y = gameObject.transform.localPosition.y + 5f;
+			localPosition.y = selectObj.transform.localPosition.y + SELECT_FRAME_POS_DELTA_Y_COLOR;
 			colorSelectFrame.transform.localPosition = localPosition;
-			UISprite component = colorSelectFrame.gameObject.GetComponent<UISprite>();
-			if (component != null)
+			UISprite selectFrame = colorSelectFrame.gameObject.GetComponent<UISprite>();
+			if (selectFrame != null)
 			{
 				if (colorNum == 11)
 				{
-					component.width = 160;
+					selectFrame.width = (int)SELECT_COLOR_FRAME_WIDTH_ORI;
 				}
 				else
 				{
-					component.width = 108;
+					selectFrame.width = (int)SELECT_COLOR_FRAME_WIDTH_DEF;
 				}
 			}
 		}
@@ -391,7 +390,7 @@ public class SceneAvatarEye : MonoBehaviour
 	{
 		category = EyeCategory.Eyebrow;
 		sceneAvatar.partsCategory = AvatarEquipmentInfo.Category.EyeBrow;
-		categoryBtns.SetActive(value: false);
+		categoryBtns.SetActive(false);
 		if (eyeBrowList != null && eyeBrowList.Count > 0)
 		{
 			eyeBrowList.Clear();
@@ -419,7 +418,7 @@ public class SceneAvatarEye : MonoBehaviour
 	{
 		category = EyeCategory.Eye;
 		sceneAvatar.partsCategory = AvatarEquipmentInfo.Category.Eye;
-		categoryBtns.SetActive(value: false);
+		categoryBtns.SetActive(false);
 		if (eyeList != null && eyeList.Count > 0)
 		{
 			eyeList.Clear();
@@ -448,24 +447,24 @@ public class SceneAvatarEye : MonoBehaviour
 		{
 			// Buttons are named "IconBg" plus a 1-based slot number, so "IconBg3" maps to slot
 			// index 2. int.Parse throws if the rest of the name is not a number.
-			string text = obj.name.Replace("IconBg", string.Empty);
-			int num = int.Parse(text);
-			UITexture componentInChildren = partsParentList[num - 1].GetComponentInChildren<UITexture>();
+			string slotNumberText = obj.name.Replace("IconBg", string.Empty);
+			int slotNumber = int.Parse(slotNumberText);
+			UITexture thumbnail = partsParentList[slotNumber - 1].GetComponentInChildren<UITexture>();
 			// Slots past the end of the page have their thumbnail hidden, so clicks on them are
 			// ignored.
-			if (!(componentInChildren != null) || !componentInChildren.gameObject.activeSelf)
+			if (thumbnail == null || !thumbnail.gameObject.activeSelf)
 			{
 				return;
 			}
 			if (!partsSelectFrame.activeSelf)
 			{
-				partsSelectFrame.SetActive(value: true);
+				partsSelectFrame.SetActive(true);
 			}
 			Vector3 localPosition = Vector3.zero;
-			localPosition.x = partsParentList[num - 1].transform.localPosition.x + 4f;
-			localPosition.y = partsParentList[num - 1].transform.localPosition.y + -7f;
+			localPosition.x = partsParentList[slotNumber - 1].transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_PARTS;
+			localPosition.y = partsParentList[slotNumber - 1].transform.localPosition.y + SELECT_FRAME_POS_DELTA_Y_PARTS;
 			partsSelectFrame.transform.localPosition = localPosition;
-			AvatarEquipmentInfo.PartsInfo partsInfo = pageList[num - 1];
+			AvatarEquipmentInfo.PartsInfo partsInfo = pageList[slotNumber - 1];
 			// Colour rule for a newly picked part. Collaboration parts always get colour 11. Other
 			// parts keep the current colour unless it is 0 or 11, and then fall back to 1.
 			int colorNum = 1;
@@ -493,13 +492,13 @@ public class SceneAvatarEye : MonoBehaviour
 			}
 			if (partsInfo.IsCollaborate())
 			{
-				originColorGray.SetActive(value: false);
-				colorSelectObjList[colorSelectObjList.Count - 1].SetActive(value: true);
+				originColorGray.SetActive(false);
+				colorSelectObjList[colorSelectObjList.Count - 1].SetActive(true);
 			}
 			else
 			{
-				originColorGray.SetActive(value: true);
-				colorSelectObjList[colorSelectObjList.Count - 1].SetActive(value: false);
+				originColorGray.SetActive(true);
+				colorSelectObjList[colorSelectObjList.Count - 1].SetActive(false);
 			}
 			sceneAvatar.ChangeAvatarParts(partsInfo, colorNum);
 		}
@@ -514,30 +513,30 @@ public class SceneAvatarEye : MonoBehaviour
 		if (obj != null && colorSelectFrame != null)
 		{
 			Vector3 localPosition = Vector3.zero;
-			UISprite component = colorSelectFrame.gameObject.GetComponent<UISprite>();
-			string text = obj.name.Replace("Color", string.Empty);
+			UISprite selectFrame = colorSelectFrame.gameObject.GetComponent<UISprite>();
+			string colorName = obj.name.Replace("Color", string.Empty);
 			int colorNum = 1;
 			// The "Original" button stands for colour 11 and gets the wide frame with the extra
 			// 1-unit shift. The colour change happens only when the frame sprite exists.
-			if (text.Equals("Original"))
+			if (colorName.Equals("Original"))
 			{
-				if (component != null)
+				if (selectFrame != null)
 				{
-					component.width = 160;
+					selectFrame.width = (int)SELECT_COLOR_FRAME_WIDTH_ORI;
 					sceneAvatar.ChangeAvatarColor(11);
-					localPosition.x = obj.transform.localPosition.x + -4f + 1f;
+					localPosition.x = obj.transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_COLOR + 1f;
 				}
 			}
-			else if (int.TryParse(text, out colorNum))
+			else if (int.TryParse(colorName, out colorNum))
 			{
-				if (component != null)
+				if (selectFrame != null)
 				{
-					component.width = 108;
+					selectFrame.width = (int)SELECT_COLOR_FRAME_WIDTH_DEF;
 				}
 				sceneAvatar.ChangeAvatarColor(colorNum);
-				localPosition.x = obj.transform.localPosition.x + -4f;
+				localPosition.x = obj.transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_COLOR;
 			}
-			localPosition.y = obj.transform.localPosition.y + 5f;
+			localPosition.y = obj.transform.localPosition.y + SELECT_FRAME_POS_DELTA_Y_COLOR;
 			colorSelectFrame.transform.localPosition = localPosition;
 		}
 	}
@@ -552,11 +551,11 @@ public class SceneAvatarEye : MonoBehaviour
 			PageRefresh();
 			if (page >= maxPage)
 			{
-				arrowBtnRight.SetActive(value: false);
+				arrowBtnRight.SetActive(false);
 			}
 			if (page > 0)
 			{
-				arrowBtnLeft.SetActive(value: true);
+				arrowBtnLeft.SetActive(true);
 			}
 		}
 	}
@@ -569,11 +568,11 @@ public class SceneAvatarEye : MonoBehaviour
 			PageRefresh();
 			if (page < maxPage)
 			{
-				arrowBtnRight.SetActive(value: true);
+				arrowBtnRight.SetActive(true);
 			}
 			if (page <= 0)
 			{
-				arrowBtnLeft.SetActive(value: false);
+				arrowBtnLeft.SetActive(false);
 			}
 		}
 	}
