@@ -58,9 +58,9 @@ public class SpinePlayerAttachUI : SpineBaseAttachUI
 
 	private Vector3 syncDefPos = Vector3.zero;
 
-	private Vector3 lobbyStampDefPos = new Vector3(0f, 240f, 0f);
+	private Vector3 lobbyStampDefPos = new Vector3(0f, LOBBY_STAMP_START_POS_Y, 0f);
 
-	private Vector3 battleStampDefPos = new Vector3(50f, 120f, 0f);
+	private Vector3 battleStampDefPos = new Vector3(50f, BATTLE_STAMP_START_POS_Y, 0f);
 
 	protected PlayerData playerData;
 
@@ -149,7 +149,7 @@ public class SpinePlayerAttachUI : SpineBaseAttachUI
 
 	public void SetMatchingStatus(SpinePlayerSprite.MatchingStatus _status)
 	{
-		if (!(defaultStatusRoot == null) && !(matchingStatusRoot == null))
+		if (defaultStatusRoot != null && matchingStatusRoot != null)
 		{
 			switch (_status)
 			{
@@ -215,20 +215,20 @@ public class SpinePlayerAttachUI : SpineBaseAttachUI
 
 	public void PlaySynchronizedUp(int animationNumber)
 	{
-		if (!(synchroBaseUtil != null))
+		if (synchroBaseUtil == null)
 		{
 			return;
 		}
 		// Each call spawns an independent copy of the template so several synchro effects can
 		// overlap; the template itself stays as it is.
-		GameObject gameObject = UnityEngine.Object.Instantiate(synchroBaseUtil.Sprite.gameObject);
-		gameObject.transform.parent = synchroBaseUtil.transform.parent;
-		gameObject.transform.localPosition = synchroBaseUtil.transform.localPosition;
-		gameObject.transform.localScale = synchroBaseUtil.Sprite.transform.localScale;
-		SpineProductionSprite component = gameObject.GetComponent<SpineProductionSprite>();
-		component.SetVisible(true);
-		component.PlayAnimationAt(animationNumber, false);
-		StartCoroutine(ProcessSynchronizedUp(component));
+		GameObject synchroObj = UnityEngine.Object.Instantiate(synchroBaseUtil.Sprite.gameObject);
+		synchroObj.transform.parent = synchroBaseUtil.transform.parent;
+		synchroObj.transform.localPosition = synchroBaseUtil.transform.localPosition;
+		synchroObj.transform.localScale = synchroBaseUtil.Sprite.transform.localScale;
+		SpineProductionSprite synchroSprite = synchroObj.GetComponent<SpineProductionSprite>();
+		synchroSprite.SetVisible(true);
+		synchroSprite.PlayAnimationAt(animationNumber, false);
+		StartCoroutine(ProcessSynchronizedUp(synchroSprite));
 	}
 
 	private IEnumerator ProcessSynchronizedUp(SpineProductionSprite sprite)
@@ -301,7 +301,7 @@ public class SpinePlayerAttachUI : SpineBaseAttachUI
 		// Closing first stops any running tweens and hides the previous stamp, so a new stamp
 		// restarts cleanly instead of stacking animations.
 		CloseStamp();
-		if (!(stampRootSprite != null) || !(stampIconSprite != null))
+		if (stampRootSprite == null || stampIconSprite == null)
 		{
 			return;
 		}
@@ -317,30 +317,30 @@ public class SpinePlayerAttachUI : SpineBaseAttachUI
 			stampRootSprite.spriteName = "bg_stamp_woman";
 		}
 		stampRootSprite.gameObject.SetActive(true);
-		float num = 0f;
+		float openMoveY = 0f;
 		switch (mode)
 		{
 		case Mode.Battle:
 			stampRootSprite.transform.localPosition = battleStampDefPos;
-			num = 40f;
+			openMoveY = BATTLE_STAMP_OPEN_MOVE_Y;
 			break;
 		default:
 			stampRootSprite.transform.localPosition = lobbyStampDefPos;
-			num = 80f;
+			openMoveY = LOBBY_STAMP_OPEN_MOVE_Y;
 			break;
 		}
 		stampRootSprite.alpha = 0f;
 		// The stamp rises by the mode's offset over 0.2 s, e.g. lobby 240 to 320, battle 120 to
 		// 160; completion starts the view timer via OnCompleteOpenStamp on this object.
-		iTween.MoveTo(stampRootSprite.gameObject, iTween.Hash("y", stampRootSprite.transform.localPosition.y + num, "easetype", "linear", "islocal", true, "time", 0.2f, "oncomplete", "OnCompleteOpenStamp", "oncompletetarget", base.gameObject));
+		iTween.MoveTo(stampRootSprite.gameObject, iTween.Hash("y", stampRootSprite.transform.localPosition.y + openMoveY, "easetype", "linear", "islocal", true, "time", STAMP_OPEN_ANIM_SECONDS, "oncomplete", "OnCompleteOpenStamp", "oncompletetarget", base.gameObject));
 		// Fades alpha 0 to 1 over the same 0.2 s as the move, so the stamp is fully opaque when it
 		// stops.
-		iTween.ValueTo(stampRootSprite.gameObject, iTween.Hash("from", 0f, "to", 1f, "easetype", "linear", "time", 0.2f, "onupdate", "OnUpdateOpenStamp", "onupdatetarget", base.gameObject));
+		iTween.ValueTo(stampRootSprite.gameObject, iTween.Hash("from", 0f, "to", 1f, "easetype", "linear", "time", STAMP_OPEN_ANIM_SECONDS, "onupdate", "OnUpdateOpenStamp", "onupdatetarget", base.gameObject));
 	}
 
 	public void CloseStamp()
 	{
-		if (!(stampRootSprite == null))
+		if (stampRootSprite != null)
 		{
 			stampRootSprite.gameObject.SetActive(false);
 			// Stopping the tweens also prevents a pending OnCompleteOpenStamp from restarting the
