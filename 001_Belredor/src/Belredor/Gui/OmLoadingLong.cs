@@ -178,21 +178,21 @@ namespace Belredor.Gui
             guardianIdsForLoading = OmGlobalValues.GetInstance().GuardianIdsForLoading;
             if (guardianIdsForLoading != null)
             {
-                int num1 = 0;
-                int num2 = 0;
+                int firstIndex = 0;
+                int secondIndex = 0;
 
                 // Loops until the two picks differ, so the table needs at least two entries or
                 // this never ends.
-                while (num1 == num2)
+                while (firstIndex == secondIndex)
                 {
-                    num1 = UnityEngine.Random.Range(0, guardianIdsForLoading.Count);
-                    num2 = UnityEngine.Random.Range(0, guardianIdsForLoading.Count);
+                    firstIndex = UnityEngine.Random.Range(0, guardianIdsForLoading.Count);
+                    secondIndex = UnityEngine.Random.Range(0, guardianIdsForLoading.Count);
                 }
 
                 // Entries are looked up by the key "id_" plus the index, so keys have to run from
                 // "id_0" to "id_(Count-1)".
-                dispGuardianData[0].set(num1, guardianIdsForLoading["id_" + num1] as IDictionary);
-                dispGuardianData[1].set(num2, guardianIdsForLoading["id_" + num2] as IDictionary);
+                dispGuardianData[0].set(firstIndex, guardianIdsForLoading["id_" + firstIndex] as IDictionary);
+                dispGuardianData[1].set(secondIndex, guardianIdsForLoading["id_" + secondIndex] as IDictionary);
 
                 tipsTitleLabel.text = OmGlobalValues.GetInstance().GetParamNameById(OmGlobalValues.ParamType.Guardian, dispGuardianData[0].guardian_id.ToString());
                 tipsMessageLabel.text = OmGlobalValues.GetInstance().GetParamDescriptionById(OmGlobalValues.ParamType.Guardian, dispGuardianData[0].guardian_id.ToString());
@@ -263,9 +263,9 @@ namespace Belredor.Gui
             {
                 // The card that is now hidden gets a new guardian while it is out of sight, ready
                 // for the next swap.
-                int num = getNextNum(hide.index);
+                int nextIndex = getNextNum(hide.index);
 
-                hide.set(num, guardianIdsForLoading["id_" + num] as IDictionary);
+                hide.set(nextIndex, guardianIdsForLoading["id_" + nextIndex] as IDictionary);
 
                 tipsTitleLabel.text = OmGlobalValues.GetInstance().GetParamNameById(OmGlobalValues.ParamType.Guardian, show.guardian_id.ToString());
                 tipsMessageLabel.text = OmGlobalValues.GetInstance().GetParamDescriptionById(OmGlobalValues.ParamType.Guardian, show.guardian_id.ToString());
@@ -273,19 +273,19 @@ namespace Belredor.Gui
             }
         }
 
-        private int getNextNum(int p)
+        private int getNextNum(int currentIndex)
         {
-            var num = p;
+            var index = currentIndex;
 
             // With two or fewer entries the hidden card keeps its own index, so the same two
             // guardians take turns.
             while (guardianIdsForLoading.Count > 2
-                    && (num == dispGuardianData[0].index || num == dispGuardianData[1].index))
+                    && (index == dispGuardianData[0].index || index == dispGuardianData[1].index))
             {
-                num = UnityEngine.Random.Range(0, guardianIdsForLoading.Count);
+                index = UnityEngine.Random.Range(0, guardianIdsForLoading.Count);
             }
 
-            return num;
+            return index;
         }
 
         public void SetStatusMessage(Status status)
