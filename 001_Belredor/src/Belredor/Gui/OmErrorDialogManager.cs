@@ -576,8 +576,8 @@ namespace Belredor.Gui
         /// </summary>
         private void OpenByType(int type, int code, IDictionary dialogParams)
         {
-            Action action;
-            Action action2;
+            Action yesAction;
+            Action noAction;
 
             GameObject dialogGameObject = CreateDialogGameObject(type);
             if (dialogGameObject == null)
@@ -607,78 +607,78 @@ namespace Belredor.Gui
             switch (type)
             {
                 case TYPE_NETWORK_ERROR:
-                    action = new Action(OnRetryApi);
-                    action2 = new Action(OnBackTitle);
+                    yesAction = OnRetryApi;
+                    noAction = OnBackTitle;
                     // On a network error, Yes retries the stored request and No returns to the
                     // title. The numeric code is shown under the message.
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
-                    dialogParams.Add(KEY_CALLBACK_NO, action2);
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
+                    dialogParams.Add(KEY_CALLBACK_NO, noAction);
                     dialogParams.Add(KEY_ERROR_CODE_VIEW, code.ToString());
                     OpenYesNoWithMessage(currentDialog, dialogParams);
                     break;
                 case TYPE_BAN_ERROR:
-                    action = new Action(OnOpenInquiryWebPage);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnOpenInquiryWebPage;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     // Passing false means the dialog does not close itself after the inquiry page
                     // opens.
                     OpenYesWithMessage(currentDialog, dialogParams, false);
                     break;
                 case TYPE_MONEY_SHORTAGE_ERROR:
-                    action = new Action(OnOpenBuyRealMoney);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnOpenBuyRealMoney;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     OpenYesNoWithMessage(currentDialog, dialogParams);
                     break;
                 case TYPE_PROGRESS_ERROR:
                 case TYPE_CONTENTS_ACCESS_ERROR:
-                    action = new Action(OnBackTitle);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnBackTitle;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     dialogParams.Add(KEY_ERROR_CODE_VIEW, code.ToString());
                     OpenYesWithMessage(currentDialog, dialogParams, true);
                     break;
                 case TYPE_APP_VERSION_ERROR:
-                    action = new Action(OnOpenApplicationStore);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnOpenApplicationStore;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     // The store dialog also stays open after the press.
                     OpenYes(currentDialog, dialogParams, false);
                     break;
 
                 case TYPE_MAINTENANCE_ERROR:
-                    action = new Action(OnToMaintenanceScene);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnToMaintenanceScene;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     OpenYes(currentDialog, dialogParams, true);
                     break;
 
                 case TYPE_REJECT_ERROR:
-                    // A reject dialog has no Yes action. The connection is released only through
+                    // A reject dialog has no Yes yesAction. The connection is released only through
                     // closedAction, once the dialog closes.
-                    closedAction = new Action(CloseApiConnect);
+                    closedAction = CloseApiConnect;
                     OpenYesWithMessage(currentDialog, dialogParams, true);
                     break;
 
                 case TYPE_MATCHING_ERROR:
-                    action = new Action(OnOpenPopupInputMatching);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnOpenPopupInputMatching;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     OpenYesWithMessage(currentDialog, dialogParams, true);
                     break;
 
                 case TYPE_BATTLE_START_ERROR:
-                    action = new Action(OnBackTitle);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnBackTitle;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     OpenYesWithMessage(currentDialog, dialogParams, true);
                     break;
                 case TYPE_BATTLE_RESULT_ERROR:
                 {
                     if(play_mode == BattlePlayingData.Mode.None)
                     {
-                        action = new Action(OnBackTitle);
-                        dialogParams.Add(KEY_CALLBACK_YES, action);
+                        yesAction = OnBackTitle;
+                        dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                         dialogParams.Add(KEY_ERROR_CODE_VIEW, code.ToString());
                         OpenYesWithMessage(currentDialog, dialogParams, true);
                     }
                     else
                     {
-                        action = new Action(OnToBattleResultScene);
-                        dialogParams.Add(KEY_CALLBACK_YES, action);
+                        yesAction = OnToBattleResultScene;
+                        dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                         OpenYesWithMessage(currentDialog, dialogParams, true);
                     }
                     break;
@@ -687,55 +687,55 @@ namespace Belredor.Gui
                 {
                     if (play_mode == BattlePlayingData.Mode.None) 
                     {
-                        action = new Action(OnBackTitle);
-                        dialogParams.Add(KEY_CALLBACK_YES, action);
+                        yesAction = OnBackTitle;
+                        dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                         dialogParams.Add(KEY_ERROR_CODE_VIEW, code.ToString());
                         OpenYesWithMessage(currentDialog, dialogParams, true);
                     }
                     else
                     {
-                        action = new Action(OnToBattleStageScene);
-                        dialogParams.Add(KEY_CALLBACK_YES, action);
+                        yesAction = OnToBattleStageScene;
+                        dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                         OpenYesWithMessage(currentDialog, dialogParams, true);
                     }
                     break;
                 }
                 case TYPE_BATTLE_SYNCHRO_ERROR:
-                    action = new Action(OnToSynchroResult);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnToSynchroResult;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     dialogParams.Add(KEY_ERROR_CODE_VIEW, code.ToString());
                     OpenYesWithMessage(currentDialog, dialogParams, true);
                     break;
 
                 case TYPE_GENERATION_GENDER_ERROR:
-                    action = new Action(OnToChangeGenerationGender);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnToChangeGenerationGender;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     dialogParams.Add(KEY_ERROR_CODE_VIEW, code.ToString());
                     OpenYesWithMessage(currentDialog, dialogParams, true);
                     break;
 
                 case TYPE_GENERATION_SKILL_ERROR:
-                    action = new Action(OnToChangeGenerationSkill);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnToChangeGenerationSkill;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     dialogParams.Add(KEY_ERROR_CODE_VIEW, code.ToString());
                     OpenYesWithMessage(currentDialog, dialogParams, true);
                     break;
 
                 case TYPE_DATA_UPDATE:
-                    action = new Action(OnToDataDownload);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnToDataDownload;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     dialogParams.Add(KEY_ERROR_CODE_VIEW, code.ToString());
                     OpenYesWithMessage(currentDialog, dialogParams, true);
                     break;
                 case TYPE_STAY_ON_THE_SCENE:
-                    action = new Action(StayOnTheScene);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = StayOnTheScene;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     dialogParams.Add(KEY_ERROR_CODE_VIEW, code.ToString());
                     OpenYesWithMessage(currentDialog, dialogParams, true);
                     break;
                 case TYPE_USER_CODE:
-                    action = new Action(OnToBattleSelect);
-                    dialogParams.Add(KEY_CALLBACK_YES, action);
+                    yesAction = OnToBattleSelect;
+                    dialogParams.Add(KEY_CALLBACK_YES, yesAction);
                     dialogParams.Add(KEY_ERROR_CODE_VIEW, code.ToString());
                     OpenYesWithMessage(currentDialog, dialogParams, true);
                     break;
@@ -969,7 +969,7 @@ namespace Belredor.Gui
             // Setting closedAction here defers closing the connection until LateUpdate sees the
             // dialog closed. The "relogin" flag is pushed before the scene change so the title
             // scene can read it.
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
             GameManager.PushSceneParam("relogin", true);
             GameManager.ChangeScene(GameManager.Scene.Title, GameManager.Fade.WhiteOut, 0.5f, 0.0f);
         }
@@ -979,7 +979,7 @@ namespace Belredor.Gui
         /// </summary>
         private void OnBackHome()
         {
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
             GameManager.ChangeScene(GameManager.Scene.Lobby, GameManager.Fade.WhiteOut, 0.5f, 0.0f);
         }
 
@@ -988,7 +988,7 @@ namespace Belredor.Gui
         /// </summary>
         private void OnToDataDownload()
         {
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
             GameManager.ChangeScene(GameManager.Scene.Download, GameManager.Fade.WhiteOut, 0.5f, 0.0f);
         }
 
@@ -1012,7 +1012,7 @@ namespace Belredor.Gui
         private void OnOpenInquiryWebPage()
         {
             string url = Torteza.AppConfig.InquiryURL;
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
             WebViewObject.OpenBrowser(url);
         }
 
@@ -1021,7 +1021,7 @@ namespace Belredor.Gui
         /// </summary>
         private void OnOpenBuyRealMoney()
         {
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
         }
 
         /// <summary>
@@ -1029,7 +1029,7 @@ namespace Belredor.Gui
         /// </summary>
         private void OnOpenApplicationStore()
         {
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
             WebViewObject.OpenMarket(Torteza.AppConfig.StoreURL);
         }
 
@@ -1041,7 +1041,7 @@ namespace Belredor.Gui
             // The scene change is requested before closedAction is set. The connection is still
             // closed only after the dialog reports closed, so this order does not matter to it.
             GameManager.ChangeScene(GameManager.Scene.Maintenance, GameManager.Fade.WhiteOut, 0.5f, 0.0f);
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
         }
 
         /// <summary>
@@ -1049,7 +1049,7 @@ namespace Belredor.Gui
         /// </summary>
         private void OnOpenPopupInputMatching()
         {
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
         }
 
         /// <summary>
@@ -1073,7 +1073,7 @@ namespace Belredor.Gui
                     GameManager.ChangeScene(GameManager.Scene.MultiBattleResult, GameManager.Fade.WhiteOut, 0.5f, 0.0f);
                     break;
             }
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
         }
 
 
@@ -1111,7 +1111,7 @@ namespace Belredor.Gui
                     GameManager.ChangeScene(GameManager.Scene.MultiBattleResult, GameManager.Fade.WhiteOut, 0.5f, 0.0f);
                     break;
             }
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
         }
 
         /// <summary>
@@ -1120,7 +1120,7 @@ namespace Belredor.Gui
         private void OnToSynchroResult()
         {
             GameManager.ChangeScene(GameManager.Scene.MultiBattleResult, GameManager.Fade.WhiteOut, 0.5f, 0.0f);
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
         }
 
         /// <summary>
@@ -1131,7 +1131,7 @@ namespace Belredor.Gui
             // The page value 1 selects gender and 2 selects skill in the generation change scene.
             GameManager.PushSceneParam("continue_page", 1);
             GameManager.ChangeScene(GameManager.Scene.ChangeGeneration, GameManager.Fade.WhiteOut, 0.5f, 0.0f);
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
         }
 
         /// <summary>
@@ -1141,7 +1141,7 @@ namespace Belredor.Gui
         {
             GameManager.PushSceneParam("continue_page", 2);
             GameManager.ChangeScene(GameManager.Scene.ChangeGeneration, GameManager.Fade.WhiteOut, 0.5f, 0.0f);
-            closedAction = new Action(CloseApiConnect);
+            closedAction = CloseApiConnect;
         }
 
         /// <summary>
