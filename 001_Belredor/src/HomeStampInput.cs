@@ -260,8 +260,8 @@ public class HomeStampInput : OmBaseStampInput
 					Dictionary<string, object> dic = MiniJSON.Json.Deserialize(jsonStr) as Dictionary<string, object>;
 					if (dic != null)
 					{
-						bool containsKey		= dic.ContainsKey("stamp_list")						;
-						if(containsKey == true)
+						bool hasStampList		= dic.ContainsKey("stamp_list")						;
+						if(hasStampList == true)
 						{
 							IDictionary list		= json["stamp_list"] as IDictionary;
 							if (list != null && list.Count > 0)
@@ -294,8 +294,8 @@ public class HomeStampInput : OmBaseStampInput
 						}
 						// When is_new_list is missing or empty, the badge is not refreshed and
 						// both NewIcon records keep type 0.
-						bool containsKey2		= dic.ContainsKey("is_new_list")					;
-						if(containsKey2 == true)
+						bool hasNewList		= dic.ContainsKey("is_new_list")					;
+						if(hasNewList == true)
 						{
 							IDictionary newList		= json["is_new_list"] as IDictionary;
 							if (newList != null && newList.Count > 0)

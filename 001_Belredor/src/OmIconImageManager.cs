@@ -146,18 +146,18 @@ public class OmIconImageManager
 		string loadPath = string.Empty;
 		string categoryName = string.Empty;
 		string genderName = string.Empty;
-		string genderName2 = string.Empty;
+		string genderFolder = string.Empty;
 		
 		// Any sex other than Man, including None, uses the woman assets.
 		if(sex == PlayerData.PlayerSex.Man)
 		{
 			genderName = "m";
-			genderName2 = "man";
+			genderFolder = "man";
 		}
 		else
 		{
 			genderName = "w";
-			genderName2 = "woman";
+			genderFolder = "woman";
 		}
 		
 		categoryName = AvatarEquipmentInfo.GetCategoryName(equipmentCategory);
@@ -182,11 +182,11 @@ public class OmIconImageManager
 			// avatar/icon/<mngId>/man/<cat>_rarity_4_300_m_<mngId>.
 			if(isLargeSize)
 			{
-				loadPath = AVATAR_PATH_PREFIX + "/" + avatarMngId + "/" + genderName2+ "/" + categoryName + "_rarity_" + rarity.ToString()+ "_" + AVATAR_ICON_LARGE_SIZE.ToString() +"_"+ genderName + "_" + avatarMngId + AppConfig.AesAssetBundleExtension;
+				loadPath = AVATAR_PATH_PREFIX + "/" + avatarMngId + "/" + genderFolder+ "/" + categoryName + "_rarity_" + rarity.ToString()+ "_" + AVATAR_ICON_LARGE_SIZE.ToString() +"_"+ genderName + "_" + avatarMngId + AppConfig.AesAssetBundleExtension;
 			}
 			else
 			{
-				loadPath = AVATAR_PATH_PREFIX + "/" + avatarMngId + "/" + genderName2+ "/" + categoryName + "_rarity_" + rarity.ToString()+ "_" + genderName + "_" + avatarMngId + AppConfig.AesAssetBundleExtension;
+				loadPath = AVATAR_PATH_PREFIX + "/" + avatarMngId + "/" + genderFolder+ "/" + categoryName + "_rarity_" + rarity.ToString()+ "_" + genderName + "_" + avatarMngId + AppConfig.AesAssetBundleExtension;
 			}
 			
 		}

@@ -371,8 +371,8 @@ public class PopupMainRandom : MonoBehaviour {
 			break;
 		}
 
-		foreach ( GameObject obj2 in selectedThemeObject ) {
-			obj2.SetActive( false );
+		foreach ( GameObject themeObject in selectedThemeObject ) {
+			themeObject.SetActive( false );
 		}
 
 		selectedThemeObject[(int)theme].SetActive( true );

@@ -367,23 +367,23 @@ public class SceneMultiBattleTutorial : BattleBaseScene,
             return;
         }
 
-        string type1 = rs["type"] as string;
-        if (type1.Equals("connectedBattle")) {
+        string type = rs["type"] as string;
+        if (type.Equals("connectedBattle")) {
             state = State.StartLoading;
         }
-        else if (type1.Equals("reserveBattle")) {
+        else if (type.Equals("reserveBattle")) {
             state = State.WaitRequestStageData;
         }
-        else if (type1.Equals("stageData")){
+        else if (type.Equals("stageData")){
             LoadStageData(rs);
         }
-        else if (type1.Equals("userData")) {
+        else if (type.Equals("userData")) {
             LoadUserData (rs);
         }
-        else if (type1.Equals("startBattle")) {
+        else if (type.Equals("startBattle")) {
             state = State.SetupWave;
             battleManager.setEnabledSkill(false);
-        } else if (type1.Equals("openPanel")) {
+        } else if (type.Equals("openPanel")) {
             // A missing panelId becomes 0; that matches no case, so no dialog is kept, but the
             // battle still waits for a panel close.
             openPaneId = JsonAccessor.TryGetValueJ(rs, "panelId", 0);
@@ -413,9 +413,9 @@ public class SceneMultiBattleTutorial : BattleBaseScene,
             }
             battleManager.toWaitClosePanelForTutorial();
         }
-        else if (type1.Equals("useSpecialSkill")) {
+        else if (type.Equals("useSpecialSkill")) {
         }
-        else if (type1.Equals("toClearResult")) {
+        else if (type.Equals("toClearResult")) {
             ToClearResuleScene();
         }
     }

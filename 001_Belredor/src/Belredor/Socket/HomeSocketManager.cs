@@ -673,8 +673,8 @@ namespace Belredor.Socket
                 case 1002:
                 this.isInputedUserCode = false;
                 matchingList.Clear();
-                NativeBaseScene s1 = GameManager.GetCurrentScene();
-                s1.OnReceiveError(errorCode);
+                NativeBaseScene currentScene = GameManager.GetCurrentScene();
+                currentScene.OnReceiveError(errorCode);
                 break;
                 default:
                     if (OmErrorDialogManager.HasErrorCode(errorCode))
