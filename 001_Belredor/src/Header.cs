@@ -422,18 +422,18 @@ public class Header : MonoBehaviour {
                             var recoveryList = result["recovery_list"] as System.Collections.IDictionary;
                             foreach (var key in recoveryList.Keys)
                             {
-                                var Recovery = recoveryList[key.ToString()] as System.Collections.IDictionary;
-                                if (Recovery != null)
+                                var recoveryInfo = recoveryList[key.ToString()] as System.Collections.IDictionary;
+                                if (recoveryInfo != null)
                                 {
-                                    var list = new StaminaAutoRecovery();
-                                    list.endSeconds = Torteza.JsonAccessor.TryGetValueJ(Recovery, "end_seconds", 0);
-                                    list.endStamina = Torteza.JsonAccessor.TryGetValueJ(Recovery, "end_stamina", 0);
-                                    list.speed = Torteza.JsonAccessor.TryGetValueJ(Recovery, "speed", 0);
+                                    var recovery = new StaminaAutoRecovery();
+                                    recovery.endSeconds = Torteza.JsonAccessor.TryGetValueJ(recoveryInfo, "end_seconds", 0);
+                                    recovery.endStamina = Torteza.JsonAccessor.TryGetValueJ(recoveryInfo, "end_stamina", 0);
+                                    recovery.speed = Torteza.JsonAccessor.TryGetValueJ(recoveryInfo, "speed", 0);
                                     // All segments get the same start time here.
                                     // StaminaRecoveryUpdate restamps each later segment when it
                                     // becomes active.
-                                    list.startRealtimeSinceStartup = Time.realtimeSinceStartup;
-                                    StaminaRecoveryList.Add(list);
+                                    recovery.startRealtimeSinceStartup = Time.realtimeSinceStartup;
+                                    StaminaRecoveryList.Add(recovery);
                                     StaminaRecoveryFlag = true;
                                 }
                             }

@@ -145,23 +145,23 @@ public class NativeBaseScene : MonoBehaviour
 	public bool OnBackKeyHeader()
 	{
 		Header headerInstance = Header.GetInstance();
-		bool flag = false;
+		bool handled = false;
 		if(headerInstance.isOpenHeaderMenu())
 		{
 			headerInstance.OnBackKeyHeaderMenu();
-			flag = true;
+			handled = true;
 		}
 		else if(headerInstance.isStaminaRecovery())
 		{
 			headerInstance.OnBackKeyStaminaRecovery();
-			flag = true;
+			handled = true;
 		}
 		else if(headerInstance.isCoinBuyTop())
 		{
 			headerInstance.OnBackKeyCoinBuyTop();
-			flag = true;
+			handled = true;
 		}
-		return flag;
+		return handled;
 	}
 	
 	public virtual void OnCloseProfile()
