@@ -172,17 +172,17 @@ public class SceneChangeGeneration : NativeBaseScene
 	{
 		// Every page other than the selected one is turned off, so exactly one front/back pair is
 		// active at a time.
-		for (int num = 0; num < FrontPageList.Length; num++)
+		for (int pageIndex = 0; pageIndex < FrontPageList.Length; pageIndex++)
 		{
-			if (num == (int)selectPage)
+			if (pageIndex == (int)selectPage)
 			{
-				FrontPageList[num].SetActive(true);
-				BackPageList[num].SetActive(true);
+				FrontPageList[pageIndex].SetActive(true);
+				BackPageList[pageIndex].SetActive(true);
 			}
 			else
 			{
-				FrontPageList[num].SetActive(false);
-				BackPageList[num].SetActive(false);
+				FrontPageList[pageIndex].SetActive(false);
+				BackPageList[pageIndex].SetActive(false);
 			}
 		}
 

@@ -632,15 +632,15 @@ namespace Belredor.Data
             {
                 //----------------------
                 // 立絵の画像
-                string path = string.Format(GUARDIAN_PATH_FORMAT, guardianMngId, guardianMngId, AppConfig.AesAssetBundleExtension);
+                string standingPath = string.Format(GUARDIAN_PATH_FORMAT, guardianMngId, guardianMngId, AppConfig.AesAssetBundleExtension);
                 // Both images are requested together. Each callback sets only its own flag, and
                 // either failure sets isError.
-                standingLoader = ResourceManager.LoadAssetFile(path, null, OnDoneStandingResource);
+                standingLoader = ResourceManager.LoadAssetFile(standingPath, null, OnDoneStandingResource);
 
                 //----------------------
                 // 神化バーストの画像
-                string path2 = string.Format(BURST_TEXTURE_PATH_FORMAT, burstEffectId, AppConfig.AesAssetBundleExtension);
-                burstLoader = ResourceManager.LoadAssetFile(path2, null, OnDoneBurstResource);
+                string burstPath = string.Format(BURST_TEXTURE_PATH_FORMAT, burstEffectId, AppConfig.AesAssetBundleExtension);
+                burstLoader = ResourceManager.LoadAssetFile(burstPath, null, OnDoneBurstResource);
             }
             
             public void OnDoneStandingResource(bool result, AesBaseFileLoader fileLoader)
@@ -1199,10 +1199,10 @@ namespace Belredor.Data
                         string motion = equipmentDictionary.TryGetValueJ("motion", string.Empty);
                         // Split keeps every piece as it is. "cast_start,cast_loop" gives two
                         // names, and an empty or missing "motion" gives one empty name.
-                        string[] al = motion.Split(',');
-                        foreach (string al2 in al) 
+                        string[] motionNames = motion.Split(',');
+                        foreach (string motionName in motionNames) 
                         {
-                            string aesName = AesEncryptor.Encrypt(al2);
+                            string aesName = AesEncryptor.Encrypt(motionName);
                             aesEquipSkillMotionList.Add(aesName);
                         }
                         // Only generation skills rebuild their animation numbers here; other types
@@ -1351,10 +1351,10 @@ namespace Belredor.Data
             {
                 string strName = string.Empty;
                 
-                foreach(string str3 in EquipSkillMotionList){
+                foreach(string motionName in EquipSkillMotionList){
                     // Every name is followed by a comma, so "atk_lv1" becomes "atk_lv1," and an
                     // empty list gives "".
-                    strName += str3 + ",";
+                    strName += motionName + ",";
                 }
                 return strName;
             }            
