@@ -471,8 +471,8 @@ public class AvatarTutorialEye : MonoBehaviour
 		if(obj != null && this.partsSelectFrame != null)
 		{
 			string iconName = obj.name.Replace("IconBg", string.Empty);
-			int num = int.Parse(iconName);
-			UITexture icon = this.partsParentList[num - 1].GetComponentInChildren<UITexture>();
+			int slotNumber = int.Parse(iconName);
+			UITexture icon = this.partsParentList[slotNumber - 1].GetComponentInChildren<UITexture>();
 
 			if(icon != null && icon.gameObject.activeSelf)
 			{
@@ -482,8 +482,8 @@ public class AvatarTutorialEye : MonoBehaviour
 				}
 
 				Vector3 pos = Vector3.zero;
-				pos.x = this.partsParentList[num - 1].transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_PARTS;
-				pos.y = this.partsParentList[num - 1].transform.localPosition.y + SELECT_FRAME_POS_DELTA_Y_PARTS;
+				pos.x = this.partsParentList[slotNumber - 1].transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_PARTS;
+				pos.y = this.partsParentList[slotNumber - 1].transform.localPosition.y + SELECT_FRAME_POS_DELTA_Y_PARTS;
 				this.partsSelectFrame.transform.localPosition = pos;
 
 				// A saved colour of 0 means none has been chosen, so colour 1 is used instead.
@@ -500,7 +500,7 @@ public class AvatarTutorialEye : MonoBehaviour
 
 				// The slot number indexes pageList, the parts on the current page, not the whole
 				// list.
-				AvatarEquipmentInfo.PartsInfo parts = this.pageList[num - 1];
+				AvatarEquipmentInfo.PartsInfo parts = this.pageList[slotNumber - 1];
 				this.scene.ChangeAvatarParts(parts, colorNum);
 			}
 		}
@@ -523,10 +523,10 @@ public class AvatarTutorialEye : MonoBehaviour
 			UISprite spt = this.colorSelectFrame.gameObject.GetComponent<UISprite>();
 			// Colour buttons are named "Color" plus a number, or "ColorOriginal", which maps to
 			// colour 11, the same value SetColorFrameSelect widens for.
-			string num = obj.name.Replace("Color", string.Empty);
+			string colorName = obj.name.Replace("Color", string.Empty);
 			int colorNum = 1;
 
-			if (num.Equals("Original"))
+			if (colorName.Equals("Original"))
 			{
 				if(spt != null)
 				{
@@ -539,7 +539,7 @@ public class AvatarTutorialEye : MonoBehaviour
 			else
 			{
 				// A name that is neither "Original" nor a number changes nothing.
-				if (int.TryParse(num, out colorNum))
+				if (int.TryParse(colorName, out colorNum))
 				{
 					if(spt != null)
 					{

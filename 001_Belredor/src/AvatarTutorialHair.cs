@@ -336,12 +336,12 @@ public class AvatarTutorialHair : MonoBehaviour
 		if (obj != null && partsSelectFrame != null) {
 			// Button names must be "IconBg" plus a 1-based slot number. int.Parse throws on any
 			// other suffix.
-			string str = obj.name.Replace ("IconBg", string.Empty);
-			int num = int.Parse (str);
+			string slotNumberText = obj.name.Replace ("IconBg", string.Empty);
+			int slotNumber = int.Parse (slotNumberText);
 
 			// Slot n maps to index n-1 in both partsParentList and pageList, so slot numbers must
 			// follow the page order.
-			UITexture tex = partsParentList[num - 1].GetComponentInChildren<UITexture>();
+			UITexture tex = partsParentList[slotNumber - 1].GetComponentInChildren<UITexture>();
 			// Only a slot with an active thumbnail holds a part on the current page, so clicks on
 			// empty slots are ignored.
 			if (tex != null && tex.gameObject.activeSelf) {
@@ -349,8 +349,8 @@ public class AvatarTutorialHair : MonoBehaviour
 					partsSelectFrame.SetActive (true);
 				}
 				Vector3 newPos = Vector3.zero;
-				newPos.x = partsParentList[num - 1].transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_PARTS;
-				newPos.y = partsParentList[num - 1].transform.localPosition.y + SELECT_FRAME_POS_DELTA_Y_PARTS;
+				newPos.x = partsParentList[slotNumber - 1].transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_PARTS;
+				newPos.y = partsParentList[slotNumber - 1].transform.localPosition.y + SELECT_FRAME_POS_DELTA_Y_PARTS;
 
 				partsSelectFrame.transform.localPosition = newPos;
 
@@ -364,7 +364,7 @@ public class AvatarTutorialHair : MonoBehaviour
 					color = scene.hairBackColorNum;
 				}
 
-				AvatarEquipmentInfo.PartsInfo info = pageList[num - 1];
+				AvatarEquipmentInfo.PartsInfo info = pageList[slotNumber - 1];
 				scene.ChangeAvatarParts (info, color);
 			}
 		}
@@ -385,17 +385,17 @@ public class AvatarTutorialHair : MonoBehaviour
 
 			// Swatch names are "Color" plus a number or "Original". Any other suffix moves the
 			// frame but changes no colour.
-			string str = obj.name.Replace("Color", string.Empty);
+			string colorName = obj.name.Replace("Color", string.Empty);
 
 			int colorNum = 1;
-			if (str.Equals("Original")) {
+			if (colorName.Equals("Original")) {
 				if (uiSprite != null) {
 					uiSprite.width = (int)SELECT_COLOR_FRAME_WIDTH_ORI;
 					scene.ChangeAvatarColor (ORIGINAL_COLOR_NUM);
 				}
 			}
 			else {
-				if (int.TryParse (str, out colorNum)) {
+				if (int.TryParse (colorName, out colorNum)) {
 					if (uiSprite != null) {
 						uiSprite.width = (int)SELECT_COLOR_FRAME_WIDTH_DEF;
 					}

@@ -394,10 +394,10 @@ public class SceneAvatarHair : MonoBehaviour
         if ( obj != null && partsSelectFrame != null ) {
             // The button name is expected to be "IconBg" plus a 1-based slot number, such as
             // "IconBg3" for slot index 2. Any other suffix makes int.Parse throw.
-            string      numStr = obj.name.Replace( "IconBg", string.Empty );
-            int         num = int.Parse( numStr );
+            string      slotNumberText = obj.name.Replace( "IconBg", string.Empty );
+            int         slotNumber = int.Parse( slotNumberText );
 
-            var thum = partsParentList[( num - 1 )].GetComponentInChildren<UITexture>();
+            var thum = partsParentList[( slotNumber - 1 )].GetComponentInChildren<UITexture>();
             // Empty slots have their thumbnail hidden by PageRefresh, so tapping them does
             // nothing.
             if ( thum != null && thum.gameObject.activeSelf ) {
@@ -407,12 +407,12 @@ public class SceneAvatarHair : MonoBehaviour
                 // 選択した位置にパーツ選択フレーム位置を設定
                 Vector3 pos = Vector3.zero;
 
-                pos.x   = partsParentList[( num - 1 )].transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_PARTS;
-                pos.y   = partsParentList[( num - 1 )].transform.localPosition.y + SELECT_FRAME_POS_DELTA_Y_PARTS;
+                pos.x   = partsParentList[( slotNumber - 1 )].transform.localPosition.x + SELECT_FRAME_POS_DELTA_X_PARTS;
+                pos.y   = partsParentList[( slotNumber - 1 )].transform.localPosition.y + SELECT_FRAME_POS_DELTA_Y_PARTS;
                 partsSelectFrame.transform.localPosition = pos;
 
                 // 選んだパーツの装備パーツ情報を取得
-                Belredor.Avatar.AvatarEquipmentInfo.PartsInfo selectInfo = pageList[( num - 1 )];
+                Belredor.Avatar.AvatarEquipmentInfo.PartsInfo selectInfo = pageList[( slotNumber - 1 )];
 
                 // Colour chosen for the new part. Collaboration parts always get 11 ("Original")
                 // when a colour is set. Normal parts keep the current colour unless it is 0 or 11,
