@@ -1064,11 +1064,11 @@ namespace Belredor.Battle
             {
                 switch (data.RangeType)
                 {
-                    case 1:
+                    case PlayerSkillInfo.RANGE_POP_ENEMY_SINGLE:
                         damageValueList.Add(playerSprite.TargetEnemy.enemyData.PositionNumber, damage);
                         break;
 
-                    case 2://全体
+                    case PlayerSkillInfo.RANGE_POP_ENEMY_GROUP://全体
                         foreach (int enemyPosiotn in enemyList)
                         {
                             damageValueList.Add (enemyPosiotn, damage);
@@ -1078,21 +1078,21 @@ namespace Belredor.Battle
             } else {
                 switch(data.RangeType)
                 {
-                    case 1:
+                    case PlayerSkillInfo.RANGE_POP_ENEMY_SINGLE:
                         damageValueList.Add (playerSprite.TargetEnemy.enemyData.PositionNumber, damage);
                         break;
 
-                    case 2://全体
+                    case PlayerSkillInfo.RANGE_POP_ENEMY_GROUP://全体
                         foreach(int enemyPosiotn in enemyList) {
                             damageValueList.Add (enemyPosiotn, damage);
                         }
                         break;
                         
-                    case 3:
+                    case PlayerSkillInfo.RANGE_MYSELF:
                         damageValueList.Add (playerSprite.GetPlayerData().PositionNumber, damage);
                         break;
                         
-                    case 4:
+                    case PlayerSkillInfo.RANGE_PARTY:
                         foreach(int partyPosition in partyList) {
                             damageValueList.Add (partyPosition, damage);
                         } 
@@ -1118,11 +1118,11 @@ namespace Belredor.Battle
             {
                 switch (data.RangeType)
                 {
-                    case 1:
+                    case PlayerSkillInfo.RANGE_POP_ENEMY_SINGLE:
                         damageValueList.Add(playerSprite.TargetEnemy.enemyData.PositionNumber, 1);
                         break;
 
-                    case 2://全体
+                    case PlayerSkillInfo.RANGE_POP_ENEMY_GROUP://全体
                         foreach (int enemyPosiotn in enemyList)
                         {
                             damageValueList.Add (enemyPosiotn, 1);
@@ -1132,23 +1132,23 @@ namespace Belredor.Battle
             } else {
                 switch(data.RangeType)
                 {
-                    case 1:
+                    case PlayerSkillInfo.RANGE_POP_ENEMY_SINGLE:
                         // Skills that are not attack type use -1 as their placeholder value, and
                         // attack skills use 1.
                         damageValueList.Add (playerSprite.TargetEnemy.enemyData.PositionNumber, -1);
                         break;
 
-                    case 2://全体
+                    case PlayerSkillInfo.RANGE_POP_ENEMY_GROUP://全体
                         foreach(int enemyPosiotn in enemyList) {
                             damageValueList.Add (enemyPosiotn, -1);
                         }
                         break;
                         
-                    case 3:
+                    case PlayerSkillInfo.RANGE_MYSELF:
                         damageValueList.Add (playerSprite.GetPlayerData().PositionNumber, -1);
                         break;
                         
-                    case 4:
+                    case PlayerSkillInfo.RANGE_PARTY:
                         foreach(int partyPosition in partyList) {
                             damageValueList.Add (partyPosition, -1);
                         }

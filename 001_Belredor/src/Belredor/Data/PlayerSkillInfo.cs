@@ -1304,7 +1304,7 @@ namespace Belredor.Data
                     // it after setting them. Example: Level 3 with RangeType 1 gives start 8 and
                     // the list { 8, 9 }. With any other range type it gives { 10, 11 }.
                     iStart = (Level-1)*4; // 1:0  2:4  3:8  4:12  5:16
-                    if(RangeType == 1){
+                    if(RangeType == RANGE_POP_ENEMY_SINGLE){
                         EffectAnimationNumberList.Add(iStart + 0);
                         EffectAnimationNumberList.Add(iStart + 1);
                     }else{
@@ -1316,7 +1316,7 @@ namespace Belredor.Data
                 case OmProjectSettings.Attribute.None:
                     // 無属性
                     iStart = 16;
-                    if(RangeType == 1){
+                    if(RangeType == RANGE_POP_ENEMY_SINGLE){
                         EffectAnimationNumberList.Add(iStart + 0);
                         EffectAnimationNumberList.Add(iStart + 1);
                     }else{

@@ -441,27 +441,27 @@ namespace Belredor.UnitySpine
             // sprite in the info.
             switch (skillData.RangeType)
             {
-            case 1:
+            case PlayerSkillInfo.RANGE_POP_ENEMY_SINGLE:
                 // 対象指定: 1体.
                 Dictionary<int, SpineEnemySprite> targets1 = new Dictionary<int, SpineEnemySprite>();
                 targets1.Add(targetEnemy.enemyData.PositionNumber, targetEnemy);
                 info.Add(SpineAnimationPreset.INFO_KEY_TARGET_SPRITE, targets1);
                 break;
 
-            case 2:
+            case PlayerSkillInfo.RANGE_POP_ENEMY_GROUP:
                 // 対象指定: 敵全体.
                 Dictionary<int, SpineEnemySprite> targets2 = BattleManager.GetInstance().GetCanAttackEnemySpineTable();
                 info.Add(SpineAnimationPreset.INFO_KEY_TARGET_SPRITE, targets2);
                 break;
 
-            case 3:
+            case PlayerSkillInfo.RANGE_MYSELF:
                 // 対象指定: 自分自身.
                 Dictionary<int, SpineBattlePlayerSprite> targets3 = new Dictionary<int, SpineBattlePlayerSprite>();
                 targets3.Add(this.GetPlayerData().PositionNumber, this);
                 info.Add(SpineAnimationPreset.INFO_KEY_TARGET_SPRITE, targets3);
                 break;
 
-            case 4:
+            case PlayerSkillInfo.RANGE_PARTY:
                 // 対象指定: プレイヤー全体.
                 Dictionary<int, SpineBattlePlayerSprite> targets4 = BattleManager.GetInstance().GetPartySpineTable();
                 info.Add(SpineAnimationPreset.INFO_KEY_TARGET_SPRITE, targets4);
