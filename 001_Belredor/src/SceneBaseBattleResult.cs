@@ -237,21 +237,21 @@ public class SceneBaseBattleResult : NativeBaseScene, Torteza.SocketIO.IReceiveM
 				// web.jsonのWebScoketIO.battleUrl参照
 
 
-				int battleType = 3;
+				int battleType = BattleBaseScene.BATTLE_TYPE_MULTI;
 				// Maps the quest type to the battle type used when connecting to the socket. Types
-				// with no case here use 3.
+				// with no case here use the multi battle type.
 				switch( questType ) {
 				case 1:					// レイドボスクエスト
-					battleType = 1;
+					battleType = BattleBaseScene.BATTLE_TYPE_SOLO;
 					break;
 				case 3:			// 行動ノルマチェンジクエスト
-					battleType = 2;
+					battleType = BattleBaseScene.BATTLE_TYPE_HONEYMOON;
 					break;
 				case 4:	// 防衛戦シングルクエスト
-					battleType = 0;
+					battleType = BattleBaseScene.BATTLE_TYPE_TUTORIAL;
 					break;
 				default:									// それ以外
-					battleType = 3;
+					battleType = BattleBaseScene.BATTLE_TYPE_MULTI;
 					break;
 				}
 

@@ -121,7 +121,7 @@ public class SceneHoneymoonQuest : BattleBaseScene , IReceiveMessageObserver {
 			string url = SocketIOSettings.GetBattleUrl();
 			// The battle type is set before connecting because OnConnect sends it in the login
 			// message.
-			BattleSocketManager.GetInstance ().CurrentBattleType (2);
+			BattleSocketManager.GetInstance ().CurrentBattleType (BATTLE_TYPE_HONEYMOON);
 			BattleSocketManager.socketBattle.SocketConnect( url );
 			state = State.WaitConnectSocket;
 			break;

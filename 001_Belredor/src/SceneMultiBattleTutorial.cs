@@ -147,7 +147,7 @@ public class SceneMultiBattleTutorial : BattleBaseScene,
                 if (!BattleSocketManager.socketBattle.IsConnected())
                 {
                     string url = Torteza.SocketIO.SocketIOSettings.GetBattleUrl();
-                    BattleSocketManager.GetInstance().CurrentBattleType(0);
+                    BattleSocketManager.GetInstance().CurrentBattleType(BATTLE_TYPE_TUTORIAL);
                     BattleSocketManager.socketBattle.SocketConnect(url);
                 }
                 state = State.WaitConnectSocket;

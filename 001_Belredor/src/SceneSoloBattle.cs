@@ -155,7 +155,7 @@ public class SceneSoloBattle : BattleBaseScene, IReceiveMessageObserver {
 				string url = SocketIOSettings.GetBattleUrl();
 				// The battle type must be set before connecting, because OnConnect sends it in the
 				// login emit.
-				BattleSocketManager.GetInstance().CurrentBattleType( 1 );
+				BattleSocketManager.GetInstance().CurrentBattleType( BATTLE_TYPE_SOLO );
 		
 				BattleSocketManager.socketBattle.SocketConnect ( url );
 			}
