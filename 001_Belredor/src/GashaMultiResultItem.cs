@@ -61,7 +61,7 @@ public class GashaMultiResultItem : MonoBehaviour
 	/// </summary>
 	private IEnumerator LongPressCount()
 	{
-		while (pressTime < 1.5f)
+		while (pressTime < LONG_PRESS_ACTION_TIME)
 		{
 			// Adds fixedDeltaTime once per frame, so the real hold time depends on frame rate
 			// rather than wall-clock seconds.

@@ -32,8 +32,8 @@ public class HomeStampInput : OmBaseStampInput
 	private const string PREFAB_STAMP_ICON_EVENT	= "Prefabs/Scene/Common/Stamp/StampIconEvent";	///< スタンプアイコンのプレハブ
 
 	/// <summary>
-	/// Only OnSelectedStamp applies this spacing, and it hardcodes 1.5 rather than reading this
-	/// constant; OnSelectedStamp_Special uses a 9 second gap instead.
+	/// Only OnSelectedStamp applies this spacing; OnSelectedStamp_Special uses a 9 second gap
+	/// instead.
 	/// </summary>
 	private const float	STAMP_LATENCY_TIME			= 1.5f;							///< スタンプ連続送信の待ち時間(秒)
 
@@ -784,7 +784,7 @@ public class HomeStampInput : OmBaseStampInput
 					OnOpenAvilable();
 					break;
 				}
-				else if((DateTime.Now - time).TotalSeconds >= 1.5)
+				else if((DateTime.Now - time).TotalSeconds >= STAMP_LATENCY_TIME)
 				{
 					time = DateTime.Now;
 					base.OnSelectedStamp(stampNumber);		//スタンプウインドウの既読消去＆nowIconID = stampNumber;セット

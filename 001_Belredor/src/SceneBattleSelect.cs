@@ -206,7 +206,7 @@ public class SceneBattleSelect : NativeBaseScene{
     {
         // Codes shorter than 4 characters are rejected locally with the word error, and no request
         // is sent.
-        if( string.IsNullOrEmpty( userCodeLabel.text ) || userCodeLabel.text.Length < 4 )
+        if( string.IsNullOrEmpty( userCodeLabel.text ) || userCodeLabel.text.Length < CODE_LENGTH )
         {
             OnReceiveError( ERROR_CODE_WORD );
         }

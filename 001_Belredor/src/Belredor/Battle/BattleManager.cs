@@ -693,9 +693,9 @@ namespace Belredor.Battle
                     spriteEnemy.SetVisible(true);
                     spriteEnemy.SetActive(true);
 
-                    // A ModelScaleType 3 enemy clears any slots assigned earlier and takes slot 7
+                    // A special-scale enemy clears any slots assigned earlier and takes slot 7
                     // alone, so only one such enemy per wave is expected.
-                    if (spriteEnemy.enemyData.ModelScaleType == 3)
+                    if (spriteEnemy.enemyData.ModelScaleType == EnemyData.SCALE_TYPE_SPECIAL)
                     {
                         enemyWaveDefInfoTable.Clear();
                         enemyWaveDefInfoTable.Add(positionNumber, enemysBattleInfoList[7]);

@@ -598,7 +598,7 @@ namespace Torteza.Resource
 		private void ToFinishDownload ()
 		{
 			// Completion is reported FINISH_DELAY_FRAME frames later, not at once.
-			finishDelay = 5;
+			finishDelay = FINISH_DELAY_FRAME;
 			Main.RegistProceses(WaitFinishDownload);
 		}
 			
