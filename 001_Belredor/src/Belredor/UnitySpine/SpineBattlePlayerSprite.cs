@@ -720,7 +720,7 @@ namespace Belredor.UnitySpine
             state = State.MoveTo;
         }
 
-        public void OpenStamp(int stampNumber, float seconds = 3f)
+        public void OpenStamp(int stampNumber, float seconds = SpinePlayerAttachUI.STAMP_VIEW_DEFAULT_SECONDS)
         {
             if (attachUi != null)
             {

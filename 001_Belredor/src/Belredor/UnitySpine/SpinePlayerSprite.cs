@@ -955,7 +955,7 @@ namespace Belredor.UnitySpine
 		}
 
 		// スタンプ再生
-		public void OpenStamp( int stampNumber, float seconds=3.0f )
+		public void OpenStamp( int stampNumber, float seconds=SpinePlayerAttachUI.STAMP_VIEW_DEFAULT_SECONDS )
 		{
 			if ( attachUi != null )
 			{
