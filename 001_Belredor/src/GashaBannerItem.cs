@@ -16,8 +16,8 @@ public class GashaBannerItem : UnityEngine.MonoBehaviour
 	{
 		gashaDetail = detail;
 		// Nothing is loaded when the texture has no attach component.
-		OmBannerTextureAttach component = ((UnityEngine.Component)gashaBannerTexture).GetComponent<OmBannerTextureAttach>();
-		if ((UnityEngine.Object)component != (UnityEngine.Object)null)
+		OmBannerTextureAttach component = gashaBannerTexture.GetComponent<OmBannerTextureAttach>();
+		if (component != null)
 		{
 			// A missing or empty banner name falls back to the default banner so the slot never
 			// stays blank.

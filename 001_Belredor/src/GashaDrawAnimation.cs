@@ -290,8 +290,8 @@ public class GashaDrawAnimation : MonoBehaviour
 		// > 1.
 		if (resultList.Count <= 1)
 		{
-			OmIconTextureAttach attach = ((Component)getGashaResultTexture_single).GetComponent<OmIconTextureAttach>();
-			if ((Object)attach != (Object)null)
+			OmIconTextureAttach attach = getGashaResultTexture_single.GetComponent<OmIconTextureAttach>();
+			if (attach != null)
 			{
 				iconInfo.Clear();
 				iconInfo.Add("item_type", 1);
@@ -317,8 +317,8 @@ public class GashaDrawAnimation : MonoBehaviour
 			{
 				// Assumes the multi texture and flash lists hold at least as many entries as there
 				// are results.
-				OmIconTextureAttach attach2 = ((Component)getGashaResultTexture_multi[i]).GetComponent<OmIconTextureAttach>();
-				if ((Object)attach2 != (Object)null)
+				OmIconTextureAttach attach2 = getGashaResultTexture_multi[i].GetComponent<OmIconTextureAttach>();
+				if (attach2 != null)
 				{
 					iconInfo.Clear();
 					iconInfo.Add("item_type", 1);
@@ -391,7 +391,7 @@ public class GashaDrawAnimation : MonoBehaviour
 		AnimationState.StartEndDelegate endDel_Start = delegate
 		{
 			triggerObject.isEnabled = true;
-			((Component)actionSupportAnimation).gameObject.SetActive(true);
+			actionSupportAnimation.gameObject.SetActive(true);
 		};
 		eventDel = GameManager.OnSpineEventSound;
 		backgroundAnimation.AnimationName = "gasya_start";
@@ -477,7 +477,7 @@ public class GashaDrawAnimation : MonoBehaviour
 			}
 			AnimationState.StartEndDelegate endDel_fade = delegate
 			{
-				((Component)newIconAnimation_single).gameObject.SetActive(resultList[0].isNew);
+				newIconAnimation_single.gameObject.SetActive(resultList[0].isNew);
 				allFlashFaded = true;
 			};
 			rotateFlashAnimation_single.state.End += endDel_fade;
@@ -500,7 +500,7 @@ public class GashaDrawAnimation : MonoBehaviour
 		yield return new WaitForSeconds(1f);
 		if (startFever)
 		{
-			((Component)startFeverAnimation).gameObject.SetActive(true);
+			startFeverAnimation.gameObject.SetActive(true);
 			AnimationState.StartEndDelegate endDel_fever = OnEndResultAnimationDelegate;
 			startFeverAnimation.state.End += endDel_fever;
 		}
@@ -523,7 +523,7 @@ public class GashaDrawAnimation : MonoBehaviour
 		}
 		AnimationState.StartEndDelegate endDel_fade = delegate
 		{
-			((Component)newIconAnimation_multi[index]).gameObject.SetActive(resultList[index].isNew);
+			newIconAnimation_multi[index].gameObject.SetActive(resultList[index].isNew);
 			if (index >= resultList.Count - 1)
 			{
 				allFlashFaded = true;

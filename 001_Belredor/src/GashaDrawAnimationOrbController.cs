@@ -50,10 +50,10 @@ public class GashaDrawAnimationOrbController : MonoBehaviour
 		// Kept in a field so OrbRedBlink can remove this exact handler.
 		endDel = delegate
 		{
-			((Component)orbFlash).gameObject.SetActive(false);
-			((Component)orbBlink).gameObject.SetActive(true);
+			orbFlash.gameObject.SetActive(false);
+			orbBlink.gameObject.SetActive(true);
 		};
-		((Component)orbFlash).gameObject.SetActive(true);
+		orbFlash.gameObject.SetActive(true);
 		orbFlash.state.End += endDel;
 		AnimationState.EventDelegate eventDel = GameManager.OnSpineEventSound;
 		orbFlash.state.Event -= eventDel;
@@ -65,15 +65,15 @@ public class GashaDrawAnimationOrbController : MonoBehaviour
 		// Removes the previous end handler before adding a new one, so the same handler is not
 		// attached twice.
 		orbFlash.state.End -= endDel;
-		((Component)orbBlink).gameObject.SetActive(false);
+		orbBlink.gameObject.SetActive(false);
 		orbFlash.AnimationName = "orb_red_flash";
 		orbBlink.AnimationName = "orb_red_roop";
 		endDel = delegate
 		{
-			((Component)orbFlash).gameObject.SetActive(false);
-			((Component)orbBlink).gameObject.SetActive(true);
+			orbFlash.gameObject.SetActive(false);
+			orbBlink.gameObject.SetActive(true);
 		};
-		((Component)orbFlash).gameObject.SetActive(true);
+		orbFlash.gameObject.SetActive(true);
 		orbFlash.state.End += endDel;
 		AnimationState.EventDelegate eventDel = GameManager.OnSpineEventSound;
 		orbFlash.state.Event -= eventDel;

@@ -32,9 +32,9 @@ public class GashaMultiResultItem : MonoBehaviour
 	{
 		sceneGasha = _scene;
 		resultItem = itemData;
-		((Component)newItemIcon).gameObject.SetActive(itemData.isNew);
-		textureAttach = ((Component)itemTexture).GetComponent<OmIconTextureAttach>();
-		if ((UnityEngine.Object)textureAttach != (UnityEngine.Object)null)
+		newItemIcon.gameObject.SetActive(itemData.isNew);
+		textureAttach = itemTexture.GetComponent<OmIconTextureAttach>();
+		if (textureAttach != null)
 		{
 			// The old texture is cleared first, so a reused item shows no previous icon while the
 			// new one loads.

@@ -10,7 +10,7 @@ public class GashaPopupFCC : MonoBehaviour
 
 	public void Boot()
 	{
-		if ((UnityEngine.Object)webView != (UnityEngine.Object)null)
+		if (webView != null)
 		{
 			// The notice page sits on the app's own domain, under a fixed path.
 			webView.url = Torteza.AppConfig.GetAppDomain() + "/help/specific-trade/";

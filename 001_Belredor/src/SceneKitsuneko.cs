@@ -429,7 +429,7 @@ public class SceneKitsuneko : NativeBaseScene
     {
         while ( Account.Controller.IsLogon() == false || isConnecting ) { yield return 0; }
         connect.Init(Web.ApiUrl.API_ID.KITSUNEKO_GROWTH, true);
-        connect.AddPostParam("type", (int)1);
+        connect.AddPostParam("type", 1);
         connect.AddPostParam("point", count);
 
         connect.Start(true, true);

@@ -126,7 +126,7 @@ public class SceneTitle : NativeBaseScene
                             }
                             if ( migration.Contains("user_id") )
                             {
-                                Confrim.userID = Torteza.JsonAccessor.TryGetValueJ( migration , "user_id" , (int)0 ) ;
+                                Confrim.userID = Torteza.JsonAccessor.TryGetValueJ( migration , "user_id" , 0 ) ;
                             }
                         }
                     }
@@ -206,7 +206,7 @@ public class SceneTitle : NativeBaseScene
                     } 
                     else if ( json.Contains("error_code") )
                     {
-                        int errorCode = Torteza.JsonAccessor.TryGetValueJ( json , "error_code" , (int)0 );
+                        int errorCode = Torteza.JsonAccessor.TryGetValueJ( json , "error_code" , 0 );
                         // Only the two known codes open a popup; any other error code is ignored
                         // silently.
                         switch ( errorCode )
@@ -266,7 +266,7 @@ public class SceneTitle : NativeBaseScene
                     {
                         if ( json.Contains("result") )
                         {
-                            int resultValue = Torteza.JsonAccessor.TryGetValueJ( json , "result" , (int)0 ) ;
+                            int resultValue = Torteza.JsonAccessor.TryGetValueJ( json , "result" , 0 ) ;
                             // Only result 1 counts as success; 0 is also the default when the
                             // value can't be read.
                             if( resultValue == 1 )
