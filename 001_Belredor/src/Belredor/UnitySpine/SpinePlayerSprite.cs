@@ -388,7 +388,6 @@ namespace Belredor.UnitySpine
 				layer = tf.gameObject.layer;
 			}
 			
-			GameObject gameObject = this.gameObject;
 			Vector3 localPosition = gameObject.transform.localPosition;
 			Quaternion localRotation = gameObject.transform.localRotation;
 			Vector3 localScale = gameObject.transform.localScale;
