@@ -41,6 +41,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 		SetupWave,
 		StartWave,
 		PlayingWave,
+		WaitClearResult,
 
 		ClearStage,
 		GameOver,
@@ -343,6 +344,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 				break;
 				
 			case State.WaitStart:
+			case State.WaitClearResult:
 				break;
 
 			case State.StartWave:
@@ -361,8 +363,8 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 				else if (this.battleManager.IsEndWave())
 				{
 					// Moves to the next wave while any remain in the stage's wave table; after the
-					// last wave it clears the stage, or in emulator mode returns to the debug
-					// menu.
+					// last wave it waits, listening, for the server's clear result, or in emulator
+					// mode returns to the debug menu.
 					int nextWave = this.playingData.GetWaveIndex() + 1;
 					if (nextWave < this.stageData.WaveDataTable.Count)
 					{
@@ -377,7 +379,7 @@ public class SceneMultiBattle : BattleBaseScene,IReceiveMessageObserver
 						}
 						else
 						{
-							this.state = State.ClearStage;
+							this.state = State.WaitClearResult;
 						}
 					}
 				}

@@ -158,6 +158,22 @@ public class BattleFaultTests : IDisposable
 		Assert.Equal(70.02f, (float)multi.Get("autoLoadingPercent"), 3);
 	}
 
+	// After its last wave the scene waits for the server's clear result, which may come later, still observing the socket.
+	[Fact]
+	public void MultiBattleListensForTheClearResultAfterItsLastWave()
+	{
+		object scene = Scene(typeof(SceneMultiBattle), "PlayingWave");
+		var stage = new Belredor.Data.BattleStageData();
+		stage.WaveDataTable.Add(0, new Belredor.Data.BattleStageData.Wave());
+		scene.Set("playingData", new Belredor.Data.BattlePlayingData()).Set("stageData", stage);
+		object bm = scene.Get("battleManager");
+		bm.Set("state", Enum.Parse(bm.Get("state").GetType(), "EndWave"));
+		Belredor.Socket.BattleSocketManager.socketBattle.addObserver((Torteza.SocketIO.IReceiveMessageObserver)scene);
+		for (int i = 0; i < 3; i++) scene.Call("Update");
+		var observers = (System.Collections.IList)Belredor.Socket.BattleSocketManager.socketBattle.Get("observers");
+		Assert.Contains(scene, observers.Cast<object>());
+	}
+
 	[Fact]
 	public void MatchingRoomSkipsTheLoggedInPlayer()
 	{
