@@ -1097,14 +1097,17 @@ public class GameManager : MonoBehaviour
 
   /// <summary>
   /// Sets nextStep before the isPlayingFade and EndScene guards, so a request dropped by those
-  /// guards still changes the step that the running fade hands over to when it completes.
+  /// guards still changes the step that the running fade hands over to when it completes. A
+  /// request dropped by a running fade passes on only a scene change, so a scene change that the
+  /// running fade carries is not overwritten.
   /// </summary>
   private void _PlayFade(Fade _fade, float _time, float _delay = 0f, Action _callback = null, Step _nextStep = Step.PlayingScene)
   {
     if (fadeSprite == null)
       return;
 
-    nextStep = _nextStep;
+    if (!isPlayingFade || _nextStep == Step.EndScene)
+      nextStep = _nextStep;
 
     // Only one fade runs at a time; a second request while one is playing is ignored apart from
     // the nextStep overwrite above.

@@ -30,6 +30,18 @@ public class StartTests : IDisposable
 		Assert.Equal("Login", game.Scene.GetType().GetMethod("GetSceneName").Invoke(game.Scene, null));
 	}
 
+	// A fade asked for while a scene change's fade runs does not stop the change.
+	[Fact]
+	public void AFadeDuringASceneChangeLetsTheChangeGoOn()
+	{
+		var game = new Game("Main", server.Address, Data("a"));
+		Assert.True(game.Until(() => game.SceneName == "SceneLogin"));
+		Type gm = game.GameType("GameManager"), fade = game.GameType("GameManager+Fade");
+		gm.GetMethod("ChangeScene").Invoke(null, new object[] { Enum.Parse(game.GameType("GameManager+Scene"), "Title"), Enum.Parse(fade, "BlackOut"), 0.5f, 0f, true });
+		gm.GetMethod("PlayFade").Invoke(null, new object[] { Enum.Parse(fade, "WhiteOut"), 0.3f, null });
+		Assert.True(game.Until(() => game.SceneName == "SceneTitle"));
+	}
+
 	[Fact]
 	public void LoginPagesLeadToTitleAndAgreedTermsGoStraightThere()
 	{
