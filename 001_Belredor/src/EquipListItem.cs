@@ -198,7 +198,7 @@ public class EquipListItem : MonoBehaviour
 
 	/// <summary>
 	/// Reloads the icon for the chosen gender. The texture is cleared first so the old design is
-	/// not shown while loading. mng_id always comes from manageId_man, even for gender 2.
+	/// not shown while loading. mng_id is the chosen gender's manage id.
 	/// </summary>
 	public void ChangeGenderDesign(bool isMan )
 	{
@@ -207,7 +207,7 @@ public class EquipListItem : MonoBehaviour
 			iconInfo.Clear();
 			iconInfo.Add("item_type", 1);
 			iconInfo.Add("item_id", detail.equipmentId);
-			iconInfo.Add("mng_id", detail.manageId_man);
+			iconInfo.Add("mng_id", isMan ? detail.manageId_man : detail.manageId_woman);
 			if ( isMan ) {
 				iconInfo.Add("gender", 1);
 			} else {

@@ -25,6 +25,16 @@ public class MenuFaultTests : System.IDisposable
 	}
 
 	[Fact]
+	public void WomansDesignAsksForTheWomansManageId()
+	{
+		var item = new GameObject("item").AddComponent<EquipListItem>().Fill()
+			.Set("detail", new EquipmentDetail { equipmentType = 1, rarity = 1, manageId_man = "f00001", manageId_woman = "f00002" })
+			.Set("textureAttach", new GameObject("icon").AddComponent<OmIconTextureAttach>());
+		item.ChangeGenderDesign(false);
+		Assert.Equal("f00002", ((Dictionary<string, object>)item.Get("iconInfo"))["mng_id"]);
+	}
+
+	[Fact]
 	public void CloseCallbackFiresOnce()
 	{
 		int fired = 0;
