@@ -150,6 +150,8 @@ public class GashaDrawAnimation : MonoBehaviour
 
 	private bool triggerEnd;
 
+	private bool resultStarted;
+
 	private bool isMultiDrew;
 
 	private bool allFlashFaded;
@@ -269,6 +271,13 @@ public class GashaDrawAnimation : MonoBehaviour
 
 	private IEnumerator Co_OnEndTriggerAnimation()
 	{
+		// The skip tap and the end animation both lead here; only the first starts the result
+		// phase.
+		if (resultStarted)
+		{
+			yield break;
+		}
+		resultStarted = true;
 		GameManager.PlayFade(GameManager.Fade.WhiteOut, 0.3f, null);
 		while (GameManager.IsPlayingFade())
 		{
