@@ -40,7 +40,7 @@ namespace Belredor.Battle
         // 開始
         private const int ANIMATION_START = 3;
         // WAVEエフェクト
-        private const int ANIMATION_WAVE = 3;
+        private const int ANIMATION_WAVE = 4;
         // ボス
         private const int ANIMATION_BOSS = 2;
 
