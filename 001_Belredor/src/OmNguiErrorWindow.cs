@@ -11,6 +11,9 @@ public class OmNguiErrorWindow : OmNguiBaseWindow
 	// Use this for initialization
 	void Start ()
 	{
+		// This Start hides the base class's, so the base setup runs here.
+		Initialize ();
+
 		if (backButton != null)
 		{
 			UIEventTrigger	trigger	= backButton.gameObject.GetComponent<UIEventTrigger>();
