@@ -360,6 +360,12 @@ namespace Torteza.Resource
 							}
 							catch(Exception e)
 							{
+								// The outer bundle is unloaded here too, unless it already was.
+								if(cacheBundleRequest != null)
+								{
+									cacheBundleRequest.assetBundle.Unload(true);
+									cacheBundleRequest = null;
+								}
 								errorMsg = "AssetBundle Decode Break: " + filePath + "," + e.Message;
 								isError = true;
 								isDone = true;
@@ -367,6 +373,8 @@ namespace Torteza.Resource
 						}
 						else
 						{
+							cacheBundleRequest.assetBundle.Unload(true);
+							cacheBundleRequest = null;
 							errorMsg = "AssetBundle None TextAsset : " + assetName;
 							isError = true;
 							isDone = true;

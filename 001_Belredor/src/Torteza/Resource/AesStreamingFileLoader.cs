@@ -443,11 +443,15 @@ namespace Torteza.Resource
 					}
 					else if (this.textureNameTable.ContainsKey(this.assetName) == false)
 					{ // アセット名の指定があり、そのアセットがテーブルにまだ追加されていないなら
-						// Only this one named texture is loaded and the request then finishes.
+						// Only this one named texture is loaded and the request then finishes; a name
+						// the bundle holds no texture for is an error.
 						Texture2D texture = this.decodeBundle.LoadAsset<Texture2D>(this.assetName);
-						this.textureNameTable.Add(texture.name, texture);
+						if (texture != null)
+						{
+							this.textureNameTable.Add(texture.name, texture);
+						}
 						this.isDone = true;
-						this.isError = false;
+						this.isError = (texture == null);
 					}
 				}
 				else
