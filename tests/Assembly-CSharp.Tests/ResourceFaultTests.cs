@@ -1,3 +1,4 @@
+using System.Threading;
 using Torteza;
 using Torteza.Net;
 using Torteza.Resource;
@@ -19,5 +20,19 @@ public class ResourceFaultTests
 		Assert.Null(finished);
 		Assert.False(loader.IsError);
 		AppConfig.SetCustomResourceDomain(null);
+	}
+
+	// An answer that is no image (the API's text, a table) carries no texture; a download keeps an image size only for images.
+	[Fact]
+	public void TextAnswerCarriesNoImage()
+	{
+		string path = System.IO.Path.GetTempFileName();
+		System.IO.File.WriteAllText(path, "not an image");
+		IHttpData answer = null;
+		Http.Request("file://" + path, null, null, d => answer = d, null, null, false);
+		for (int i = 0; answer == null && i < 500; i++) { Http.Process(); Thread.Sleep(10); }
+		System.IO.File.Delete(path);
+		Assert.NotNull(answer);
+		Assert.Null(answer.Image);
 	}
 }

@@ -586,8 +586,12 @@ namespace Torteza.Net
 								Data.bytes = new byte[www.bytes.Length];
 								Array.Copy(www.bytes, Data.bytes, www.bytes.Length);
 							}
-							if (www.texture) {
-								Data.image = www.texture;
+							// www.texture makes a new texture on each read, and a placeholder for an answer that is no image.
+							Texture2D texture = new Texture2D(2, 2);
+							if (texture.LoadImage(www.bytes)) {
+								Data.image = texture;
+							} else {
+								UnityEngine.Object.Destroy(texture);
 							}
 						}
 						Data.done = true;

@@ -497,6 +497,12 @@ namespace Torteza.Resource
 							decodeBundleRequest = null;
 						}
 					}
+					// A name already in the table is loaded; the request ends there.
+					else
+					{
+						isDone = true;
+						isError = false;
+					}
 				}
 				else
 				{

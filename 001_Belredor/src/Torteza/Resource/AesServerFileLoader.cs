@@ -669,8 +669,6 @@ namespace Torteza.Resource
 						}
 						else 
 						{
-							// When the named texture is already in the table, nothing here sets
-							// isDone, so this branch runs again on every frame.
 							if( ! textureNameTable.ContainsKey( assetName ) )
 							{
 								var tmp = decodeBundle.LoadAsset<Texture2D>( assetName );
@@ -693,6 +691,11 @@ namespace Torteza.Resource
 									decodeBundleRequest.assetBundle.Unload(true);
 									decodeBundleRequest = null;
 								}
+							}
+							else
+							{
+								isDone = true;
+								isError = false;
 							}
 						}
 					}

@@ -453,6 +453,11 @@ namespace Torteza.Resource
 						this.isDone = true;
 						this.isError = (texture == null);
 					}
+					else
+					{ // the asset is already in the table
+						this.isDone = true;
+						this.isError = false;
+					}
 				}
 				else
 				{ // AssetBundleの取得に失敗したなら
