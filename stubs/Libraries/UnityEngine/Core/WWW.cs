@@ -22,7 +22,6 @@ namespace UnityEngine
 		volatile bool done;
 		byte[] data = new byte[0];
 		string err;
-		Texture2D tex;
 		AssetBundle bundle;
 		bool bundleRead;
 
@@ -39,12 +38,6 @@ namespace UnityEngine
 			}
 		}
 		public override bool keepWaiting => !done;
-		public Texture2D texture {
-			get {
-				if (tex == null && done) { tex = new Texture2D(2, 2); tex.LoadImage(data); }
-				return tex;
-			}
-		}
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
